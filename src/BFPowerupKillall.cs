@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BFPowerupKillall : BFPowerup {
+  /// <summary>
+  /// Picking this bubble clears every enemy.
+  /// </summary>
+  public override void PickPowerup()
+  {
+    BFGameLogic.Instance.KillAll();
+  }
+}

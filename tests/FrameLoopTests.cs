@@ -9,7 +9,7 @@ namespace Game.Tests
         public FrameLoopTests() { Host.Reset(); }
         public void Dispose() { Host.Reset(); }
 
-        static float Signed(float degrees) { return degrees > 180 ? degrees - 360 : degrees; }
+        static float Signed(float degrees) { return ((degrees % 360) + 540) % 360 - 180; }
 
         [Fact]
         public void WaverSwingsItsTransformAlongASineOverFrames()
@@ -34,6 +34,46 @@ namespace Game.Tests
             }
             Assert.InRange(highest, 9, 10);
             Assert.InRange(lowest, -10, -8);
+        }
+
+        [Fact]
+        public void WarningBlinksOnlyAfterEachWaitForSeconds()
+        {
+            var go = new GameObject("warning");
+            var sprite = go.AddComponent<SpriteRenderer>();
+            go.AddComponent<FPD_Warning>().blinkDelay = 0.5f;
+
+            // Start runs in frame 1 at 0.02 s; each wait of 0.5 s ends 25 frames later.
+            Host.Frames(25);
+            Assert.True(sprite.enabled);
+            Host.Frame();
+            Assert.False(sprite.enabled);
+            Host.Frames(25);
+            Assert.False(sprite.enabled);
+            Host.Frame();
+            Assert.True(sprite.enabled);
+            Host.Frames(26);
+            Assert.False(sprite.enabled);
+        }
+
+        [Fact]
+        public void RotateObjectSpinsAFullTurnEachPeriodThroughItsTween()
+        {
+            var go = new GameObject("wheel");
+            var rotate = go.AddComponent<RotateObject>();
+            rotate.fullRotationTime = 1;
+            rotate.animate = true;
+
+            Host.Frames(2);
+            float early = go.transform.eulerAngles.z;
+            Host.Frames(10);
+            float later = go.transform.eulerAngles.z;
+            Assert.Equal(72, Mathf.Abs(Signed(later - early)), 1);
+
+            rotate.PauseAnimation();
+            float paused = go.transform.eulerAngles.z;
+            Host.Frames(10);
+            Assert.Equal(paused, go.transform.eulerAngles.z);
         }
     }
 }

@@ -48,6 +48,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (typeof(Transform).IsAssignableFrom(type) && type.IsInstanceOfType(transform)) return transform;
             var component = (Component)Activator.CreateInstance(type, true);
             if (component is Transform t)
             {

@@ -94,6 +94,7 @@ namespace UnityEngine
             pendingScenes.Clear(); pendingSceneOperations.Clear();
             SceneManager.Reset();
             Input.Reset();
+            Layers.Reset();
             BuildScene = null;
         }
 

@@ -1,0 +1,15 @@
+// Stand-in for Unity's UnityEngine.Ray: an origin and a direction of length 1.
+namespace UnityEngine
+{
+    public struct Ray
+    {
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction.normalized;
+        }
+
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
+    }
+}

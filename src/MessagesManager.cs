@@ -808,7 +808,7 @@ public class MessagesManager : CloudManager
         // Throttled by messagesDownloadDelay.
         if ((DateTime.UtcNow - lastMessagesDownload).TotalSeconds >= messagesDownloadDelay)
         {
-            ServerSDK.Messages.GetMessages(
+            ServerSDK.Messages.MessagesApi.GetMessages(
                 (ServerSDK.Messages.GetMessagesResponse response) =>
                 {
                     DownloadManager downloadManager = DownloadManager.Instance;

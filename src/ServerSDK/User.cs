@@ -158,7 +158,7 @@ namespace ServerSDK {
 					var requests = new List<DelayedRequestBase>(requestQueue);
 					requestQueue.Clear();
 
-					if (response.errorCode == Error.Ok) {
+					if (response.errorCode == Error.None) {
 						var responseData = BestHTTP.JSON.Json.Decode(response.decodedData) as Dictionary<string, object>;
 						sessionToken = (string)responseData["token"];
 						IsNew = (bool)responseData["created"];

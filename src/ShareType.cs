@@ -1,0 +1,7 @@
+/// <summary>
+/// What a shared picture shows, passed with it to SocialManager.SharePicture.
+/// </summary>
+public enum ShareType
+{
+	GameHighScore
+}

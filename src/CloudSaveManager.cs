@@ -569,7 +569,7 @@ public class CloudSaveManager : SerializableManager
 				{
 					// If even the local data cannot be reloaded, the state is unrecoverable, so
 					// the game leaves for the corrupted scene.
-					SceneManager.LoadScene("corrupted");
+					UnityEngine.SceneManagement.SceneManager.LoadScene("corrupted");
 				}
 			
 

@@ -61,7 +61,7 @@ public class Island : MonoBehaviour
         SocialManager.Instance.OnPlayerScoresSynchronized += OnPlayerScoresSynchronized;
 	}
 
-    void RefreshState()
+    internal void RefreshState()
     {
         // wasUnlocked is the saved state; a difference from IsUnlocked means the unlock happened
         // since the last save.

@@ -207,7 +207,7 @@ public class IslandUnlock : MonoBehaviour
             else
             {
                 // Update state (this will jump back to the island map)
-                Managers.SceneManager.Instance.ReturnToMap();
+                SceneManager.Instance.ReturnToMap();
             }
 
             // Update map

@@ -5,6 +5,7 @@ using DG.Tweening;
 using JetBrains.Annotations;
 using ServerSDK;
 using UnityEngine;
+using UnityQuery;
 using UnityEngine.UI;
 
 public class KingOfTheIsland : MonoBehaviour
@@ -104,7 +105,7 @@ public class KingOfTheIsland : MonoBehaviour
     public void Show(string island)
     {
         var social = SocialManager.Instance;
-        if (social.CurrentLoginStatus == SocialManager.LoginStatus.LoggedIn)
+        if (social.CurrentLoginStatus == SocialManager.LoginStatus.Online)
         {
             social.LoadKingScoresIfNecessary(island, null);
         }

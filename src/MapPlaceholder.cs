@@ -55,7 +55,7 @@ public class MapPlaceholder : MonoBehaviour {
 		CurrentState = LoadingState.Loading;
 		// The section's scene shares this GameObject's name; additive loading keeps the map screen
 		// open.
-		AsyncOperation loadingProgress = SceneManager.LoadSceneAsync(this.gameObject.name, LoadSceneMode.Additive);
+		AsyncOperation loadingProgress = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(this.gameObject.name, LoadSceneMode.Additive);
 		while(!loadingProgress.isDone)
 			yield return null;
 		
@@ -71,7 +71,7 @@ public class MapPlaceholder : MonoBehaviour {
 		
 		// Reparenting above moves the island out of the loaded scene, so unloading that scene
 		// leaves it in place.
-		SceneManager.UnloadScene(this.gameObject.name);
+		UnityEngine.SceneManagement.SceneManager.UnloadScene(this.gameObject.name);
 		image.enabled = false;
 		CurrentState = LoadingState.Loaded;
 	}

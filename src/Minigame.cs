@@ -394,7 +394,7 @@ public class Minigame : MonoBehaviour
 			}
 			if (gameData.score > 10000)
 			{
-				OnlineAchievements.Instance.UnlockAchievement((int)IslandsManager.Achievements.MoreThan10000ScorePerGame);
+				OnlineAchievements.Instance.UnlockAchievement((int)OnlineAchievements.Achievement.Get10000points);
 			}
 
 			gameData.timesContinued = 0;
@@ -421,7 +421,7 @@ public class Minigame : MonoBehaviour
 			bool? queued = SocialManager.Instance.SendAllHighScores(response =>
 			{
 				if (response.ErrorCode == ErrorCodes.Ok && response.TotalModifiedScores > 0 && 
-					gameData.island.GamesCount > 1 && gameData.Type == IslandsManager.GameData.GameTypes.Minigame)
+					gameData.island.GamesCount > 1 && gameData.Type == IslandsManager.GameType.Normal)
 				{
 					SocialManager.Instance.LoadKingScores(null, new List<string>{island});
 				}
@@ -698,7 +698,7 @@ public class Minigame : MonoBehaviour
 			summaryObject.gameObject.SetActive(false);
 			if (lossesInRow == 3)
 			{
-				OnlineAchievements.Instance.UnlockAchievement((int)IslandsManager.Achievements.ThreeLossesInARow);
+				OnlineAchievements.Instance.UnlockAchievement((int)OnlineAchievements.Achievement.TryAgain3times);
 			}
 		}
 		else

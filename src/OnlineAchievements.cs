@@ -46,6 +46,21 @@ public class OnlineAchievements : MonoBehaviour
 		GiftReceived,
 	}
 
+	/// <summary>
+	/// The achievements under the names that IslandsManager unlocks them by.
+	/// </summary>
+	public static class Achievements
+	{
+		public const int ISLAND_OPEN_SECOND = (int)Achievement.FirstIslandClear;
+		public const int ISLAND_COMPLETE_STARS = (int)Achievement.MaxStarIsland;
+		public const int GAME_3_STARS_FIRST = (int)Achievement.OneGame3Stars;
+		public const int GAME_3_STARS_5 = (int)Achievement.FiveGames3Stars;
+		public const int GAME_3_STARS_20 = (int)Achievement.TwentyGames3Stars;
+		public const int PLAY_TIME_15_MIN = (int)Achievement.Play15minutes;
+		public const int PLAY_TIME_30_MIN = (int)Achievement.Play30minutes;
+		public const int PLAY_TIME_1_HOUR = (int)Achievement.Play90minutes;
+	}
+
 	public static OnlineAchievements Instance
 	{
 		get;

@@ -95,7 +95,7 @@ public class PlayerManager : CloudManager {
 	float lastLifeLostGameTime = 0f;
 
 	[ManagerLoadableField]
-	public GameGraphicsQuality graphicsQuality = GameGraphicsQuality.Fastest;
+	public GameGraphicsQuality graphicsQuality = GameGraphicsQuality.SD;
 	
 	TimeSpan internetTimeDiff;
 
@@ -1210,7 +1210,7 @@ public class PlayerManager : CloudManager {
 	public void SetDailyRewardUsed() {
 		lastDailyAward = DateTime.UtcNow + InternetTimeDiff;
 		SaveData();
-		OnlineAchievements.Instance.UnlockAchievement(OnlineAchievement.DailyAward);
+		OnlineAchievements.Instance.UnlockAchievement((int)OnlineAchievements.Achievement.DailyAward);
 		ScheduleDailyAwardsNotifications();
 	}
 

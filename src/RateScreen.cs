@@ -104,7 +104,7 @@ public class RateScreen : MonoBehaviour {
             IslandsManager.Instance.SaveData();
 
             //Social rate game
-            OnlineAchievements.Instance.UnlockAchievement((int)OnlineAchievementsList.AchievementList.AchievementRateGame);
+            OnlineAchievements.Instance.UnlockAchievement((int)OnlineAchievements.Achievement.MinigameRate);
         }
 
         // Closing deactivates the screen, which ends the Show coroutine.

@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
+using serverSDK = ServerSDK.SDK;
 
 /// <summary>
 /// Shop popup with a gold tab (real-money packs) and a lives tab (items bought with gold), plus a
@@ -357,7 +358,6 @@ public class Shop2 : TabbedPopup {
         loading.SetActive(true);
 
         var serverIsDown = false;
-        var serverSDK = ServerSDK.SDK;
         // Connection counts as lagging if the last success is older than MinServerResponseDelay.
         var noLag = DateTime.UtcNow - serverSDK.LastSuccessfulConnection <= ShopManager.Instance.MinServerResponseDelay;
         if (!noLag || serverSDK.IsServerDown) {

@@ -23,6 +23,12 @@ namespace Managers
         {
         }
 
+        protected int SaveVersion()
+        {
+            var attribute = (ManagerSaveVersion)Attribute.GetCustomAttribute(GetType(), typeof(ManagerSaveVersion), true);
+            return attribute != null ? attribute.version : 0;
+        }
+
         protected void WriteManagerHeader(Managers.Serialization.Serializer serializer)
         {
             serializer.WriteStartField("manager");

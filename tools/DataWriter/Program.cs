@@ -1,32 +1,170 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 
+using IslandsManagerTypes;
+using Managers;
 using Managers.Serialization;
 using Managers.Serialization.Bin;
 
 namespace DataWriter
 {
     /// <summary>
-    /// Writes signed data files in the managers' Bin format (EncryptionType.PrivateKey), which the
-    /// game reads with UnityKeyResolver's public key. For now it writes one small sample file:
+    /// Writes the managers' bundled data (src/Resources/Managers/<Name>.bytes, read by Manager.Load,
+    /// and <Name>Default.bytes, read by SerializableManager.RestoreDefaultData) in the managers' Bin
+    /// format (EncryptionType.PrivateKey), signed with the project's private key:
     ///
-    ///     dotnet run --project tools/DataWriter -- PATH
+    ///     dotnet run --project tools/DataWriter -- src/Resources/Managers
     /// </summary>
     public static class Program
     {
+        /// <summary>Where the game asks the server, the bundles and the time: this machine.</summary>
+        const string LocalServer = "http://127.0.0.1:47080/";
+
         public static int Main(string[] args)
         {
             if (args.Length != 1)
             {
-                Console.Error.WriteLine("usage: DataWriter PATH");
+                Console.Error.WriteLine("usage: DataWriter FOLDER");
                 return 2;
             }
 
-            string path = args[0];
-            Write(path, WriteSample);
-            Check(path);
-            Console.WriteLine("wrote {0} ({1} bytes)", path, new FileInfo(path).Length);
+            string folder = args[0];
+            Write(folder, "AdManager", s => { Field(s, "rewardVideoReward", 10); Field(s, "rewardVideoPlacement", "rewardedVideo"); });
+            Write(folder, "AssetBundlesManager", s => { Field(s, "bundleUrl", LocalServer + "bundles/"); Field(s, "downloadRetryCount", 3); });
+            Write(folder, "CloudSaveManager", s => Field(s, "cloudSaveVersion", 1));
+            Write(folder, "IslandsManager", WriteIslands);
+            Write(folder, "MessagesManager", s => { });
+            Write(folder, "NotificationsManager", s => { });
+            Write(folder, "PlayerManager", s => { Field(s, "baseMaxLifes", 5); Field(s, "lifeRegenerationTime", 1200f); Field(s, "dailyAwardsBaseGold", 20); Field(s, "firstZeroLifesReward", 1); });
+            Write(folder, "ShopManager", s => { });
+            Write(folder, "SocialManager", s => { Field(s, "fbConnectReward", 50); Field(s, "inviteReward", 10); });
+            Write(folder, "TranslationManager", s => Strings(s, "avaibleLanguages", "english", "polish"));
+
+            // A new player's progress: each manager's own SerializeData after its bundled data. The
+            // managers read each other's bundled data from this folder while they load.
+            UnityEngine.Resources.folder = Path.GetDirectoryName(Path.GetFullPath(folder));
+            foreach (var type in new[] { typeof(AssetBundlesManager), typeof(CloudSaveManager), typeof(IslandsManager), typeof(MessagesManager), typeof(NotificationsManager), typeof(PlayerManager), typeof(ShopManager), typeof(SocialManager), typeof(TranslationManager) })
+            {
+                var manager = (SerializableManager)Activator.CreateInstance(type, true);
+                manager.Load(File.ReadAllBytes(Path.Combine(folder, type.Name + ".bytes")));
+                if (manager is IslandsManager)
+                {
+                    // No game of the day is drawn yet: an empty queue, which the game draws anew.
+                    var gameOfTheDay = (GameOfTheDayData)typeof(IslandsManager).GetField("gameOfTheDay", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+                    gameOfTheDay.gamesQueue = new GameOfTheDayData.GamePair[0];
+                }
+                Write(Path.Combine(folder, type.Name + "Default.bytes"), s => { Header(s, type.Name); manager.SerializeData(s); });
+            }
             return 0;
+        }
+
+        static void Write(string folder, string manager, Action<Serializer> fields)
+        {
+            string path = Path.Combine(folder, manager + ".bytes");
+            Write(path, s => { Header(s, manager); fields(s); });
+            Console.WriteLine("wrote {0} ({1} bytes)", path, new FileInfo(path).Length);
+        }
+
+        static void Header(Serializer s, string manager) { Field(s, "manager", manager); }
+
+        static void Field(Serializer s, string name, string value) { s.WriteStartField(name); s.Write(value); s.WriteEndField(); }
+        static void Field(Serializer s, string name, int value) { s.WriteStartField(name); s.Write(value); s.WriteEndField(); }
+        static void Field(Serializer s, string name, float value) { s.WriteStartField(name); s.Write(value); s.WriteEndField(); }
+
+        static void Strings(Serializer s, string name, params string[] values)
+        {
+            s.WriteStartField(name);
+            s.WriteStartContainer(values.Length);
+            foreach (var value in values) { s.WriteStartElement(); s.Write(value); s.WriteEndElement(); }
+            s.WriteEndContainer();
+            s.WriteEndField();
+        }
+
+        static void UInts(Serializer s, string name, params uint[] values)
+        {
+            s.WriteStartField(name);
+            s.WriteStartContainer(values.Length);
+            foreach (var value in values) { s.WriteStartElement(); s.Write(value); s.WriteEndElement(); }
+            s.WriteEndContainer();
+            s.WriteEndField();
+        }
+
+        /// <summary>
+        /// The map: seven islands in a chain, each opening once its parent has enough stars, with one
+        /// game for each minigame whose scripts stand in src/ (its scene has the game's name), and the
+        /// additional island with the HinaMatsuri game.
+        /// </summary>
+        static readonly string[][] IslandGames =
+        {
+            new[] { "BLO", "BOU", "BR", "BRN", "BTB", "BUB", "BUB2", "CAR", "CAT", "CD" },
+            new[] { "CF", "CON", "CS", "DODO", "DP", "DU", "EAS", "EC", "EGG", "FIST" },
+            new[] { "FLA", "FPD", "GOLF", "HC", "HH", "HY", "ICY", "INV", "JOT" },
+            new[] { "JP", "LJ", "LW", "M3", "MEM", "MMM", "MT", "PEN", "PM" },
+            new[] { "RS", "RUN", "SAV", "SH", "SJ", "SPI", "SPL", "SRU", "SS" },
+            new[] { "TTH", "UMAN", "WAT", "WM", "WTC", "ZA", "kf", "ARK", "BC" },
+            new[] { "BF", "Cell", "CellGame", "FruitSnake", "Zuma", "TPuzzle", "TowerBuilder", "TowerBuilder2", "SpaceJourney", "FollowDreams" },
+        };
+
+        static readonly HashSet<string> HorizontalGames = new HashSet<string> { "EC", "FPD", "kf", "TowerBuilder", "TowerBuilder2", "SpaceJourney" };
+
+        static IslandsManager.GameData Game(string name)
+        {
+            var game = new IslandsManager.GameData();
+            game.name = name;
+            game.timed = true;
+            game.timeLimit = 60f;
+            game.difficultyModifier = 1f;
+            game.canContinue = true;
+            game.orientation = HorizontalGames.Contains(name) ? Minigame.GameOrientation.Horizontal : Minigame.GameOrientation.Vertical;
+            game.starsRequirements = new[] { 100, 250, 500 };
+            return game;
+        }
+
+        static void WriteIslands(Serializer s)
+        {
+            var islands = new List<IslandData>();
+            for (int i = 0; i < IslandGames.Length; i++)
+            {
+                var island = new IslandData();
+                island.name = "island" + (i + 1);
+                island.starsToUnlock = i == 0 ? 0 : 10;
+                // The parent is linked as IslandData.SetupParent does when the game loads the map.
+                typeof(IslandData).GetField("parentIsland", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(island, i == 0 ? null : islands[i - 1]);
+                foreach (var name in IslandGames[i]) island.games[name] = Game(name);
+                islands.Add(island);
+            }
+
+            s.WriteStartField("islands");
+            s.WriteStartDictionary(islands.Count);
+            foreach (var island in islands)
+            {
+                s.WriteStartDictionaryEntry();
+                s.WriteStartDictionaryKey(); s.Write(island.name); s.WriteEndDictionaryKey();
+                s.WriteStartDictionaryValue();
+                island.GeneratedSerialize(s);
+                s.WriteEndDictionaryValue();
+                s.WriteEndDictionaryEntry();
+            }
+            s.WriteEndDictionary();
+            s.WriteEndField();
+
+            var additional = new AdditionalIslandData();
+            additional.name = "additional";
+            var hina = new AdditionalGameData();
+            hina.name = "HinaMatsuri";
+            hina.timed = true;
+            hina.timeLimit = 60f;
+            hina.starsRequirements = new[] { 100, 250, 500 };
+            additional.games[hina.name] = hina;
+            s.WriteStartField("additionalIsland");
+            additional.GeneratedSerialize(s);
+            s.WriteEndField();
+
+            Field(s, "firstIslandName", "island1");
+            UInts(s, "ranksExperienceValues", 0, 100, 300, 600, 1000, 1500, 2100, 2800, 3600, 4500);
+            UInts(s, "experiencePerStar", 10, 20, 30);
         }
 
         /// <summary>
@@ -47,44 +185,6 @@ namespace DataWriter
                 serializer.Finish();
             }
             File.Move(temp, path, true);
-        }
-
-        private static void WriteSample(Serializer serializer)
-        {
-            serializer.WriteStartField("manager");
-            serializer.Write("Sample");
-            serializer.WriteEndField();
-
-            serializer.WriteStartField("written");
-            serializer.Write(DateTime.UtcNow);
-            serializer.WriteEndField();
-
-            serializer.WriteStartField("values");
-            serializer.WriteStartContainer(3);
-            for (int i = 1; i <= 3; i++)
-            {
-                serializer.WriteStartElement();
-                serializer.Write(i * 100);
-                serializer.WriteEndElement();
-            }
-            serializer.WriteEndContainer();
-            serializer.WriteEndField();
-        }
-
-        /// <summary>
-        /// Reads the file back as the game would (signature checked with the public half).
-        /// </summary>
-        private static void Check(string path)
-        {
-            using (BinDeserializer deserializer = new BinDeserializer(new PrivateKeyResolver(), BinHeader.EncryptionType.PrivateKey, File.OpenRead(path)))
-            {
-                if (!deserializer.EnterField("manager"))
-                    throw new InvalidDataException("The written file has no manager field.");
-                string name;
-                deserializer.Read(out name);
-                deserializer.ExitField();
-                deserializer.Finish();
-            }
         }
     }
 }

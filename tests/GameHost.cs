@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Managers;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Plays Unity's part for the tests: the first scene's UberManager object, and a restart of the
+    /// player (every object gone, every singleton of the game made anew on next use).
+    /// </summary>
+    static class GameHost
+    {
+        /// <summary>The device folder of the test run, set before any manager looks for it.</summary>
+        public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "islands-tests-" + Guid.NewGuid().ToString("N"));
+
+        static GameHost()
+        {
+            Application.dataFolder = DataFolder;
+        }
+
+        public static string SaveFile(string manager) { return Path.Combine(ManagerBase.SaveFilePath, manager + ManagerBase.saveFileExtension); }
+
+        /// <summary>A new start of the player: the objects, the frame clock and the game's singletons go.</summary>
+        public static void Restart()
+        {
+            Application.dataFolder = DataFolder;
+            Resources.folder = Path.Combine(AppContext.BaseDirectory, "Resources");
+            Host.Reset();
+            var types = typeof(UberManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+                .Concat(new[] { typeof(SimpleManager<SceneManager>), typeof(SimpleManager<DownloadManager>) });
+            foreach (var type in types)
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                    if (!field.IsInitOnly && !field.IsLiteral && (field.FieldType == type || field.FieldType.IsAssignableFrom(type) && field.Name == "instance"))
+                        field.SetValue(null, null);
+        }
+
+        /// <summary>A first start: no save on the device.</summary>
+        public static void FreshInstall()
+        {
+            Restart();
+            if (Directory.Exists(ManagerBase.SaveFilePath)) Directory.Delete(ManagerBase.SaveFilePath, true);
+            Directory.CreateDirectory(ManagerBase.SaveFilePath);
+        }
+
+        /// <summary>The first scene's UberManager object, as the scene holds it, run through a few frames.</summary>
+        public static UberManager Wake()
+        {
+            var go = new GameObject("UberManager");
+            go.AddComponent<AudioSource>();
+            go.AddComponent<BackButtonManager>();
+            var uber = go.AddComponent<UberManager>();
+            Host.Frames(3);
+            return uber;
+        }
+    }
+}

@@ -16,9 +16,9 @@ public static class CollectionExtensions
     }
 
     /// <summary>
-    /// Puts the elements in a random order, in place (Fisher-Yates).
+    /// Puts the elements in a random order, in place (Fisher-Yates), and returns the list.
     /// </summary>
-    public static void Shuffle<T>(this IList<T> list)
+    public static IList<T> Shuffle<T>(this IList<T> list)
     {
         for (int i = list.Count - 1; i > 0; i--)
         {
@@ -27,5 +27,6 @@ public static class CollectionExtensions
             list[i] = list[j];
             list[j] = temp;
         }
+        return list;
     }
 }

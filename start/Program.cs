@@ -1,6 +1,7 @@
-// The host's part, as Unity's first scene would play it: it creates the objects that the scene
-// holds and runs the stand-in's frame loop. The first scene's classes (UberManager,
-// AssetBundlesPreloader) are not in the build yet, so for now it only runs the loop.
+// The host's part, as Unity plays the game's first scene: it creates the objects that the scene
+// holds (Scenes.BuildFirstScene), builds each later scene's objects as the game opens it, and runs
+// the stand-in's frames until the main map or the splash screen is open, or the game quits, for at
+// most MaxFrames frames. It prints each scene change and the game's log.
 using System;
 using UnityEngine;
 
@@ -10,10 +11,35 @@ namespace Start
     {
         const int MaxFrames = 600;
 
-        static void Main()
+        static int Main()
         {
-            Host.Frames(MaxFrames);
-            Console.WriteLine("Ran " + Time.frameCount + " frames (" + Time.time.ToString("0.00") + " s of game time).");
+            Debug.LogHandler = (type, message) => Console.WriteLine("[frame {0}] {1}: {2}", Time.frameCount, type, message);
+            Host.BuildScene = Scenes.Build;
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[frame {0}] scene opened: {1}", Time.frameCount, scene.name);
+
+            var preloader = Scenes.BuildFirstScene();
+            string open = null;
+            for (int i = 0; i < MaxFrames && open == null; i++)
+            {
+                Host.Frame();
+                string scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+                if (scene == "main" || scene == "splash_screen" || scene == "corrupted") open = scene;
+                else if (Application.quitRequested) open = "quit";
+                else if (preloader != null && preloader.warningMessageObject.activeInHierarchy)
+                {
+                    // The player reads the preloader's warning and taps its only button.
+                    Console.WriteLine("[frame {0}] warning shown: {1}", Time.frameCount, preloader.warningMessageText.GetComponent<UnityEngine.UI.Text>().text);
+                    preloader.buttonText.GetComponentInParent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                }
+            }
+
+            if (open == "quit")
+                Console.WriteLine("The game quit after {0} frames{1}.", Time.frameCount, Application.lastOpenedURL != null ? " and opened " + Application.lastOpenedURL : "");
+            else if (open != null)
+                Console.WriteLine("The game opened '{0}' after {1} frames.", open, Time.frameCount);
+            else
+                Console.WriteLine("Nothing opened within {0} frames: the preloader waits for the install check, which fails on this device (the game's own Java activity is not on it), as it does on any device where it fails.", MaxFrames);
+            return 0;
         }
     }
 }

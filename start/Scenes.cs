@@ -1,0 +1,104 @@
+// The host's part: the objects that Unity's scenes hold for the game's classes, with the inspector
+// fields those classes read. Scenes themselves are not written; art is left blank.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Start
+{
+    public static class Scenes
+    {
+        /// <summary>The first scene: UberManager with its audio and back button, the analytics
+        /// tracker, and AssetBundlesPreloader's screen (progress, status and the warning dialog).</summary>
+        public static AssetBundlesPreloader BuildFirstScene()
+        {
+            var uber = new GameObject("UberManager");
+            uber.AddComponent<AudioSource>();
+            uber.AddComponent<BackButtonManager>();
+            var ui = uber.AddComponent<AudioSource>();
+            uber.AddComponent<UberManager>().uiAudioSource = ui;
+            new GameObject("GAv4").AddComponent<GoogleAnalyticsV4>();
+
+            var canvas = new GameObject("Canvas", typeof(Canvas));
+            var preloader = canvas.AddComponent<AssetBundlesPreloader>();
+            preloader.progress = Child(canvas, "progress").AddComponent<Image>();
+            preloader.status = Text<ParametrizedTranslateText>(canvas, "status", "common", "downloading");
+            var warning = Child(canvas, "warning");
+            preloader.warningMessageObject = warning;
+            preloader.warningMessageText = Text<ParametrizedTranslateText>(warning, "message", "common", "warning");
+            var button = Child(warning, "button");
+            button.AddComponent<Button>();
+            preloader.buttonText = Text<TranslateText>(button, "label", "common", "ok");
+            warning.SetActive(false);
+            return preloader;
+        }
+
+        /// <summary>Builds the objects of a scene that the game has just opened.</summary>
+        public static void Build(string scene)
+        {
+            switch (scene)
+            {
+                case "corrupted":
+                    new GameObject("CorruptedScreen").AddComponent<CurruptedScreen>();
+                    break;
+                case "loading":
+                    BuildLoading();
+                    break;
+                case "main":
+                    BuildMainMap();
+                    break;
+            }
+        }
+
+        static void BuildLoading()
+        {
+            var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            camera.AddComponent<RenderCamera>();
+            var loading = new GameObject("Loading").AddComponent<Loading>();
+            loading.renderCamera = camera.GetComponent<RenderCamera>();
+            loading.LoadingCircle = Child(loading.gameObject, "circle");
+            loading.OrientationAnimator = Child(loading.gameObject, "orientation");
+            loading.OrientationAnimator.AddComponent<Animator>();
+            loading.Text = Child(loading.gameObject, "text").AddComponent<TextMesh>();
+            var warning = Child(loading.gameObject, "warning");
+            loading.WarningMessageObject = warning;
+            loading.WarningMessage = Text<ParametrizedTranslateText>(warning, "message", "common", "warning");
+            loading.AcceptButtonText = Text<TranslateText>(Child(warning, "button"), "label", "common", "ok");
+            warning.SetActive(false);
+        }
+
+        static void BuildMainMap()
+        {
+            var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            camera.AddComponent<MainMapCamera>();
+            var hud = new GameObject("MainMap");
+            hud.SetActive(false);
+            var map = hud.AddComponent<MainMap>();
+            map.goldText = Child(hud, "gold").AddComponent<Text>();
+            map.lifesText = Child(hud, "lifes").AddComponent<Text>();
+            map.timeText = Child(hud, "time").AddComponent<Text>();
+            map.messagesText = Child(hud, "messages").AddComponent<Text>();
+            hud.SetActive(true);
+        }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        static T Text<T>(GameObject parent, string name, string group, string entry) where T : TranslateText
+        {
+            var go = Child(parent, name);
+            go.SetActive(false);
+            go.AddComponent<Text>();
+            var text = go.AddComponent<T>();
+            text.group = group;
+            text.entry = entry;
+            var parametrized = text as ParametrizedTranslateText;
+            if (parametrized != null) parametrized.parameters = new[] { "0" };
+            go.SetActive(true);
+            return text;
+        }
+    }
+}

@@ -76,7 +76,7 @@ namespace Start
             map.goldText = Child(hud, "gold").AddComponent<Text>();
             map.lifesText = Child(hud, "lifes").AddComponent<Text>();
             map.timeText = Child(hud, "time").AddComponent<Text>();
-            map.messagesText = Child(hud, "messages").AddComponent<Text>();
+            map.messagesText = Child(Child(hud, "messagesBadge"), "messages").AddComponent<Text>();
             hud.SetActive(true);
         }
 

@@ -123,7 +123,7 @@ public class LoadDailyAward : MonoBehaviour
         }
         // After the machine reaches its waiting state, there is a 2 second wait before
         // ChangeState(false) is called, once per drop.
-        if (dailyAwardsDropping && Machine.instance.state == Machine.State.waiting && !dailyAwardsDown)
+        if (dailyAwardsDropping && Machine.instance.state == Machine.State.Appeared && !dailyAwardsDown)
         {
             if (droppingAwardsTimer > 0)
                 droppingAwardsTimer -= Time.deltaTime;

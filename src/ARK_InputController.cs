@@ -1,4 +1,4 @@
-using Minigame;
+using static Minigame;
 using UnityEngine;
 
 public class ARK_InputController : MonoBehaviour

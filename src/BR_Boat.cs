@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DG.Tweening;
-using Minigame;
+using static Minigame;
 
 public class BR_Boat : MonoBehaviour
 {

@@ -1,4 +1,4 @@
-using Minigame;
+using static Minigame;
 using System;
 using System.Collections.Generic;
 using System.Linq;

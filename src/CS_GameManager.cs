@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using DG.Tweening;
 using GamePack;
-using Minigame;
+using static Minigame;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using GamePack;
-using Minigame;
+using static Minigame;
 
 /// <summary>
 /// Shared behaviour for scrolling items, chosen by id: 0 platform, 1 sliding hazard, 3 bonus

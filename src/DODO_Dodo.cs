@@ -1,6 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using Minigame;
+using static Minigame;
 
 /// <summary>
 /// One bird in a lane of three. Only the big bird owns the "dodo" child; small birds show

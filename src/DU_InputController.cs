@@ -1,5 +1,5 @@
 using UnityEngine;
-using Minigame;
+using static Minigame;
 
 /// <summary>
 /// One instance sits on each screen-side collider; the GameObject name decides which side it

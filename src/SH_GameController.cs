@@ -1,7 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using System.Collections.Generic;
-using Minigame;
+using static Minigame;
 
 /// <summary>
 /// Drives one round of the bridge mini-game: watches the last bridge segment, walks the character

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Minigame;
+using static Minigame;
 
 public class SH_Segment : MonoBehaviour 
 {

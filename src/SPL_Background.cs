@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Minigame;
+using static Minigame;
 using UnityEngine.SceneManagement;
 
 public class SPL_Background : MonoBehaviour

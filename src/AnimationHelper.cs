@@ -44,4 +44,16 @@ public static class AnimationHelper
 	}
 
 
+	/// <summary>
+	/// Waits the delay, then punches the target's scale by punch (for example 0.265 times one
+	/// grows it by about a quarter and springs back), and repeats this until the tween is killed.
+	/// The scale returns to where it was at the end of each punch.
+	/// </summary>
+	public static Tween CreateLoopedPunchAnimWithDelay(Transform target, Vector3 punch, float duration = 0.5f, float delay = 2.0f)
+	{
+		Sequence sequence = DOTween.Sequence();
+		sequence.Insert(delay, target.DOPunchScale(punch, duration));
+		sequence.SetLoops(-1, LoopType.Restart);
+		return sequence;
+	}
 }

@@ -24,6 +24,18 @@ public class HintPopup : MonoBehaviour {
         }
         gameObject.SetActive(true);
     }
+    /// <summary>
+    /// Shows the message with its {0}, {1}… filled from parameters, when the message text takes
+    /// parameters (a ParametrizedTranslateText); null parameters keep the ones it has. Calls
+    /// without parameters go to the Show above.
+    /// </summary>
+    public void Show(string messageEntry, string actionEntry = null, params string[] parameters) {
+        var parametrized = message as ParametrizedTranslateText;
+        if (parametrized != null && parameters != null) {
+            parametrized.parameters = parameters;
+        }
+        Show(messageEntry, actionEntry);
+    }
     public void Hide() {
         gameObject.SetActive(false);
     }

@@ -12,7 +12,6 @@ using System.Collections.Generic;
  * the OnAnimationEnd delegate is called
  */
 
-public delegate void OnManagedAnimationEnd(ManagedAnimation animation);
 
 public partial class ManagedAnimation : MonoBehaviour
 {

@@ -30,5 +30,9 @@ public enum GameGraphicsQuality
 public enum GameMusicLocation
 {
 	Minigame,
-	Map
+	Map,
+	/// <summary>
+	/// Music a GameMusic component plays from its own clips or the defaults in Resources.
+	/// </summary>
+	FromResources
 }

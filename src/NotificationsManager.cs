@@ -122,6 +122,15 @@ public class NotificationsManager : CloudManager
 		get;
 		set;
 	}
+
+	/// <summary>
+	/// When the next island comes out (UTC), if it is known; null while no date has been given.
+	/// </summary>
+	public DateTime? NextIslandUpdate
+	{
+		get;
+		set;
+	}
 	#endregion
 	
 	#region Manager lifecycle

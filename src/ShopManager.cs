@@ -308,6 +308,18 @@ public class ShopManager : CloudManager, IStoreListener {
         return (!serverIsDown || VersionFlagsCheck());
     }
 
+    /// <summary>
+    /// The part of an island's gold unlock price left to pay, for the ratio of the stars earned to
+    /// the stars the island needs: all of it with no stars, falling evenly to a fifth as the stars
+    /// come near the requirement (a quarter of the stars gives 0.8). A ratio outside 0..1 counts as
+    /// its nearest end.
+    /// </summary>
+    public float IslandUnlockMultiplier(float starsRatio) {
+        return Mathf.Lerp(1.0f, MinIslandUnlockMultiplier, Mathf.Clamp01(starsRatio));
+    }
+
+    private const float MinIslandUnlockMultiplier = 0.2f;
+
     public GameProduct GetGameProduct(string purchaseId) {
         GameProduct product;
         if (GameProducts.TryGetValue(purchaseId, out product)) {

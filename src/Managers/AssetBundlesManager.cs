@@ -506,7 +506,7 @@ public class AssetBundlesManager : SerializableManager
 
   public ManagerCouroutine DownloadAssetBundles(IEnumerable<GameBundleData.BundleData> bundlesToLoad, ValidateConnectivityDelegate validateConnectivity, OnDownloadErrorDelegate onDownloadError, Action<float> progress = null)
   {
-    return StartManagerCoroutine(DownloadAssetBundlesInternal(bundlesToLoad.ToArray(), validateConnectivity, onDownloadError, progress));
+    return StartManagerCoroutine(TrackDownload(bundlesToLoad.ToArray(), validateConnectivity, onDownloadError, progress));
   }
 
   /// <summary>
@@ -524,12 +524,15 @@ public class AssetBundlesManager : SerializableManager
 
   private IEnumerator DownloadBundlesInBackgroundInternal(ValidateConnectivityDelegate validateConnectivity, OnDownloadErrorDelegate onDownloadError)
   {
+    // Waits a frame first: a pass that ended before its first yield would clear
+    // backgroundDownloadCouroutine before StartCoroutine returned and set it, leaving it set for good.
+    yield return null;
     bool canceled = false;
     while (backgroundDownloadQueue.Count > 0 && !canceled)
     {
       // Takes a snapshot of the queue, skipping unknown or already valid bundles, then empties the
       // queue. Names added during this batch trigger another pass of the outer loop.
-      var pogress = DownloadAssetBundlesInternal(backgroundDownloadQueue.Select(name => GetBundleData(name)).Where(bundle => bundle != null && !IsBundleValid(bundle)).ToArray(), validateConnectivity, onDownloadError, null);
+      var pogress = TrackDownload(backgroundDownloadQueue.Select(name => GetBundleData(name)).Where(bundle => bundle != null && !IsBundleValid(bundle)).ToArray(), validateConnectivity, onDownloadError, null, true);
       backgroundDownloadQueue.Clear();
       while (pogress.MoveNext())
       {
@@ -781,6 +784,246 @@ public class AssetBundlesManager : SerializableManager
     return false;
   }
   #endregion //bundles management
+
+  #region download state
+
+  /// <summary>
+  /// Why the last download stopped before all its bundles were there.
+  /// </summary>
+  public enum Error
+  {
+    NoError,
+    /// <summary>No network was reachable.</summary>
+    NoInternet,
+    /// <summary>Only the carrier's data network was reachable and downloading over it was not allowed.</summary>
+    NoGSMPermission,
+    /// <summary>The bundle could not be written: any failure that is not a DownloadException, as the download callers take it.</summary>
+    NoDiskSpaceError,
+    /// <summary>A broken download, or the servers' retries ran out.</summary>
+    UnknownError,
+  }
+
+  private int runningDownloads = 0;
+  private readonly List<IDownloadStatusUpdate> downloadListeners = new List<IDownloadStatusUpdate>();
+  private DownloadListenerGroup downloadGroup = new DownloadListenerGroup(new DownloadItemData[0]);
+
+  // The bundles a background download left when an error stopped it, and the callbacks it ran
+  // with, so ClearDownloadError can start it again.
+  private List<string> stoppedBackgroundBundles = null;
+  private ValidateConnectivityDelegate stoppedValidateConnectivity;
+  private OnDownloadErrorDelegate stoppedOnDownloadError;
+
+  /// <summary>
+  /// The error that stopped the last download; NoError once a download starts or ends well, or after
+  /// ClearDownloadError.
+  /// </summary>
+  public Error CurrentError { get; private set; }
+
+  /// <summary>
+  /// Set when the player accepts downloading over the carrier's data network. While it is set, a
+  /// download's connectivity check passes on that network without asking. Kept for this run of the
+  /// game only.
+  /// </summary>
+  public bool AllowGSMDownload { get; set; }
+
+  /// <summary>
+  /// True while a download (in the background or for a scene) runs.
+  /// </summary>
+  public bool IsDownloading
+  {
+    get { return runningDownloads > 0; }
+  }
+
+  /// <summary>
+  /// The listener is told of the download that runs now (at once, with its size) and of every later
+  /// one, until removed. Adding it again does nothing.
+  /// </summary>
+  public void AddListener(IDownloadStatusUpdate listener)
+  {
+    if (!downloadListeners.Contains(listener))
+    {
+      downloadListeners.Add(listener);
+    }
+    downloadGroup.AddListener(listener);
+  }
+
+  public void RemoveListener(IDownloadStatusUpdate listener)
+  {
+    downloadListeners.Remove(listener);
+    downloadGroup.RemoveListener(listener);
+  }
+
+  /// <summary>
+  /// Forgets the error, and starts again the background download that it stopped, with the bundles
+  /// it had left.
+  /// </summary>
+  public void ClearDownloadError()
+  {
+    CurrentError = Error.NoError;
+    if (stoppedBackgroundBundles != null)
+    {
+      var bundles = stoppedBackgroundBundles;
+      stoppedBackgroundBundles = null;
+      DownloadBundlesInBackground(bundles, stoppedValidateConnectivity, stoppedOnDownloadError);
+    }
+  }
+
+  /// <summary>
+  /// Runs DownloadAssetBundlesInternal while keeping the download state: it counts as running, its
+  /// listeners hear the size, the progress and the end, and the reason it stopped early becomes
+  /// CurrentError. The connectivity check passes on the carrier's network when AllowGSMDownload is
+  /// set. A download that ends without all its bundle files in place, when no callback stopped it,
+  /// ran out of server retries.
+  /// </summary>
+  private IEnumerator TrackDownload(GameBundleData.BundleData[] bundlesToLoad, ValidateConnectivityDelegate validateConnectivity, OnDownloadErrorDelegate onDownloadError, Action<float> progressAction, bool background = false)
+  {
+    var items = new DownloadItemData[bundlesToLoad.Length];
+    for (int i = 0; i < items.Length; ++i)
+    {
+      items[i] = new DownloadItemData(bundlesToLoad[i], GetBundleDependencies(bundlesToLoad[i].name), i);
+      items[i].Index = i;
+    }
+
+    var group = new DownloadListenerGroup(items);
+    downloadGroup = group;
+    foreach (var listener in downloadListeners.ToArray())
+    {
+      group.AddListener(listener);
+    }
+
+    CurrentError = Error.NoError;
+    Error failure = Error.NoError;
+    runningDownloads++;
+
+    var download = DownloadAssetBundlesInternal(bundlesToLoad,
+      remainingDownloadSize => TrackConnectivity(validateConnectivity, remainingDownloadSize, error => failure = error),
+      (exception, remainingDownloadSize) => TrackDownloadError(onDownloadError, exception, remainingDownloadSize, error => failure = error),
+      progress =>
+      {
+        ReportDownloadProgress(group, items, progress);
+        if (progressAction != null)
+        {
+          progressAction(progress);
+        }
+      });
+
+    while (download.MoveNext())
+    {
+      if (download.Current is float)
+      {
+        ReportDownloadProgress(group, items, (float)download.Current);
+      }
+      yield return download.Current;
+    }
+
+    runningDownloads--;
+
+    if (failure == Error.NoError && !bundlesToLoad.All(bundle => File.Exists(bundle.fileName)))
+    {
+      failure = Error.UnknownError;
+    }
+
+    if (failure == Error.NoError)
+    {
+      foreach (var item in items)
+      {
+        item.DownloadedData = item.DownloadSize;
+        item.Started = true;
+      }
+      group.OnDownloadFinished();
+    }
+    else
+    {
+      CurrentError = failure;
+      if (background)
+      {
+        stoppedBackgroundBundles = bundlesToLoad.Where(bundle => !File.Exists(bundle.fileName)).Select(bundle => bundle.name).ToList();
+        stoppedValidateConnectivity = validateConnectivity;
+        stoppedOnDownloadError = onDownloadError;
+      }
+      Debug.LogFormat("Bundle download stopped: {0}", failure);
+      group.OnError(failure);
+    }
+  }
+
+  private IEnumerator TrackConnectivity(ValidateConnectivityDelegate validateConnectivity, long remainingDownloadSize, Action<Error> onStopped)
+  {
+    if (AllowGSMDownload && Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork)
+    {
+      yield return true;
+      yield break;
+    }
+
+    IEnumerator check = validateConnectivity(remainingDownloadSize);
+    while (check.MoveNext())
+    {
+      // A false ends the download, which is why it stopped.
+      if (check.Current is bool && !(bool)check.Current)
+      {
+        switch (Application.internetReachability)
+        {
+          case NetworkReachability.NotReachable:
+            onStopped(Error.NoInternet);
+            break;
+          case NetworkReachability.ReachableViaCarrierDataNetwork:
+            onStopped(Error.NoGSMPermission);
+            break;
+          default:
+            onStopped(Error.UnknownError);
+            break;
+        }
+      }
+      yield return check.Current;
+    }
+  }
+
+  private IEnumerator TrackDownloadError(OnDownloadErrorDelegate onDownloadError, Exception exception, long remainingDownloadSize, Action<Error> onStopped)
+  {
+    IEnumerator handler = onDownloadError(exception, remainingDownloadSize);
+    while (handler.MoveNext())
+    {
+      if (handler.Current is bool && !(bool)handler.Current)
+      {
+        if (!(exception is DownloadManager.DownloadException))
+          onStopped(Error.NoDiskSpaceError);
+        else if (Application.internetReachability == NetworkReachability.NotReachable)
+          onStopped(Error.NoInternet);
+        else if (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork && !AllowGSMDownload)
+          onStopped(Error.NoGSMPermission);
+        else
+          onStopped(Error.UnknownError);
+      }
+      yield return handler.Current;
+    }
+  }
+
+  /// <summary>
+  /// Spreads the bytes done (progress of the whole download) over the bundles in download order, so
+  /// earlier bundles are full, then tells the listeners.
+  /// </summary>
+  private static void ReportDownloadProgress(DownloadListenerGroup group, DownloadItemData[] items, float progress)
+  {
+    long total = items.Sum(item => item.DownloadSize);
+    long done = (long)Math.Round(Mathf.Clamp01(progress) * (double)total);
+    foreach (var item in items)
+    {
+      long part = Math.Min(item.DownloadSize, Math.Max(0, done));
+      item.DownloadedData = part;
+      item.Started = item.Started || part > 0;
+      done -= part;
+    }
+    group.Update();
+  }
+
+  private string[] GetBundleDependencies(string bundleName)
+  {
+    HashSet<string> dependencies;
+    if (obbDependecies != null && obbDependecies.TryGetValue(bundleName, out dependencies) && dependencies != null)
+      return dependencies.ToArray();
+    return new string[0];
+  }
+
+  #endregion //download state
 
   #region manager boilerplate 
 

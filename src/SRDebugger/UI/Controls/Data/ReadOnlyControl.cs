@@ -1,4 +1,5 @@
 using System;
+using JetBrains.Annotations;
 using SRF;
 using UnityEngine.UI;
 

@@ -57,5 +57,34 @@ namespace Game.Tests
             Assert.Equal("corrupted", ActiveScene);
             Assert.True(uber.Corrupted);
         }
+
+        static TranslateText LoadingText()
+        {
+            var go = new GameObject("label");
+            go.SetActive(false);
+            go.AddComponent<UnityEngine.UI.Text>();
+            var text = go.AddComponent<TranslateText>();
+            text.group = "common";
+            text.entry = "loading";
+            go.SetActive(true);
+            return text;
+        }
+
+        [Fact]
+        public void ALanguageSwitchChangesTheTextsAndOutlivesARestart()
+        {
+            GameHost.Wake();
+            var text = LoadingText();
+            Assert.Equal("Loading...", text.GetComponent<UnityEngine.UI.Text>().text);
+
+            Assert.True(TranslationManager.Instance.ChangeLanguage("polish", true));
+            text.TranslationChanged();
+            Assert.Equal("Ładowanie...", text.GetComponent<UnityEngine.UI.Text>().text);
+
+            GameHost.Restart();
+            GameHost.Wake();
+            Assert.Equal("polish", TranslationManager.Instance.GetCurrentLanguage());
+            Assert.Equal("Ładowanie...", LoadingText().GetComponent<UnityEngine.UI.Text>().text);
+        }
     }
 }

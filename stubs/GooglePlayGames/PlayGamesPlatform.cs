@@ -4,15 +4,13 @@ using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.Impl;
 
 namespace GooglePlayGames
 {
-    public class PlayGamesPlatform : ISocialPlatform
+    public class PlayGamesPlatform : Local
     {
         static PlayGamesPlatform instance;
 
-        readonly LocalUser user = new LocalUser();
         readonly SavedGameClient savedGames = new SavedGameClient();
 
         public static PlayGamesPlatform Instance
@@ -46,31 +44,5 @@ namespace GooglePlayGames
         public ISavedGameClient SavedGame { get { return savedGames; } }
 
         public void ShowLeaderboardUI(string leaderboardId) { Debug.Log("Play Games: not signed in, no leaderboard UI for " + leaderboardId); }
-
-        public ILocalUser localUser { get { return user; } }
-
-        public void LoadUsers(string[] userIds, Action<IUserProfile[]> callback)
-        {
-            if (callback != null) callback(new IUserProfile[0]);
-        }
-
-        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
-        {
-            if (callback != null) callback(false);
-        }
-
-        public void LoadAchievements(Action<IAchievement[]> callback)
-        {
-            if (callback != null) callback(new IAchievement[0]);
-        }
-
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            if (callback != null) callback(false);
-        }
-
-        public ILeaderboard CreateLeaderboard() { return new Leaderboard(); }
-
-        public void ShowAchievementsUI() { Debug.Log("Play Games: not signed in, no achievements UI"); }
     }
 }

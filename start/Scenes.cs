@@ -7,16 +7,28 @@ namespace Start
 {
     public static class Scenes
     {
-        /// <summary>The first scene: UberManager with its audio and back button, the analytics
-        /// tracker, and AssetBundlesPreloader's screen (progress, status and the warning dialog).</summary>
+        /// <summary>The first scene's managers: UberManager with its music source, back button and UI
+        /// sound source (its click sound a blank clip), and the analytics tracker and achievements
+        /// objects beside it.</summary>
+        public static UberManager BuildUberManager()
+        {
+            var go = new GameObject("UberManager");
+            go.AddComponent<AudioSource>();
+            go.AddComponent<BackButtonManager>();
+            var ui = go.AddComponent<AudioSource>();
+            var uber = go.AddComponent<UberManager>();
+            uber.uiAudioSource = ui;
+            uber.uiSoundsMap.Add(new GameUISoundTuple { Type = "clickDefault", Clip = new AudioClip { name = "click", length = 0.2f } });
+            new GameObject("GAv4").AddComponent<GoogleAnalyticsV4>();
+            new GameObject("OnlineAchievements").AddComponent<OnlineAchievements>();
+            return uber;
+        }
+
+        /// <summary>The first scene: the managers, and AssetBundlesPreloader's screen (progress,
+        /// status and the warning dialog).</summary>
         public static AssetBundlesPreloader BuildFirstScene()
         {
-            var uber = new GameObject("UberManager");
-            uber.AddComponent<AudioSource>();
-            uber.AddComponent<BackButtonManager>();
-            var ui = uber.AddComponent<AudioSource>();
-            uber.AddComponent<UberManager>().uiAudioSource = ui;
-            new GameObject("GAv4").AddComponent<GoogleAnalyticsV4>();
+            BuildUberManager();
 
             var canvas = new GameObject("Canvas", typeof(Canvas));
             var preloader = canvas.AddComponent<AssetBundlesPreloader>();

@@ -45,13 +45,10 @@ namespace Game.Tests
             Directory.CreateDirectory(ManagerBase.SaveFilePath);
         }
 
-        /// <summary>The first scene's UberManager object, as the scene holds it, run through a few frames.</summary>
+        /// <summary>The first scene's managers, as the scene holds them, run through a few frames.</summary>
         public static UberManager Wake()
         {
-            var go = new GameObject("UberManager");
-            go.AddComponent<AudioSource>();
-            go.AddComponent<BackButtonManager>();
-            var uber = go.AddComponent<UberManager>();
+            var uber = Start.Scenes.BuildUberManager();
             Host.Frames(3);
             return uber;
         }

@@ -38,7 +38,7 @@ namespace DataWriter
             Write(folder, "MessagesManager", s => { });
             Write(folder, "NotificationsManager", s => { });
             Write(folder, "PlayerManager", s => { Field(s, "baseMaxLifes", 5); Field(s, "lifeRegenerationTime", 1200f); Field(s, "dailyAwardsBaseGold", 20); Field(s, "firstZeroLifesReward", 1); });
-            Write(folder, "ShopManager", s => { });
+            Write(folder, "ShopManager", WriteGameProducts);
             Write(folder, "SocialManager", s => { Field(s, "fbConnectReward", 50); Field(s, "inviteReward", 10); });
             Write(folder, "TranslationManager", s => Strings(s, "avaibleLanguages", "english", "polish"));
 
@@ -107,6 +107,9 @@ namespace DataWriter
             new[] { "BF", "Cell", "CellGame", "FruitSnake", "Zuma", "TPuzzle", "TowerBuilder", "TowerBuilder2", "SpaceJourney", "FollowDreams" },
         };
 
+        /// <summary>The games whose own scripts start them on the player's tap (they call StartGame).</summary>
+        static readonly HashSet<string> TapToStartGames = new HashSet<string> { "BC", "BF", "BOU", "BR", "BRN", "BUB2", "CAT", "CD", "CF", "CON", "Cell", "DODO", "DP", "EAS", "EC", "FIST", "FruitSnake", "HH", "HY", "ICY", "MMM", "MT", "PM", "RUN", "SAV", "SPI", "SRU", "TowerBuilder2", "kf" };
+
         static readonly HashSet<string> HorizontalGames = new HashSet<string> { "EC", "FPD", "kf", "TowerBuilder", "TowerBuilder2", "SpaceJourney" };
 
         static IslandsManager.GameData Game(string name)
@@ -117,9 +120,26 @@ namespace DataWriter
             game.timeLimit = 60f;
             game.difficultyModifier = 1f;
             game.canContinue = true;
+            game.autostart = !TapToStartGames.Contains(name);
             game.orientation = HorizontalGames.Contains(name) ? Minigame.GameOrientation.Horizontal : Minigame.GameOrientation.Vertical;
             game.starsRequirements = new[] { 100, 250, 500 };
             return game;
+        }
+
+        /// <summary>The products sold for gold: going on after a loss, and lives.</summary>
+        static void WriteGameProducts(Serializer s)
+        {
+            var products = new CacheDictionary<string, ShopManager.GameProduct>();
+            foreach (var product in new[] { GameProduct("continue", 50), GameProduct("regen", 100) })
+                products.data[product.id] = product;
+            s.WriteStartField("gameProducts");
+            ManagersHelper.Write(s, products);
+            s.WriteEndField();
+        }
+
+        static ShopManager.GameProduct GameProduct(string item, int price)
+        {
+            return new ShopManager.GameProduct { id = item, item = item, quantity = 1, price = price, consumable = true, icon = "", shadows = "" };
         }
 
         static void WriteIslands(Serializer s)

@@ -1,0 +1,553 @@
+// The host's part for the minigame frame: the objects that the map's pre-game popup, a minigame's
+// scene (its MinigameLoader and the prefabs it makes: the Minigame with its popups, the shop, the
+// message box, the scores and the cloud indicator), the options popup and the daily award machine
+// hold, with the inspector fields and the children that their classes read and look up. Buttons
+// call what the scene's inspector wires to them. Art is left blank.
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Game.Tests
+{
+    static class MinigameScene
+    {
+        public const string Island = "island1";
+
+        static string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+        /// <summary>The game that the open minigame scene plays.</summary>
+        public static Minigame Current { get { return IslandsManager.Instance.currentGameObject; } }
+
+        /// <summary>The first scene's managers (start/Scenes.cs), then a few frames.</summary>
+        public static UberManager Wake()
+        {
+            var uber = Start.Scenes.BuildUberManager();
+            Host.BuildScene = Build;
+            Host.Frames(3);
+            return uber;
+        }
+
+        /// <summary>Builds the objects of a scene that the game has just opened: the start example's
+        /// loading scene and map (with the map's pre-game popup), and the minigame scenes, named after
+        /// their games.</summary>
+        public static void Build(string scene)
+        {
+            Start.Scenes.Build(scene);
+            if (scene == "main")
+                PreGamePopup();
+            else if (IslandsManager.Instance.islands[Island].games.ContainsKey(scene))
+                Minigame(scene);
+        }
+
+        /// <summary>Opens the main map through the loading scene, as the game does.</summary>
+        public static void OpenMap()
+        {
+            SceneManager.Instance.GoToMap(SceneManager.MapSceneType.Main);
+            if (!Host.RunUntil(() => ActiveScene == "main", 300)) throw new InvalidOperationException("the map did not open");
+            Host.Frames(3);
+        }
+
+        public static void Click(Button button) { button.OnPointerClick(new PointerEventData(EventSystem.current)); }
+
+        public static void Click(IPointerClickHandler target) { target.OnPointerClick(new PointerEventData(EventSystem.current)); }
+
+        /// <summary>A tap: the mouse button goes down for a frame and up again.</summary>
+        public static void Tap()
+        {
+            Input.SetMouseButton(0, true);
+            Host.Frame();
+            Input.SetMouseButton(0, false);
+            Host.Frame();
+        }
+
+        static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
+
+        static Sprite[] Sprites(int n)
+        {
+            var sprites = new Sprite[n];
+            for (int i = 0; i < n; i++) sprites[i] = Sprite();
+            return sprites;
+        }
+
+        static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name, components);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        static GameObject Inactive(GameObject parent, string name)
+        {
+            var child = Child(parent, name);
+            child.SetActive(false);
+            return child;
+        }
+
+        static Text Label(GameObject parent, string name) { return Child(parent, name).AddComponent<Text>(); }
+
+        static Button Button(GameObject parent, string name, Action onClick = null)
+        {
+            var button = Child(parent, name, typeof(Image)).AddComponent<Button>();
+            if (onClick != null) button.onClick.AddListener(() => onClick());
+            return button;
+        }
+
+        static GameObject[] Children(GameObject parent, string name, int n)
+        {
+            var children = new GameObject[n];
+            for (int i = 0; i < n; i++) children[i] = Child(parent, name + (i + 1), typeof(Image));
+            return children;
+        }
+
+        static T Translated<T>(GameObject parent, string name, string group, string entry) where T : TranslateText
+        {
+            var go = Child(parent, name);
+            go.SetActive(false);
+            go.AddComponent<Text>();
+            var text = go.AddComponent<T>();
+            text.group = group;
+            text.entry = entry;
+            var parametrized = text as ParametrizedTranslateText;
+            if (parametrized != null) parametrized.parameters = new[] { "0" };
+            go.SetActive(true);
+            return text;
+        }
+
+        static Text BestFit(GameObject parent, string name)
+        {
+            var go = Child(parent, name, typeof(RectTransform));
+            var text = go.AddComponent<Text>();
+            go.AddComponent<CustomBestFit>().text = text;
+            return text;
+        }
+
+        static GameOfTheDay Badge(GameObject parent)
+        {
+            var go = Child(parent, "gameOfTheDay");
+            var badge = go.AddComponent<GameOfTheDay>();
+            badge.counter = Label(go, "counter");
+            badge.counterBg = Child(go, "counterBg").AddComponent<Image>();
+            badge.adsImage = Child(go, "ads").AddComponent<Image>();
+            badge.noAdsImage = Child(go, "noAds").AddComponent<Image>();
+            return badge;
+        }
+
+        static RankProgress Rank(GameObject parent)
+        {
+            var go = Child(parent, "rank");
+            var rank = go.AddComponent<RankProgress>();
+            rank.ranks = Sprites(11);
+            rank.rankIcon = Child(go, "icon").AddComponent<Image>();
+            rank.progressBar = Child(go, "bar").AddComponent<Image>();
+            return rank;
+        }
+
+        /// <summary>The friends' scores board (a child of the pre-game popup, and the summary's
+        /// prefab): hidden until its owner gives it a game.</summary>
+        static FriendsScores Scores(GameObject parent, string name)
+        {
+            var go = Inactive(parent, name);
+            go.AddComponent<RectTransform>();
+            go.AddComponent<ScrollRect>();
+            var scores = go.AddComponent<FriendsScores>();
+            scores.entryPrefab = Inactive(go, "entry_vert");
+            scores.dividePrefab = Inactive(go, "divide");
+            scores.entriesContainer = Child(go, "entries");
+            scores.buttonsObject = Child(go, "buttons");
+            scores.scoreButtonsObject = Child(go, "scoreButtons");
+            Button(scores.scoreButtonsObject, "global");
+            Button(scores.scoreButtonsObject, "local");
+            scores.loading = Child(go, "loading");
+            scores.facebookObject = Child(go, "facebook");
+            Translated<ParametrizedTranslateText>(scores.facebookObject, "reward", "social", "fb_connect");
+            scores.tipsObject = Child(go, "tips");
+            scores.firstObject = Child(go, "first");
+            scores.avatars = Sprites(2);
+            scores.facebookInvite = Child(go, "invite");
+            scores.facebookInvite.AddComponent<LayoutElement>();
+            Button(scores.facebookInvite, "button");
+            return scores;
+        }
+
+        /// <summary>The map's pre-game popup (MainUI's preGamePopup), hidden until a game button shows it.
+        /// Its play button starts the game.</summary>
+        /// <summary>The open map's pre-game popup.</summary>
+        public static PreGamePopup PreGame { get; private set; }
+
+        static void PreGamePopup()
+        {
+            var go = new GameObject("PreGamePopup");
+            go.SetActive(false);
+            go.AddComponent<Image>();
+            var popup = go.AddComponent<PreGamePopup>();
+            var content = Child(go, "content");
+            popup.HighScoreText = Label(content, "highscore");
+            popup.GameName = BestFit(content, "name");
+            popup.Stars = Array.ConvertAll(Children(Child(content, "stars"), "star", 3), s => s.GetComponent<Image>());
+            popup.playButton = Button(content, "play", () => popup.StartGame());
+            var particles = Child(content, "particles");
+            popup.StarsParticles = particles.AddComponent<ParticleSystem>();
+            particles.AddComponent<Animator>();
+            popup.rankProgress = Rank(content);
+            var bundle = Child(content, "bundle");
+            popup.bundleStatus = bundle.AddComponent<BundleStatusDisplay>();
+            popup.bundleStatus.statusIcons = Sprites(3);
+            popup.bundleStatus.targetImage = bundle.AddComponent<Image>();
+            var toggle = Child(content, "tutorial");
+            popup.tutorialToggle = toggle.AddComponent<ToggleObject>();
+            popup.tutorialToggle.selectedObject = Child(toggle, "on");
+            popup.tutorialToggle.deselectedObject = Child(toggle, "off");
+            popup.gameOfTheDayBadge = Badge(content);
+            var goal = Child(content, "goal");
+            popup.goalText = Translated<ParametrizedTranslateText>(goal, "text", "pregame", "goal");
+            popup.goalStars = Children(goal, "star", 3);
+            popup.scores = Scores(go, "scores");
+            PreGame = popup;
+        }
+
+        /// <summary>A minigame scene: its MinigameLoader with the prefabs it makes and, in its
+        /// game_elementparent, the game's tap-to-start object (GameStarterMain and its worker).</summary>
+        static void Minigame(string game)
+        {
+            var prefabs = new GameObject("prefabs");
+            prefabs.SetActive(false);
+
+            var go = new GameObject("MinigameLoader");
+            go.SetActive(false);
+            var loader = go.AddComponent<MinigameLoader>();
+            loader.island = Island;
+            loader.game = game;
+            loader.minigamePrefab = MinigamePrefab(prefabs);
+            loader.shopPrefab = ShopPrefab(prefabs);
+            loader.messageBoxPrefab = MessageBoxPrefab(prefabs);
+            loader.scoresPrefab = Scores(prefabs, "scores").gameObject;
+            loader.scoresPrefab.SetActive(true);
+            loader.cloudSyncPrefab = Child(prefabs, "cloudSync", typeof(RectTransform), typeof(Image));
+
+            var elements = Child(go, "game_elementparent");
+            var starter = Child(elements, "starter");
+            var worker = starter.AddComponent<GameStarterWorker>();
+            worker.enabled = false;
+            starter.AddComponent<GameStarterMain>().worker = worker;
+            go.SetActive(true);
+            Wire(Current);
+        }
+
+        /// <summary>The calls that the prefabs' buttons hold in the inspector, added on the copies that
+        /// the loader made: the stand-in has no inspector calls, and its Instantiate, like Unity's,
+        /// copies no listener added at run time.</summary>
+        static void Wire(Minigame game)
+        {
+            var pause = game.pausePopup.GetComponent<PopupPauseGame>();
+            var tutorial = game.tutorialObject;
+            var continuePopup = game.continuePopup;
+            var summary = game.summaryObject;
+            On(game.transform, "pauseButton", () => { game.PauseGame(); game.pausePopup.SetActive(true); });
+            On(tutorial.transform, "close", game.EndTutorial);
+            On(pause.buttonContainer.transform, "resume", pause.ResumeGame);
+            On(pause.buttonContainer.transform, "retry", pause.RestartGame);
+            On(pause.buttonContainer.transform, "map", pause.ExitToMap);
+            On(pause.questionBox.transform.GetChild(0), "yes", pause.QuestionBoxYes);
+            On(pause.questionBox.transform.GetChild(0), "no", pause.QuestionBoxNo);
+            On(continuePopup.transform, "continue", continuePopup.Continue);
+            On(continuePopup.transform, "cancel", continuePopup.Cancel);
+            On(summary.transform, "play", () => game.TryRestartGame());
+            On(summary.transform, "close", () => game.QuitGame(true));
+            On(game.shop.transform, "close", game.shop.Close);
+            On(game.messagebox.transform, "close", game.messagebox.Dissmiss);
+        }
+
+        static void On(Transform parent, string button, UnityEngine.Events.UnityAction call)
+        {
+            parent.Find(button).GetComponent<Button>().onClick.AddListener(call);
+        }
+
+        /// <summary>The button of that name below owner, shown or hidden.</summary>
+        public static Button ButtonOf(Component owner, string name)
+        {
+            foreach (var button in owner.GetComponentsInChildren<Button>(true))
+                if (button.name == name) return button;
+            throw new InvalidOperationException("no button " + name + " in " + owner.name);
+        }
+
+        /// <summary>The Minigame prefab: a canvas with the game's score, clock, star bar, pause button
+        /// and input field, and its tutorial, pause, continue and summary popups (hidden).</summary>
+        static GameObject MinigamePrefab(GameObject prefabs)
+        {
+            var go = Child(prefabs, "Minigame", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
+            go.AddComponent<InputManager>().enabled = false;
+            var minigame = go.AddComponent<Minigame>();
+            Child(go, "game_elementparent").tag = "GameRoot";
+            minigame.pointsText = Label(go, "points");
+
+            var template = Inactive(go, "templateText");
+            template.AddComponent<Image>();
+            var templateLabel = Child(template, "text");
+            templateLabel.AddComponent<Text>();
+            templateLabel.AddComponent<Outline8>();
+            minigame.templateText = template;
+
+            var time = Child(go, "time");
+            time.AddComponent<AudioSource>().clip = new AudioClip { name = "lastSeconds", length = 6 };
+            Label(time, "clock");
+            Label(time, "bonus").gameObject.AddComponent<Animator>();
+            minigame.timeObject = time;
+
+            var stars = Child(go, "stars");
+            minigame.starsObjects = new Toggle[3];
+            for (int i = 0; i < 3; i++)
+            {
+                var star = Child(stars, "star" + (i + 1));
+                var toggle = star.AddComponent<Toggle>();
+                var fill = Child(star, "fill");
+                toggle.graphic = fill.AddComponent<Image>();
+                fill.AddComponent<Animator>();
+                var bg = Child(star, "bg");
+                bg.AddComponent<Animator>();
+                Child(bg, "checked").AddComponent<Animator>();
+                minigame.starsObjects[i] = toggle;
+            }
+
+            Button(go, "pauseButton");
+            minigame.pauseInputField = Child(go, "pauseInput").AddComponent<BoxCollider2D>();
+            minigame.tutorialObject = Tutorial(go);
+            minigame.pausePopup = Pause(go);
+            minigame.continuePopup = Continue(go);
+            minigame.summaryObject = Summary(go);
+            return go;
+        }
+
+        /// <summary>The tutorial: its message, scroll bar and close button; the HideTutorial clip's event
+        /// calls AnimationEnd.</summary>
+        static MGTutorial Tutorial(GameObject parent)
+        {
+            var go = Inactive(parent, "tutorial");
+            go.AddComponent<Animator>();
+            var tutorial = go.AddComponent<MGTutorial>();
+            tutorial.Text = Translated<ParametrizedTranslateText>(go, "message", "tutorial", "game");
+            Child(go, "scroll").AddComponent<Scrollbar>();
+            Button(go, "close");
+            return tutorial;
+        }
+
+        static GameObject Pause(GameObject parent)
+        {
+            var go = Inactive(parent, "pause");
+            var pause = go.AddComponent<PopupPauseGame>();
+            var buttons = Child(go, "buttons");
+            Button(buttons, "resume");
+            pause.RetryButton = Button(buttons, "retry");
+            Child(buttons, "space1");
+            Child(buttons, "space2");
+            pause.BackToMapButton = Button(buttons, "map");
+            var question = Child(buttons, "question");
+            var layout = question.AddComponent<LayoutElement>();
+            layout.minWidth = 400;
+            layout.minHeight = 200;
+            var box = Child(question, "box");
+            pause.questionBoxYesImage = Button(box, "yes").GetComponent<Image>();
+            Button(box, "no");
+            pause.buttonContainer = buttons;
+            pause.questionBox = question;
+            pause.YesIcon = Sprites(2);
+            return go;
+        }
+
+        static PopupContinue Continue(GameObject parent)
+        {
+            var go = Inactive(parent, "continue");
+            var popup = go.AddComponent<PopupContinue>();
+            popup.countdownDisplay = Label(go, "countdown");
+            popup.priceDisplay = Label(go, "price");
+            popup.continueButton = Button(go, "continue");
+            Button(go, "cancel");
+            return popup;
+        }
+
+        static Summary Summary(GameObject parent)
+        {
+            var go = Inactive(parent, "summary");
+            go.AddComponent<Animator>();
+            go.AddComponent<UberManagerWrapper>();
+            var summary = go.AddComponent<Summary>();
+            summary.scoreText = Label(go, "score");
+            summary.gameNameText = BestFit(go, "name");
+            var badge = Child(go, "highscoreBadge");
+            summary.newHighscoreBadge = badge.AddComponent<Image>();
+            summary.newHighscoreText = Label(badge, "text");
+            var goal = Child(go, "goal");
+            summary.nextGoalText = Translated<ParametrizedTranslateText>(goal, "text", "summary", "goal");
+            summary.goalStars = Children(goal, "star", 3);
+            summary.lostObjects = new[] { Child(go, "lost") };
+            summary.wonObjects = new[] { Child(go, "won") };
+            summary.playButton = Button(go, "play");
+            summary.CloseButton = Button(go, "close");
+            summary.starsFill = Array.ConvertAll(Children(Child(go, "stars"), "fill", 3), s => s.transform);
+            summary.rateButtonObject = Child(go, "rate");
+            summary.rankProgress = Rank(go);
+            summary.gameOfTheDayBadge = Badge(go);
+            return summary;
+        }
+
+        static GameObject ShopPrefab(GameObject prefabs)
+        {
+            var go = Child(prefabs, "shop");
+            var shop = go.AddComponent<Shop2>();
+            shop.tabs = new[] { Tab(go, "gold"), Tab(go, "lifes") };
+            shop.timerText = Label(go, "timer");
+            shop.noMoreLifeHeader = Child(go, "noMoreLifesHeader");
+            shop.normalHeader = Child(go, "header");
+            shop.entriesContainer = (RectTransform)Child(Child(go, "viewport", typeof(RectTransform)), "entries", typeof(RectTransform)).transform;
+            shop.goldEntryPrefab = Inactive(go, "goldEntry");
+            shop.lifeEntryPrefab = Inactive(go, "lifeEntry");
+            shop.rewardedPrefab = Child(go, "rewarded");
+            Translated<ParametrizedTranslateText>(shop.rewardedPrefab, "text", "shop", "watch");
+            shop.loading = Child(go, "loading");
+            shop.lockObject = Child(go, "lock");
+            shop.rewardPopup = Inactive(go, "rewardPopup");
+            shop.rewardText = Translated<ParametrizedTranslateText>(shop.rewardPopup, "text", "shop", "reward");
+            var gold = Child(go, "gold");
+            gold.AddComponent<Animator>();
+            shop.goldText = Label(gold, "text");
+            shop.icons = Sprites(2);
+            Button(go, "close");
+            return go;
+        }
+
+        static TabbedPopup.TabDefinition Tab(GameObject popup, string name)
+        {
+            return new TabbedPopup.TabDefinition
+            {
+                content = new[] { Child(popup, name + "Content") },
+                button = Button(popup, name + "Tab"),
+                onClickDefaults = new UnityEngine.Events.UnityEvent(),
+            };
+        }
+
+        static GameObject MessageBoxPrefab(GameObject prefabs)
+        {
+            var go = Child(prefabs, "messageBox");
+            var box = go.AddComponent<MessageBox>();
+            box.text = Label(go, "text");
+            var buttons = Child(go, "buttons");
+            foreach (var name in new[] { "yes", "no", "ok" })
+                Translated<TranslateText>(Button(buttons, name).gameObject, "label", "common", name);
+            box.buttonsParent = buttons.transform;
+            box.closeButton = Button(go, "close");
+            return go;
+        }
+
+        /// <summary>The options popup (hidden): the options tab with the music, sounds and hd switches and
+        /// the language, and the notifications tab.</summary>
+        public static OptionsPopup Options()
+        {
+            var go = new GameObject("OptionsPopup");
+            go.SetActive(false);
+            var options = go.AddComponent<OptionsPopup>();
+            var content = Child(go, "content");
+            var fixedOptions = Child(content, "options");
+            options.tabs = new[] { Tab(go, "options"), Tab(go, "notifications") };
+            options.tabs[0].content = new[] { fixedOptions };
+            options.contentObject = content;
+            options.notificationEntryPrefab = Inactive(go, "notificationEntry");
+            options.languageName = Label(fixedOptions, "language");
+            Switch(fixedOptions, "music", options.OnMusicChanged);
+            Switch(fixedOptions, "sounds", options.OnSoundsChanged);
+            Switch(fixedOptions, "hd", options.OnHDChanged);
+            Button(go, "close", options.Close);
+            return options;
+        }
+
+        static void Switch(GameObject parent, string name, UnityEngine.Events.UnityAction<bool> onChange)
+        {
+            var go = Child(Child(parent, name), "switch");
+            go.SetActive(false);
+            var button = go.AddComponent<SwitchButton>();
+            button.backgroundImage = go.AddComponent<Image>();
+            button.onBackground = Sprite();
+            button.offBackground = Sprite();
+            button.handle = (RectTransform)Child(go, "handle", typeof(RectTransform)).transform;
+            button.onValueChanged = new SwitchButton.SwitchEvent();
+            button.onValueChanged.AddListener(onChange);
+            go.SetActive(true);
+        }
+
+        public static SwitchButton SwitchOf(OptionsPopup options, string name)
+        {
+            return options.transform.Find("content").Find("options").Find(name).Find("switch").GetComponent<SwitchButton>();
+        }
+
+        /// <summary>The map's daily award: the chain (LoadDailyAward with its button and the screen's
+        /// shade) and the machine's master object (its canvas, camera, reels, lights and buttons).
+        /// The go button spins, accept and close dismiss the machine.</summary>
+        public static Machine DailyAwards()
+        {
+            if (Camera.main == null)
+                new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>().orthographicSize = 960;
+
+            var master = new GameObject("DailyAwardsMasterObject");
+            master.SetActive(false);
+            Child(master, "canvas", typeof(RectTransform), typeof(Canvas));
+            Child(master, "camera", typeof(Camera));
+            var awards = Child(master, "awards");
+            foreach (var icon in new[] { "icon", "icon2", "icon3" })
+            {
+                var go = Child(awards, icon);
+                for (int i = 0; i < 4; i++) Child(go, i.ToString(), typeof(SpriteRenderer));
+            }
+            Child(awards, "center", typeof(AudioSource)).GetComponent<AudioSource>().clip = new AudioClip { name = "roll", length = 4 };
+            for (int i = 1; i <= 3; i++) Child(awards, "nagroda" + i, typeof(SpriteRenderer), typeof(SpriteScroller));
+            Child(awards, "hearts_ico", typeof(RectTransform));
+            Child(awards, "lightsDown", typeof(Animation));
+            Child(awards, "reflektory", typeof(Animation));
+            var lightsUp = Child(awards, "lightsUp", typeof(Animation));
+            Child(lightsUp, "light1", typeof(SpriteRenderer));
+            Child(lightsUp, "light2", typeof(SpriteRenderer));
+
+            var machineObject = Child(master, "machine");
+            var machine = machineObject.AddComponent<Machine>();
+            machine.goButton = AwardButton(machineObject, "go", machine.LetsGo);
+            machine.closeButton = AwardButton(machineObject, "close", machine.DismissMachine);
+            var back = machine.closeButton.gameObject.AddComponent<BackButtonHandlerEx>();
+            back.CallResult = BackButtonHandler.BackButtonHandlerResult.Custom;
+            machine.acceptButton = AwardButton(machineObject, "accept", machine.DismissMachine);
+            machine.rejectButton = AwardButton(machineObject, "reject", machine.RejectReward);
+            machine.displayTommorrow = Child(machineObject, "tomorrow");
+            machine.displayNoInternet = Child(machineObject, "noInternet");
+            machine.connectionProgress = Child(machineObject, "connecting");
+            machine.displayMultiplier = Label(machineObject, "multiplier");
+            machine.infiniteLivesObject = Child(machineObject, "infiniteLives");
+            machine.bonusLifeObject = Child(machineObject, "bonusLife");
+            machine.bonusGoldObject = Child(machineObject, "bonusGold");
+            machine.rainbow = Child(machineObject, "rainbow");
+            machine.bottomLightsAnim = Child(machineObject, "bottomLights").AddComponent<Animation>();
+            machine.bottomLight1 = Child(machineObject, "bottomLight1").AddComponent<SpriteRenderer>();
+            machine.bottomLight2 = Child(machineObject, "bottomLight2").AddComponent<SpriteRenderer>();
+
+            var blocker = new GameObject("uiBlocker", typeof(RectTransform), typeof(Image));
+            blocker.SetActive(false);
+            machine.uiBlocker = blocker;
+
+            var chainParent = new GameObject("dailyAwards");
+            var chain = Child(chainParent, "chain");
+            chain.SetActive(false);
+            chain.AddComponent<AudioSource>().clip = new AudioClip { name = "chain", length = 1 };
+            Child(chain, "Button", typeof(SpriteRenderer), typeof(Rigidbody2D));
+            chain.AddComponent<LoadDailyAward>().uiBlocker = blocker;
+
+            master.SetActive(true);
+            chain.SetActive(true);
+            return machine;
+        }
+
+        static ButtonDailyAwards AwardButton(GameObject parent, string name, UnityEngine.Events.UnityAction onClick)
+        {
+            var go = Child(parent, name, typeof(BoxCollider2D), typeof(SpriteRenderer));
+            var button = go.AddComponent<ButtonDailyAwards>();
+            button.onClick = new Button.ButtonClickedEvent();
+            button.onClick.AddListener(onClick);
+            return button;
+        }
+    }
+}

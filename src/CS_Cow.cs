@@ -149,7 +149,7 @@ public class CS_Cow : MonoBehaviour
 		{
 			cowBody.isKinematic = true;
 			cowBody.velocity = Vector2.zero;
-			IslandsManager.Instance.currentGameObject.EndGame(status: false);
+			IslandsManager.Instance.currentGameObject.EndGame(false);
 		}
 		if (!IslandsManager.Instance.currentGameObject.IsOverPauseButton() && !die)
 		{

@@ -695,9 +695,9 @@ public class WAT_GameController : MonoBehaviour {
             //spawn moving
             if (spawnMoving)
             {
-                int rnd = Random.Range(0, 2);
+                int rndMove = Random.Range(0, 2);
 
-                if (rnd == 1)
+                if (rndMove == 1)
                 {
                     block.GetComponent<WAT_Block>().movingHorizontal = true;
                     if (random == 1)

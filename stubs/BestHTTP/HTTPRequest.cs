@@ -116,12 +116,6 @@ namespace BestHTTP
             headers.Add(new KeyValuePair<string, string>(name, value));
         }
 
-        public void SetHeader(string name, string value)
-        {
-            headers.RemoveAll(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
-            AddHeader(name, value);
-        }
-
         // Set by the worker, read by the main loop: the outcome waits there until the frame that
         // raises the final callback makes it visible.
         internal CancellationTokenSource cancel;

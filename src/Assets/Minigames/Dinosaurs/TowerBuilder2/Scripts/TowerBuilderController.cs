@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Managers;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -99,7 +99,8 @@ namespace Start
             return child;
         }
 
-        static T Text<T>(GameObject parent, string name, string group, string entry) where T : TranslateText
+        /// <summary>A translated text child, its parameters (if any) set before it first shows.</summary>
+        public static T Text<T>(GameObject parent, string name, string group, string entry) where T : TranslateText
         {
             var go = Child(parent, name);
             go.SetActive(false);

@@ -100,20 +100,6 @@ namespace Game.Tests
             return children;
         }
 
-        static T Translated<T>(GameObject parent, string name, string group, string entry) where T : TranslateText
-        {
-            var go = Child(parent, name);
-            go.SetActive(false);
-            go.AddComponent<Text>();
-            var text = go.AddComponent<T>();
-            text.group = group;
-            text.entry = entry;
-            var parametrized = text as ParametrizedTranslateText;
-            if (parametrized != null) parametrized.parameters = new[] { "0" };
-            go.SetActive(true);
-            return text;
-        }
-
         static Text BestFit(GameObject parent, string name)
         {
             var go = Child(parent, name, typeof(RectTransform));
@@ -160,7 +146,7 @@ namespace Game.Tests
             Button(scores.scoreButtonsObject, "local");
             scores.loading = Child(go, "loading");
             scores.facebookObject = Child(go, "facebook");
-            Translated<ParametrizedTranslateText>(scores.facebookObject, "reward", "social", "fb_connect");
+            Start.Scenes.Text<ParametrizedTranslateText>(scores.facebookObject, "reward", "social", "fb_connect");
             scores.tipsObject = Child(go, "tips");
             scores.firstObject = Child(go, "first");
             scores.avatars = Sprites(2);
@@ -200,7 +186,7 @@ namespace Game.Tests
             popup.tutorialToggle.deselectedObject = Child(toggle, "off");
             popup.gameOfTheDayBadge = Badge(content);
             var goal = Child(content, "goal");
-            popup.goalText = Translated<ParametrizedTranslateText>(goal, "text", "pregame", "goal");
+            popup.goalText = Start.Scenes.Text<ParametrizedTranslateText>(goal, "text", "pregame", "goal");
             popup.goalStars = Children(goal, "star", 3);
             popup.scores = Scores(go, "scores");
             PreGame = popup;
@@ -325,7 +311,7 @@ namespace Game.Tests
             var go = Inactive(parent, "tutorial");
             go.AddComponent<Animator>();
             var tutorial = go.AddComponent<MGTutorial>();
-            tutorial.Text = Translated<ParametrizedTranslateText>(go, "message", "tutorial", "game");
+            tutorial.Text = Start.Scenes.Text<ParametrizedTranslateText>(go, "message", "tutorial", "game");
             Child(go, "scroll").AddComponent<Scrollbar>();
             Button(go, "close");
             return tutorial;
@@ -377,7 +363,7 @@ namespace Game.Tests
             summary.newHighscoreBadge = badge.AddComponent<Image>();
             summary.newHighscoreText = Label(badge, "text");
             var goal = Child(go, "goal");
-            summary.nextGoalText = Translated<ParametrizedTranslateText>(goal, "text", "summary", "goal");
+            summary.nextGoalText = Start.Scenes.Text<ParametrizedTranslateText>(goal, "text", "summary", "goal");
             summary.goalStars = Children(goal, "star", 3);
             summary.lostObjects = new[] { Child(go, "lost") };
             summary.wonObjects = new[] { Child(go, "won") };
@@ -402,11 +388,11 @@ namespace Game.Tests
             shop.goldEntryPrefab = Inactive(go, "goldEntry");
             shop.lifeEntryPrefab = Inactive(go, "lifeEntry");
             shop.rewardedPrefab = Child(go, "rewarded");
-            Translated<ParametrizedTranslateText>(shop.rewardedPrefab, "text", "shop", "watch");
+            Start.Scenes.Text<ParametrizedTranslateText>(shop.rewardedPrefab, "text", "shop", "watch");
             shop.loading = Child(go, "loading");
             shop.lockObject = Child(go, "lock");
             shop.rewardPopup = Inactive(go, "rewardPopup");
-            shop.rewardText = Translated<ParametrizedTranslateText>(shop.rewardPopup, "text", "shop", "reward");
+            shop.rewardText = Start.Scenes.Text<ParametrizedTranslateText>(shop.rewardPopup, "text", "shop", "reward");
             var gold = Child(go, "gold");
             gold.AddComponent<Animator>();
             shop.goldText = Label(gold, "text");
@@ -432,7 +418,7 @@ namespace Game.Tests
             box.text = Label(go, "text");
             var buttons = Child(go, "buttons");
             foreach (var name in new[] { "yes", "no", "ok" })
-                Translated<TranslateText>(Button(buttons, name).gameObject, "label", "common", name);
+                Start.Scenes.Text<TranslateText>(Button(buttons, name).gameObject, "label", "common", name);
             box.buttonsParent = buttons.transform;
             box.closeButton = Button(go, "close");
             return go;

@@ -87,10 +87,28 @@ namespace Game.Tests
             Assert.False(File.Exists(save + ".bak"));
         }
 
-        [Fact]
-        public void MissingBundledDefaultsOpenTheCorruptedScene()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void MissingOrAlteredBundledDefaultsOpenTheCorruptedScene(bool altered)
         {
-            Resources.folder = Path.Combine(GameHost.DataFolder, "no-resources");
+            string folder = Path.Combine(GameHost.DataFolder, "resources-" + altered);
+            if (altered)
+            {
+                var original = new DirectoryInfo(Resources.folder);
+                foreach (var file in original.GetFiles("*", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(folder, Path.GetRelativePath(original.FullName, file.FullName));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    file.CopyTo(copy, true);
+                }
+                // One changed byte in the islands' data breaks the signature that the game checks.
+                string islands = Path.Combine(folder, "Managers", "IslandsManager.bytes");
+                byte[] data = File.ReadAllBytes(islands);
+                data[data.Length / 2] ^= 1;
+                File.WriteAllBytes(islands, data);
+            }
+            Resources.folder = folder;
 
             GameHost.Wake();
 

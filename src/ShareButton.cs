@@ -70,7 +70,7 @@ public class ShareButton : MonoBehaviour
             {
                 UpdateState();
             }
-        }, null);
+        });
     }
 
     private void Share()

@@ -16,7 +16,7 @@ public class QueryPerformance : MonoBehaviour
 	
 	public void Start () 
     {
-        if (PlayerManager.Instance.graphicsQuality != GameGraphicsQuality.Unknown)
+        if (PlayerManager.Instance.graphicsQuality != GameGraphicsQuality.NotSet)
         {
             Destroy(this);
             return;
@@ -55,7 +55,7 @@ public class QueryPerformance : MonoBehaviour
             // least 0.8, so High.
             float ratio = fps / maxRefreshRate;
             PlayerManager player = PlayerManager.Instance;
-            player.graphicsQuality = ratio >= minimumRatioForHD ? GameGraphicsQuality.High : GameGraphicsQuality.Low;
+            player.graphicsQuality = ratio >= minimumRatioForHD ? GameGraphicsQuality.HD : GameGraphicsQuality.SD;
             player.SaveData();
 
             // Refresh resolution after querying quality to apply it

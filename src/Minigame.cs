@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -962,9 +962,10 @@ public class Minigame : MonoBehaviour
 		tweens.Remove(tween);
 	}
 
-	public AudioSource RegisterManagedItem(AudioSource audio, ManagedItemBehaviour onrestart = ManagedItemBehaviour.Stop)
+	// firstShot: only the first registration of the source counts; a later one keeps its state.
+	public AudioSource RegisterManagedItem(AudioSource audio, ManagedItemBehaviour onrestart = ManagedItemBehaviour.Stop, bool firstShot = false)
 	{
-		if (audio == null)
+		if (audio == null || (firstShot && audiosources.ContainsKey(audio)))
 			return audio;
 		audiosources[audio] = new ManagedItemState(onrestart);
 		audio.mute = !PlayerManager.Instance.ShouldPlaySounds;

@@ -36,8 +36,53 @@ namespace Game.Tests
             Start.Scenes.Build(scene);
             if (scene == "main")
                 PreGamePopup();
-            else if (IslandsManager.Instance.islands[Island].games.ContainsKey(scene))
+            else if (GameData(scene) != null)
                 Minigame(scene);
+        }
+
+        /// <summary>The data of a game of the map's islands, by its name (its scene's name).</summary>
+        public static IslandsManager.GameData GameData(string game)
+        {
+            foreach (var island in IslandsManager.Instance.islands.Values)
+                if (island.games.ContainsKey(game)) return island.games[game];
+            return null;
+        }
+
+        /// <summary>The game's own objects in its scene, built by the game's test: under the loader's
+        /// game_elementparent (which the loader moves into the minigame's) or at the scene's top.</summary>
+        static Action<GameObject> gameObjects;
+
+        /// <summary>Wakes the game, opens the map and plays a game from its pre-game popup (tutorial
+        /// off), its scene holding the objects that gameObjects builds; runs until the game is open.</summary>
+        public static Minigame Play(string game, Action<GameObject> gameObjects)
+        {
+            Wake();
+            OpenMap();
+            MinigameScene.gameObjects = gameObjects;
+            PreGame.ShowPopup(game, GameData(game));
+            Host.Frames(20);
+            if (PreGame.tutorialToggle.Selected) Click(PreGame.tutorialToggle);
+            Click(PreGame.playButton);
+            if (!Host.RunUntil(() => ActiveScene == game && Current != null, 300)) throw new InvalidOperationException(game + " did not open");
+            Host.Frames(2);
+            return Current;
+        }
+
+        /// <summary>Runs frames until the game's summary shows (at most maxFrames), declining the
+        /// continue popup if the game offers one.</summary>
+        public static Summary RunToSummary(int maxFrames = 4000)
+        {
+            var game = Current;
+            if (!Host.RunUntil(() => game.summaryObject.gameObject.activeSelf || game.continuePopup.gameObject.activeSelf, maxFrames))
+                throw new InvalidOperationException("neither the continue popup nor the summary showed");
+            if (!game.summaryObject.gameObject.activeSelf)
+            {
+                Host.Frames(30); // the continue popup's buttons wait half a second
+                Click(ButtonOf(game.continuePopup, "cancel"));
+                Host.Frames(2);
+            }
+            Host.Frames(300);
+            return game.summaryObject;
         }
 
         /// <summary>Opens the main map through the loading scene, as the game does.</summary>
@@ -202,7 +247,7 @@ namespace Game.Tests
             var go = new GameObject("MinigameLoader");
             go.SetActive(false);
             var loader = go.AddComponent<MinigameLoader>();
-            loader.island = Island;
+            loader.island = GameData(game).island.name;
             loader.game = game;
             loader.minigamePrefab = MinigamePrefab(prefabs);
             loader.shopPrefab = ShopPrefab(prefabs);
@@ -216,6 +261,8 @@ namespace Game.Tests
             var worker = starter.AddComponent<GameStarterWorker>();
             worker.enabled = false;
             starter.AddComponent<GameStarterMain>().worker = worker;
+            if (gameObjects != null) gameObjects(elements);
+            gameObjects = null;
             go.SetActive(true);
             Wire(Current);
         }

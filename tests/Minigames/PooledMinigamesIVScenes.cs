@@ -1,0 +1,133 @@
+// The host's part for the pooled minigames EC, SJ, SPL, SRU, SS, WAT, WM and kf: the objects that
+// each game's scene holds, with the inspector fields, children and pool prefabs that its classes
+// read and find. Art is left blank.
+using System;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    static class PooledMinigamesIVScenes
+    {
+        public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
+
+        public static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name, components);
+            if (parent != null) child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        public static GameObject Child(GameObject parent, string name, Vector3 position, params Type[] components)
+        {
+            var child = Child(parent, name, components);
+            child.transform.position = position;
+            return child;
+        }
+
+        /// <summary>The scene's camera, tagged MainCamera, at its top.</summary>
+        public static Camera MainCamera(Vector3 position, float size)
+        {
+            var go = new GameObject("Main Camera");
+            go.tag = "MainCamera";
+            go.transform.position = position;
+            var camera = go.AddComponent<Camera>();
+            camera.orthographicSize = size;
+            return camera;
+        }
+
+        /// <summary>The scene's holder of prefabs: hidden, so that its children stay out of play.</summary>
+        public static GameObject Prefabs()
+        {
+            var go = new GameObject("prefabs");
+            go.SetActive(false);
+            return go;
+        }
+
+        /// <summary>An ObjectsPool in the scene making copies of prefab.</summary>
+        public static ObjectsPool Pool(GameObject parent, string name, GameObject prefab, int size = 4)
+        {
+            var go = Child(parent, name);
+            go.SetActive(false);
+            var pool = go.AddComponent<ObjectsPool>();
+            pool.singlePoolSize = size;
+            pool.sourceObject = prefab;
+            go.SetActive(true);
+            return pool;
+        }
+
+        // ---- EC: the boat, its rope and hook, the drifting objects' pools ----
+
+        /// <summary>EC's objects: the game with its eight pools (object1…object8: shoe, barrel, tire,
+        /// chest, timer and three fish), the boat with its rope and hook, the scenery that the game
+        /// tweens and the points that objects take.</summary>
+        public static EC_GameManager EC(GameObject elements)
+        {
+            MainCamera(new Vector3(0, 0, -10), 5);
+            var prefabs = Prefabs();
+            var game = Child(elements, "game");
+            var manager = game.AddComponent<EC_GameManager>();
+
+            Child(game, "waves", new Vector3(0, 1, 0), typeof(SpriteRenderer), typeof(AudioSource));
+            Child(game, "boat", new Vector3(0, 2, 0), typeof(SpriteRenderer), typeof(AudioSource), typeof(BoxCollider2D));
+            for (int i = 1; i <= 5; i++) Child(game, "weed0" + i, typeof(SpriteRenderer), typeof(AudioSource));
+            Child(game, "boat_wave", typeof(SpriteRenderer));
+            for (int i = 1; i <= 4; i++)
+            {
+                var ice = Child(game, "ice0" + i, typeof(SpriteRenderer), typeof(AudioSource));
+                Child(ice, "floe", typeof(SpriteRenderer));
+            }
+            for (int i = 1; i <= 3; i++) Child(game, "fishnet0" + i, typeof(SpriteRenderer));
+            Child(game, "cloudsBig", typeof(SpriteRenderer));
+            Child(game, "cloudsMedium", new Vector3(0, 4, 0), typeof(SpriteRenderer));
+            Child(game, "cloudsSmall", new Vector3(3, 4, 0), typeof(SpriteRenderer));
+            var points = Child(game, "objPoints");
+            for (int i = 1; i <= 8; i++) Child(points, "p" + i, new Vector3(-6 + 1.5f * i, -1 - i % 3, 0));
+            // Seven points, as the game reads them: from the water up into the boat (the fish's
+            // path), then over the side to the left end, 08 (the junk's, from 01).
+            var waypoints = Child(game, "waypoints");
+            var path = new[] { new Vector3(0, 0), new Vector3(0, 1.5f), new Vector3(0.3f, 2.5f), new Vector3(0.3f, 2), new Vector3(-1, 2), new Vector3(-2, 1.5f), new Vector3(-3, 0) };
+            var names = new[] { "01", "02", "03", "04", "05", "06", "08" };
+            for (int i = 0; i < path.Length; i++) Child(waypoints, names[i], path[i]);
+            Child(game, "startPoint", new Vector3(8, 2, 0), typeof(AudioSource));
+            Child(game, "endPoint", new Vector3(0, 2, 0));
+            Child(game, "startLeft", new Vector3(-9, 0, 0));
+            Child(game, "startRight", new Vector3(9, 0, 0));
+            Child(game, "escimoHead", new Vector3(0, 2.5f, 0));
+            Child(game, "eskimo_hand", typeof(Animator));
+            Child(game, "waterUp", typeof(Animation));
+            Child(game, "bubbles", typeof(ParticleSystem), typeof(AudioSource));
+            Child(game, "pointForText", new Vector3(0, 3, 0));
+            Child(game, "ropeSprite", typeof(SpriteRenderer), typeof(EC_RopeSprite));
+
+            var rope = Child(game, "rope", new Vector3(0, 2, 0), typeof(SpriteRenderer));
+            var hook = Child(rope, "hook", typeof(AudioSource));
+            Child(hook, "hook_left", typeof(SpriteRenderer), typeof(EC_Hook));
+            Child(hook, "hook_right", typeof(SpriteRenderer));
+            Child(hook, "hook_pivot");
+            Child(hook, "hookRay");
+            rope.AddComponent<EC_Rope>();
+
+            var kinds = new[] { "Shoes", "Barrel", "Tire", "Chest", "Timer", "Fish1", "Fish2", "Fish3" };
+            var pools = new ObjectsPool[kinds.Length];
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                var prefab = Child(prefabs, "object" + (i + 1), typeof(SpriteRenderer), typeof(AudioSource));
+                prefab.GetComponent<SpriteRenderer>().sprite = Sprite();
+                prefab.AddComponent<BoxCollider2D>().isTrigger = true;
+                var item = prefab.AddComponent<EC_Object>();
+                item.mass = 0.5f;
+                item.massFromWater = 1;
+                pools[i] = Pool(game, "sunken" + kinds[i], prefab, 2);
+            }
+            manager.sunkenShoes = pools[0];
+            manager.sunkenBarrel = pools[1];
+            manager.sunkenTire = pools[2];
+            manager.sunkenChest = pools[3];
+            manager.sunkenTimer = pools[4];
+            manager.sunkenFish1 = pools[5];
+            manager.sunkenFish2 = pools[6];
+            manager.sunkenFish3 = pools[7];
+            return manager;
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.PooledMinigamesIVScenes;
+
+namespace Game.Tests
+{
+    /// <summary>The pooled minigames EC, SJ, SPL, SRU, SS, WAT, WM and kf, each played from the map's
+    /// pre-game popup to its summary.</summary>
+    public class PooledMinigamesIVTests : IDisposable
+    {
+        public PooledMinigamesIVTests() { GameHost.FreshInstall(); }
+
+        public void Dispose() { GameHost.Restart(); }
+
+        static Minigame Game { get { return MinigameScene.Current; } }
+
+        [Fact]
+        public void ECHooksAFishFromTheWaterIntoTheBoatForItsPoints()
+        {
+            MinigameScene.Play("EC", elements => EC(elements));
+            var hook = GameObject.Find("hook_left");
+            var rope = GameObject.Find("rope").GetComponent<EC_Rope>();
+            // The boat sails in (5 s) before the hook swings and the clock runs.
+            Assert.True(Host.RunUntil(() => Game.isRunning && !Game.isTimerPaused, 400));
+
+            Input.mousePosition = new Vector3(Screen.width / 2f, 50, 0);
+            MinigameScene.Tap();
+            Host.Frames(30);
+            Assert.True(rope.transform.localScale.y > 0.2f);
+            var fish = UnityEngine.Object.FindObjectsOfType<EC_Object>().First(o => o.name.StartsWith("object6"));
+            hook.SendMessage("OnTriggerEnter2D", fish.GetComponent<Collider2D>());
+            Assert.Equal("hook_pivot", fish.transform.parent.name);
+            Assert.True(Host.RunUntil(() => rope.transform.localScale.y == 0.01f, 200));
+            hook.SendMessage("OnTriggerEnter2D", GameObject.Find("boat").GetComponent<Collider2D>());
+            Assert.Equal(300, Game.GetScore());
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(300, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+    }
+}

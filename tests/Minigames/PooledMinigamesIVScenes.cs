@@ -129,5 +129,21 @@ namespace Game.Tests
             manager.sunkenFish3 = pools[7];
             return manager;
         }
+
+        // ---- SJ: its manager with the pools of rats and lines, and the player ----
+
+        public static SJ_GameManager SJ(GameObject elements)
+        {
+            MainCamera(new Vector3(0, 0, -10), 5);
+            var prefabs = Prefabs();
+            var game = Child(elements, "game");
+            var manager = game.AddComponent<SJ_GameManager>();
+            Child(game, "player", typeof(SpriteRenderer), typeof(SJ_Player));
+            var rat = Child(prefabs, "rat", typeof(SpriteRenderer), typeof(BoxCollider2D));
+            var line = Child(prefabs, "line", typeof(SpriteRenderer), typeof(BoxCollider2D));
+            manager.ratsSpawner = new[] { Pool(game, "rats", rat) };
+            manager.linesSpawner = new[] { Pool(game, "lines", line) };
+            return manager;
+        }
     }
 }

@@ -40,5 +40,18 @@ namespace Game.Tests
             Assert.Equal(300, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>SJ's scripts hold no rules yet: its manager only holds its pools, its player does
+        /// nothing, so a session runs out its clock with nothing scored.</summary>
+        [Fact]
+        public void SJRunsOutItsClockWithNothingScored()
+        {
+            MinigameScene.Play("SJ", elements => SJ(elements));
+            Assert.True(Game.isRunning);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(0f, Game.RemainingTime);
+            Assert.Equal(0, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -38,7 +38,7 @@ public class SPL_Mummy : MonoBehaviour {
         get { return _animator; }
     }
 
-    void Start () {
+    void Awake () {
 		startSpeed = speed;
 		startPos = transform.position;
 		_animator = transform.FindChild ("body").GetComponent<Animator> ();

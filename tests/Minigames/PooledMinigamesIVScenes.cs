@@ -2,6 +2,7 @@
 // each game's scene holds, with the inspector fields, children and pool prefabs that its classes
 // read and find. Art is left blank.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Game.Tests
@@ -22,6 +23,26 @@ namespace Game.Tests
             var child = Child(parent, name, components);
             child.transform.position = position;
             return child;
+        }
+
+        public static GameObject Tagged(GameObject go, string tag)
+        {
+            go.tag = tag;
+            return go;
+        }
+
+        /// <summary>The bundled data lists some games as starting by themselves whose own input
+        /// starts them on the first tap (they call StartGame): played as their scenes are made.</summary>
+        public static void TapToStart(string game) { MinigameScene.GameData(game).autostart = false; }
+
+        /// <summary>A tap on the touch screen: a touch begins for a frame, ends the next.</summary>
+        public static void Touch(Vector2 at)
+        {
+            Input.SetTouches(new Touch { phase = TouchPhase.Began, position = at });
+            Host.Frame();
+            Input.SetTouches(new Touch { phase = TouchPhase.Ended, position = at });
+            Host.Frame();
+            Input.SetTouches();
         }
 
         /// <summary>The scene's camera, tagged MainCamera, at its top.</summary>
@@ -144,6 +165,68 @@ namespace Game.Tests
             manager.ratsSpawner = new[] { Pool(game, "rats", rat) };
             manager.linesSpawner = new[] { Pool(game, "lines", line) };
             return manager;
+        }
+
+        // ---- SPL: the mummy between two tapes, coins, the boost, the pools of fireballs and bubbles ----
+
+        /// <summary>SPL's objects, in the game's units (the mummy turns at y 400 and -650, fireballs
+        /// cross from x -750 to 750).</summary>
+        public static SPL_GameController SPL(GameObject elements)
+        {
+            MainCamera(new Vector3(0, 0, -10), 960);
+            var prefabs = Prefabs();
+            var go = Child(elements, "game");
+            var game = go.AddComponent<SPL_GameController>();
+            game.mummySound = Child(go, "mummySound", typeof(AudioSource)).GetComponent<AudioSource>();
+            game.otherSound = Child(go, "otherSound", typeof(AudioSource)).GetComponent<AudioSource>();
+            game.walkSound = Child(go, "walkSound", typeof(AudioSource)).GetComponent<AudioSource>();
+            game.boostClip = new AudioClip { name = "boost" };
+            game.coinClip = new AudioClip { name = "coin" };
+            game.tapeClip = new AudioClip { name = "tape" };
+            game.changeDirectionClip = new AudioClip { name = "changeDirection" };
+            game.fireClip = new AudioClip { name = "fire" };
+            game.tape_top = Tagged(Child(go, "tape_top", new Vector3(0, 450, 0), typeof(Animator), typeof(BoxCollider2D)), "Safe").GetComponent<Animator>();
+            game.tape_bottom = Tagged(Child(go, "tape_bottom", new Vector3(0, -700, 0), typeof(Animator), typeof(BoxCollider2D)), "Safe").GetComponent<Animator>();
+            game.coin_top = Tagged(Child(go, "coin_top", new Vector3(0, 300, 0), typeof(Animator), typeof(BoxCollider2D)), "PointsObject");
+            game.coin_bottom = Tagged(Child(go, "coin_bottom", new Vector3(0, -550, 0), typeof(Animator), typeof(BoxCollider2D)), "PointsObject");
+            game.coin_bottom.SetActive(false);
+            game.boost = Tagged(Child(go, "boost", typeof(SpriteRenderer), typeof(BoxCollider2D)), "Interactive");
+            game.boost.SetActive(false);
+
+            var mummy = Child(go, "mummy", typeof(BoxCollider2D)).AddComponent<SPL_Mummy>();
+            Child(mummy.gameObject, "body", typeof(Animator), typeof(SpriteRenderer));
+            mummy.front = Sprite();
+            mummy.back = Sprite();
+            mummy.deathParticles = Child(go, "deathParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            mummy.game = game;
+            game.mummy = mummy;
+
+            var fireball = Tagged(Child(prefabs, "fireball", typeof(ParticleSystem), typeof(CircleCollider2D)), "Deadly");
+            Child(fireball, "ball", typeof(SpriteRenderer));
+            var glow = Child(fireball, "glow", typeof(SpriteRenderer));
+            glow.GetComponent<SpriteRenderer>().sprite = Sprite();
+            fireball.AddComponent<SPL_Fireball>().glow = glow.AddComponent<SPL_FireGlow>();
+            var spawner = Child(go, "fireballs").AddComponent<SPL_FireballSpawner>();
+            spawner.game = game;
+            spawner.currentFireballs = new List<GameObject>();
+            spawner.boundsObject = Child(go, "bounds", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            spawner.boundsObject.size = new Vector2(1080, 1920);
+            spawner.fireballsPool = Pool(go, "fireballsPool", fireball, 8);
+            mummy.fireballSpawner = spawner;
+            game.fireballSpawner = spawner;
+
+            var bubble = Child(prefabs, "bubble", typeof(Animator), typeof(SpriteRenderer), typeof(SPL_Bubble));
+            var bg = Child(go, "background").AddComponent<SPL_Background>();
+            bg.bubblesPool = Pool(go, "bubblesPool", bubble);
+            bg.onWaterLeft = Child(bg.gameObject, "onWaterLeft", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            bg.onWaterRight = Child(bg.gameObject, "onWaterRight", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            bg.currentBubbles = new List<GameObject>();
+            game.bg = bg;
+
+            var input = Child(go, "input").AddComponent<SPL_Input>();
+            input.game = game;
+            input.mummy = mummy;
+            return game;
         }
     }
 }

@@ -53,5 +53,37 @@ namespace Game.Tests
             Assert.Equal(0, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void SPLMummyTakesACoinThenBurnsOnAFireball()
+        {
+            SPL_GameController game = null;
+            MinigameScene.Play("SPL", elements => { TapToStart("SPL"); game = SPL(elements); });
+            var mummy = game.mummy;
+            Host.Frames(20);
+            Assert.False(Game.isGameStarted);
+            Touch(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            Assert.True(Game.isRunning && mummy.moving && mummy.movingUp);
+            Host.Frames(10);
+            Assert.True(mummy.transform.position.y > 100);
+
+            mummy.SendMessage("OnTriggerEnter2D", game.coin_top.GetComponent<Collider2D>());
+            Assert.Equal(100, Game.GetScore());
+            Assert.False(game.coin_top.activeSelf);
+            Assert.True(game.coin_bottom.activeSelf);
+            Touch(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            Assert.False(mummy.movingUp);
+
+            // The first fireball comes a second after the start.
+            Assert.True(Host.RunUntil(() => game.fireballSpawner.currentFireballs.Count > 0, 100));
+            var fireball = game.fireballSpawner.currentFireballs[0];
+            mummy.SendMessage("OnTriggerEnter2D", fireball.GetComponent<Collider2D>());
+            Assert.False(mummy.moving);
+            Assert.False(fireball.activeSelf);
+            var summary = MinigameScene.RunToSummary();
+            Assert.True(Game.RemainingTime > 50);
+            Assert.Equal(100, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

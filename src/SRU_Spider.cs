@@ -80,7 +80,7 @@ public class SRU_Spider : MonoBehaviour
 		get { return _sprites; }
 	}
 	
-	void Start()
+	void Awake()
 	{                 
 		shadow = transform.FindChild("shadow").gameObject;
 		_sprites = GetComponentsInChildren<SpriteRenderer>();

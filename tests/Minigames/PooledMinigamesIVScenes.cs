@@ -228,5 +228,103 @@ namespace Game.Tests
             input.mummy = mummy;
             return game;
         }
+
+        // ---- SRU: the spider running over pooled platforms, flies and obstacles ----
+
+        const int GroundLayer = 8, EndPlatformLayer = 9;
+
+        static GameObject Piece(GameObject prefabs, string name, string tag, int layer, Vector2 size)
+        {
+            var piece = Tagged(Child(prefabs, name, typeof(SpriteRenderer)), tag);
+            piece.layer = layer;
+            piece.AddComponent<BoxCollider2D>().size = size;
+            return piece;
+        }
+
+        /// <summary>SRU's objects, in the game's units: the spider on the first lower platform
+        /// (y -400), the camera following it, the platform spawner's thirteen pools, the scenery's
+        /// six and the pool of the points labels.</summary>
+        public static SRU_GameController SRU(GameObject elements)
+        {
+            var camera = MainCamera(new Vector3(0, 0, -10), 960);
+            var prefabs = Prefabs();
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<SRU_GameController>();
+            game.spiderSound = Child(root, "spiderSound", typeof(AudioSource)).GetComponent<AudioSource>();
+            game.collectSound = Child(root, "collectSound", typeof(AudioSource)).GetComponent<AudioSource>();
+            game.runSound = Child(root, "runSound", typeof(AudioSource)).GetComponent<AudioSource>();
+            game.jumpClip = new AudioClip { name = "jump" };
+            game.switchClip = new AudioClip { name = "switch" };
+            game.dieClip = new AudioClip { name = "die" };
+            game.hitClip = new AudioClip { name = "hit" };
+
+            var spider = Child(root, "spider", new Vector3(-300, -340, 0), typeof(Rigidbody2D), typeof(BoxCollider2D)).AddComponent<SRU_Spider>();
+            var shadow = Child(spider.gameObject, "shadow", typeof(SpriteRenderer));
+            shadow.GetComponent<SpriteRenderer>().sprite = Sprite();
+            Child(spider.gameObject, "body", typeof(Animator), typeof(SpriteRenderer));
+            var feet = Child(spider.gameObject, "groundCollider", typeof(BoxCollider2D));
+            feet.transform.localPosition = new Vector3(0, -60, 0);
+            feet.GetComponent<BoxCollider2D>().size = new Vector2(60, 20);
+            Child(spider.gameObject, "jumpParticles", typeof(ParticleSystem));
+            Child(spider.gameObject, "endParticles", typeof(ParticleSystem));
+            spider.groundLayer = 1 << GroundLayer;
+            spider.endPlatformLayer = 1 << EndPlatformLayer;
+            spider.game = game;
+            game.spider = spider;
+            var follow = camera.gameObject.AddComponent<SRU_CameraFollow>();
+            follow.target = spider.transform;
+
+            var platforms = Child(root, "platforms").AddComponent<SRU_PlatformSpawner>();
+            var segment = new Vector2(105, 60);
+            platforms.leftUpPool = Pool(root, "leftUp", Piece(prefabs, "leftUp", "Safe", EndPlatformLayer, segment));
+            platforms.middleUpPool = Pool(root, "middleUp", Piece(prefabs, "middleUp", "Safe", GroundLayer, segment), 40);
+            platforms.rightUpPool = Pool(root, "rightUp", Piece(prefabs, "rightUp", "Safe", EndPlatformLayer, segment));
+            platforms.leftDownPool = Pool(root, "leftDown", Piece(prefabs, "leftDown", "Safe", EndPlatformLayer, segment));
+            platforms.middleDownPool = Pool(root, "middleDown", Piece(prefabs, "middleDown", "Safe", GroundLayer, segment), 40);
+            platforms.rightDownPool = Pool(root, "rightDown", Piece(prefabs, "rightDown", "Safe", EndPlatformLayer, segment));
+            var obstacle = new Vector2(60, 100);
+            platforms.columnUpPool = Pool(root, "columnUp", Piece(prefabs, "columnUp", "Deadly", 0, obstacle));
+            platforms.columnUpUpPool = Pool(root, "columnUpUp", Piece(prefabs, "columnUpUp", "Deadly", 0, obstacle));
+            platforms.columnDownPool = Pool(root, "columnDown", Piece(prefabs, "columnDown", "Deadly", 0, obstacle));
+            platforms.obstacleUpPool = Pool(root, "obstacleUp", Piece(prefabs, "obstacleUp", "Deadly", 0, obstacle));
+            platforms.obstacleUpUpPool = Pool(root, "obstacleUpUp", Piece(prefabs, "obstacleUpUp", "Deadly", 0, obstacle));
+            platforms.obstacleDownPool = Pool(root, "obstacleDown", Piece(prefabs, "obstacleDown", "Deadly", 0, obstacle));
+            var fly = Tagged(Child(prefabs, "fly", typeof(Animator), typeof(SpriteRenderer)), "Interactive");
+            fly.AddComponent<CircleCollider2D>().isTrigger = true;
+            platforms.fliesPool = Pool(root, "flies", fly);
+            platforms.fliesParent = Child(root, "fliesParent").transform;
+            platforms.currentPlatforms = new List<GameObject>();
+            platforms.currentFlies = new List<GameObject>();
+            platforms.currentObstacles = new List<GameObject>();
+            platforms.spider = spider;
+            spider.platforms = platforms;
+            game.platforms = platforms;
+
+            var bg = Child(root, "background").AddComponent<SRU_Background>();
+            var scenery = new ObjectsPool[6];
+            for (int i = 0; i < scenery.Length; i++)
+                scenery[i] = Pool(root, "scenery" + i, Child(prefabs, "scenery" + i, typeof(SpriteRenderer)), 2);
+            bg.object1Pool = scenery[0];
+            bg.object2Pool = scenery[1];
+            bg.object3Pool = scenery[2];
+            bg.object4Pool = scenery[3];
+            bg.clouds1Pool = scenery[4];
+            bg.clouds2Pool = scenery[5];
+            bg.currentObjects = new List<GameObject>();
+            bg.currentClouds = new List<GameObject>();
+            game.bg = bg;
+
+            var label = Child(prefabs, "addPoints", typeof(RectTransform), typeof(SRU_PlusPoints));
+            Child(label, "plusPoints", typeof(RectTransform), typeof(UnityEngine.UI.Text));
+            game.addPointsPool = Pool(root, "addPointsPool", label);
+            game.pointsParent = Child(root, "points", typeof(RectTransform)).transform;
+
+            var input = Child(root, "input").AddComponent<SRU_Input>();
+            input.spider = spider;
+            input.game = game;
+            input.upArrow = Child(root, "upArrow", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+            input.downArrow = Child(root, "downArrow", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+            return game;
+        }
     }
 }

@@ -85,5 +85,39 @@ namespace Game.Tests
             Assert.Equal(100, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void SRUSpiderRunsForPointsCatchesAFlyAndDiesOnAnObstacle()
+        {
+            UnityEngine.Random.InitState(14);
+            SRU_GameController game = null;
+            MinigameScene.Play("SRU", elements => game = SRU(elements));
+            var spider = game.spider;
+            Host.Frames(20);
+            Assert.False(Game.isGameStarted);
+            Touch(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            Assert.True(Game.isRunning && spider.moving && spider.grounded);
+            int score = Game.GetScore();
+            Host.Frames(50);
+            Assert.Equal(score + 50, Game.GetScore()); // a point a physics step
+            Touch(new Vector2(Screen.width / 2f, Screen.height * 0.9f));
+            Assert.True(spider.jumping);
+            Assert.True(spider.Rigid.velocity.y > 0);
+
+            Assert.True(Host.RunUntil(() => game.platforms.currentFlies.Count > 0 && game.platforms.currentObstacles.Count > 0, 1000));
+            var fly = game.platforms.currentFlies[0];
+            score = Game.GetScore();
+            spider.SendMessage("OnTriggerEnter2D", fly.GetComponent<Collider2D>());
+            Assert.Equal(score + spider.flyPoints, Game.GetScore());
+            Assert.False(fly.activeSelf);
+
+            var obstacle = game.platforms.currentObstacles[0].GetComponent<Collider2D>();
+            spider.SendMessage("OnCollisionEnter2D", new Collision2D(obstacle, spider.GetComponent<Collider2D>()));
+            Assert.True(spider.dead);
+            score = Game.GetScore();
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(score, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

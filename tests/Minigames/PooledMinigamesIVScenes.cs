@@ -18,6 +18,11 @@ namespace Game.Tests
             return child;
         }
 
+        public static T Part<T>(GameObject parent, string name, params Type[] components) where T : Component
+        {
+            return Child(parent, name, components).AddComponent<T>();
+        }
+
         public static GameObject Child(GameObject parent, string name, Vector3 position, params Type[] components)
         {
             var child = Child(parent, name, components);
@@ -177,14 +182,9 @@ namespace Game.Tests
             var prefabs = Prefabs();
             var go = Child(elements, "game");
             var game = go.AddComponent<SPL_GameController>();
-            game.mummySound = Child(go, "mummySound", typeof(AudioSource)).GetComponent<AudioSource>();
-            game.otherSound = Child(go, "otherSound", typeof(AudioSource)).GetComponent<AudioSource>();
-            game.walkSound = Child(go, "walkSound", typeof(AudioSource)).GetComponent<AudioSource>();
-            game.boostClip = new AudioClip { name = "boost" };
-            game.coinClip = new AudioClip { name = "coin" };
-            game.tapeClip = new AudioClip { name = "tape" };
-            game.changeDirectionClip = new AudioClip { name = "changeDirection" };
-            game.fireClip = new AudioClip { name = "fire" };
+            game.mummySound = Part<AudioSource>(go, "mummySound");
+            game.otherSound = Part<AudioSource>(go, "otherSound");
+            game.walkSound = Part<AudioSource>(go, "walkSound");
             game.tape_top = Tagged(Child(go, "tape_top", new Vector3(0, 450, 0), typeof(Animator), typeof(BoxCollider2D)), "Safe").GetComponent<Animator>();
             game.tape_bottom = Tagged(Child(go, "tape_bottom", new Vector3(0, -700, 0), typeof(Animator), typeof(BoxCollider2D)), "Safe").GetComponent<Animator>();
             game.coin_top = Tagged(Child(go, "coin_top", new Vector3(0, 300, 0), typeof(Animator), typeof(BoxCollider2D)), "PointsObject");
@@ -197,7 +197,7 @@ namespace Game.Tests
             Child(mummy.gameObject, "body", typeof(Animator), typeof(SpriteRenderer));
             mummy.front = Sprite();
             mummy.back = Sprite();
-            mummy.deathParticles = Child(go, "deathParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            mummy.deathParticles = Part<ParticleSystem>(go, "deathParticles");
             mummy.game = game;
             game.mummy = mummy;
 
@@ -206,24 +206,24 @@ namespace Game.Tests
             var glow = Child(fireball, "glow", typeof(SpriteRenderer));
             glow.GetComponent<SpriteRenderer>().sprite = Sprite();
             fireball.AddComponent<SPL_Fireball>().glow = glow.AddComponent<SPL_FireGlow>();
-            var spawner = Child(go, "fireballs").AddComponent<SPL_FireballSpawner>();
+            var spawner = Part<SPL_FireballSpawner>(go, "fireballs");
             spawner.game = game;
             spawner.currentFireballs = new List<GameObject>();
-            spawner.boundsObject = Child(go, "bounds", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            spawner.boundsObject = Part<BoxCollider2D>(go, "bounds");
             spawner.boundsObject.size = new Vector2(1080, 1920);
             spawner.fireballsPool = Pool(go, "fireballsPool", fireball, 8);
             mummy.fireballSpawner = spawner;
             game.fireballSpawner = spawner;
 
             var bubble = Child(prefabs, "bubble", typeof(Animator), typeof(SpriteRenderer), typeof(SPL_Bubble));
-            var bg = Child(go, "background").AddComponent<SPL_Background>();
+            var bg = Part<SPL_Background>(go, "background");
             bg.bubblesPool = Pool(go, "bubblesPool", bubble);
-            bg.onWaterLeft = Child(bg.gameObject, "onWaterLeft", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-            bg.onWaterRight = Child(bg.gameObject, "onWaterRight", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            bg.onWaterLeft = Part<SpriteRenderer>(bg.gameObject, "onWaterLeft");
+            bg.onWaterRight = Part<SpriteRenderer>(bg.gameObject, "onWaterRight");
             bg.currentBubbles = new List<GameObject>();
             game.bg = bg;
 
-            var input = Child(go, "input").AddComponent<SPL_Input>();
+            var input = Part<SPL_Input>(go, "input");
             input.game = game;
             input.mummy = mummy;
             return game;
@@ -250,13 +250,9 @@ namespace Game.Tests
             var prefabs = Prefabs();
             var root = Child(elements, "game_root");
             var game = root.AddComponent<SRU_GameController>();
-            game.spiderSound = Child(root, "spiderSound", typeof(AudioSource)).GetComponent<AudioSource>();
-            game.collectSound = Child(root, "collectSound", typeof(AudioSource)).GetComponent<AudioSource>();
-            game.runSound = Child(root, "runSound", typeof(AudioSource)).GetComponent<AudioSource>();
-            game.jumpClip = new AudioClip { name = "jump" };
-            game.switchClip = new AudioClip { name = "switch" };
-            game.dieClip = new AudioClip { name = "die" };
-            game.hitClip = new AudioClip { name = "hit" };
+            game.spiderSound = Part<AudioSource>(root, "spiderSound");
+            game.collectSound = Part<AudioSource>(root, "collectSound");
+            game.runSound = Part<AudioSource>(root, "runSound");
 
             var spider = Child(root, "spider", new Vector3(-300, -340, 0), typeof(Rigidbody2D), typeof(BoxCollider2D)).AddComponent<SRU_Spider>();
             var shadow = Child(spider.gameObject, "shadow", typeof(SpriteRenderer));
@@ -274,7 +270,7 @@ namespace Game.Tests
             var follow = camera.gameObject.AddComponent<SRU_CameraFollow>();
             follow.target = spider.transform;
 
-            var platforms = Child(root, "platforms").AddComponent<SRU_PlatformSpawner>();
+            var platforms = Part<SRU_PlatformSpawner>(root, "platforms");
             var segment = new Vector2(105, 60);
             platforms.leftUpPool = Pool(root, "leftUp", Piece(prefabs, "leftUp", "Safe", EndPlatformLayer, segment));
             platforms.middleUpPool = Pool(root, "middleUp", Piece(prefabs, "middleUp", "Safe", GroundLayer, segment), 40);
@@ -300,7 +296,7 @@ namespace Game.Tests
             spider.platforms = platforms;
             game.platforms = platforms;
 
-            var bg = Child(root, "background").AddComponent<SRU_Background>();
+            var bg = Part<SRU_Background>(root, "background");
             var scenery = new ObjectsPool[6];
             for (int i = 0; i < scenery.Length; i++)
                 scenery[i] = Pool(root, "scenery" + i, Child(prefabs, "scenery" + i, typeof(SpriteRenderer)), 2);
@@ -319,11 +315,11 @@ namespace Game.Tests
             game.addPointsPool = Pool(root, "addPointsPool", label);
             game.pointsParent = Child(root, "points", typeof(RectTransform)).transform;
 
-            var input = Child(root, "input").AddComponent<SRU_Input>();
+            var input = Part<SRU_Input>(root, "input");
             input.spider = spider;
             input.game = game;
-            input.upArrow = Child(root, "upArrow", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
-            input.downArrow = Child(root, "downArrow", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+            input.upArrow = Part<UnityEngine.UI.Image>(root, "upArrow");
+            input.downArrow = Part<UnityEngine.UI.Image>(root, "downArrow");
             return game;
         }
     }

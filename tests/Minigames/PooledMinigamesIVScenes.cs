@@ -61,12 +61,14 @@ namespace Game.Tests
             return camera;
         }
 
-        /// <summary>The scene's holder of prefabs: hidden, so that its children stay out of play.</summary>
-        public static GameObject Prefabs()
+        /// <summary>A game's scene: its camera, its holder of prefabs (hidden, so that its children stay
+        /// out of play) and the game's root object with its main component.</summary>
+        public static T Scene<T>(GameObject elements, string root, float cameraSize, out GameObject prefabs) where T : Component
         {
-            var go = new GameObject("prefabs");
-            go.SetActive(false);
-            return go;
+            MainCamera(new Vector3(0, 0, -10), cameraSize);
+            prefabs = new GameObject("prefabs");
+            prefabs.SetActive(false);
+            return Part<T>(elements, root);
         }
 
         /// <summary>An ObjectsPool in the scene making copies of prefab.</summary>
@@ -88,10 +90,9 @@ namespace Game.Tests
         /// tweens and the points that objects take.</summary>
         public static EC_GameManager EC(GameObject elements)
         {
-            MainCamera(new Vector3(0, 0, -10), 5);
-            var prefabs = Prefabs();
-            var game = Child(elements, "game");
-            var manager = game.AddComponent<EC_GameManager>();
+            GameObject prefabs;
+            var manager = Scene<EC_GameManager>(elements, "game", 5, out prefabs);
+            var game = manager.gameObject;
 
             Child(game, "waves", new Vector3(0, 1, 0), typeof(SpriteRenderer), typeof(AudioSource));
             Child(game, "boat", new Vector3(0, 2, 0), typeof(SpriteRenderer), typeof(AudioSource), typeof(BoxCollider2D));
@@ -160,10 +161,9 @@ namespace Game.Tests
 
         public static SJ_GameManager SJ(GameObject elements)
         {
-            MainCamera(new Vector3(0, 0, -10), 5);
-            var prefabs = Prefabs();
-            var game = Child(elements, "game");
-            var manager = game.AddComponent<SJ_GameManager>();
+            GameObject prefabs;
+            var manager = Scene<SJ_GameManager>(elements, "game", 5, out prefabs);
+            var game = manager.gameObject;
             Child(game, "player", typeof(SpriteRenderer), typeof(SJ_Player));
             var rat = Child(prefabs, "rat", typeof(SpriteRenderer), typeof(BoxCollider2D));
             var line = Child(prefabs, "line", typeof(SpriteRenderer), typeof(BoxCollider2D));
@@ -178,10 +178,9 @@ namespace Game.Tests
         /// cross from x -750 to 750).</summary>
         public static SPL_GameController SPL(GameObject elements)
         {
-            MainCamera(new Vector3(0, 0, -10), 960);
-            var prefabs = Prefabs();
-            var go = Child(elements, "game");
-            var game = go.AddComponent<SPL_GameController>();
+            GameObject prefabs;
+            var game = Scene<SPL_GameController>(elements, "game", 960, out prefabs);
+            var go = game.gameObject;
             game.mummySound = Part<AudioSource>(go, "mummySound");
             game.otherSound = Part<AudioSource>(go, "otherSound");
             game.walkSound = Part<AudioSource>(go, "walkSound");
@@ -246,10 +245,9 @@ namespace Game.Tests
         /// six and the pool of the points labels.</summary>
         public static SRU_GameController SRU(GameObject elements)
         {
-            var camera = MainCamera(new Vector3(0, 0, -10), 960);
-            var prefabs = Prefabs();
-            var root = Child(elements, "game_root");
-            var game = root.AddComponent<SRU_GameController>();
+            GameObject prefabs;
+            var game = Scene<SRU_GameController>(elements, "game_root", 960, out prefabs);
+            var root = game.gameObject;
             game.spiderSound = Part<AudioSource>(root, "spiderSound");
             game.collectSound = Part<AudioSource>(root, "collectSound");
             game.runSound = Part<AudioSource>(root, "runSound");
@@ -267,8 +265,7 @@ namespace Game.Tests
             spider.endPlatformLayer = 1 << EndPlatformLayer;
             spider.game = game;
             game.spider = spider;
-            var follow = camera.gameObject.AddComponent<SRU_CameraFollow>();
-            follow.target = spider.transform;
+            Camera.main.gameObject.AddComponent<SRU_CameraFollow>().target = spider.transform;
 
             var platforms = Part<SRU_PlatformSpawner>(root, "platforms");
             var segment = new Vector2(105, 60);

@@ -319,5 +319,73 @@ namespace Game.Tests
             input.downArrow = Part<UnityEngine.UI.Image>(root, "downArrow");
             return game;
         }
+
+        // ---- SS: the launcher, its disk and the pooled scenery that scrolls as the disk flies ----
+
+        /// <summary>SS's objects, in the game's units (the water at y -470): the launcher with its
+        /// barrel, spring and handle, the disk (of mass 200) ready at its mouth, the power meter on
+        /// its canvas, the input's collider, and the scenery's eight pools of 1920-wide tiles.</summary>
+        public static SS_LaucherController SS(GameObject elements)
+        {
+            GameObject prefabs;
+            var launcher = Scene<SS_LaucherController>(elements, "launcher", 540, out prefabs);
+            var go = launcher.gameObject;
+            new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+            launcher.shootSound = Part<AudioSource>(go, "shootSound");
+            launcher.hitWaterSound = Part<AudioSource>(go, "hitWaterSound");
+            launcher.sinkSound = Part<AudioSource>(go, "sinkSound");
+            launcher.barrellSound = Part<AudioSource>(go, "barrellSound");
+            launcher.barrell = Child(go, "barrell", new Vector3(-700, -400, 0), typeof(SpriteRenderer));
+            launcher.spring = Child(go, "spring", typeof(Animator));
+            launcher.handle = Child(go, "handle", typeof(SpriteRenderer));
+            launcher.jumpsPanel = Child(go, "jumpsPanel");
+
+            var disk = Child(go, "disk", new Vector3(-600, -400, 0), typeof(SpriteRenderer), typeof(CircleCollider2D)).AddComponent<SS_DiskController>();
+            disk.gameObject.AddComponent<Rigidbody2D>().mass = 200;
+            Child(disk.gameObject, "rotation", typeof(SpriteRenderer));
+            Child(disk.gameObject, "speed", typeof(SpriteRenderer));
+            disk.splash = Part<Animator>(go, "splash", typeof(SpriteRenderer));
+            Part<UnityEngine.UI.Text>(Child(disk.splash.gameObject, "points"), "points");
+            disk.bubbles = Part<Animator>(go, "bubbles");
+            disk.waves = Part<Animator>(go, "waves");
+            disk.jumpsText = Part<UnityEngine.UI.Text>(launcher.jumpsPanel, "jumps");
+            disk.distanceText = Part<TextMesh>(go, "distance");
+            disk.launcher = launcher;
+            launcher.disk = disk.gameObject;
+            launcher.diskPos = disk.transform.position;
+
+            var input = Part<SS_InputController>(go, "input", typeof(BoxCollider2D));
+            var canvas = Child(go, "canvas", typeof(RectTransform), typeof(Canvas));
+            input.forceBar = Part<RectTransform>(canvas, "forceBar");
+            var bar = Child(input.forceBar.gameObject, "bar", typeof(RectTransform), typeof(UnityEngine.UI.Image));
+            Child(bar, "pointer", typeof(RectTransform), typeof(UnityEngine.UI.Image));
+            Child(input.forceBar.gameObject, "frame", typeof(RectTransform), typeof(UnityEngine.UI.Image));
+            input.launcher = launcher;
+            launcher.input = input;
+            disk.input = input;
+
+            var bg = Part<SS_BackgroundLoop>(go, "background");
+            bg.distanceSign = Child(bg.gameObject, "distanceSign", typeof(SpriteRenderer));
+            var layers = new ObjectsPool[8];
+            for (int i = 0; i < layers.Length; i++)
+            {
+                var tile = Child(prefabs, "layer" + i, typeof(SpriteRenderer), typeof(Animator));
+                // The water (swamp2) is what the disk bounces on.
+                if (i == 5) Tagged(tile, "Safe").AddComponent<BoxCollider2D>().size = new Vector2(1920, 170);
+                layers[i] = Pool(go, "layer" + i, tile, 3);
+            }
+            bg.skiesPool = layers[0];
+            bg.cloudsPool = layers[1];
+            bg.hillsPool = layers[2];
+            bg.cityPool = layers[3];
+            bg.swamp1Pool = layers[4];
+            bg.swamp2Pool = layers[5];
+            bg.elementsPool = layers[6];
+            bg.treesPool = layers[7];
+            bg.disk = disk;
+            disk.background = bg;
+            launcher.background = bg;
+            return launcher;
+        }
     }
 }

@@ -119,5 +119,48 @@ namespace Game.Tests
             Assert.Equal(score, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>The physics step that the stand-in leaves to its host: the disk moves on by its
+        /// velocity (along the water line: its height plays no part here).</summary>
+        static void Fly(Rigidbody2D body, int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                body.transform.position += new Vector3(body.velocity.x * Host.frameTime, 0, 0);
+                Host.Frame();
+            }
+        }
+
+        [Fact]
+        public void SSSkipsTheDiskOnceOnTheWaterAndScoresTheBounceAndItsDistance()
+        {
+            SS_LaucherController launcher = null;
+            MinigameScene.Play("SS", elements => launcher = SS(elements));
+            var disk = launcher.disk.GetComponent<SS_DiskController>();
+            var body = disk.GetComponent<Rigidbody2D>();
+            var input = launcher.input.gameObject;
+            // The barrel swings; the press holds it low and ahead, and the meter runs until the release.
+            Assert.True(Host.RunUntil(() => launcher.barrell.transform.eulerAngles.z > 5 && launcher.barrell.transform.eulerAngles.z < 20, 200));
+            input.SendMessage("OnMouseDown");
+            Assert.False(launcher.rotating);
+            Host.Frames(10);
+            input.SendMessage("OnMouseUp");
+            Assert.True(launcher.input.shoot);
+            Assert.True(Host.RunUntil(() => disk.moving, 30));
+            Assert.True(body.velocity.x > 500);
+
+            Fly(body, 50);
+            Assert.True(disk.transform.position.x > 0);
+            disk.SendMessage("OnCollisionEnter2D", new Collision2D(launcher.background.currentSwamps2[0].GetComponent<Collider2D>(), disk.GetComponent<Collider2D>()));
+            Assert.Equal(1, disk.jumpsCounter);
+            // It slows by 2 a frame until it sinks.
+            for (int i = 0; i < 3000 && disk.moving; i++) Fly(body, 1);
+            Assert.False(disk.moving);
+            int distance = (int)((disk.transform.position.x - disk.startDiskX) * Game.GetDifficultyInversedLerp(0.5f, 1.5f) / 100f);
+            Assert.True(distance > 0);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(250 + distance, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -83,6 +83,14 @@ namespace Game.Tests
             return pool;
         }
 
+        /// <summary>Fills the owner's ObjectsPool fields of these names, each with a pool (under the
+        /// owner) of copies of the prefab that make gives for the field's name and place.</summary>
+        public static void Pools(Component owner, Func<string, int, GameObject> make, int size, params string[] fields)
+        {
+            for (int i = 0; i < fields.Length; i++)
+                owner.GetType().GetField(fields[i]).SetValue(owner, Pool(owner.gameObject, fields[i], make(fields[i], i), size));
+        }
+
         // ---- EC: the boat, its rope and hook, the drifting objects' pools ----
 
         /// <summary>EC's objects: the game with its eight pools (object1…object8: shoe, barrel, tire,
@@ -134,9 +142,7 @@ namespace Game.Tests
             Child(hook, "hookRay");
             rope.AddComponent<EC_Rope>();
 
-            var kinds = new[] { "Shoes", "Barrel", "Tire", "Chest", "Timer", "Fish1", "Fish2", "Fish3" };
-            var pools = new ObjectsPool[kinds.Length];
-            for (int i = 0; i < kinds.Length; i++)
+            Pools(manager, (field, i) =>
             {
                 var prefab = Child(prefabs, "object" + (i + 1), typeof(SpriteRenderer), typeof(AudioSource));
                 prefab.GetComponent<SpriteRenderer>().sprite = Sprite();
@@ -144,16 +150,8 @@ namespace Game.Tests
                 var item = prefab.AddComponent<EC_Object>();
                 item.mass = 0.5f;
                 item.massFromWater = 1;
-                pools[i] = Pool(game, "sunken" + kinds[i], prefab, 2);
-            }
-            manager.sunkenShoes = pools[0];
-            manager.sunkenBarrel = pools[1];
-            manager.sunkenTire = pools[2];
-            manager.sunkenChest = pools[3];
-            manager.sunkenTimer = pools[4];
-            manager.sunkenFish1 = pools[5];
-            manager.sunkenFish2 = pools[6];
-            manager.sunkenFish3 = pools[7];
+                return prefab;
+            }, 2, "sunkenShoes", "sunkenBarrel", "sunkenTire", "sunkenChest", "sunkenTimer", "sunkenFish1", "sunkenFish2", "sunkenFish3");
             return manager;
         }
 
@@ -268,20 +266,11 @@ namespace Game.Tests
             Camera.main.gameObject.AddComponent<SRU_CameraFollow>().target = spider.transform;
 
             var platforms = Part<SRU_PlatformSpawner>(root, "platforms");
-            var segment = new Vector2(105, 60);
-            platforms.leftUpPool = Pool(root, "leftUp", Piece(prefabs, "leftUp", "Safe", EndPlatformLayer, segment));
-            platforms.middleUpPool = Pool(root, "middleUp", Piece(prefabs, "middleUp", "Safe", GroundLayer, segment), 40);
-            platforms.rightUpPool = Pool(root, "rightUp", Piece(prefabs, "rightUp", "Safe", EndPlatformLayer, segment));
-            platforms.leftDownPool = Pool(root, "leftDown", Piece(prefabs, "leftDown", "Safe", EndPlatformLayer, segment));
-            platforms.middleDownPool = Pool(root, "middleDown", Piece(prefabs, "middleDown", "Safe", GroundLayer, segment), 40);
-            platforms.rightDownPool = Pool(root, "rightDown", Piece(prefabs, "rightDown", "Safe", EndPlatformLayer, segment));
-            var obstacle = new Vector2(60, 100);
-            platforms.columnUpPool = Pool(root, "columnUp", Piece(prefabs, "columnUp", "Deadly", 0, obstacle));
-            platforms.columnUpUpPool = Pool(root, "columnUpUp", Piece(prefabs, "columnUpUp", "Deadly", 0, obstacle));
-            platforms.columnDownPool = Pool(root, "columnDown", Piece(prefabs, "columnDown", "Deadly", 0, obstacle));
-            platforms.obstacleUpPool = Pool(root, "obstacleUp", Piece(prefabs, "obstacleUp", "Deadly", 0, obstacle));
-            platforms.obstacleUpUpPool = Pool(root, "obstacleUpUp", Piece(prefabs, "obstacleUpUp", "Deadly", 0, obstacle));
-            platforms.obstacleDownPool = Pool(root, "obstacleDown", Piece(prefabs, "obstacleDown", "Deadly", 0, obstacle));
+            // Platforms: their ends on the end platforms' layer, the middle pieces on the ground's.
+            Pools(platforms, (field, i) => Piece(prefabs, field, "Safe", i % 3 == 1 ? GroundLayer : EndPlatformLayer, new Vector2(105, 60)), 16,
+                "leftUpPool", "middleUpPool", "rightUpPool", "leftDownPool", "middleDownPool", "rightDownPool");
+            Pools(platforms, (field, i) => Piece(prefabs, field, "Deadly", 0, new Vector2(60, 100)), 4,
+                "columnUpPool", "columnUpUpPool", "columnDownPool", "obstacleUpPool", "obstacleUpUpPool", "obstacleDownPool");
             var fly = Tagged(Child(prefabs, "fly", typeof(Animator), typeof(SpriteRenderer)), "Interactive");
             fly.AddComponent<CircleCollider2D>().isTrigger = true;
             platforms.fliesPool = Pool(root, "flies", fly);
@@ -294,15 +283,8 @@ namespace Game.Tests
             game.platforms = platforms;
 
             var bg = Part<SRU_Background>(root, "background");
-            var scenery = new ObjectsPool[6];
-            for (int i = 0; i < scenery.Length; i++)
-                scenery[i] = Pool(root, "scenery" + i, Child(prefabs, "scenery" + i, typeof(SpriteRenderer)), 2);
-            bg.object1Pool = scenery[0];
-            bg.object2Pool = scenery[1];
-            bg.object3Pool = scenery[2];
-            bg.object4Pool = scenery[3];
-            bg.clouds1Pool = scenery[4];
-            bg.clouds2Pool = scenery[5];
+            Pools(bg, (field, i) => Child(prefabs, field, typeof(SpriteRenderer)), 2,
+                "object1Pool", "object2Pool", "object3Pool", "object4Pool", "clouds1Pool", "clouds2Pool");
             bg.currentObjects = new List<GameObject>();
             bg.currentClouds = new List<GameObject>();
             game.bg = bg;
@@ -366,22 +348,13 @@ namespace Game.Tests
 
             var bg = Part<SS_BackgroundLoop>(go, "background");
             bg.distanceSign = Child(bg.gameObject, "distanceSign", typeof(SpriteRenderer));
-            var layers = new ObjectsPool[8];
-            for (int i = 0; i < layers.Length; i++)
+            Pools(bg, (field, i) =>
             {
-                var tile = Child(prefabs, "layer" + i, typeof(SpriteRenderer), typeof(Animator));
+                var tile = Child(prefabs, field, typeof(SpriteRenderer), typeof(Animator));
                 // The water (swamp2) is what the disk bounces on.
-                if (i == 5) Tagged(tile, "Safe").AddComponent<BoxCollider2D>().size = new Vector2(1920, 170);
-                layers[i] = Pool(go, "layer" + i, tile, 3);
-            }
-            bg.skiesPool = layers[0];
-            bg.cloudsPool = layers[1];
-            bg.hillsPool = layers[2];
-            bg.cityPool = layers[3];
-            bg.swamp1Pool = layers[4];
-            bg.swamp2Pool = layers[5];
-            bg.elementsPool = layers[6];
-            bg.treesPool = layers[7];
+                if (field == "swamp2Pool") Tagged(tile, "Safe").AddComponent<BoxCollider2D>().size = new Vector2(1920, 170);
+                return tile;
+            }, 3, "skiesPool", "cloudsPool", "hillsPool", "cityPool", "swamp1Pool", "swamp2Pool", "elementsPool", "treesPool");
             bg.disk = disk;
             disk.background = bg;
             launcher.background = bg;

@@ -360,5 +360,42 @@ namespace Game.Tests
             launcher.background = bg;
             return launcher;
         }
+
+        // ---- WAT: two fish leaping along a stack of pooled blocks ----
+
+        const int BlocksLayer = 10;
+
+        /// <summary>WAT's objects, in the game's units: the blue fish on the first block's place
+        /// (0, -300), the purple one circling it 200 above, and the pools of the three shapes of
+        /// blocks (their colliders on the blocks' layer), five to start with.</summary>
+        public static WAT_GameController WAT(GameObject elements)
+        {
+            GameObject prefabs;
+            var game = Scene<WAT_GameController>(elements, "game_root", 960, out prefabs);
+            var go = game.gameObject;
+            game.blocksSound = Part<AudioSource>(go, "blocksSound");
+            game.seafishSound = Part<AudioSource>(go, "seafishSound");
+            game.bubbles = Part<ParticleSystem>(go, "bubbles");
+            game.seaFishBlue = Child(go, "seaFishBlue", new Vector3(0, -300, 0), typeof(BoxCollider2D));
+            Child(game.seaFishBlue, "seafish_blue", typeof(SpriteRenderer));
+            game.seaFishPurple = Child(go, "seaFishPurple", new Vector3(0, -100, 0), typeof(BoxCollider2D));
+            Child(game.seaFishPurple, "seafish_fiolet", typeof(SpriteRenderer));
+            game.seaFishBlue.GetComponent<BoxCollider2D>().size = game.seaFishPurple.GetComponent<BoxCollider2D>().size = new Vector2(60, 60);
+            Pools(game, (field, i) =>
+            {
+                var block = Child(prefabs, "block" + (i + 1), typeof(SpriteRenderer), typeof(WAT_Block));
+                block.layer = BlocksLayer;
+                block.AddComponent<BoxCollider2D>().size = new Vector2(100, 100);
+                Child(block, "arrows", typeof(SpriteRenderer));
+                Child(block, "time", typeof(SpriteRenderer));
+                return block;
+            }, 6, "block1Pool", "block2Pool", "block3Pool");
+            game.blocksParent = Child(go, "blocks").transform;
+            game.blocksLayer = 1 << BlocksLayer;
+            game.currentBlocks = new List<WAT_Block>();
+            game.startingBlocks = 5;
+            Part<WAT_Input>(go, "input").game = game;
+            return game;
+        }
     }
 }

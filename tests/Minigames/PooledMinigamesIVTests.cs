@@ -162,5 +162,37 @@ namespace Game.Tests
             Assert.Equal(250 + distance, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void WATFishLeapsToTheNextBlockForItsPointsThenShrinksAway()
+        {
+            UnityEngine.Random.InitState(14);
+            WAT_GameController game = null;
+            MinigameScene.Play("WAT", elements => { TapToStart("WAT"); game = WAT(elements); });
+            var screen = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            Host.Frames(20);
+            Assert.False(Game.isGameStarted);
+            Touch(screen);
+            Assert.True(Game.isRunning && game.started);
+
+            // The purple fish circles the blue one; a tap as it passes over the second block leaps
+            // there, and the first block drops: 40 points for a plain block.
+            var purple = game.seaFishPurple.GetComponent<Collider2D>();
+            var first = game.currentBlocks[0];
+            var second = game.currentBlocks[1];
+            Assert.True(Host.RunUntil(() => purple.IsTouching(second.GetComponent<Collider2D>()), 200));
+            Touch(screen);
+            Assert.Same(game.seaFishPurple, game.currentCenterSeafish);
+            Assert.Same(second, game.currentBlocks[0]);
+            Assert.True(first.drop);
+            Assert.Equal(40, Game.GetScore());
+            Assert.True(Host.RunUntil(() => game.currentBlocks.Count == 5, 50));
+
+            // Without another tap the circling fish shrinks away in 5 s and the game ends.
+            var summary = MinigameScene.RunToSummary(500);
+            Assert.True(Game.RemainingTime > 45);
+            Assert.Equal(40, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -23,9 +23,9 @@ public class WM_Stuff : MonoBehaviour {
 			// removed from their manager list by id and deactivated.
 			if (transform.position.x < (Camera.main.transform.position.x - Camera.main.orthographicSize * 1.5f)) {
 				if (id == 2) {
-					gameManager.stuffFor.Remove(gameObject);
-				} else if (id == 1) {
 					gameManager.stuffBack.Remove(gameObject);
+				} else if (id == 1) {
+					gameManager.stuffFor.Remove(gameObject);
 				} else if (id == 3) {
 					gameManager.stuffTorches.Remove(gameObject);
 				} else if (id == 4) {

@@ -9,7 +9,8 @@ namespace Game.Tests
 {
     static class PooledMinigamesIVScenes
     {
-        public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
+        /// <summary>A blank sprite that many world units wide (and high).</summary>
+        public static Sprite Sprite(float size = 0.04f) { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 4 / size); }
 
         public static GameObject Child(GameObject parent, string name, params Type[] components)
         {
@@ -395,6 +396,70 @@ namespace Game.Tests
             game.currentBlocks = new List<WAT_Block>();
             game.startingBlocks = 5;
             Part<WAT_Input>(go, "input").game = game;
+            return game;
+        }
+
+        // ---- WM: the mummy walking a balancing walk through a pooled tomb ----
+
+        /// <summary>WM's objects, in the game's units: the hero (its front and back pivots, the
+        /// mummy on its pivot) at x 0 on the floor, the camera following it, the points that the
+        /// tomb's pieces start from, and the eight pools of pieces (ids 1 to 8: foreground,
+        /// background, torches, bugs, spiders, floor, flies, lines).</summary>
+        public static WM_GameManager WM(GameObject elements)
+        {
+            GameObject prefabs;
+            var game = Scene<WM_GameManager>(elements, "game", 540, out prefabs);
+            var go = game.gameObject;
+            game.foreSprites = new List<Sprite> { Sprite(100) };
+            game.backSprites = new List<Sprite> { Sprite(100) };
+            game.stuffFor = new List<GameObject>();
+            game.stuffBack = new List<GameObject>();
+            game.stuffTorches = new List<GameObject>();
+            game.stuffBugs = new List<GameObject>();
+            game.stuffSpiders = new List<GameObject>();
+            game.stuffFloor = new List<GameObject>();
+            game.stuffFlies = new List<GameObject>();
+            game.stuffLines = new List<GameObject>();
+            var places = new[] { "startPointFore", "startPointBack", "startPointTorch", "startPointSpider", "startPointFly", "startLine", "startFloorPos", "startPointBug", "startPos", "startPivot" };
+            var at = new[] { new Vector3(0, -500), new Vector3(0, 0), new Vector3(0, 150), new Vector3(300, 300), new Vector3(400, 200), new Vector3(0, -520), new Vector3(0, -450), new Vector3(0, -380), new Vector3(0, -400), new Vector3(0, -250) };
+            for (int i = 0; i < places.Length; i++) Child(go, places[i], at[i]);
+            Child(go, "startCam", new Vector3(0, 0, -10));
+
+            var hero = Child(go, "hero", typeof(Rigidbody2D));
+            Child(hero, "heroFront");
+            Child(hero, "heroBack");
+            Child(hero, "heroShadowPos");
+            var pivot = Child(go, "heroPivot");
+            var mummy = Part<WM_Mummy>(pivot, "mummy", typeof(Animator), typeof(BoxCollider2D));
+            Part<SpriteRenderer>(mummy.gameObject, "mummy_korpusek").sprite = Sprite();
+            mummy.buttonLeft = Part<UnityEngine.UI.Image>(go, "buttonLeft");
+            mummy.buttonRight = Part<UnityEngine.UI.Image>(go, "buttonRight");
+            mummy.audioSourceWalk = Part<AudioSource>(go, "walkSound");
+            mummy.audioSourceMummy = Part<AudioSource>(go, "mummySound");
+            mummy.audioClipsWalk = new List<AudioClip> { new AudioClip { name = "step", length = 0.3f } };
+            mummy.audioClipsMummy = new List<AudioClip> { new AudioClip { name = "fall", length = 1 }, new AudioClip { name = "bug", length = 0.5f } };
+
+            game.camera = Camera.main.gameObject;
+            game.cameraFollow = game.camera.AddComponent<UnityStandardAssets._2D.Camera2DFollow>();
+            game.cameraFollow.target = hero.transform;
+            game.textPoints = Child(go, "textPoints", typeof(MeshRenderer), typeof(TextMesh));
+            game.bgScroller = Part<SpriteScroller>(go, "bg", typeof(SpriteRenderer));
+
+            Pools(game, (field, i) =>
+            {
+                var piece = Child(prefabs, field, typeof(SpriteRenderer), typeof(AudioSource));
+                piece.GetComponent<SpriteRenderer>().sprite = Sprite(100);
+                var stuff = piece.AddComponent<WM_Stuff>();
+                stuff.id = i + 1;
+                if (field == "bugSpawner") piece.AddComponent<BoxCollider2D>().isTrigger = true;
+                if (field == "flySpawner")
+                {
+                    Part<SpriteRenderer>(piece, "fly").sprite = Sprite(50);
+                    stuff.positions = new Transform[6];
+                    for (int p = 0; p < 6; p++) stuff.positions[p] = Child(piece, "path" + p, new Vector3(40 * p, 20 * (p % 2), 0)).transform;
+                }
+                return piece;
+            }, 6, "foreSpawner", "backSpawner", "torchSpawner", "bugSpawner", "spiderSpawner", "floorSpawner", "flySpawner", "lineSpawner");
             return game;
         }
     }

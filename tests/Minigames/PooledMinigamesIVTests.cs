@@ -194,5 +194,47 @@ namespace Game.Tests
             Assert.Equal(40, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void WMMummyWalksForPointsCatchesABugAndFalls()
+        {
+            UnityEngine.Random.InitState(14);
+            WM_GameManager game = null;
+            MinigameScene.Play("WM", elements => game = WM(elements));
+            var hero = GameObject.Find("hero");
+            var mummy = UnityEngine.Object.FindObjectOfType<WM_Mummy>();
+            Host.Frames(10);
+            Assert.True(Game.isRunning);
+            Assert.Equal(0, Game.GetScore());
+            // The first tap sets off; each tap then steps on, the halves of the screen tipping it
+            // back and forth to keep its balance. Points come with each step forward.
+            for (int t = 0; t < 12; t++)
+            {
+                Input.mousePosition = new Vector3(Screen.width * (t % 2 == 0 ? 0.75f : 0.25f), Screen.height / 2f, 0);
+                MinigameScene.Tap();
+                Host.Frames(20);
+            }
+            Assert.False(mummy.die);
+            Assert.True(hero.transform.position.x > 1000);
+            Assert.True(Game.GetScore() > 100);
+            // The tomb's pieces left behind come back ahead.
+            Assert.All(game.stuffFor, piece => Assert.True(piece.activeSelf));
+            Assert.All(game.stuffBack, piece => Assert.True(piece.activeSelf));
+
+            // Past a star, bugs lie on the floor ahead: one caught is 100 points.
+            var bug = game.stuffBugs[0];
+            int score = Game.GetScore();
+            bug.SendMessage("OnTriggerEnter2D", mummy.GetComponent<Collider2D>());
+            Assert.Equal(score + 100, Game.GetScore());
+            Assert.False(bug.activeSelf);
+
+            // Left alone it tips over and the game ends with what it walked.
+            Assert.True(Host.RunUntil(() => mummy.die, 1000));
+            score = Game.GetScore();
+            var summary = MinigameScene.RunToSummary();
+            Assert.True(Game.RemainingTime > 0);
+            Assert.Equal(score, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

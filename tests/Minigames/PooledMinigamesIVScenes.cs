@@ -462,5 +462,44 @@ namespace Game.Tests
             }, 6, "foreSpawner", "backSpawner", "torchSpawner", "bugSpawner", "spiderSpawner", "floorSpawner", "flySpawner", "lineSpawner");
             return game;
         }
+
+        // ---- kf: rockets shot up at a turning moon, from the moon's own pool ----
+
+        const int MoonLayer = 12;
+
+        /// <summary>kf's objects, in the game's units: the moon (radius 300, its lowest point at
+        /// y -100) turning round with its pool of rockets, the launch point (0, -700) that the rocket
+        /// prefab holds, and the background that takes the taps.</summary>
+        public static kf_moonmove KF(GameObject elements)
+        {
+            GameObject prefabs;
+            var scene = Scene<Transform>(elements, "kf", 540, out prefabs).gameObject;
+            var rocket = Child(prefabs, "rocket", new Vector3(0, -700, 0), typeof(SpriteRenderer));
+            rocket.layer = MoonLayer;
+            rocket.AddComponent<BoxCollider2D>().size = new Vector2(60, 120);
+            var flight = rocket.AddComponent<kf_rocket>();
+            flight.rocket_fire = Part<ParticleSystem>(rocket, "fire");
+            flight.rocket_smoke = Part<ParticleSystem>(rocket, "smoke");
+
+            var go = Child(scene, "moon", new Vector3(0, 200, 0), typeof(SpriteRenderer));
+            go.SetActive(false);
+            go.layer = MoonLayer;
+            go.AddComponent<CircleCollider2D>().radius = 300;
+            var pool = go.AddComponent<ObjectsPool>();
+            pool.singlePoolSize = 6;
+            pool.sourceObject = rocket;
+            var moon = go.AddComponent<kf_moonmove>();
+            moon.rocketprefab = rocket;
+            moon.collisionLayers = 1 << MoonLayer;
+            moon.reference = Child(scene, "reference").transform;
+            moon.number_of_rockets = Part<TextMesh>(scene, "rockets", typeof(MeshRenderer));
+            moon.background_collider = Part<BoxCollider2D>(scene, "background");
+            moon.background_collider.size = new Vector2(4000, 4000);
+            moon.rocket_crash = Part<ParticleSystem>(scene, "crash");
+            moon.audio = Part<AudioSource>(scene, "sound");
+            moon.audioMoonLoop = Part<AudioSource>(scene, "moonLoop");
+            go.SetActive(true);
+            return moon;
+        }
     }
 }

@@ -236,5 +236,36 @@ namespace Game.Tests
             Assert.Equal(score, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void KfRocketsLandOnTheMoonForPointsUntilOneHitsARocketThere()
+        {
+            UnityEngine.Random.InitState(14);
+            kf_moonmove moon = null;
+            MinigameScene.Play("kf", elements => moon = KF(elements));
+            Host.Frames(5);
+            Assert.True(Game.isRunning);
+            Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+            MinigameScene.Tap();
+            Assert.True(Host.RunUntil(() => Game.GetScore() == 150, 20));
+            var landed = moon.GetComponentsInChildren<kf_rocket>();
+            Assert.Single(landed);
+            var stuck = landed[0].transform.position;
+            Host.Frames(10);
+            Assert.NotEqual(stuck, landed[0].transform.position); // it turns with the moon
+
+            // Shot after shot, until a rocket meets one already there: the game ends a second later.
+            for (int shot = 0; shot < 40 && !moon.rocket_crash.gameObject.activeSelf; shot++)
+            {
+                MinigameScene.Tap();
+                Host.Frames(13);
+            }
+            Assert.True(moon.rocket_crash.gameObject.activeSelf);
+            int landings = moon.GetComponentsInChildren<kf_rocket>().Length;
+            Assert.True(landings > 1);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(150 * landings, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

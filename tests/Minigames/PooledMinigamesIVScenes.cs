@@ -15,7 +15,7 @@ namespace Game.Tests
         public static GameObject Child(GameObject parent, string name, params Type[] components)
         {
             var child = new GameObject(name, components);
-            if (parent != null) child.transform.SetParent(parent.transform, false);
+            child.transform.SetParent(parent.transform, false);
             return child;
         }
 

@@ -10,7 +10,11 @@ namespace Game.Tests
     /// pre-game popup to its summary.</summary>
     public class PooledMinigamesIVTests : IDisposable
     {
-        public PooledMinigamesIVTests() { GameHost.FreshInstall(); }
+        public PooledMinigamesIVTests()
+        {
+            GameHost.FreshInstall();
+            UnityEngine.Random.InitState(14);
+        }
 
         public void Dispose() { GameHost.Restart(); }
 
@@ -89,7 +93,6 @@ namespace Game.Tests
         [Fact]
         public void SRUSpiderRunsForPointsCatchesAFlyAndDiesOnAnObstacle()
         {
-            UnityEngine.Random.InitState(14);
             SRU_GameController game = null;
             MinigameScene.Play("SRU", elements => game = SRU(elements));
             var spider = game.spider;
@@ -166,7 +169,6 @@ namespace Game.Tests
         [Fact]
         public void WATFishLeapsToTheNextBlockForItsPointsThenShrinksAway()
         {
-            UnityEngine.Random.InitState(14);
             WAT_GameController game = null;
             MinigameScene.Play("WAT", elements => { TapToStart("WAT"); game = WAT(elements); });
             var screen = new Vector2(Screen.width / 2f, Screen.height / 2f);
@@ -198,7 +200,6 @@ namespace Game.Tests
         [Fact]
         public void WMMummyWalksForPointsCatchesABugAndFalls()
         {
-            UnityEngine.Random.InitState(14);
             WM_GameManager game = null;
             MinigameScene.Play("WM", elements => game = WM(elements));
             var hero = GameObject.Find("hero");
@@ -240,7 +241,6 @@ namespace Game.Tests
         [Fact]
         public void KfRocketsLandOnTheMoonForPointsUntilOneHitsARocketThere()
         {
-            UnityEngine.Random.InitState(14);
             kf_moonmove moon = null;
             MinigameScene.Play("kf", elements => moon = KF(elements));
             Host.Frames(5);

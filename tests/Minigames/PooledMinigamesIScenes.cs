@@ -1,0 +1,130 @@
+// The host's part for the pooled minigames of the first set (BLO, BR, BRN, BUB, CAR, CS, DP, HH, LW,
+// M3, MEM): each game's own objects as its scene holds them, with the inspector fields, children,
+// pools and prefabs that its classes read. Art is left blank.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game.Tests
+{
+    static class PooledScenes
+    {
+        public static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name, components);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        public static T Child<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
+
+        /// <summary>A prefab: an object under the scene's inactive prefabs holder, which the game copies.</summary>
+        public static GameObject Prefab(GameObject prefabs, string name, params Type[] components) { return Child(prefabs, name, components); }
+
+        /// <summary>An ObjectsPool of copies of the prefab (made when the scene wakes).</summary>
+        public static ObjectsPool Pool(GameObject parent, string name, GameObject prefab, int size = 10)
+        {
+            var pool = Child<ObjectsPool>(parent, name);
+            pool.sourceObject = prefab;
+            pool.singlePoolSize = size;
+            return pool;
+        }
+
+        public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
+
+        public static AudioSource Audio(GameObject parent, string name) { return Child<AudioSource>(parent, name); }
+
+        public static AudioClip Clip(string name) { return new AudioClip { name = name, length = 1 }; }
+
+        /// <summary>The scene's camera, tagged MainCamera: half the view's height in world units.</summary>
+        public static Camera Camera(float orthographicSize)
+        {
+            var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
+            camera.orthographicSize = orthographicSize;
+            return camera;
+        }
+
+        /// <summary>The screen point that shows a world point through the main camera.</summary>
+        public static Vector3 Screen(Vector3 world) { return UnityEngine.Camera.main.WorldToScreenPoint(world); }
+
+        /// <summary>BLO: the controller on game_root with its input, the platforms, the zeppelin, the
+        /// blocks' and snowballs' parents, the ball's sound, the points canvas and the pools (small ice
+        /// blocks of mass 0.2, big ones of 0.8, TNT of 0.25 and 1, stones of 1.5).</summary>
+        public static void Blo(GameObject elements)
+        {
+            Camera(540);
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<BLO_GameController>();
+            game.currentBlocks = new System.Collections.Generic.List<GameObject>();
+            game.currentSnowballs = new System.Collections.Generic.List<GameObject>();
+            game.currentStones = new System.Collections.Generic.List<GameObject>();
+            game.currentTNTs = new System.Collections.Generic.List<GameObject>();
+            game.blocksToDesintegrate = new System.Collections.Generic.List<GameObject>();
+            Child(elements, "blocks");
+            Child(elements, "snowballs");
+            Audio(elements, "ballSound");
+
+            game.blocksPool = Pool(root, "blocks", Block(prefabs, "ice", "Interactive", 0.2f), 30);
+            game.bigBlocksPool = Pool(root, "bigBlocks", Block(prefabs, "bigIce", "Interactive", 0.8f));
+            game.tntPool = Pool(root, "tnt", Block(prefabs, "tnt", "Deadly", 0.25f), 20);
+            game.bigTntPool = Pool(root, "bigTnt", Block(prefabs, "bigTnt", "Deadly", 1f));
+            game.stonesPool = Pool(root, "stones", Block(prefabs, "stone", "Interactive", 1.5f), 15);
+            game.snowballsPool = Pool(root, "snowballs", Snowball(prefabs, "snowball"));
+            game.desitegrationBallsPool = Pool(root, "desintegrationBalls", Snowball(prefabs, "desintegrationBall"));
+            var plus = Prefab(prefabs, "plus", typeof(RectTransform), typeof(BLO_PlusPoints));
+            Child(plus, "plusPoints", typeof(RectTransform), typeof(Text));
+            game.plusPointsPool = Pool(root, "plusPoints", plus);
+            game.minusPointsPool = Pool(root, "minusPoints", Prefab(prefabs, "minus", typeof(RectTransform), typeof(Text)));
+            game.explosionPool = Pool(root, "explosions", Prefab(prefabs, "explosion", typeof(Animator), typeof(BLO_Explosion)));
+
+            game.platforms = Child(elements, "platforms");
+            for (int i = 1; i <= 8; i++) Child(game.platforms, i.ToString(), typeof(SpriteRenderer));
+            game.leftPlatform = game.rightPlatform = game.centerPlatform = Sprite();
+            game.zeppelin = Child(elements, "zeppelin", typeof(SpriteRenderer));
+            game.myCanvas = Child(elements, "canvas", typeof(RectTransform), typeof(Canvas));
+            game.snowballsLimitText = Child<Text>(game.myCanvas, "limit");
+            game.endLevelPoints = Child<Text>(game.myCanvas, "endLevelPoints");
+            game.currentLevelPointsText = Child<Text>(game.myCanvas, "levelPoints");
+            game.progressBar = Child<Image>(game.myCanvas, "progress");
+            game.woodParticles = Child<ParticleSystem>(elements, "woodParticles");
+            game.iceParticles = Child<ParticleSystem>(elements, "iceParticles");
+            game.explosionSound = Audio(root, "explosionSound");
+            game.iceBlocksSound = Audio(root, "iceSound");
+            game.woodBlocksSound = Audio(root, "woodSound");
+            game.stoneBlocksSound = Audio(root, "stoneSound");
+            game.pointsSound = Audio(root, "pointsSound");
+
+            var inputObject = Child(elements, "input", typeof(BoxCollider2D));
+            ((BoxCollider2D)inputObject.GetComponent<Collider2D>()).size = new Vector2(1920, 1080);
+            var input = inputObject.AddComponent<BLO_Input>();
+            game.input = input;
+            input.game = game;
+            input.currentSnowballlCost = Child<Text>(game.myCanvas, "cost");
+            input.arrow = Child(elements, "arrow", typeof(SpriteRenderer));
+            Child(input.arrow, "end").transform.localPosition = new Vector3(200, 0);
+            input.arrowHead = Child(elements, "arrowHead", typeof(SpriteRenderer));
+            input.snowballBtn = Child(game.myCanvas, "snowballButton", typeof(Image)).AddComponent<Button>();
+            input.desintegrationBtn = Child(game.myCanvas, "desintegrationButton", typeof(Image)).AddComponent<Button>();
+        }
+
+        static GameObject Block(GameObject prefabs, string name, string tag, float mass)
+        {
+            var block = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(BLO_Block));
+            block.tag = tag;
+            block.GetComponent<Rigidbody2D>().mass = mass;
+            ((BoxCollider2D)block.GetComponent<Collider2D>()).size = new Vector2(87, 87);
+            return block;
+        }
+
+        static GameObject Snowball(GameObject prefabs, string name)
+        {
+            var ball = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(TrailRenderer), typeof(BLO_Snowball));
+            var snowball = ball.GetComponent<BLO_Snowball>();
+            snowball.swish = Clip("swish");
+            snowball.beforeShoot = Clip("beforeShoot");
+            return ball;
+        }
+    }
+}

@@ -459,7 +459,6 @@ public class BR_GameManager : MonoBehaviour
 		/// </summary>
 		internal void SpawnDino()
 		{
-			countRepeats = 0;
 			counterNewDino = 0;
 			newPosX = 0;
 			startPositions.Shuffle();
@@ -467,6 +466,7 @@ public class BR_GameManager : MonoBehaviour
 			{
 				foreach (var pos in startPositions)
 				{
+					countRepeats = 0;
 					foreach (var dino in dinos)
 					{
 						if (pos.transform.position.x == dino.transform.position.x)

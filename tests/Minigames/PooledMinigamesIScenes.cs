@@ -126,5 +126,101 @@ namespace Game.Tests
             snowball.beforeShoot = Clip("beforeShoot");
             return ball;
         }
+
+        /// <summary>A named marker at a world point (the scene's start and end points).</summary>
+        public static GameObject Marker(GameObject parent, string name, float x, float y)
+        {
+            var marker = Child(parent, name);
+            marker.transform.position = new Vector3(x, y);
+            return marker;
+        }
+
+        static SpriteRenderer Renderer(GameObject parent, string name)
+        {
+            var renderer = Child<SpriteRenderer>(parent, name);
+            renderer.sprite = Sprite();
+            return renderer;
+        }
+
+        static BoxCollider2D Box(GameObject go, float width, float height)
+        {
+            var box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(width, height);
+            return box;
+        }
+
+        /// <summary>BR (in pixels: the camera shows 1920x1080): the manager on "game"; boats carry fish,
+        /// meat or vege (ids 0..2) from startBoat to endBoat; dino01s (which want vege) rise from endYPos
+        /// to startYdino01 at four start points; the shelves in the corner hold the food icons.</summary>
+        public static void Br(GameObject elements)
+        {
+            Camera(540).transform.position = new Vector3(0, 0, -10);
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            var go = Child(elements, "game");
+            var game = go.AddComponent<BR_GameManager>();
+            Audio(elements, "river");
+            Marker(elements, "startBoat", -1200, -400);
+            Marker(elements, "endBoat", 1200, -400);
+            Marker(elements, "checkPointBoat", 0, -400);
+            Marker(elements, "endYPos", 0, -900);
+            Marker(elements, "startYdino01", 0, -300);
+            Marker(elements, "tipsPos", 0, 0);
+            game.startPositions = new System.Collections.Generic.List<GameObject>();
+            foreach (var x in new[] { -600, -200, 200, 600 }) game.startPositions.Add(Marker(elements, "start" + x, x, -300));
+            game.eatLine = Marker(elements, "eatLine", 0, 0);
+
+            var boat = Prefab(prefabs, "boat", typeof(SpriteRenderer), typeof(Animator), typeof(BR_Boat));
+            Box(boat, 200, 100);
+            var boatScript = boat.GetComponent<BR_Boat>();
+            boatScript.anim = boat.GetComponent<Animator>();
+            boatScript.food = new System.Collections.Generic.List<GameObject>();
+            foreach (var food in new[] { "fish", "meat", "vege" }) boatScript.food.Add(Renderer(boat, food).gameObject);
+            game.boatSpawner = Pool(go, "boats", boat, 6);
+            game.dinosSpawner = new System.Collections.Generic.List<ObjectsPool> { Pool(go, "dinos", Dino(prefabs), 4) };
+
+            game.bar = Child<Image>(elements, "bar");
+            game.waterParticles = Child<ParticleSystem>(elements, "water");
+            game.leafRiver = Child(elements, "leaf", typeof(SpriteRenderer), typeof(Animator));
+            game.shell = Child(elements, "shell", typeof(SpriteRenderer));
+            game.waves = Child(elements, "waves", typeof(SpriteRenderer), typeof(SpriteScroller));
+            game.stegosaur = Renderer(elements, "stegosaur").gameObject;
+            game.tips = Child(elements, "tips", typeof(MeshRenderer), typeof(TextMesh));
+            game.happy = Child(elements, "happy", typeof(SpriteRenderer));
+            game.angry = Child(elements, "angry", typeof(SpriteRenderer));
+            game.mlask = Child(elements, "mlask", typeof(AudioSource)).AddComponent<Animation>();
+            game.shelfs = Child(elements, "shelfs");
+            string[] icons = { "fishIcon", "meatIcon", "vegeIcon" };
+            for (int i = 0; i < 3; i++)
+            {
+                var shelf = Renderer(game.shelfs, "polka" + (i + 1)).gameObject;
+                shelf.transform.localPosition = new Vector3(100 + 200 * i, -100);
+                var icon = Child(shelf, icons[i]);
+                Box(icon, 100, 100);
+                icon.AddComponent<BR_Food>().foodId = i;
+                Child(icon, "count", typeof(MeshRenderer), typeof(TextMesh));
+            }
+        }
+
+        static GameObject Dino(GameObject prefabs)
+        {
+            var go = Prefab(prefabs, "dino01", typeof(SpriteRenderer), typeof(Animator), typeof(AudioSource));
+            Box(go, 200, 400);
+            var dino = go.AddComponent<BR_Dino>();
+            dino.animator = go.GetComponent<Animator>();
+            dino.audioSource = go.GetComponent<AudioSource>();
+            dino.audioSources = new System.Collections.Generic.List<AudioClip> { Clip("up"), Clip("happy"), Clip("barf") };
+            dino.cloud = Renderer(go, "cloud").gameObject;
+            dino.cloud.transform.localPosition = new Vector3(0, 300);
+            dino.foodToEat = new System.Collections.Generic.List<GameObject>();
+            foreach (var food in new[] { "fish", "meat", "vege" }) dino.foodToEat.Add(Renderer(dino.cloud, food).gameObject);
+            dino.head = Renderer(go, "head").gameObject;
+            dino.head.transform.localPosition = new Vector3(0, 100);
+            Box(dino.head, 200, 100);
+            dino.head.AddComponent<BR_Eat>().parent = go;
+            Child(dino.head, "point");
+            dino.neck = new System.Collections.Generic.List<GameObject> { Renderer(go, "neck1").gameObject, Renderer(go, "neck2").gameObject };
+            return go;
+        }
     }
 }

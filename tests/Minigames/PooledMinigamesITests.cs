@@ -79,5 +79,46 @@ namespace Game.Tests
             Assert.Equal(3, summary.starsCount);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>A tap at a world point: the mouse button down over it for a frame, then up.</summary>
+        static void TapAt(Vector3 world)
+        {
+            MouseAt(world);
+            MinigameScene.Tap();
+        }
+
+        /// <summary>BR: vege ordered from its shelf rides the next boat; a dino01 (which wants vege)
+        /// tapped as the boat passes under its head eats it (75); the other dino's time runs out and the
+        /// empty mood bar ends the game.</summary>
+        [Fact]
+        public void BrFeedsTheOrderedFoodFromABoatToTheDinoThatWantsIt()
+        {
+            MinigameScene.Play("BR", PooledScenes.Br);
+            var br = UnityEngine.Object.FindObjectOfType<BR_GameManager>();
+            Assert.True(Game.isRunning);
+            Assert.Equal(2, br.dinos.Count);
+
+            TapAt(br.shelfs.transform.Find("polka3").GetChild(0).position);
+            Assert.True(Host.RunUntil(() => br.boatFood.Count == 1, 100));
+            var vege = br.boatFood[0];
+            Assert.Equal("vege", vege.name);
+
+            var dino = br.dinos[0].GetComponent<BR_Dino>();
+            var point = dino.head.transform.Find("point");
+            Assert.True(Host.RunUntil(() => vege.transform.position.x >= point.position.x - 200, 300));
+            TapAt(dino.transform.position);
+            var head = dino.head.GetComponent<BR_Eat>();
+            Assert.Equal(1, head.happy);
+            Assert.False(vege.activeSelf);
+            dino.animator.Play("happy"); // where the eat state's blend of 0.5 leads
+            Host.Frame();
+            Assert.Equal(75, Game.GetScore());
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(75, summary.score);
+            Assert.Equal(0f, br.bar.fillAmount);
+            Assert.True(Game.RemainingTime > 0);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

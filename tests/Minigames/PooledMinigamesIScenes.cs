@@ -32,6 +32,9 @@ namespace Game.Tests
 
         public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
 
+        /// <summary>A blank sprite of that size in world units, centred on its object.</summary>
+        public static Sprite Sprite(float width, float height) { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), 1); }
+
         public static AudioSource Audio(GameObject parent, string name) { return Child<AudioSource>(parent, name); }
 
         public static AudioClip Clip(string name) { return new AudioClip { name = name, length = 1 }; }
@@ -220,6 +223,76 @@ namespace Game.Tests
             dino.head.AddComponent<BR_Eat>().parent = go;
             Child(dino.head, "point");
             dino.neck = new System.Collections.Generic.List<GameObject> { Renderer(go, "neck1").gameObject, Renderer(go, "neck2").gameObject };
+            return go;
+        }
+
+        /// <summary>BRN (in pixels: the camera shows 1080x1920 and follows the boat): the manager with
+        /// three wall pools (layer 11, 400x1200), a centre wall pool, two barrel pools, a gold pool and a
+        /// boost pool (with its helper collider); the boat with its collider child, life bar and texts.</summary>
+        public static void Brn(GameObject elements)
+        {
+            var camera = Camera(960);
+            camera.aspect = 1080f / 1920;
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            Marker(elements, "startBoatPos", 0, -600);
+            var game = Child(elements, "game").AddComponent<BRN_GameManager>();
+            game.wallSpawner = new System.Collections.Generic.List<ObjectsPool>();
+            for (int i = 0; i < 3; i++) game.wallSpawner.Add(Pool(game.gameObject, "walls" + i, Stuff(prefabs, "wall" + i, 400, 1200, 11, 0.5f), 4));
+            game.centerSpawner = new System.Collections.Generic.List<ObjectsPool> { Pool(game.gameObject, "center", Stuff(prefabs, "wallCenter", 300, 300, 11, 0.5f), 3) };
+            game.barrierSpawner = new System.Collections.Generic.List<ObjectsPool>();
+            for (int i = 0; i < 2; i++) game.barrierSpawner.Add(Pool(game.gameObject, "barriers" + i, Stuff(prefabs, "beka" + i, 100, 100, 4, 0.25f), 6));
+            game.goldSpawner = new System.Collections.Generic.List<ObjectsPool> { Pool(game.gameObject, "golds", Stuff(prefabs, "gold", 80, 80, 0, 0), 6) };
+            var boost = Stuff(prefabs, "boost", 80, 80, 0, 0.25f);
+            var helper = Child(boost, "helper", typeof(SpriteRenderer), typeof(CircleCollider2D));
+            helper.GetComponent<Collider2D>().isTrigger = true;
+            var helperStuff = helper.AddComponent<BRN_Stuff>();
+            helperStuff.colliderHelper = true;
+            boost.GetComponent<BRN_Stuff>().colliderHelperObjScript = helperStuff;
+            game.boostSpawner = Pool(game.gameObject, "boosts", boost, 3);
+            game.vikingClips = new System.Collections.Generic.List<AudioClip> { Clip("viking") };
+            game.cieslaClip = Clip("ciesla");
+            game.birds = new System.Collections.Generic.List<GameObject>();
+            game.vikingAudioSource = Audio(elements, "viking");
+            game.riverAudioSource = Audio(elements, "river");
+
+            var go = Child(elements, "boat", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(Animator));
+            var boat = go.AddComponent<BRN_Boat>();
+            game.boatScript = boat;
+            boat.gameManager = game;
+            boat.boatStates = new System.Collections.Generic.List<Sprite>();
+            for (int i = 0; i < 8; i++) boat.boatStates.Add(Sprite(100, 200));
+            boat.hitClips = new System.Collections.Generic.List<AudioClip> { Clip("hit") };
+            boat.boatClips = new System.Collections.Generic.List<AudioClip> { Clip("row") };
+            boat.explosionAudioClip = Clip("explosion");
+            boat.myAudioHits = Audio(go, "hits");
+            boat.myAudioSwim = Audio(go, "swim");
+            boat.explosion = Child(elements, "explosion", typeof(SpriteRenderer), typeof(Animator));
+            boat.cameraObject = camera.gameObject;
+            boat.textPoints = Child(elements, "points", typeof(MeshRenderer), typeof(TextMesh));
+            boat.cieslaIcon = Child(elements, "ciesla", typeof(SpriteRenderer));
+            boat.wood = Child<ParticleSystem>(elements, "wood");
+            var collider = Child(go, "collider");
+            Box(collider, 80, 180);
+            boat.boatCollider = collider.transform;
+            boat.waves = Child(go, "waves").transform;
+            boat.trail = go.AddComponent<TrailRenderer>();
+            boat.lifeBar = Child<Image>(go, "life");
+            boat.camera2DFollowScript = camera.gameObject.AddComponent<UnityStandardAssets._2D.Camera2DFollow>();
+            boat.camera2DFollowScript.target = go.transform;
+            boat.camera2DFollowScript.verticalonly = true;
+        }
+
+        /// <summary>A river piece of BRN: its sprite, collider (a trigger unless it is a wall), layer and
+        /// the share of the boat's life that hitting it costs.</summary>
+        static GameObject Stuff(GameObject prefabs, string name, float width, float height, int layer, float life)
+        {
+            var go = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(AudioSource));
+            go.layer = layer;
+            go.GetComponent<SpriteRenderer>().sprite = Sprite(width, height);
+            Box(go, width, height).isTrigger = layer != 11;
+            var stuff = go.AddComponent<BRN_Stuff>();
+            stuff.getBoatLife = life;
             return go;
         }
     }

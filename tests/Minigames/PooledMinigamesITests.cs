@@ -120,5 +120,50 @@ namespace Game.Tests
             Assert.True(Game.RemainingTime > 0);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>BRN: a touch on the right turns the boat and sets it off; rowing up gives a point for
+        /// each 20 frames that it rises, a gold that it takes 125; two hits on a wall (half its life
+        /// each) sink it, and the game ends two seconds later.</summary>
+        [Fact]
+        public void BrnScoresTheWayUpAndTheGoldUntilTheWallsSinkTheBoat()
+        {
+            MinigameScene.Play("BRN", PooledScenes.Brn);
+            var brn = UnityEngine.Object.FindObjectOfType<BRN_GameManager>();
+            var boat = brn.boatScript;
+            var body = boat.GetComponent<Rigidbody2D>();
+            Assert.True(Game.isRunning);
+            Host.Frame();
+            Assert.Equal(Vector2.zero, body.velocity);
+
+            Input.SetTouches(new Touch { position = new Vector2(1200, 360), phase = TouchPhase.Began });
+            MinigameScene.Tap();
+            Input.SetTouches();
+            Assert.True(body.velocity.x > 0 && body.velocity.y > 0);
+            for (int i = 0; i < 63; i++)
+            {
+                boat.transform.position += (Vector3)body.velocity * Time.fixedDeltaTime; // the physics' step
+                Host.Frame();
+            }
+            Assert.Equal(3, Game.GetScore());
+
+            var gold = UnityEngine.Object.FindObjectsOfType<BRN_Stuff>().First(s => s.name.StartsWith("gold"));
+            boat.transform.position = gold.transform.position;
+            gold.SendMessage("OnTriggerEnter2D", boat.boatCollider.GetComponent<Collider2D>());
+            Assert.Equal(128, Game.GetScore());
+            Assert.False(gold.gameObject.activeSelf);
+
+            var wall = UnityEngine.Object.FindObjectsOfType<BRN_Stuff>().First(s => s.gameObject.layer == 11).GetComponent<Collider2D>();
+            boat.SendMessage("OnCollisionEnter2D", new Collision2D(wall, boat.boatCollider.GetComponent<Collider2D>()));
+            Host.Frames(20);
+            Assert.Equal(0.5f, boat.lifeBar.fillAmount, 3);
+            boat.SendMessage("OnCollisionEnter2D", new Collision2D(wall, boat.boatCollider.GetComponent<Collider2D>()));
+            Host.Frames(20);
+            Assert.Equal(0f, boat.lifeBar.fillAmount);
+            Assert.True(Game.isRunning);
+
+            var summary = MinigameScene.RunToSummary(200);
+            Assert.Equal(128, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

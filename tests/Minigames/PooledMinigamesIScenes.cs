@@ -295,5 +295,44 @@ namespace Game.Tests
             stuff.getBoatLife = life;
             return go;
         }
+
+        /// <summary>BUB (in pixels: the camera shows 1080x1920): the controller on game_root, the board's
+        /// "balls" parent, the ball pool (balls tagged Player with a 45-unit collider and a trail), the
+        /// slingshot with its rubber and pointer at (0, -500), the oil, the texts and sounds.</summary>
+        public static void Bub(GameObject elements)
+        {
+            Camera(960).aspect = 1080f / 1920;
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<BUB_GameController>();
+            Child(elements, "balls");
+            var ball = Prefab(prefabs, "ball", typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(CircleCollider2D));
+            ball.tag = "Player";
+            ((CircleCollider2D)ball.GetComponent<Collider2D>()).radius = 45;
+            ball.AddComponent<BUB_Ball>().neighbors = new System.Collections.Generic.List<BUB_Ball>();
+            Child(ball, "trail", typeof(TrailRenderer));
+            game.ballsPool = Pool(root, "balls", ball, 60);
+            var plus = Prefab(prefabs, "plus", typeof(RectTransform), typeof(BUB_PlusPoints));
+            Child(plus, "plusPoints", typeof(RectTransform), typeof(Text));
+            game.plusPointsPool = Pool(root, "plusPoints", plus);
+            game.minigameCanvas = Child(elements, "canvas", typeof(RectTransform), typeof(Canvas));
+            game.movesText = Child<Text>(game.minigameCanvas, "moves");
+            game.comboText = Child<Text>(game.minigameCanvas, "combo");
+            game.oil = Child(elements, "oil", typeof(SpriteRenderer), typeof(Animator));
+            foreach (var sound in new[] { "slingshot", "hitWall", "hitBall", "destroy", "points", "slideDown" })
+                typeof(BUB_GameController).GetField(sound + "Sound").SetValue(game, Audio(root, sound));
+            game.shotSound = Clip("shot");
+            game.pullSound = Clip("pull");
+
+            var slingshotObject = Child(elements, "slingshot");
+            slingshotObject.transform.position = new Vector3(0, -500);
+            var rubber = Renderer(slingshotObject, "rubber");
+            rubber.gameObject.AddComponent<Animator>();
+            var slingshot = slingshotObject.AddComponent<BUB_Slingshot>();
+            slingshot.game = game;
+            slingshot.pointer = Renderer(slingshotObject, "pointer").gameObject;
+            game.slingshot = slingshot;
+        }
     }
 }

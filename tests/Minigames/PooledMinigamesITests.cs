@@ -165,5 +165,47 @@ namespace Game.Tests
             Assert.Equal(128, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>BUB: each shot is aimed (the pointer pulled back the opposite way) at a lowest ball of
+        /// its own colour and stops on the first ball that it touches; once three or more of a colour
+        /// meet they burst, 30 points each, and the game goes on until the clock ends.</summary>
+        [Fact]
+        public void BubBurstsAGroupOfThreeOrMoreOfOneColour()
+        {
+            MinigameScene.Play("BUB", PooledScenes.Bub);
+            var bub = UnityEngine.Object.FindObjectOfType<BUB_GameController>();
+            var slingshot = bub.slingshot;
+            Assert.Equal(45, bub.currentBalls.Count);
+            Host.Frame();
+
+            int burst = 0;
+            for (int shot = 0; shot < 30 && burst == 0; shot++)
+            {
+                var ball = slingshot.GetComponentInChildren<BUB_Ball>();
+                var target = bub.currentBalls.Select(b => b.GetComponent<BUB_Ball>())
+                    .OrderBy(b => b.id == ball.id ? 0 : 1).ThenByDescending(b => b.row).First();
+                var pointer = slingshot.pointer.transform.position;
+                MouseAt(pointer - (target.transform.position - pointer).normalized * 300);
+                slingshot.TouchStarted();
+                Host.Frames(15);
+                slingshot.TouchEnded();
+                // The physics' part: the flying ball stops on the first ball that it touches.
+                BUB_Ball touched = null;
+                Assert.True(Host.RunUntil(() => (touched = bub.currentBalls.Select(b => b.GetComponent<BUB_Ball>())
+                    .FirstOrDefault(b => Vector2.Distance(b.transform.position, ball.transform.position) < 90)) != null, 100));
+                ball.SendMessage("OnCollisionEnter2D", new Collision2D(touched.GetComponent<Collider2D>(), ball.GetComponent<Collider2D>()));
+                Host.Frames(20);
+                burst = bub.currentBalls.Count(b => b.GetComponent<BUB_Ball>().fading);
+                Assert.Equal(0, Game.GetScore());
+                Host.Frames(40);
+            }
+            Assert.InRange(burst, 3, 45);
+            Assert.Equal(30 * burst, Game.GetScore());
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(30 * burst, summary.score);
+            Assert.Equal(0f, Game.RemainingTime);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -19,7 +19,7 @@ public class CAT_Portal : MonoBehaviour {
 
   private Animator _animator;
   private Animator _exitAnimator;
-	private void Start () {
+	private void Awake () {
     _renderer = GetComponent<SpriteRenderer>();
     _animator = GetComponent<Animator>();
     _exitAnimator = exitPortal.GetComponent<Animator>();

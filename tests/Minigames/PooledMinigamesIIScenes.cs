@@ -1,0 +1,188 @@
+// The host's part for the pooled minigames II (CAT, DODO, FIST, FLA, INV, JOT, JP): small builders of
+// the objects that their scenes hold (children, pools and their prefabs, the main camera) and the
+// touches that their input classes read. Art is left blank.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using static Game.Tests.PooledScenes;
+
+namespace Game.Tests
+{
+    static class PooledScenes
+    {
+        /// <summary>A child of parent (or a top object when parent is null) with those components.</summary>
+        public static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name, components);
+            if (parent != null) child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        /// <summary>The component T on a new child of that name.</summary>
+        public static T Add<T>(GameObject parent, string name, params Type[] components) where T : Component
+        {
+            return Child(parent, name, components).AddComponent<T>();
+        }
+
+        public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
+
+        /// <summary>A prefab: an object kept under an inactive holder, as an asset that nothing runs.</summary>
+        public static GameObject Prefab(string name, params Type[] components)
+        {
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            return Child(holder, name, components);
+        }
+
+        /// <summary>An ObjectsPool of that prefab, on a new child of parent (inactive until parent's scene wakes).</summary>
+        public static ObjectsPool Pool(GameObject parent, string name, GameObject source, int size = 10)
+        {
+            var go = Child(parent, name);
+            bool active = go.activeSelf;
+            go.SetActive(false);
+            var pool = go.AddComponent<ObjectsPool>();
+            pool.sourceObject = source;
+            pool.singlePoolSize = size;
+            go.SetActive(active);
+            return pool;
+        }
+
+        /// <summary>The scene's orthographic camera tagged MainCamera.</summary>
+        public static Camera MainCamera(GameObject parent, float size, Vector3 position, params Type[] components)
+        {
+            var go = Child(parent, "Main Camera", components);
+            go.tag = "MainCamera";
+            go.transform.position = position;
+            var camera = go.AddComponent<Camera>();
+            camera.orthographicSize = size;
+            return camera;
+        }
+
+        /// <summary>One finger's touch in that phase, for frames frames, then no touch.</summary>
+        public static void Touch(TouchPhase phase, Vector2 position, int frames = 1)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = position, tapCount = 1 });
+            Host.Frames(frames);
+            Input.SetTouches();
+        }
+
+        /// <summary>A drag of one finger from one screen point to another, held a few frames at each end.</summary>
+        public static void Drag(Vector2 from, Vector2 to)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = from });
+            Host.Frames(2);
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Moved, position = to, deltaPosition = to - from });
+            Host.Frames(3);
+            Touch(TouchPhase.Ended, to, 2);
+        }
+    }
+
+    /// <summary>CAT's scene: the game root with the frog, its columns, gold, enemies, boosts, portal,
+    /// clouds and input, and the camera that follows the frog.</summary>
+    static class CatScene
+    {
+        public static CAT_GameController Build(GameObject elements)
+        {
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<CAT_GameController>();
+            var cameraFollow = MainCamera(null, 600, new Vector3(-35, 0, -10), typeof(CAT_CameraFollow)).GetComponent<CAT_CameraFollow>();
+            game.minigameCanvas = Child(elements, "canvas", typeof(RectTransform)).transform;
+            foreach (var sound in new[] { "frog", "collect", "portal", "earthquake", "magnet" })
+                Child(root, sound + "Sound", typeof(AudioSource));
+            game.frogSound = root.transform.Find("frogSound").GetComponent<AudioSource>();
+            game.collectSound = root.transform.Find("collectSound").GetComponent<AudioSource>();
+            game.portalSound = root.transform.Find("portalSound").GetComponent<AudioSource>();
+            game.earthquakeSound = root.transform.Find("earthquakeSound").GetComponent<AudioSource>();
+            game.magnetSound = root.transform.Find("magnetSound").GetComponent<AudioSource>();
+            game.timers = new List<CAT_Timer>();
+
+            var points = Prefab("addPoints", typeof(RectTransform), typeof(CAT_AddPoints));
+            Child(points, "points", typeof(Text));
+            game.addPointsPool = Pool(root, "addPointsPool", points);
+            var timer = Prefab("timer", typeof(RectTransform));
+            Child(timer, "filled", typeof(Image), typeof(CAT_Timer));
+            Child(timer, "boost", typeof(Image));
+            game.timersPool = Pool(root, "timersPool", timer);
+
+            var frog = game.frog = Add<CAT_Frog>(root, "frog", typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D));
+            frog.GetComponent<BoxCollider2D>().size = new Vector2(80, 80);
+            Child(frog.gameObject, "groundCollider", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(40, 10);
+            frog.groundLayer = ~0;
+            frog.game = game;
+            frog.cameraFollow = cameraFollow;
+            cameraFollow.frog = frog;
+            foreach (var effect in new[] { "wallHit", "enemyHit", "collect" })
+                Child(root, effect, typeof(Animator));
+            frog.wallHit = root.transform.Find("wallHit").gameObject;
+            frog.enemyHit = root.transform.Find("enemyHit").gameObject;
+            frog.collect = root.transform.Find("collect").gameObject;
+
+            var column = Prefab("column", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(CAT_Column));
+            column.tag = "Safe";
+            column.GetComponent<BoxCollider2D>().size = new Vector2(200, 290); // its top 145 above its centre, where the frog stands
+            var columns = game.columnSpawner = Add<CAT_ColumnSpawner>(root, "columns");
+            columns.column1pool = Pool(root, "column1", column);
+            columns.column2pool = Pool(root, "column2", column);
+            columns.column3pool = Pool(root, "column3", column);
+            columns.currentColumns = new List<GameObject>();
+
+            var gold = Prefab("gold", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(CAT_Gold));
+            gold.tag = "PointsObject";
+            gold.GetComponent<CircleCollider2D>().isTrigger = true;
+            var golds = game.goldSpawner = Add<CAT_GoldSpawner>(root, "gold");
+            golds.gold1Pool = Pool(root, "gold1", gold);
+            golds.gold2Pool = Pool(root, "gold2", gold);
+            golds.currentGold = new List<GameObject>();
+
+            var enemy = Prefab("enemy", typeof(Animator), typeof(BoxCollider2D), typeof(CAT_Enemy));
+            enemy.tag = "Enemy";
+            Child(enemy, "sprite", typeof(SpriteRenderer));
+            var enemies = game.enemySpawner = Add<CAT_EnemySpawner>(root, "enemies");
+            enemies.batsPool = Pool(root, "bats", enemy);
+            enemies.hornetsPool = Pool(root, "hornets", enemy);
+            enemies.currentEnemys = new List<GameObject>();
+
+            var boosts = game.boostSpawner = Add<CAT_BoostSpawner>(root, "boosts");
+            foreach (var kind in new[] { "magnet", "earthquake" })
+            {
+                var boost = Prefab(kind + "Boost", typeof(SpriteRenderer), typeof(CircleCollider2D));
+                boost.tag = "Interactive";
+                Child(boost, kind);
+                var pool = Pool(root, kind + "Boosts", boost);
+                if (kind == "magnet") boosts.magnetBoostPool = pool; else boosts.earthquakeBoostPool = pool;
+            }
+            boosts.currentBoosts = new List<GameObject>();
+
+            var portal = game.portal = Add<CAT_Portal>(root, "portal", typeof(SpriteRenderer), typeof(Animator), typeof(CircleCollider2D));
+            portal.tag = "Respawn";
+            Child(portal.gameObject, "particle", typeof(ParticleSystem));
+            portal.exitPortal = Child(root, "exitPortal", typeof(Animator));
+            Child(portal.exitPortal, "particle", typeof(ParticleSystem));
+            portal.exitPortal.SetActive(false);
+
+            var bg = game.bg = Add<CAT_Background>(root, "background");
+            bg.cloud1 = Child(bg.gameObject, "cloud1", typeof(SpriteRenderer));
+            bg.cloud2 = Child(bg.gameObject, "cloud2", typeof(SpriteRenderer));
+            bg.cloud3 = Child(bg.gameObject, "cloud3", typeof(SpriteRenderer));
+            bg.camera = cameraFollow;
+
+            var input = game.input = Add<CAT_Input>(root, "input");
+            input.pathPointPool = Pool(root, "pathPoints", Prefab("pathPoint", typeof(SpriteRenderer)), 15);
+            input.pathParent = Child(root, "path").transform;
+            input.game = game;
+            input.cameraFollow = cameraFollow;
+            input.frog = frog;
+
+            frog.goldSpawner = columns.goldSpawner = golds;
+            frog.columnSpawner = portal.columnSpawner = columns;
+            frog.boostSpawner = columns.boostSpawner = boosts;
+            frog.input = input;
+            columns.game = golds.game = enemies.game = boosts.game = game;
+            columns.frog = golds.frog = enemies.frog = boosts.frog = portal.frog = frog;
+            enemies.portal = portal;
+            portal.enemySpawner = enemies;
+            return game;
+        }
+    }
+}

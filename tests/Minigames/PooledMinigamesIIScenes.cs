@@ -185,4 +185,81 @@ namespace Game.Tests
             return game;
         }
     }
+
+    /// <summary>DODO's scene: two lanes (up above, down below), each with three dodos (the first one
+    /// big), its scrolling scenery and its plants.</summary>
+    static class DodoScene
+    {
+        public static DODO_GameController Build(GameObject elements)
+        {
+            MainCamera(null, 540, new Vector3(0, 0, -10));
+            var game = Add<DODO_GameController>(elements, "game");
+            game.layer = 1 << 8;
+            game.bgUp = Scenery(elements, true);
+            game.bgDown = Scenery(elements, false);
+            game.plantsUp = Plants(elements, game, true);
+            game.plantsDown = Plants(elements, game, false);
+            game.dodosUp = Dodos(elements, game, game.plantsUp, true);
+            game.dodosDown = Dodos(elements, game, game.plantsDown, false);
+            game.bigDodoUp = game.dodosUp[0];
+            game.bigDodoDown = game.dodosDown[0];
+            Add<DODO_Input>(elements, "input").game = game;
+            return game;
+        }
+
+        static float Lane(bool up) { return up ? 250 : -250; }
+
+        static DODO_BgLoop Scenery(GameObject elements, bool up)
+        {
+            var bg = Add<DODO_BgLoop>(elements, up ? "bgUp" : "bgDown");
+            bg.up = up;
+            bg.transform.position = new Vector3(0, Lane(up), 0);
+            bg.front = Add<SpriteScroller>(bg.gameObject, "front", typeof(SpriteRenderer));
+            bg.back = Add<SpriteScroller>(bg.gameObject, "back", typeof(SpriteRenderer));
+            bg.elements = new List<DODO_BgElement>();
+            var element = Prefab("element", typeof(SpriteRenderer), typeof(DODO_BgElement));
+            foreach (var field in typeof(DODO_BgLoop).GetFields())
+                if (field.FieldType == typeof(ObjectsPool)) field.SetValue(bg, Pool(bg.gameObject, field.Name, element, 3));
+            return bg;
+        }
+
+        static DODO_PlantsController Plants(GameObject elements, DODO_GameController game, bool up)
+        {
+            var plants = Add<DODO_PlantsController>(elements, up ? "plantsUp" : "plantsDown");
+            plants.up = up;
+            plants.game = game;
+            plants.transform.position = new Vector3(0, Lane(up), 0);
+            var plant = Prefab("plant", typeof(Animator), typeof(SpriteRenderer), typeof(BoxCollider2D));
+            plant.layer = 8;
+            plant.GetComponent<BoxCollider2D>().size = new Vector2(60, 100);
+            plants.plantPool = Pool(plants.gameObject, "plantPool", plant, 5);
+            plants.currentPlants = new List<GameObject>();
+            return plants;
+        }
+
+        /// <summary>Three dodos, each further behind the lane's runner: the big one ("dodo" with its
+        /// root bone) and two small ones ("dodo_small"); each with its hidden "death" effect.</summary>
+        static List<DODO_Dodo> Dodos(GameObject elements, DODO_GameController game, DODO_PlantsController plants, bool up)
+        {
+            var dodos = new List<DODO_Dodo>();
+            for (int id = 0; id < 3; id++)
+            {
+                var dodo = Add<DODO_Dodo>(elements, "dodo" + (up ? "Up" : "Down") + id, typeof(AudioSource));
+                dodo.transform.position = new Vector3((up ? -300 : 300) + (up ? -100 : 100) * id, Lane(up) - 50, 0);
+                dodo.game = game;
+                dodo.plants = plants;
+                dodo.id = id;
+                dodo.up = up;
+                dodo.offset = 100 * id;
+                dodo.small = id > 0;
+                if (id == 0)
+                    Child(Child(dodo.gameObject, "dodo", typeof(Animator)), "bone_000", typeof(SpriteRenderer)).transform.localPosition = new Vector3(0, 100, 0);
+                else
+                    Child(dodo.gameObject, "dodo_small", typeof(Animator), typeof(SpriteRenderer));
+                Child(dodo.gameObject, "death", typeof(Animator)).SetActive(false);
+                dodos.Add(dodo);
+            }
+            return dodos;
+        }
+    }
 }

@@ -51,5 +51,34 @@ namespace Game.Tests
             Assert.Equal(50, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void DodoRunnersScoreEachStepTillThePlantsKillALanesThreeDodos()
+        {
+            DODO_GameController dodo = null;
+            MinigameScene.Play("DODO", elements => dodo = DodoScene.Build(elements));
+            Host.Frames(5);
+            Assert.False(Game.isGameStarted);
+            Assert.Equal(0, Game.GetScore());
+
+            Touch(TouchPhase.Began, new Vector2(320, 360));
+            Assert.True(Game.isRunning);
+            Assert.Equal(10f, dodo.speed);
+            Host.Frames(50);
+            Assert.Equal(50, Game.GetScore()); // a point a physics step while the lane's runner runs
+
+            // A tap on the left half makes the upper lane's runner jump.
+            Touch(TouchPhase.Began, new Vector2(Screen.width / 4f, Screen.height / 2f));
+            Assert.True(dodo.bigDodoUp.jumping);
+            Assert.False(dodo.bigDodoDown.jumping);
+
+            // The plants run into the dodos, which the animations don't lift here, until a lane has lost all three.
+            Assert.True(Host.RunUntil(() => dodo.endGame, 2500));
+            int score = Game.GetScore();
+            Assert.True(dodo.dodosUp.TrueForAll(d => d.Dead) || dodo.dodosDown.TrueForAll(d => d.Dead));
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(score, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

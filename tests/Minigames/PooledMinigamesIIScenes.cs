@@ -262,4 +262,51 @@ namespace Game.Tests
             return dodos;
         }
     }
+
+    /// <summary>FIST's scene: the viking in the middle with his fists and punch wind, the bears'
+    /// spawner at the four sides, the input and the points' labels.</summary>
+    static class FistScene
+    {
+        public static FIST_GameController Build(GameObject elements)
+        {
+            MainCamera(null, 960, new Vector3(0, 0, -10));
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<FIST_GameController>();
+            game.waterfallSound = Add<AudioSource>(root, "waterfall");
+            game.vikingSound = Add<AudioSource>(root, "viking");
+            game.hitSound = Add<AudioSource>(root, "hit");
+            game.bearSound = Add<AudioSource>(root, "bear");
+            game.walkSound = Add<AudioSource>(root, "walk");
+            game.pointsParent = Add<RectTransform>(root, "points");
+            game.pointsPool = Pool(root, "pointsPool", Prefab("points", typeof(RectTransform), typeof(Text), typeof(FIST_Points)));
+
+            var viking = game.viking = Add<FIST_Viking>(root, "viking", typeof(Animator), typeof(CircleCollider2D));
+            viking.tag = "Player";
+            foreach (var part in new[] { "fist", "fistBack", "fistSide", "helmet", "vinking-idle" })
+                Child(viking.gameObject, part, typeof(SpriteRenderer)).SetActive(part == "helmet" || part == "vinking-idle");
+            viking.punchWind = Child(root, "punchWind", typeof(Animator), typeof(BoxCollider2D));
+            viking.punchWind.tag = "Deadly";
+            viking.punchWind.SetActive(false);
+
+            game.input = Add<FIST_Input>(root, "input");
+            game.input.viking = viking;
+
+            var spawner = game.spawner = Add<FIST_EnemySpawner>(root, "spawner");
+            spawner.viking = viking;
+            spawner.game = game;
+            var bear = Prefab("bear", typeof(CircleCollider2D), typeof(FIST_Enemy));
+            Child(bear, "sprite", typeof(Animator), typeof(SpriteRenderer));
+            spawner.enemyUpPool = Pool(spawner.gameObject, "up", bear);
+            spawner.enemyDownPool = Pool(spawner.gameObject, "down", bear);
+            spawner.enemySidePool = Pool(spawner.gameObject, "side", bear);
+            spawner.hitsPool = Pool(spawner.gameObject, "hits", Prefab("hit", typeof(Animator), typeof(FIST_Hit)));
+            spawner.upSpawnPoint = new Vector3(0, 1000, 0);
+            spawner.downSpawnPoint = new Vector3(0, -1000, 0);
+            spawner.leftSpawnPoint = new Vector3(-700, 0, 0);
+            spawner.rightSpawnPoint = new Vector3(700, 0, 0);
+            spawner.currentEnemies = new List<GameObject>();
+            spawner.currentHits = new List<GameObject>();
+            return game;
+        }
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.PooledScenes;
@@ -78,6 +79,39 @@ namespace Game.Tests
             Assert.True(dodo.dodosUp.TrueForAll(d => d.Dead) || dodo.dodosDown.TrueForAll(d => d.Dead));
             var summary = MinigameScene.RunToSummary();
             Assert.Equal(score, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void FistASwipeTowardsABearPunchesItForFiftyAndABearThatReachesTheVikingEndsIt()
+        {
+            FIST_GameController fist = null;
+            MinigameScene.Play("FIST", elements => fist = FistScene.Build(elements));
+            Host.Frames(5);
+            var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            Touch(TouchPhase.Began, centre);
+            Touch(TouchPhase.Ended, centre);
+            Assert.True(Game.isRunning && fist.input.started);
+            Host.Frame();
+            var bear = Assert.Single(fist.spawner.currentEnemies).GetComponent<FIST_Enemy>();
+
+            // A swipe towards the bear's side throws the punch; its wind hits the bear (sent as physics would).
+            var toward = new Dictionary<string, Vector2> { { "up", Vector2.up }, { "down", Vector2.down }, { "left", Vector2.left }, { "right", Vector2.right } };
+            Drag(centre, centre + toward[bear.side] * 200);
+            Assert.True(fist.viking.punchWind.activeSelf);
+            bear.SendMessage("OnTriggerEnter2D", fist.viking.punchWind.GetComponent<Collider2D>());
+            Assert.Equal(50, Game.GetScore());
+            Assert.True(Host.RunUntil(() => !bear.gameObject.activeSelf, 20));
+            Assert.DoesNotContain(bear.gameObject, fist.spawner.currentEnemies);
+
+            // The next bear walks up to the viking and gets him.
+            Assert.True(Host.RunUntil(() => fist.spawner.currentEnemies.Count > 0, 60));
+            var next = fist.spawner.currentEnemies[0];
+            Assert.True(Host.RunUntil(() => next.transform.position.magnitude < 100, 300));
+            next.SendMessage("OnTriggerEnter2D", fist.viking.GetComponent<Collider2D>());
+            Assert.True(fist.viking.dead);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(50, summary.score);
             Assert.Empty(Host.Errors);
         }
     }

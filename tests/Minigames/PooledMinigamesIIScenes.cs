@@ -1,0 +1,312 @@
+// The host's part for the pooled minigames II (CAT, DODO, FIST, FLA, INV, JOT, JP): small builders of
+// the objects that their scenes hold (children, pools and their prefabs, the main camera) and the
+// touches that their input classes read. Art is left blank.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using static Game.Tests.PooledScenes;
+
+namespace Game.Tests
+{
+    static class PooledScenes
+    {
+        /// <summary>A child of parent (or a top object when parent is null) with those components.</summary>
+        public static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name, components);
+            if (parent != null) child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        /// <summary>The component T on a new child of that name.</summary>
+        public static T Add<T>(GameObject parent, string name, params Type[] components) where T : Component
+        {
+            return Child(parent, name, components).AddComponent<T>();
+        }
+
+        public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
+
+        /// <summary>A prefab: an object kept under an inactive holder, as an asset that nothing runs.</summary>
+        public static GameObject Prefab(string name, params Type[] components)
+        {
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            return Child(holder, name, components);
+        }
+
+        /// <summary>An ObjectsPool of that prefab, on a new child of parent (inactive until parent's scene wakes).</summary>
+        public static ObjectsPool Pool(GameObject parent, string name, GameObject source, int size = 10)
+        {
+            var go = Child(parent, name);
+            bool active = go.activeSelf;
+            go.SetActive(false);
+            var pool = go.AddComponent<ObjectsPool>();
+            pool.sourceObject = source;
+            pool.singlePoolSize = size;
+            go.SetActive(active);
+            return pool;
+        }
+
+        /// <summary>The scene's orthographic camera tagged MainCamera.</summary>
+        public static Camera MainCamera(GameObject parent, float size, Vector3 position, params Type[] components)
+        {
+            var go = Child(parent, "Main Camera", components);
+            go.tag = "MainCamera";
+            go.transform.position = position;
+            var camera = go.AddComponent<Camera>();
+            camera.orthographicSize = size;
+            return camera;
+        }
+
+        /// <summary>One finger's touch in that phase, for frames frames, then no touch.</summary>
+        public static void Touch(TouchPhase phase, Vector2 position, int frames = 1)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = position, tapCount = 1 });
+            Host.Frames(frames);
+            Input.SetTouches();
+        }
+
+        /// <summary>A drag of one finger from one screen point to another, held a few frames at each end.</summary>
+        public static void Drag(Vector2 from, Vector2 to)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = from });
+            Host.Frames(2);
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Moved, position = to, deltaPosition = to - from });
+            Host.Frames(3);
+            Touch(TouchPhase.Ended, to, 2);
+        }
+    }
+
+    /// <summary>CAT's scene: the game root with the frog, its columns, gold, enemies, boosts, portal,
+    /// clouds and input, and the camera that follows the frog.</summary>
+    static class CatScene
+    {
+        public static CAT_GameController Build(GameObject elements)
+        {
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<CAT_GameController>();
+            var cameraFollow = MainCamera(null, 600, new Vector3(-35, 0, -10), typeof(CAT_CameraFollow)).GetComponent<CAT_CameraFollow>();
+            game.minigameCanvas = Child(elements, "canvas", typeof(RectTransform)).transform;
+            foreach (var sound in new[] { "frog", "collect", "portal", "earthquake", "magnet" })
+                Child(root, sound + "Sound", typeof(AudioSource));
+            game.frogSound = root.transform.Find("frogSound").GetComponent<AudioSource>();
+            game.collectSound = root.transform.Find("collectSound").GetComponent<AudioSource>();
+            game.portalSound = root.transform.Find("portalSound").GetComponent<AudioSource>();
+            game.earthquakeSound = root.transform.Find("earthquakeSound").GetComponent<AudioSource>();
+            game.magnetSound = root.transform.Find("magnetSound").GetComponent<AudioSource>();
+            game.timers = new List<CAT_Timer>();
+
+            var points = Prefab("addPoints", typeof(RectTransform), typeof(CAT_AddPoints));
+            Child(points, "points", typeof(Text));
+            game.addPointsPool = Pool(root, "addPointsPool", points);
+            var timer = Prefab("timer", typeof(RectTransform));
+            Child(timer, "filled", typeof(Image), typeof(CAT_Timer));
+            Child(timer, "boost", typeof(Image));
+            game.timersPool = Pool(root, "timersPool", timer);
+
+            var frog = game.frog = Add<CAT_Frog>(root, "frog", typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D));
+            frog.GetComponent<BoxCollider2D>().size = new Vector2(80, 80);
+            Child(frog.gameObject, "groundCollider", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(40, 10);
+            frog.groundLayer = ~0;
+            frog.game = game;
+            frog.cameraFollow = cameraFollow;
+            cameraFollow.frog = frog;
+            foreach (var effect in new[] { "wallHit", "enemyHit", "collect" })
+                Child(root, effect, typeof(Animator));
+            frog.wallHit = root.transform.Find("wallHit").gameObject;
+            frog.enemyHit = root.transform.Find("enemyHit").gameObject;
+            frog.collect = root.transform.Find("collect").gameObject;
+
+            var column = Prefab("column", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(CAT_Column));
+            column.tag = "Safe";
+            column.GetComponent<BoxCollider2D>().size = new Vector2(200, 290); // its top 145 above its centre, where the frog stands
+            var columns = game.columnSpawner = Add<CAT_ColumnSpawner>(root, "columns");
+            columns.column1pool = Pool(root, "column1", column);
+            columns.column2pool = Pool(root, "column2", column);
+            columns.column3pool = Pool(root, "column3", column);
+            columns.currentColumns = new List<GameObject>();
+
+            var gold = Prefab("gold", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(CAT_Gold));
+            gold.tag = "PointsObject";
+            gold.GetComponent<CircleCollider2D>().isTrigger = true;
+            var golds = game.goldSpawner = Add<CAT_GoldSpawner>(root, "gold");
+            golds.gold1Pool = Pool(root, "gold1", gold);
+            golds.gold2Pool = Pool(root, "gold2", gold);
+            golds.currentGold = new List<GameObject>();
+
+            var enemy = Prefab("enemy", typeof(Animator), typeof(BoxCollider2D), typeof(CAT_Enemy));
+            enemy.tag = "Enemy";
+            Child(enemy, "sprite", typeof(SpriteRenderer));
+            var enemies = game.enemySpawner = Add<CAT_EnemySpawner>(root, "enemies");
+            enemies.batsPool = Pool(root, "bats", enemy);
+            enemies.hornetsPool = Pool(root, "hornets", enemy);
+            enemies.currentEnemys = new List<GameObject>();
+
+            var boosts = game.boostSpawner = Add<CAT_BoostSpawner>(root, "boosts");
+            foreach (var kind in new[] { "magnet", "earthquake" })
+            {
+                var boost = Prefab(kind + "Boost", typeof(SpriteRenderer), typeof(CircleCollider2D));
+                boost.tag = "Interactive";
+                Child(boost, kind);
+                var pool = Pool(root, kind + "Boosts", boost);
+                if (kind == "magnet") boosts.magnetBoostPool = pool; else boosts.earthquakeBoostPool = pool;
+            }
+            boosts.currentBoosts = new List<GameObject>();
+
+            var portal = game.portal = Add<CAT_Portal>(root, "portal", typeof(SpriteRenderer), typeof(Animator), typeof(CircleCollider2D));
+            portal.tag = "Respawn";
+            Child(portal.gameObject, "particle", typeof(ParticleSystem));
+            portal.exitPortal = Child(root, "exitPortal", typeof(Animator));
+            Child(portal.exitPortal, "particle", typeof(ParticleSystem));
+            portal.exitPortal.SetActive(false);
+
+            var bg = game.bg = Add<CAT_Background>(root, "background");
+            bg.cloud1 = Child(bg.gameObject, "cloud1", typeof(SpriteRenderer));
+            bg.cloud2 = Child(bg.gameObject, "cloud2", typeof(SpriteRenderer));
+            bg.cloud3 = Child(bg.gameObject, "cloud3", typeof(SpriteRenderer));
+            bg.camera = cameraFollow;
+
+            var input = game.input = Add<CAT_Input>(root, "input");
+            input.pathPointPool = Pool(root, "pathPoints", Prefab("pathPoint", typeof(SpriteRenderer)), 15);
+            input.pathParent = Child(root, "path").transform;
+            input.game = game;
+            input.cameraFollow = cameraFollow;
+            input.frog = frog;
+
+            frog.goldSpawner = columns.goldSpawner = golds;
+            frog.columnSpawner = portal.columnSpawner = columns;
+            frog.boostSpawner = columns.boostSpawner = boosts;
+            frog.input = input;
+            columns.game = golds.game = enemies.game = boosts.game = game;
+            columns.frog = golds.frog = enemies.frog = boosts.frog = portal.frog = frog;
+            enemies.portal = portal;
+            portal.enemySpawner = enemies;
+            return game;
+        }
+    }
+
+    /// <summary>DODO's scene: two lanes (up above, down below), each with three dodos (the first one
+    /// big), its scrolling scenery and its plants.</summary>
+    static class DodoScene
+    {
+        public static DODO_GameController Build(GameObject elements)
+        {
+            MainCamera(null, 540, new Vector3(0, 0, -10));
+            var game = Add<DODO_GameController>(elements, "game");
+            game.layer = 1 << 8;
+            game.bgUp = Scenery(elements, true);
+            game.bgDown = Scenery(elements, false);
+            game.plantsUp = Plants(elements, game, true);
+            game.plantsDown = Plants(elements, game, false);
+            game.dodosUp = Dodos(elements, game, game.plantsUp, true);
+            game.dodosDown = Dodos(elements, game, game.plantsDown, false);
+            game.bigDodoUp = game.dodosUp[0];
+            game.bigDodoDown = game.dodosDown[0];
+            Add<DODO_Input>(elements, "input").game = game;
+            return game;
+        }
+
+        static float Lane(bool up) { return up ? 250 : -250; }
+
+        static DODO_BgLoop Scenery(GameObject elements, bool up)
+        {
+            var bg = Add<DODO_BgLoop>(elements, up ? "bgUp" : "bgDown");
+            bg.up = up;
+            bg.transform.position = new Vector3(0, Lane(up), 0);
+            bg.front = Add<SpriteScroller>(bg.gameObject, "front", typeof(SpriteRenderer));
+            bg.back = Add<SpriteScroller>(bg.gameObject, "back", typeof(SpriteRenderer));
+            bg.elements = new List<DODO_BgElement>();
+            var element = Prefab("element", typeof(SpriteRenderer), typeof(DODO_BgElement));
+            foreach (var field in typeof(DODO_BgLoop).GetFields())
+                if (field.FieldType == typeof(ObjectsPool)) field.SetValue(bg, Pool(bg.gameObject, field.Name, element, 3));
+            return bg;
+        }
+
+        static DODO_PlantsController Plants(GameObject elements, DODO_GameController game, bool up)
+        {
+            var plants = Add<DODO_PlantsController>(elements, up ? "plantsUp" : "plantsDown");
+            plants.up = up;
+            plants.game = game;
+            plants.transform.position = new Vector3(0, Lane(up), 0);
+            var plant = Prefab("plant", typeof(Animator), typeof(SpriteRenderer), typeof(BoxCollider2D));
+            plant.layer = 8;
+            plant.GetComponent<BoxCollider2D>().size = new Vector2(60, 100);
+            plants.plantPool = Pool(plants.gameObject, "plantPool", plant, 5);
+            plants.currentPlants = new List<GameObject>();
+            return plants;
+        }
+
+        /// <summary>Three dodos, each further behind the lane's runner: the big one ("dodo" with its
+        /// root bone) and two small ones ("dodo_small"); each with its hidden "death" effect.</summary>
+        static List<DODO_Dodo> Dodos(GameObject elements, DODO_GameController game, DODO_PlantsController plants, bool up)
+        {
+            var dodos = new List<DODO_Dodo>();
+            for (int id = 0; id < 3; id++)
+            {
+                var dodo = Add<DODO_Dodo>(elements, "dodo" + (up ? "Up" : "Down") + id, typeof(AudioSource));
+                dodo.transform.position = new Vector3((up ? -300 : 300) + (up ? -100 : 100) * id, Lane(up) - 50, 0);
+                dodo.game = game;
+                dodo.plants = plants;
+                dodo.id = id;
+                dodo.up = up;
+                dodo.offset = 100 * id;
+                dodo.small = id > 0;
+                if (id == 0)
+                    Child(Child(dodo.gameObject, "dodo", typeof(Animator)), "bone_000", typeof(SpriteRenderer)).transform.localPosition = new Vector3(0, 100, 0);
+                else
+                    Child(dodo.gameObject, "dodo_small", typeof(Animator), typeof(SpriteRenderer));
+                Child(dodo.gameObject, "death", typeof(Animator)).SetActive(false);
+                dodos.Add(dodo);
+            }
+            return dodos;
+        }
+    }
+
+    /// <summary>FIST's scene: the viking in the middle with his fists and punch wind, the bears'
+    /// spawner at the four sides, the input and the points' labels.</summary>
+    static class FistScene
+    {
+        public static FIST_GameController Build(GameObject elements)
+        {
+            MainCamera(null, 960, new Vector3(0, 0, -10));
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<FIST_GameController>();
+            game.waterfallSound = Add<AudioSource>(root, "waterfall");
+            game.vikingSound = Add<AudioSource>(root, "viking");
+            game.hitSound = Add<AudioSource>(root, "hit");
+            game.bearSound = Add<AudioSource>(root, "bear");
+            game.walkSound = Add<AudioSource>(root, "walk");
+            game.pointsParent = Add<RectTransform>(root, "points");
+            game.pointsPool = Pool(root, "pointsPool", Prefab("points", typeof(RectTransform), typeof(Text), typeof(FIST_Points)));
+
+            var viking = game.viking = Add<FIST_Viking>(root, "viking", typeof(Animator), typeof(CircleCollider2D));
+            viking.tag = "Player";
+            foreach (var part in new[] { "fist", "fistBack", "fistSide", "helmet", "vinking-idle" })
+                Child(viking.gameObject, part, typeof(SpriteRenderer)).SetActive(part == "helmet" || part == "vinking-idle");
+            viking.punchWind = Child(root, "punchWind", typeof(Animator), typeof(BoxCollider2D));
+            viking.punchWind.tag = "Deadly";
+            viking.punchWind.SetActive(false);
+
+            game.input = Add<FIST_Input>(root, "input");
+            game.input.viking = viking;
+
+            var spawner = game.spawner = Add<FIST_EnemySpawner>(root, "spawner");
+            spawner.viking = viking;
+            spawner.game = game;
+            var bear = Prefab("bear", typeof(CircleCollider2D), typeof(FIST_Enemy));
+            Child(bear, "sprite", typeof(Animator), typeof(SpriteRenderer));
+            spawner.enemyUpPool = Pool(spawner.gameObject, "up", bear);
+            spawner.enemyDownPool = Pool(spawner.gameObject, "down", bear);
+            spawner.enemySidePool = Pool(spawner.gameObject, "side", bear);
+            spawner.hitsPool = Pool(spawner.gameObject, "hits", Prefab("hit", typeof(Animator), typeof(FIST_Hit)));
+            spawner.upSpawnPoint = new Vector3(0, 1000, 0);
+            spawner.downSpawnPoint = new Vector3(0, -1000, 0);
+            spawner.leftSpawnPoint = new Vector3(-700, 0, 0);
+            spawner.rightSpawnPoint = new Vector3(700, 0, 0);
+            spawner.currentEnemies = new List<GameObject>();
+            spawner.currentHits = new List<GameObject>();
+            return game;
+        }
+    }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.PooledScenes;
+
+namespace Game.Tests
+{
+    /// <summary>The pooled minigames II, each played from the map's pre-game popup to its summary.</summary>
+    public class PooledMinigamesIITests : IDisposable
+    {
+        public PooledMinigamesIITests() { GameHost.FreshInstall(); }
+
+        public void Dispose() { GameHost.Restart(); }
+
+        static Minigame Game { get { return MinigameScene.Current; } }
+
+        static void Collide(Component receiver, Collider2D other)
+        {
+            receiver.SendMessage("OnCollisionEnter2D", new Collision2D(other, receiver.GetComponent<Collider2D>()));
+        }
+
+        [Fact]
+        public void CatTheFrogJumpsFromColumnToColumnForPointsAndABatEndsIt()
+        {
+            CAT_GameController cat = null;
+            MinigameScene.Play("CAT", elements => cat = CatScene.Build(elements));
+            var frog = cat.frog;
+            Host.Frames(5);
+            Assert.True(frog.grounded);
+            Assert.False(Game.isGameStarted);
+
+            // The first touch starts the game; pulled back and let go, it throws the frog forward.
+            Drag(new Vector2(640, 360), new Vector2(440, 200));
+            Assert.True(Game.isRunning);
+            Assert.True(frog.jumping);
+            Assert.True(frog.Rigid.velocity.x > 0 && frog.Rigid.velocity.y > 0);
+
+            // The frog lands on the next column (the host's physics: it is moved there, and the collision is sent).
+            var next = cat.columnSpawner.currentColumns[1];
+            frog.transform.position = next.transform.position + new Vector3(50, 145, 0);
+            Collide(frog, next.GetComponent<Collider2D>());
+            Assert.Equal(50, Game.GetScore());
+            Assert.Same(next.GetComponent<CAT_Column>(), frog.currentColumn);
+            Host.Frames(5);
+            Assert.True(frog.grounded);
+
+            // A bat hits it: a second later the game is lost.
+            Collide(frog, cat.enemySpawner.currentEnemys[0].GetComponent<Collider2D>());
+            Assert.True(frog.dead);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(50, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void DodoRunnersScoreEachStepTillThePlantsKillALanesThreeDodos()
+        {
+            DODO_GameController dodo = null;
+            MinigameScene.Play("DODO", elements => dodo = DodoScene.Build(elements));
+            Host.Frames(5);
+            Assert.False(Game.isGameStarted);
+            Assert.Equal(0, Game.GetScore());
+
+            Touch(TouchPhase.Began, new Vector2(320, 360));
+            Assert.True(Game.isRunning);
+            Assert.Equal(10f, dodo.speed);
+            Host.Frames(50);
+            Assert.Equal(50, Game.GetScore()); // a point a physics step while the lane's runner runs
+
+            // A tap on the left half makes the upper lane's runner jump.
+            Touch(TouchPhase.Began, new Vector2(Screen.width / 4f, Screen.height / 2f));
+            Assert.True(dodo.bigDodoUp.jumping);
+            Assert.False(dodo.bigDodoDown.jumping);
+
+            // The plants run into the dodos, which the animations don't lift here, until a lane has lost all three.
+            Assert.True(Host.RunUntil(() => dodo.endGame, 2500));
+            int score = Game.GetScore();
+            Assert.True(dodo.dodosUp.TrueForAll(d => d.Dead) || dodo.dodosDown.TrueForAll(d => d.Dead));
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(score, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void FistASwipeTowardsABearPunchesItForFiftyAndABearThatReachesTheVikingEndsIt()
+        {
+            FIST_GameController fist = null;
+            MinigameScene.Play("FIST", elements => fist = FistScene.Build(elements));
+            Host.Frames(5);
+            var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            Touch(TouchPhase.Began, centre);
+            Touch(TouchPhase.Ended, centre);
+            Assert.True(Game.isRunning && fist.input.started);
+            Host.Frame();
+            var bear = Assert.Single(fist.spawner.currentEnemies).GetComponent<FIST_Enemy>();
+
+            // A swipe towards the bear's side throws the punch; its wind hits the bear (sent as physics would).
+            var toward = new Dictionary<string, Vector2> { { "up", Vector2.up }, { "down", Vector2.down }, { "left", Vector2.left }, { "right", Vector2.right } };
+            Drag(centre, centre + toward[bear.side] * 200);
+            Assert.True(fist.viking.punchWind.activeSelf);
+            bear.SendMessage("OnTriggerEnter2D", fist.viking.punchWind.GetComponent<Collider2D>());
+            Assert.Equal(50, Game.GetScore());
+            Assert.True(Host.RunUntil(() => !bear.gameObject.activeSelf, 20));
+            Assert.DoesNotContain(bear.gameObject, fist.spawner.currentEnemies);
+
+            // The next bear walks up to the viking and gets him.
+            Assert.True(Host.RunUntil(() => fist.spawner.currentEnemies.Count > 0, 60));
+            var next = fist.spawner.currentEnemies[0];
+            Assert.True(Host.RunUntil(() => next.transform.position.magnitude < 100, 300));
+            next.SendMessage("OnTriggerEnter2D", fist.viking.GetComponent<Collider2D>());
+            Assert.True(fist.viking.dead);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(50, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+    }
+}

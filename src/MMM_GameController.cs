@@ -36,6 +36,7 @@ public class MMM_GameController : MonoBehaviour
     {
         if (IslandsManager.Instance.currentGameObject.isRunning)
         {
+            IncreaseSpeed();
             UpdateSpeed();
             UpdatePoints();
         }
@@ -74,6 +75,8 @@ public class MMM_GameController : MonoBehaviour
 
     private void UpdatePoints()
     {
+        // A hit's loss (MMM_Finger) is taken in, so the next step does not write it over.
+        score += IslandsManager.Instance.currentGameObject.GetScore() - (int)score;
         if (currentSpeed > 0)
         {
             // Score grows 0.75 per fixed step while moving and is truncated when sent.

@@ -25,6 +25,7 @@ public class MMM_ObstacleSpawner : MonoBehaviour {
     public List<GameObject> currentObstacles;
 
     public float currentSpeed = 10f;
+    public float stars;
 
     void Start() {
         // The first group is always pattern 0 and leaves at least one entry in the list;
@@ -398,5 +399,19 @@ public class MMM_ObstacleSpawner : MonoBehaviour {
             currentObstacles[0].SetActive(false);
             currentObstacles.RemoveAt(0);
         }
+    }
+
+    /// <summary>
+    /// Clears the road; a restart begins again with the first pattern, a continue with a random one.
+    /// </summary>
+    public void Reset(bool restart) {
+        circlePool.KillAll();
+        squarePool.KillAll();
+        trianglePool.KillAll();
+        shortPool.KillAll();
+        longPool.KillAll();
+        emptyTargetsPool.KillAll();
+        currentObstacles.Clear();
+        SpawnGroup(restart);
     }
 }

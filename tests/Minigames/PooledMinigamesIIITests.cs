@@ -37,5 +37,57 @@ namespace Game.Tests
             Assert.Equal(2150, summary.score); // 0.75 a 0.02 s step for 60 s, less the hit
             Assert.Empty(Host.Errors);
         }
+            /// <summary>A stroke drawn with the mouse through these screen points, 8 pixels a frame.</summary>
+        static void Draw(params Vector2[] points)
+        {
+            Input.mousePosition = points[0];
+            Input.SetMouseButton(0, true);
+            Host.Frame();
+            for (int i = 1; i < points.Length; i++)
+            {
+                var from = points[i - 1];
+                int steps = Mathf.CeilToInt((points[i] - from).magnitude / 8);
+                for (int step = 1; step <= steps; step++)
+                {
+                    Input.mousePosition = Vector2.Lerp(from, points[i], step / (float)steps);
+                    Host.Frame();
+                }
+            }
+            Input.SetMouseButton(0, false);
+            Host.Frame();
+        }
+
+        /// <summary>The runes of MT's shields by their symbol: 0 N, 3 V, 4 Z.</summary>
+        static readonly Vector2[][] Runes =
+        {
+            new[] { new Vector2(260, 500), new Vector2(260, 700), new Vector2(460, 500), new Vector2(460, 700) }, null, null,
+            new[] { new Vector2(260, 700), new Vector2(360, 500), new Vector2(460, 700) },
+            new[] { new Vector2(260, 700), new Vector2(460, 700), new Vector2(260, 500), new Vector2(460, 500) },
+        };
+
+        [Fact]
+        public void MT_TheRuneOfAShieldStrikesItsJotunAndThreeJotunsAtTheVikingEndTheGame()
+        {
+            UnityEngine.Random.InitState(13);
+            MT_GameManager manager = null;
+            var game = MinigameScene.Play("MT", elements => manager = PooledScenes.MT(elements));
+            var viking = manager.touchManager.vikingTransform;
+            float leftBound = -Camera.main.orthographicSize * Camera.main.aspect * 1.15f;
+            Assert.True(Host.RunUntil(() => manager.jotuns.Count > 0 && manager.jotuns[0].transform.position.x > leftBound + 50, 500));
+            var first = manager.jotuns[0].GetComponent<MT_Jotun>();
+            int symbol = Array.IndexOf(manager.symbolsSprites, first.shieldRenderer.sprite);
+            Draw(Runes[symbol]);
+            // each jotun in reach with that rune on its shield
+            int struck = manager.jotuns.FindAll(j => j.transform.position.x >= leftBound && j.transform.position.x <= viking.position.x
+                && Array.IndexOf(manager.symbolsSprites, j.GetComponent<MT_Jotun>().shieldRenderer.sprite) == symbol).Count;
+            Assert.NotEqual(0, struck);
+            Assert.Equal(60 * struck, game.GetScore());
+            Assert.True(Host.RunUntil(() => first.kupaRen.gameObject.activeSelf, 30)); // it falls to a heap
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.False(manager.vikingBody.activeSelf);
+            Assert.Equal(60 * struck, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Animator: holds its parameters (bools, floats, integers), the
-// state each layer last played (by Play) with its normalized time, which runs with game time
-// (Time.time) times speed over the state's clip length, and the layer weights. It applies no
-// animation and runs no transitions.
+// state each layer last played (by Play; the first layer starts in the state of the controller's
+// first clip) with its normalized time, which runs with game time (Time.time) times speed over the
+// state's clip length, and the layer weights. It applies no animation and runs no transitions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -118,6 +118,14 @@ namespace UnityEngine
         {
             if (index < 0) index = 0;
             while (layerStates.Count <= index) layerStates.Add(new Layer { weight = layerStates.Count == 0 ? 1f : 0f });
+            // The first layer starts in its default state: the one of the controller's first clip.
+            var clips = runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : null;
+            var first = layerStates[0];
+            if (first.state == null && first.hash == 0 && clips != null && clips.Length > 0 && clips[0] != null)
+            {
+                first.state = clips[0].name;
+                first.hash = Hash(first.state);
+            }
             return layerStates[index];
         }
 

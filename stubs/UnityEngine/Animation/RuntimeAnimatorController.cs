@@ -4,7 +4,8 @@ namespace UnityEngine
 {
     public class RuntimeAnimatorController : Object
     {
-        /// <summary>Settable by the host (Unity's is read-only). A state plays the clip of its own name.</summary>
+        /// <summary>Settable by the host (Unity's is read-only). A state plays the clip of its own name; the
+        /// first clip's state is the first layer's default state.</summary>
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
 
         /// <summary>Not Unity's: the controller's layer names in order (Unity names the first "Base Layer").</summary>

@@ -380,8 +380,8 @@ public class UMAN_GameController : MonoBehaviour {
 		GameObject cloned = plusPointsPool.Spawn ();
 		cloned.transform.position = pos;
 		cloned.transform.SetParent (pointsCanvas);
-		cloned.GetComponent<EAS_PlusPoints> ().timer = 0.6f;
-		cloned.GetComponent<EAS_PlusPoints> ().startY = cloned.transform.position.y;
+		cloned.GetComponent<UMAN_PlusPoints> ().timer = 0.6f;
+		cloned.GetComponent<UMAN_PlusPoints> ().startY = cloned.transform.position.y;
 		cloned.transform.FindChild ("points").position = cloned.transform.position;
 		cloned.transform.FindChild ("points").GetComponent<UnityEngine.UI.Text> ().text = "+" + jellyfish.collectPoints.ToString();
 	}

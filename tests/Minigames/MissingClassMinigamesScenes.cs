@@ -1,0 +1,104 @@
+// The host's part for the minigames of issue 15: the game's own objects that each scene holds, with
+// the inspector fields, children and prefabs that its classes read. Art is left blank.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game.Tests
+{
+    static class MissingClassScenes
+    {
+        public static Sprite Blank() { return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100); }
+
+        public static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name, components);
+            if (parent != null) child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        public static T Add<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
+
+        public static GameObject At(GameObject go, float x, float y) { go.transform.position = new Vector3(x, y, 0); return go; }
+
+        /// <summary>A sprite with a blank picture, optionally with a box collider of that size.</summary>
+        public static GameObject SpriteObject(GameObject parent, string name, float colliderSize = 0)
+        {
+            var go = Child(parent, name);
+            go.AddComponent<SpriteRenderer>().sprite = Blank();
+            if (colliderSize > 0) go.AddComponent<BoxCollider2D>().size = new Vector2(colliderSize, colliderSize);
+            return go;
+        }
+
+        /// <summary>The scene's main camera: orthographic, its half height in world units.</summary>
+        public static Camera MainCamera(float size, float z = -10)
+        {
+            var go = new GameObject("Main Camera") { tag = "MainCamera" };
+            go.transform.position = new Vector3(0, 0, z);
+            var camera = go.AddComponent<Camera>();
+            camera.orthographicSize = size;
+            return camera;
+        }
+
+        /// <summary>A prefab: built inactive, outside the scene's play.</summary>
+        public static GameObject Prefab(string name, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.SetActive(false);
+            return go;
+        }
+
+        public static ObjectsPool Pool(GameObject parent, string name, GameObject prefab, int size = 50)
+        {
+            var go = Child(parent, name);
+            go.SetActive(false);
+            var pool = go.AddComponent<ObjectsPool>();
+            pool.sourceObject = prefab;
+            pool.singlePoolSize = size;
+            go.SetActive(true);
+            return pool;
+        }
+
+        public static AudioClip Clip(string name) { return new AudioClip { name = name, length = 0.5f }; }
+
+        /// <summary>A rising "+points" label: the label's object with its text child.</summary>
+        public static GameObject PointsLabel<T>(string child) where T : Component
+        {
+            var go = Prefab("plusPoints", typeof(RectTransform), typeof(T));
+            Child(go, child, typeof(RectTransform)).AddComponent<Text>();
+            return go;
+        }
+
+        /// <summary>UMAN: the jellyfish with its bubbles, the controller with its pools of obstacles
+        /// (with their body), collects and points labels, and the canvas for the labels.</summary>
+        public static void Uman(GameObject elements)
+        {
+            MainCamera(960);
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<UMAN_GameController>();
+            game.gameSound = root.AddComponent<AudioSource>();
+            game.collectClip = Clip("collect");
+            game.dieClip = Clip("die");
+            var obstacle = Prefab("obstacle", typeof(SpriteRenderer), typeof(Animator), typeof(UMAN_Obstacle));
+            obstacle.AddComponent<CircleCollider2D>().radius = 80;
+            SpriteObject(obstacle, "body");
+            game.obstaclesPool = Pool(root, "obstacles", obstacle, 150);
+            var collect = Prefab("collect", typeof(SpriteRenderer), typeof(UMAN_Collect));
+            collect.AddComponent<CircleCollider2D>().radius = 60;
+            game.collectPool = Pool(root, "collects", collect);
+            game.plusPointsPool = Pool(root, "plusPoints", PointsLabel<UMAN_PlusPoints>("points"), 5);
+            game.obstaclesParent = Child(root, "obstaclesParent").transform;
+            game.collectParent = Child(root, "collectParent").transform;
+            game.pointsCanvas = Child(root, "pointsCanvas", typeof(RectTransform), typeof(Canvas)).transform;
+            game.currentObstacles = new System.Collections.Generic.List<UMAN_Obstacle>();
+            game.currentCollects = new System.Collections.Generic.List<UMAN_Collect>();
+
+            var jellyfish = Child(root, "jellyfish", typeof(Animator), typeof(UMAN_Jellyfish));
+            jellyfish.AddComponent<CircleCollider2D>().radius = 70;
+            var fish = jellyfish.GetComponent<UMAN_Jellyfish>();
+            fish.game = game;
+            fish.bubbles = Add<ParticleSystem>(jellyfish, "bubbles");
+            game.jellyfish = fish;
+        }
+    }
+}

@@ -1,6 +1,7 @@
 // The host's part for the minigames of issue 15: the game's own objects that each scene holds, with
 // the inspector fields, children and prefabs that its classes read. Art is left blank.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -99,6 +100,60 @@ namespace Game.Tests
             fish.game = game;
             fish.bubbles = Add<ParticleSystem>(jellyfish, "bubbles");
             game.jellyfish = fish;
+        }
+
+        /// <summary>EAS: the platform spawner with its pools (platform pieces on the ground layer,
+        /// eggs, mushrooms with their cap), the bunny on the first platform with its ground sensor,
+        /// sounds and points labels.</summary>
+        public static void Eas(GameObject elements)
+        {
+            MainCamera(960);
+            var root = Child(elements, "game_root");
+            var spawner = root.AddComponent<EAS_PlatformSpawner>();
+            spawner.leftPool = Pool(root, "left", Piece("left"));
+            spawner.rightPool = Pool(root, "right", Piece("right"));
+            spawner.centerPool = Pool(root, "center", Piece("center"), 100);
+            var mushroom = Prefab("mushroom");
+            mushroom.AddComponent<BoxCollider2D>().isTrigger = true;
+            SpriteObject(mushroom, "kapelusz");
+            spawner.mushroomsPool = Pool(root, "mushrooms", mushroom, 5);
+            var egg = Prefab("egg", typeof(SpriteRenderer), typeof(Animator));
+            egg.AddComponent<CircleCollider2D>().isTrigger = true;
+            spawner.eggsPool = Pool(root, "eggs", egg);
+            spawner.eggsParent = Child(root, "eggs").transform;
+            spawner.mushroomsParent = Child(root, "mushrooms").transform;
+            spawner.firstPlatformPos = new Vector2(-500, -300);
+            spawner.currentPlatforms = new List<GameObject>();
+            spawner.currentEggs = new List<GameObject>();
+            spawner.currentMushrooms = new List<GameObject>();
+
+            var bunny = At(Child(root, "bunny", typeof(Rigidbody2D), typeof(Animator)), -200, -250).AddComponent<EAS_Bunny>();
+            bunny.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(80, 100);
+            var sensor = Child(bunny.gameObject, "groundCollider").AddComponent<BoxCollider2D>();
+            sensor.size = new Vector2(60, 40);
+            sensor.offset = new Vector2(0, -40);
+            bunny.groundLayer = 1 << GroundLayer;
+            bunny.platforms = spawner;
+            bunny.bunnySound = bunny.gameObject.AddComponent<AudioSource>();
+            bunny.collectSound = bunny.gameObject.AddComponent<AudioSource>();
+            bunny.runClip = Clip("run");
+            bunny.jumpClip = Clip("jump");
+            bunny.bounceClip = Clip("bounce");
+            bunny.plusPointsPool = Pool(root, "plusPoints", PointsLabel<EAS_PlusPoints>("plusPoints"), 5);
+            bunny.pointsParent = Child(root, "pointsCanvas", typeof(RectTransform), typeof(Canvas)).transform;
+            spawner.bunny = bunny;
+            var input = Child(root, "input").AddComponent<EAS_Input>();
+            input.bunny = bunny;
+        }
+
+        const int GroundLayer = 8;
+
+        static GameObject Piece(string name)
+        {
+            var piece = Prefab(name, typeof(SpriteRenderer), typeof(Animator));
+            piece.layer = GroundLayer;
+            piece.AddComponent<BoxCollider2D>().size = new Vector2(180, 60);
+            return piece;
         }
     }
 }

@@ -48,5 +48,47 @@ namespace Game.Tests
             Assert.Equal(10, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        static void Touch(float x, float y, TouchPhase phase)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(x, y), phase = phase });
+            Host.Frame();
+            Input.SetTouches();
+        }
+
+        [Fact]
+        public void EasTheBunnyRunsJumpsCollectsAnEggBouncesOffTheMushroomAndFalls()
+        {
+            var game = MinigameScene.Play("EAS", MissingClassScenes.Eas);
+            var spawner = UnityEngine.Object.FindObjectOfType<EAS_PlatformSpawner>();
+            var bunny = spawner.bunny;
+            Assert.False(game.isGameStarted);
+            Assert.InRange(spawner.currentPlatforms.Count, 7, 9); // the long one, 5 to 7 more and the mushroom's
+            Touch(300, 300, TouchPhase.Began);
+            Assert.True(game.isGameStarted && bunny.moving);
+            Host.Frames(10);
+            Assert.True(bunny.grounded);
+            Assert.InRange(bunny.transform.position.x, -200 + 10 * 10 * 0.02f * 60 - 1, -200 + 11 * 10 * 0.02f * 60 + 1);
+
+            Touch(300, 300, TouchPhase.Began);
+            Assert.True(bunny.jumping);
+            Assert.Equal(2200f, bunny.Rigid.velocity.y);
+
+            var egg = spawner.currentEggs[0];
+            bunny.SendMessage("OnTriggerEnter2D", egg.GetComponent<Collider2D>());
+            Assert.Equal(25, game.GetScore());
+            Assert.False(egg.activeSelf);
+
+            var top = spawner.currentPlatforms.Max(p => p.transform.position.y);
+            bunny.SendMessage("OnTriggerEnter2D", spawner.currentMushrooms[0].GetComponent<Collider2D>());
+            Assert.True(bunny.speed < 0 && !spawner.right);
+            Assert.Equal(2, spawner.currentLevel);
+            Assert.True(spawner.currentPlatforms.Max(p => p.transform.position.y) >= top + 1200 - 100);
+
+            bunny.transform.position = new Vector3(bunny.transform.position.x, spawner.minY - 900, 0);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(25, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

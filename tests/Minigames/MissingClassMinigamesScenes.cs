@@ -32,9 +32,9 @@ namespace Game.Tests
         }
 
         /// <summary>The scene's main camera: orthographic, its half height in world units.</summary>
-        public static Camera MainCamera(float size, float z = -10)
+        public static Camera MainCamera(float size, float z = -10, string name = "Main Camera")
         {
-            var go = new GameObject("Main Camera") { tag = "MainCamera" };
+            var go = new GameObject(name) { tag = "MainCamera" };
             go.transform.position = new Vector3(0, 0, z);
             var camera = go.AddComponent<Camera>();
             camera.orthographicSize = size;
@@ -154,6 +154,60 @@ namespace Game.Tests
             piece.layer = GroundLayer;
             piece.AddComponent<BoxCollider2D>().size = new Vector2(180, 60);
             return piece;
+        }
+
+        /// <summary>RS: the sky (camera, its start point, clouds, plane, small stars), the board with
+        /// its lamps and texts, six constellations of three stars, and the pools of stars and lines.</summary>
+        public static void Rs(GameObject elements)
+        {
+            MainCamera(540, -10, "camera");
+            At(Child(null, "cameraStart", typeof(AudioSource)), 0, 0).transform.position = new Vector3(0, 0, -10);
+            var root = Child(elements, "game_root", typeof(AudioSource));
+            var game = root.AddComponent<RS_GameManager>();
+            Child(root, "pointerEnd", typeof(AudioSource));
+            Child(root, "pasek", typeof(AudioSource));
+            Child(root, "textStars").AddComponent<TextMesh>();
+            Child(root, "textWatch", typeof(MeshRenderer), typeof(UnityEngine.Animation)).AddComponent<TextMesh>();
+            var board = Child(root, "tablica", typeof(AudioSource));
+            Child(board, "tablica01", typeof(UnityEngine.Animation));
+            foreach (var name in new[] { "cloud1", "cloud2", "plane" }) SpriteObject(root, name);
+            SpriteObject(Child(root, "starsSmall"), "small");
+            game.fail1 = SpriteObject(board, "fail1");
+            game.fail2 = SpriteObject(board, "fail2");
+            game.fail3 = SpriteObject(board, "fail3");
+            game.green = SpriteObject(board, "green");
+            game.red = SpriteObject(board, "red");
+            game.blue = SpriteObject(board, "blue");
+            game.fail = Child(board, "failText");
+            game.spriteStar = Blank();
+            game.starsSimple = Constellations(root, "simple", 0);
+            game.starsMedium = Constellations(root, "medium", 2000);
+            game.starsHard = Constellations(root, "hard", 4000);
+            game.stars = new List<GameObject>();
+            game.constalations = new List<GameObject>();
+            game.pointers = new List<GameObject>();
+            var star = Prefab("star", typeof(SpriteRenderer), typeof(AudioSource));
+            star.AddComponent<CircleCollider2D>().radius = 30;
+            var rsStar = star.AddComponent<RS_Star>();
+            rsStar.spr1 = Blank();
+            rsStar.spr2 = Blank();
+            game.star = Pool(root, "stars", star, 10);
+            game.pointerPref = Pool(root, "lines", Prefab("line", typeof(LineRenderer)), 10);
+            game.star01 = Clip("star01"); game.star02 = Clip("star02"); game.star03 = Clip("star03");
+            game.star04 = Clip("star04"); game.star05 = Clip("star05");
+        }
+
+        /// <summary>Two constellations of three stars ("1", "2", "3") in a row, 300 apart.</summary>
+        static List<GameObject> Constellations(GameObject parent, string name, float y)
+        {
+            var list = new List<GameObject>();
+            for (int c = 0; c < 2; c++)
+            {
+                var constellation = At(Child(parent, name + c), c * 1000, y);
+                for (int i = 1; i <= 3; i++) At(SpriteObject(constellation, i.ToString()), c * 1000 + i * 300, y + i * 100);
+                list.Add(constellation);
+            }
+            return list;
         }
     }
 }

@@ -90,5 +90,46 @@ namespace Game.Tests
             Assert.Equal(25, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>A tap on the screen point over a world position.</summary>
+        static void TapAt(Vector3 world)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+            MinigameScene.Tap();
+        }
+
+        [Fact]
+        public void RsTheSequenceIsShownAndRepeatedTapByTapUntilTheClockEnds()
+        {
+            var game = MinigameScene.Play("RS", MissingClassScenes.Rs);
+            var rs = UnityEngine.Object.FindObjectOfType<RS_GameManager>();
+            Assert.Equal(3, rs.stars.Count);
+            Assert.True(rs.showStars);
+            // Five seconds' wait, then a star every 0.35 s; the last one hands over the taps.
+            Assert.True(Host.RunUntil(() => rs.waitForTap, 400));
+            Assert.False(rs.showStars);
+            Assert.Equal(3, rs.pointers.Count);
+            Assert.All(rs.stars, s => Assert.True(s.GetComponent<RS_Star>().showMe));
+
+            var stars = rs.stars.ToArray();
+            foreach (var star in stars) TapAt(star.transform.position);
+            // 18 stars share 5000 less the six constellations' 150: 228 a star.
+            Assert.Equal(3 * 228 + 150, game.GetScore());
+            Assert.True(Host.RunUntil(() => rs.stars.Count == 3 && rs.stars[0] != stars[0] && rs.stars[0].activeSelf, 300));
+            Assert.True(Host.RunUntil(() => rs.waitForTap && !rs.showStars, 400));
+
+            TapAt(rs.stars[1].transform.position); // out of order: a chance and 10 points a star lost
+            Assert.Equal(3 * 228 + 150, game.GetScore());
+            Assert.Equal(Color.red, rs.stars[1].GetComponent<SpriteRenderer>().color);
+            Assert.Equal(Color.white, rs.fail1.GetComponent<SpriteRenderer>().color);
+            Assert.True(Host.RunUntil(() => rs.waitForTap && !rs.showStars, 400)); // shown again
+            TapAt(rs.stars[0].transform.position);
+            Assert.Equal(3 * 228 + 150 + 218, game.GetScore());
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(0f, game.RemainingTime);
+            Assert.Equal(3 * 228 + 150 + 218, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -209,5 +209,28 @@ namespace Game.Tests
             }
             return list;
         }
+
+        /// <summary>EGG: a board of two staggered rows (four fields, then three), the shape of two
+        /// blocks side by side that the controller deals, and its spawn point.</summary>
+        public static void Egg(GameObject elements)
+        {
+            MainCamera(540);
+            var root = Child(elements, "game_root", typeof(AudioSource));
+            var game = root.AddComponent<EGG_GameController>();
+            game.gameSound = root.GetComponent<AudioSource>();
+            game.placeClip = Clip("place");
+            game.clearClip = Clip("clear");
+            game.fields = new List<EGG_Field>();
+            var board = Child(root, "fields");
+            for (int i = 0; i < 4; i++) game.fields.Add(At(SpriteObject(board, "field"), i * 150, 0).AddComponent<EGG_Field>());
+            for (int i = 0; i < 3; i++) game.fields.Add(At(SpriteObject(board, "field"), 75 + i * 150, 130).AddComponent<EGG_Field>());
+            game.currentBlocks = new List<GameObject>();
+            var pair = Prefab("pair");
+            SpriteObject(pair, "a").AddComponent<EGG_Block>().posFromCenter = "center";
+            At(SpriteObject(pair, "b"), 150, 0).AddComponent<EGG_Block>().posFromCenter = "right";
+            game.shapes = new List<GameObject> { pair };
+            game.spawnPoint = At(Child(root, "spawn"), 200, -300).transform;
+            game.blocksParent = Child(root, "blocks").transform;
+        }
     }
 }

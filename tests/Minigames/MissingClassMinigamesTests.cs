@@ -131,5 +131,46 @@ namespace Game.Tests
             Assert.Equal(3 * 228 + 150 + 218, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>A drag on the screen from over one world position to over another.</summary>
+        static void Drag(Vector3 from, Vector3 to)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(from);
+            Input.SetMouseButton(0, true);
+            Host.Frame();
+            Input.mousePosition = Camera.main.WorldToScreenPoint(to);
+            Host.Frames(2);
+            Input.SetMouseButton(0, false);
+            Host.Frame();
+        }
+
+        [Fact]
+        public void EggShapesDraggedOntoTheBoardFillAndClearARowUntilTheNextFitsNowhere()
+        {
+            var game = MinigameScene.Play("EGG", MissingClassScenes.Egg);
+            var egg = UnityEngine.Object.FindObjectOfType<EGG_GameController>();
+            var fields = egg.fields;
+            Assert.Equal(1, fields[0].right);
+            Assert.Equal(4, fields[0].upRight);
+            Vector3 spawn = egg.spawnPoint.position;
+
+            Drag(spawn, new Vector3(450, 0)); // the right block would be off the board: back it goes
+            Assert.Equal(0, game.GetScore());
+            Drag(spawn, new Vector3(5, 10));
+            Assert.True(fields[0].occupied && fields[1].occupied);
+            Assert.Equal(20, game.GetScore());
+            Drag(spawn, new Vector3(300, 0)); // the row is full and clears
+            Assert.Equal(140, game.GetScore());
+            Assert.True(fields.Take(4).All(f => !f.occupied));
+            Assert.Empty(egg.currentBlocks);
+
+            Drag(spawn, fields[4].transform.position);
+            Assert.True(game.isRunning);
+            Drag(spawn, fields[1].transform.position); // no two free fields side by side: no pair fits
+            Assert.False(game.isRunning);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(180, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

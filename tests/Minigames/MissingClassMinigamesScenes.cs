@@ -232,5 +232,44 @@ namespace Game.Tests
             game.spawnPoint = At(Child(root, "spawn"), 200, -300).transform;
             game.blocksParent = Child(root, "blocks").transform;
         }
+
+        /// <summary>HC: the chameleon (body, tongue) on its backdrop, the enemy manager with one
+        /// kind of fly (slow, never attacking, a 5 s penalty when it does), the points label, and
+        /// the tap area beside the pause place.</summary>
+        public static void Hc(GameObject elements)
+        {
+            At(MainCamera(540).gameObject, 0, 540);
+            var root = Child(elements, "game_root");
+            var backdrop = SpriteObject(root, "backdrop");
+            var chameleon = Child(backdrop, "chameleon", typeof(Animator)).AddComponent<HC_Chameleon>();
+            chameleon.CatchSound = chameleon.gameObject.AddComponent<AudioSource>();
+            chameleon.DamageSound = chameleon.gameObject.AddComponent<AudioSource>();
+            Child(chameleon.gameObject, "chameleon_body", typeof(Animator));
+            // The tongue's picture is 400 long: a catch 600 away stretches it to 1.5.
+            Child(chameleon.gameObject, "chameleon_tongue").AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(400, 20), new Rect(0, 0, 400, 20), new Vector2(0, 0.5f), 1);
+            var manager = Child(root, "enemies").AddComponent<HC_EnemyManager>();
+            chameleon.EnemyManager = manager;
+            manager.Target = chameleon;
+
+            var prefabs = Child(root, "prefabs");
+            prefabs.SetActive(false);
+            var fly = SpriteObject(prefabs, "fly", 80);
+            fly.layer = LayerMask.NameToLayer("Ignore Raycast");
+            fly.AddComponent<Animator>();
+            var enemy = fly.AddComponent<HC_Enemy>();
+            enemy.ChanceToAttack = 0;
+            enemy.TimePenatlyAfterAttack = 5;
+            enemy.EnemySound = Clip("buzz");
+            manager.Enemies.Add(new HC_EnemyManager.HC_EnemyData { EnemyPrefab = enemy, BaseSpeed = 0.25f });
+            var label = Child(prefabs, "label", typeof(Animator));
+            label.AddComponent<HC_TimerAnimation>();
+            Child(label, "text").AddComponent<TextMesh>();
+            manager.TimeAnimPrefab = label.GetComponent<HC_TimerAnimation>();
+
+            var area = Child(root, "clickArea").AddComponent<HC_ClickArea>();
+            area.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(4000, 4000);
+            area.Chameleon = chameleon;
+            area.PausePlace = At(Child(root, "pausePlace"), 5000, 5000).AddComponent<BoxCollider2D>();
+        }
     }
 }

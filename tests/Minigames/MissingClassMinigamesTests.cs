@@ -172,5 +172,31 @@ namespace Game.Tests
             Assert.Equal(180, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void HcTheTongueCatchesATappedFlyAndAnAttackCostsTime()
+        {
+            var game = MinigameScene.Play("HC", MissingClassScenes.Hc);
+            var area = UnityEngine.Object.FindObjectOfType<HC_ClickArea>();
+            Func<HC_Enemy[]> flies = () => UnityEngine.Object.FindObjectsOfType<HC_Enemy>().Where(e => e.gameObject.activeInHierarchy).ToArray();
+            Assert.True(Host.RunUntil(() => flies().Length == 1, 150)); // the first fly comes after two seconds
+            var fly = flies()[0];
+            Host.Frames(20);
+            Assert.True(fly.transform.position.x < Camera.main.transform.position.x + 540 * Camera.main.aspect);
+
+            Input.mousePosition = Camera.main.WorldToScreenPoint(fly.transform.position);
+            area.SendMessage("OnMouseDown");
+            Assert.True(Host.RunUntil(() => fly == null, 200)); // out, back with the fly, and it is gone
+            Assert.Equal(10, game.GetScore());
+
+            Assert.True(Host.RunUntil(() => flies().Length == 1, 300));
+            float time = game.RemainingTime;
+            flies()[0].SendMessage("OnAttackEnd"); // the end of its attack clip
+            Assert.InRange(game.RemainingTime, time - 5.03f, time - 4.97f);
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(10, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

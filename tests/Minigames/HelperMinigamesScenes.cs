@@ -1,0 +1,74 @@
+// The host's part for the minigames that waited on helpers: the objects that each game's scene holds
+// (its camera, the game's own objects with the inspector fields, children and prefabs that its
+// classes read). Art is left blank.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game.Tests
+{
+    static class HelperMinigamesScenes
+    {
+        public static Sprite Sprite(int size = 4)
+        {
+            return UnityEngine.Sprite.Create(new Texture2D(size, size), new Rect(0, 0, size, size), new Vector2(0.5f, 0.5f), 1);
+        }
+
+        public static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name, components);
+            if (parent != null) child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        /// <summary>The scene's camera, tagged MainCamera.</summary>
+        public static Camera Camera(float size)
+        {
+            var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
+            camera.orthographicSize = size;
+            camera.transform.position = new Vector3(0, 0, -10);
+            return camera;
+        }
+
+        static GameObject prefabs;
+
+        /// <summary>A prefab: a child of an inactive holder at the scene's top, so that it wakes only in
+        /// its copies.</summary>
+        public static GameObject Prefab(string name, params Type[] components)
+        {
+            if (prefabs == null) { prefabs = new GameObject("prefabs"); prefabs.SetActive(false); }
+            return Child(prefabs, name, components);
+        }
+
+        static GameObject SpriteObject(GameObject parent, string name, params Type[] components)
+        {
+            var go = parent == null ? Prefab(name, components) : Child(parent, name, components);
+            (go.GetComponent<SpriteRenderer>() ?? go.AddComponent<SpriteRenderer>()).sprite = Sprite();
+            return go;
+        }
+
+        /// <summary>TTH: the road generator (with the pool of its landing effects) and the jumper
+        /// below its parent; the scene's two buttons make it jump one or two platforms.</summary>
+        public static Jumper TTH(GameObject elements, out Button jumpOne, out Button jumpTwo)
+        {
+            prefabs = null;
+            Camera(960);
+            var generator = Child(elements, "roadgenerator");
+            var pool = generator.AddComponent<ObjectsPool>();
+            pool.singlePoolSize = 4;
+            pool.sourceObject = Prefab("plusk", typeof(Animator), typeof(TTH_RoadPlusk));
+            var road = generator.AddComponent<RoadGenerator>();
+            road.RoadPrefab = SpriteObject(null, "road");
+            var go = SpriteObject(Child(elements, "player"), "jumper", typeof(Animator));
+            var jumper = go.AddComponent<Jumper>();
+            jumper.ShortJumpSound = go.AddComponent<AudioSource>();
+            jumper.LongJumpSound = go.AddComponent<AudioSource>();
+            jumper.SplashSound = go.AddComponent<AudioSource>();
+            jumpOne = Child(elements, "jumpOne", typeof(Image)).AddComponent<Button>();
+            jumpOne.onClick.AddListener(() => jumper.Jump("JumpOne"));
+            jumpTwo = Child(elements, "jumpTwo", typeof(Image)).AddComponent<Button>();
+            jumpTwo.onClick.AddListener(() => jumper.Jump("JumpTwo"));
+            return jumper;
+        }
+    }
+}

@@ -16,14 +16,17 @@ namespace Game.Tests
 
         public static GameObject Child(GameObject parent, string name, params Type[] components)
         {
-            var child = new GameObject(name, components);
+            var child = new GameObject(name);
             if (parent != null) child.transform.SetParent(parent.transform, false);
+            foreach (var type in components) child.AddComponent(type);
             return child;
         }
 
-        /// <summary>The scene's camera, tagged MainCamera.</summary>
-        public static Camera Camera(float size)
+        /// <summary>The scene's top: its camera, tagged MainCamera, and its event system.</summary>
+        public static Camera Scene(float size)
         {
+            prefabs = null;
+            new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
             var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
             camera.orthographicSize = size;
             camera.transform.position = new Vector3(0, 0, -10);
@@ -42,8 +45,9 @@ namespace Game.Tests
 
         static GameObject SpriteObject(GameObject parent, string name, params Type[] components)
         {
-            var go = parent == null ? Prefab(name, components) : Child(parent, name, components);
-            (go.GetComponent<SpriteRenderer>() ?? go.AddComponent<SpriteRenderer>()).sprite = Sprite();
+            var go = parent == null ? Prefab(name) : Child(parent, name);
+            go.AddComponent<SpriteRenderer>().sprite = Sprite();
+            foreach (var type in components) go.AddComponent(type);
             return go;
         }
 
@@ -51,8 +55,7 @@ namespace Game.Tests
         /// below its parent; the scene's two buttons make it jump one or two platforms.</summary>
         public static Jumper TTH(GameObject elements, out Button jumpOne, out Button jumpTwo)
         {
-            prefabs = null;
-            Camera(960);
+            Scene(960);
             var generator = Child(elements, "roadgenerator");
             var pool = generator.AddComponent<ObjectsPool>();
             pool.singlePoolSize = 4;
@@ -69,6 +72,42 @@ namespace Game.Tests
             jumpTwo = Child(elements, "jumpTwo", typeof(Image)).AddComponent<Button>();
             jumpTwo.onClick.AddListener(() => jumper.Jump("JumpTwo"));
             return jumper;
+        }
+
+        /// <summary>A snake's part: its sprite and, below it, its shadow.</summary>
+        static GameObject SnakePart(GameObject parent, string name, params Type[] components)
+        {
+            var go = SpriteObject(parent, name, components);
+            Child(go, "shadow", typeof(SnakeShadow));
+            return go;
+        }
+
+        /// <summary>FruitSnake: the field (its box the pickups' area) holding the snake's head (with its
+        /// pool of body parts and its tail), a fruit and the trim pickup.</summary>
+        public static FruitSnake FruitSnake(GameObject elements, out FruitSnakeApple apple)
+        {
+            var camera = Scene(500);
+            var field = Child(elements, "field");
+            field.AddComponent<BoxCollider2D>().size = new Vector2(600, 1000);
+            var head = SnakePart(field, "snake", typeof(Animator), typeof(AudioSource), typeof(CircleCollider2D));
+            head.tag = "Player";
+            var snake = head.AddComponent<FruitSnake>();
+            snake.camera = camera;
+            snake.bodySpawner = Child(field, "body").AddComponent<ObjectsPool>();
+            snake.bodySpawner.singlePoolSize = 10;
+            snake.bodySpawner.sourceObject = SnakePart(null, "part", typeof(FruitSnakePart));
+            snake.tailObject = SnakePart(field, "tail", typeof(FruitSnakePart));
+            apple = Pickup(field, "fruit").AddComponent<FruitSnakeApple>();
+            apple.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "apple" } } };
+            Pickup(field, "trim").AddComponent<FruitSnakeTrim>().snake = snake;
+            return snake;
+        }
+
+        static GameObject Pickup(GameObject field, string name)
+        {
+            var go = SpriteObject(field, name, typeof(CircleCollider2D), typeof(Animator), typeof(AudioSource));
+            go.tag = "Interactive";
+            return go;
         }
     }
 }

@@ -42,5 +42,44 @@ namespace Game.Tests
             Assert.Equal(9 * platforms, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void FruitSnake_FruitsGrowTheSnakeAndScoreUntilItHitsAWall()
+        {
+            FruitSnake snake = null;
+            FruitSnakeApple apple = null;
+            var game = MinigameScene.Play("FruitSnake", elements => snake = FruitSnake(elements, out apple));
+            Host.Frames(10);
+            Assert.Equal(Vector3.zero, snake.transform.localPosition);
+            MinigameScene.Tap();
+            Assert.True(game.isGameStarted);
+            Host.Frames(20);
+            Assert.True(snake.transform.localPosition.y > 20);
+
+            // A finger to the right of the head turns the snake that way.
+            var right = snake.camera.WorldToScreenPoint(snake.transform.position + Vector3.right * 300);
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = right });
+            Host.Frames(30);
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = right });
+            Host.Frame();
+            Input.SetTouches();
+            Assert.InRange(snake.transform.localEulerAngles.z, 180, 359);
+            Assert.True(snake.transform.localPosition.x > 1);
+
+            // Two fruits, the second within the combo time: 10, then 20; each one grows the snake.
+            Assert.False(snake.CanTrim());
+            var head = snake.GetComponent<Collider2D>();
+            apple.SendMessage("OnCollisionEnter2D", new Collision2D(head));
+            Host.Frames(10);
+            apple.SendMessage("OnCollisionEnter2D", new Collision2D(head));
+            Assert.Equal(30, game.GetScore());
+            Assert.True(snake.CanTrim());
+
+            var wall = Child(null, "wall", typeof(BoxCollider2D)).GetComponent<Collider2D>();
+            snake.SendMessage("OnCollisionEnter2D", new Collision2D(wall));
+            Assert.False(game.isRunning);
+            Assert.Equal(30, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -109,5 +109,43 @@ namespace Game.Tests
             go.tag = "Interactive";
             return go;
         }
+
+        static AudioSource Sound(GameObject parent, string name) { return Child(parent, name, typeof(AudioSource)).GetComponent<AudioSource>(); }
+
+        /// <summary>TowerBuilder: the crane (its bar and hooks, the signal light, the catch area under
+        /// the finger), the manager with the lose walls and the TV, the ground, and a block prefab.</summary>
+        public static TowerBuilder.Grasper Tower(GameObject elements, out BoxCollider2D ground, out TowerBuilder.LoseDetector lose)
+        {
+            Scene(960);
+            var manager = Child(elements, "manager", typeof(AudioSource)).AddComponent<TowerBuilder.GameManager>();
+            manager.LeftLoseCollider = Child(elements, "loseLeft", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            manager.RightLoseCollider = Child(elements, "loseRight", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            lose = manager.LeftLoseCollider.gameObject.AddComponent<TowerBuilder.LoseDetector>();
+            lose.gameObject.AddComponent<AudioSource>();
+            lose.Manager = manager;
+            manager.TV = Child(elements, "tv", typeof(Animator));
+            manager.BlockSounds = new[] { new AudioClip { name = "block" } };
+            ground = Child(elements, "ground", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            ground.size = new Vector2(2000, 100);
+            ground.transform.position = new Vector3(0, -50);
+
+            var crane = Child(elements, "crane", typeof(AudioSource));
+            crane.transform.position = new Vector3(0, 800);
+            var bar = Child(crane, "metal_bar");
+            Child(bar, "L_hook");
+            Sound(bar, "R_hook");
+            Child(crane, "holes");
+            var grasper = crane.AddComponent<TowerBuilder.Grasper>();
+            grasper.Manager = manager;
+            grasper.wheel = Sound(crane, "wheel").gameObject;
+            grasper.Signal = SpriteObject(crane, "signal", typeof(SpriteArray)).GetComponent<SpriteArray>();
+            grasper.Signal.Sprites = new[] { Sprite(), Sprite() };
+            grasper.InputCollider = Child(elements, "input", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            grasper.InputCollider.gameObject.AddComponent<TowerBuilder.InputCatcher>().grasper = grasper;
+            var block = SpriteObject(null, "block", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(TowerBuilder.Block));
+            block.GetComponent<BoxCollider2D>().size = new Vector2(200, 100);
+            grasper.Blocks = new[] { block.GetComponent<TowerBuilder.Block>() };
+            return grasper;
+        }
     }
 }

@@ -81,5 +81,49 @@ namespace Game.Tests
             Assert.Equal(30, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>TowerBuilder: the player catches the block that the crane brings, drags it with a
+        /// finger to x and lets it go; physics lays it on what is below.</summary>
+        static void DropBlock(TowerBuilder.Grasper grasper, float x, Collider2D below)
+        {
+            TowerBuilder.Block block = null;
+            // The crane brings a block and opens the catch area.
+            Assert.True(Host.RunUntil(() => (block = grasper.GetComponentInChildren<TowerBuilder.Block>()) != null && grasper.InputCollider.enabled, 200));
+            var finger = Camera.main.WorldToScreenPoint(new Vector3(x, 600));
+            Input.mousePosition = finger;
+            Input.SetMouseButton(0, true);
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = finger });
+            grasper.InputCollider.SendMessage("OnMouseDown");
+            Host.Frames(5);
+            Input.SetMouseButton(0, false);
+            Host.Frame();
+            Input.SetTouches();
+            Assert.Null(block.transform.parent);
+            var size = block.GetComponent<BoxCollider2D>().size;
+            block.transform.position = new Vector3(x, below.bounds.max.y + size.y / 2);
+            block.SendMessage("OnCollisionEnter2D", new Collision2D(below));
+        }
+
+        [Fact]
+        public void TowerBuilder_BlocksScoreAndHeightGainsUntilOneFallsOff()
+        {
+            TowerBuilder.Grasper grasper = null;
+            BoxCollider2D ground = null;
+            TowerBuilder.LoseDetector lose = null;
+            var game = MinigameScene.Play("TowerBuilder", elements => grasper = Tower(elements, out ground, out lose));
+            DropBlock(grasper, 0, ground);
+            Assert.Equal(35, game.GetScore()); // 50 a block, less 15 at this difficulty
+            var first = FindObjectOfType<TowerBuilder.Block>(b => b.transform.parent == null);
+            DropBlock(grasper, 0, first.GetComponent<Collider2D>());
+            Assert.Equal(35 + 35 + 80, game.GetScore()); // and 0.8 a unit of height gained
+            lose.SendMessage("OnTriggerEnter2D", first.GetComponent<Collider2D>());
+            Assert.Equal(150, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
+
+        static T FindObjectOfType<T>(Predicate<T> match) where T : UnityEngine.Object
+        {
+            return Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), match);
+        }
     }
 }

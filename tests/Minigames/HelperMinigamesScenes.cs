@@ -147,5 +147,57 @@ namespace Game.Tests
             grasper.Blocks = new[] { block.GetComponent<TowerBuilder.Block>() };
             return grasper;
         }
+
+        /// <summary>When the last scene was built (TPuzzle's shape timer counts from there).</summary>
+        public static float BuiltAt;
+
+        /// <summary>TPuzzle: the "Game" object with its config, four pieces in a row below, two easy
+        /// shapes of four cells in a row above (the cells are the pieces' final places), the shape
+        /// manager and the input.</summary>
+        public static TPuzzle.MinigameConfig Puzzle(GameObject elements)
+        {
+            Scene(5);
+            BuiltAt = Time.time;
+            var game = Child(elements, "Game", typeof(AudioSource));
+            var config = game.AddComponent<TPuzzle.MinigameConfig>();
+            config.RoundText = Child(elements, "round", typeof(Text)).GetComponent<Text>();
+            config.GetSound = config.RotateSound = config.FlipSound = config.MoveShapeSound = config.OnPlaceSound = new AudioClip { name = "sound" };
+            config.Elements = new TPuzzle.MovableElement[4];
+            for (int i = 0; i < 4; i++)
+            {
+                var piece = Child(elements, "piece" + i);
+                piece.transform.position = new Vector3(i - 1.5f, -3);
+                var element = SpriteObject(piece, "element", typeof(BoxCollider2D));
+                element.layer = LayerMask.NameToLayer("TpuzzleElement");
+                config.Elements[i] = element.AddComponent<TPuzzle.MovableElement>();
+                config.Elements[i].Index = i + 1;
+                config.Elements[i].RotatingCircleSprite = SpriteObject(element, "circle");
+                config.Elements[i].MirrorSprite = Child(element, "mirror");
+            }
+            var shapes = Child(elements, "shapes").AddComponent<TPuzzle.ShapeManager>();
+            shapes.EasyShapes = new[] { Shape(elements, "shapeA"), Shape(elements, "shapeB") };
+            shapes.MediumShapes = shapes.HardShapes = new TPuzzle.ShapeParent[0];
+            Child(elements, "input").AddComponent<TPuzzle.InputManager>().shapesLayer = LayerMask.GetMask("TpuzzleElement", "TpuzzleCircle", "TpuzzleMirror");
+            return config;
+        }
+
+        static TPuzzle.ShapeParent Shape(GameObject elements, string name)
+        {
+            var go = SpriteObject(elements, name);
+            go.SetActive(false);
+            var set = Child(go, "set").AddComponent<TPuzzle.Shape>();
+            set.Grid = new TPuzzle.GridElement[4];
+            for (int i = 0; i < 4; i++)
+            {
+                var cell = Child(set.gameObject, "cell" + i, typeof(BoxCollider2D));
+                cell.transform.position = new Vector3(i - 1.5f, 1);
+                set.Grid[i] = cell.AddComponent<TPuzzle.GridElement>();
+                set.Grid[i].ElementIndex = i + 1;
+            }
+            set.ElementsFinalTransform = Array.ConvertAll(set.Grid, c => c.transform);
+            var shape = go.AddComponent<TPuzzle.ShapeParent>();
+            shape.PossibleSets = new[] { set };
+            return shape;
+        }
     }
 }

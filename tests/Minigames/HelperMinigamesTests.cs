@@ -125,5 +125,42 @@ namespace Game.Tests
         {
             return Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), match);
         }
+
+        static void Touch(TouchPhase phase, Vector3 world)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = Camera.main.WorldToScreenPoint(world) });
+            Host.Frame();
+        }
+
+        [Fact]
+        public void TPuzzle_PiecesDraggedOntoTheShapeClearItAndScoreByTheTimeItTook()
+        {
+            TPuzzle.MinigameConfig config = null;
+            var game = MinigameScene.Play("TPuzzle", elements => config = Puzzle(elements));
+            Assert.True(Host.RunUntil(() => config.CanRandomNextShape, 100)); // the first round's text
+            Host.Frames(2);
+            Assert.Equal(1, config.Round);
+            var shape = Array.Find(UnityEngine.Object.FindObjectsOfType<TPuzzle.Shape>(), s => s.gameObject.activeInHierarchy);
+            for (int i = 0; i < 4; i++)
+            {
+                // The player drags each piece onto its cell; the cell's trigger hears it there.
+                var piece = config.Elements[i];
+                var cell = shape.Grid[i];
+                Touch(TouchPhase.Began, piece.transform.position);
+                Touch(TouchPhase.Moved, cell.transform.position);
+                Touch(TouchPhase.Ended, cell.transform.position);
+                Input.SetTouches();
+                Assert.Equal((Vector2)cell.transform.position, (Vector2)piece.transform.position);
+                cell.SendMessage("OnTriggerEnter2D", piece.GetComponent<Collider2D>());
+            }
+            Assert.True(Host.RunUntil(() => config.ShapeCleared, 60)); // once the shape has faded in
+            // 300 a round, times 1 to 4 as the cube of the time left of two minutes.
+            float x = Mathf.Pow(1f - (Time.time - BuiltAt) / 120f, 3);
+            int score = Mathf.FloorToInt(300f * Mathf.Lerp(1f, 4f, x));
+            Assert.True(Host.RunUntil(() => config.Round == 2 && config.CanShowNextShape, 200)); // the score counted up, round 2 shown
+            Assert.InRange(game.GetScore(), score - 1, score + 1);
+            Assert.Equal(game.GetScore(), MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

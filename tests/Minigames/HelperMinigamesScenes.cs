@@ -1,0 +1,203 @@
+// The host's part for the minigames that waited on helpers: the objects that each game's scene holds
+// (its camera, the game's own objects with the inspector fields, children and prefabs that its
+// classes read). Art is left blank.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game.Tests
+{
+    static class HelperMinigamesScenes
+    {
+        public static Sprite Sprite(int size = 4)
+        {
+            return UnityEngine.Sprite.Create(new Texture2D(size, size), new Rect(0, 0, size, size), new Vector2(0.5f, 0.5f), 1);
+        }
+
+        public static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name);
+            if (parent != null) child.transform.SetParent(parent.transform, false);
+            foreach (var type in components) child.AddComponent(type);
+            return child;
+        }
+
+        /// <summary>The scene's top: its camera, tagged MainCamera, and its event system.</summary>
+        public static Camera Scene(float size)
+        {
+            prefabs = null;
+            new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+            var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
+            camera.orthographicSize = size;
+            camera.transform.position = new Vector3(0, 0, -10);
+            return camera;
+        }
+
+        static GameObject prefabs;
+
+        /// <summary>A prefab: a child of an inactive holder at the scene's top, so that it wakes only in
+        /// its copies.</summary>
+        public static GameObject Prefab(string name, params Type[] components)
+        {
+            if (prefabs == null) { prefabs = new GameObject("prefabs"); prefabs.SetActive(false); }
+            return Child(prefabs, name, components);
+        }
+
+        static GameObject SpriteObject(GameObject parent, string name, params Type[] components)
+        {
+            var go = parent == null ? Prefab(name) : Child(parent, name);
+            go.AddComponent<SpriteRenderer>().sprite = Sprite();
+            foreach (var type in components) go.AddComponent(type);
+            return go;
+        }
+
+        /// <summary>TTH: the road generator (with the pool of its landing effects) and the jumper
+        /// below its parent; the scene's two buttons make it jump one or two platforms.</summary>
+        public static Jumper TTH(GameObject elements, out Button jumpOne, out Button jumpTwo)
+        {
+            Scene(960);
+            var generator = Child(elements, "roadgenerator");
+            var pool = generator.AddComponent<ObjectsPool>();
+            pool.singlePoolSize = 4;
+            pool.sourceObject = Prefab("plusk", typeof(Animator), typeof(TTH_RoadPlusk));
+            var road = generator.AddComponent<RoadGenerator>();
+            road.RoadPrefab = SpriteObject(null, "road");
+            var go = SpriteObject(Child(elements, "player"), "jumper", typeof(Animator));
+            var jumper = go.AddComponent<Jumper>();
+            jumper.ShortJumpSound = go.AddComponent<AudioSource>();
+            jumper.LongJumpSound = go.AddComponent<AudioSource>();
+            jumper.SplashSound = go.AddComponent<AudioSource>();
+            jumpOne = Child(elements, "jumpOne", typeof(Image)).AddComponent<Button>();
+            jumpOne.onClick.AddListener(() => jumper.Jump("JumpOne"));
+            jumpTwo = Child(elements, "jumpTwo", typeof(Image)).AddComponent<Button>();
+            jumpTwo.onClick.AddListener(() => jumper.Jump("JumpTwo"));
+            return jumper;
+        }
+
+        /// <summary>A snake's part: its sprite and, below it, its shadow.</summary>
+        static GameObject SnakePart(GameObject parent, string name, params Type[] components)
+        {
+            var go = SpriteObject(parent, name, components);
+            Child(go, "shadow", typeof(SnakeShadow));
+            return go;
+        }
+
+        /// <summary>FruitSnake: the field (its box the pickups' area) holding the snake's head (with its
+        /// pool of body parts and its tail), a fruit and the trim pickup.</summary>
+        public static FruitSnake FruitSnake(GameObject elements, out FruitSnakeApple apple)
+        {
+            var camera = Scene(500);
+            var field = Child(elements, "field");
+            field.AddComponent<BoxCollider2D>().size = new Vector2(600, 1000);
+            var head = SnakePart(field, "snake", typeof(Animator), typeof(AudioSource), typeof(CircleCollider2D));
+            head.tag = "Player";
+            var snake = head.AddComponent<FruitSnake>();
+            snake.camera = camera;
+            snake.bodySpawner = Child(field, "body").AddComponent<ObjectsPool>();
+            snake.bodySpawner.singlePoolSize = 10;
+            snake.bodySpawner.sourceObject = SnakePart(null, "part", typeof(FruitSnakePart));
+            snake.tailObject = SnakePart(field, "tail", typeof(FruitSnakePart));
+            apple = Pickup(field, "fruit").AddComponent<FruitSnakeApple>();
+            apple.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "apple" } } };
+            Pickup(field, "trim").AddComponent<FruitSnakeTrim>().snake = snake;
+            return snake;
+        }
+
+        static GameObject Pickup(GameObject field, string name)
+        {
+            var go = SpriteObject(field, name, typeof(CircleCollider2D), typeof(Animator), typeof(AudioSource));
+            go.tag = "Interactive";
+            return go;
+        }
+
+        static AudioSource Sound(GameObject parent, string name) { return Child(parent, name, typeof(AudioSource)).GetComponent<AudioSource>(); }
+
+        /// <summary>TowerBuilder: the crane (its bar and hooks, the signal light, the catch area under
+        /// the finger), the manager with the lose walls and the TV, the ground, and a block prefab.</summary>
+        public static TowerBuilder.Grasper Tower(GameObject elements, out BoxCollider2D ground, out TowerBuilder.LoseDetector lose)
+        {
+            Scene(960);
+            var manager = Child(elements, "manager", typeof(AudioSource)).AddComponent<TowerBuilder.GameManager>();
+            manager.LeftLoseCollider = Child(elements, "loseLeft", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            manager.RightLoseCollider = Child(elements, "loseRight", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            lose = manager.LeftLoseCollider.gameObject.AddComponent<TowerBuilder.LoseDetector>();
+            lose.gameObject.AddComponent<AudioSource>();
+            lose.Manager = manager;
+            manager.TV = Child(elements, "tv", typeof(Animator));
+            manager.BlockSounds = new[] { new AudioClip { name = "block" } };
+            ground = Child(elements, "ground", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            ground.size = new Vector2(2000, 100);
+            ground.transform.position = new Vector3(0, -50);
+
+            var crane = Child(elements, "crane", typeof(AudioSource));
+            crane.transform.position = new Vector3(0, 800);
+            var bar = Child(crane, "metal_bar");
+            Child(bar, "L_hook");
+            Sound(bar, "R_hook");
+            Child(crane, "holes");
+            var grasper = crane.AddComponent<TowerBuilder.Grasper>();
+            grasper.Manager = manager;
+            grasper.wheel = Sound(crane, "wheel").gameObject;
+            grasper.Signal = SpriteObject(crane, "signal", typeof(SpriteArray)).GetComponent<SpriteArray>();
+            grasper.Signal.Sprites = new[] { Sprite(), Sprite() };
+            grasper.InputCollider = Child(elements, "input", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            grasper.InputCollider.gameObject.AddComponent<TowerBuilder.InputCatcher>().grasper = grasper;
+            var block = SpriteObject(null, "block", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(TowerBuilder.Block));
+            block.GetComponent<BoxCollider2D>().size = new Vector2(200, 100);
+            grasper.Blocks = new[] { block.GetComponent<TowerBuilder.Block>() };
+            return grasper;
+        }
+
+        /// <summary>When the last scene was built (TPuzzle's shape timer counts from there).</summary>
+        public static float BuiltAt;
+
+        /// <summary>TPuzzle: the "Game" object with its config, four pieces in a row below, two easy
+        /// shapes of four cells in a row above (the cells are the pieces' final places), the shape
+        /// manager and the input.</summary>
+        public static TPuzzle.MinigameConfig Puzzle(GameObject elements)
+        {
+            Scene(5);
+            BuiltAt = Time.time;
+            var game = Child(elements, "Game", typeof(AudioSource));
+            var config = game.AddComponent<TPuzzle.MinigameConfig>();
+            config.RoundText = Child(elements, "round", typeof(Text)).GetComponent<Text>();
+            config.GetSound = config.RotateSound = config.FlipSound = config.MoveShapeSound = config.OnPlaceSound = new AudioClip { name = "sound" };
+            config.Elements = new TPuzzle.MovableElement[4];
+            for (int i = 0; i < 4; i++)
+            {
+                var piece = Child(elements, "piece" + i);
+                piece.transform.position = new Vector3(i - 1.5f, -3);
+                var element = SpriteObject(piece, "element", typeof(BoxCollider2D));
+                element.layer = LayerMask.NameToLayer("TpuzzleElement");
+                config.Elements[i] = element.AddComponent<TPuzzle.MovableElement>();
+                config.Elements[i].Index = i + 1;
+                config.Elements[i].RotatingCircleSprite = SpriteObject(element, "circle");
+                config.Elements[i].MirrorSprite = Child(element, "mirror");
+            }
+            var shapes = Child(elements, "shapes").AddComponent<TPuzzle.ShapeManager>();
+            shapes.EasyShapes = new[] { Shape(elements, "shapeA"), Shape(elements, "shapeB") };
+            shapes.MediumShapes = shapes.HardShapes = new TPuzzle.ShapeParent[0];
+            Child(elements, "input").AddComponent<TPuzzle.InputManager>().shapesLayer = LayerMask.GetMask("TpuzzleElement", "TpuzzleCircle", "TpuzzleMirror");
+            return config;
+        }
+
+        static TPuzzle.ShapeParent Shape(GameObject elements, string name)
+        {
+            var go = SpriteObject(elements, name);
+            go.SetActive(false);
+            var set = Child(go, "set").AddComponent<TPuzzle.Shape>();
+            set.Grid = new TPuzzle.GridElement[4];
+            for (int i = 0; i < 4; i++)
+            {
+                var cell = Child(set.gameObject, "cell" + i, typeof(BoxCollider2D));
+                cell.transform.position = new Vector3(i - 1.5f, 1);
+                set.Grid[i] = cell.AddComponent<TPuzzle.GridElement>();
+                set.Grid[i].ElementIndex = i + 1;
+            }
+            set.ElementsFinalTransform = Array.ConvertAll(set.Grid, c => c.transform);
+            var shape = go.AddComponent<TPuzzle.ShapeParent>();
+            shape.PossibleSets = new[] { set };
+            return shape;
+        }
+    }
+}

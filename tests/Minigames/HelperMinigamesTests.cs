@@ -1,0 +1,166 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.HelperMinigamesScenes;
+
+namespace Game.Tests
+{
+    /// <summary>The minigames that waited on helpers: each played from the map to its summary.</summary>
+    public class HelperMinigamesTests : IDisposable
+    {
+        public HelperMinigamesTests() { GameHost.FreshInstall(); }
+
+        public void Dispose() { GameHost.Restart(); }
+
+        [Fact]
+        public void TTH_EachPlatformReachedScoresUntilTheClockEnds()
+        {
+            Jumper jumper = null;
+            Button jumpOne = null, jumpTwo = null;
+            var game = MinigameScene.Play("TTH", elements => jumper = TTH(elements, out jumpOne, out jumpTwo));
+            var player = jumper.transform.parent;
+            for (int i = 0; i < 5; i++)
+            {
+                // The player looks at the road: one platform on, or two over a hole.
+                float next = player.position.x + jumper.JumpDistance;
+                bool hole = !Array.Exists(UnityEngine.Object.FindObjectsOfType<SpriteRenderer>(), r => r.name == "road(Clone)" && Mathf.Abs(r.transform.position.x - next) < 1);
+                MinigameScene.Click(hole ? jumpTwo : jumpOne);
+                Host.Frames(10);
+                // The clip moves the jumper on and ends with its event; the next one returns it to its
+                // parent's place.
+                jumper.transform.localPosition = Vector3.right * jumper.JumpDistance * (hole ? 2 : 1);
+                jumper.SendMessage("OnAnimEnd");
+                Host.Frame();
+                jumper.transform.localPosition = Vector3.zero;
+                Host.Frames(100); // the boost of a landing is gone in two seconds
+            }
+            // 9 a platform passed, with no boost left.
+            int platforms = Mathf.RoundToInt(player.position.x / jumper.JumpDistance);
+            Assert.InRange(platforms, 5, 10);
+            Assert.Equal(9 * platforms, game.GetScore());
+            Assert.Equal(9 * platforms, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void FruitSnake_FruitsGrowTheSnakeAndScoreUntilItHitsAWall()
+        {
+            FruitSnake snake = null;
+            FruitSnakeApple apple = null;
+            var game = MinigameScene.Play("FruitSnake", elements => snake = FruitSnake(elements, out apple));
+            Host.Frames(10);
+            Assert.Equal(Vector3.zero, snake.transform.localPosition);
+            MinigameScene.Tap();
+            Assert.True(game.isGameStarted);
+            Host.Frames(20);
+            Assert.True(snake.transform.localPosition.y > 20);
+
+            // A finger to the right of the head turns the snake that way.
+            var right = snake.camera.WorldToScreenPoint(snake.transform.position + Vector3.right * 300);
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = right });
+            Host.Frames(30);
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = right });
+            Host.Frame();
+            Input.SetTouches();
+            Assert.InRange(snake.transform.localEulerAngles.z, 180, 359);
+            Assert.True(snake.transform.localPosition.x > 1);
+
+            // Two fruits, the second within the combo time: 10, then 20; each one grows the snake.
+            Assert.False(snake.CanTrim());
+            var head = snake.GetComponent<Collider2D>();
+            apple.SendMessage("OnCollisionEnter2D", new Collision2D(head));
+            Host.Frames(10);
+            apple.SendMessage("OnCollisionEnter2D", new Collision2D(head));
+            Assert.Equal(30, game.GetScore());
+            Assert.True(snake.CanTrim());
+
+            var wall = Child(null, "wall", typeof(BoxCollider2D)).GetComponent<Collider2D>();
+            snake.SendMessage("OnCollisionEnter2D", new Collision2D(wall));
+            Assert.False(game.isRunning);
+            Assert.Equal(30, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>TowerBuilder: the player catches the block that the crane brings, drags it with a
+        /// finger to x and lets it go; physics lays it on what is below.</summary>
+        static void DropBlock(TowerBuilder.Grasper grasper, float x, Collider2D below)
+        {
+            TowerBuilder.Block block = null;
+            // The crane brings a block and opens the catch area.
+            Assert.True(Host.RunUntil(() => (block = grasper.GetComponentInChildren<TowerBuilder.Block>()) != null && grasper.InputCollider.enabled, 200));
+            var finger = Camera.main.WorldToScreenPoint(new Vector3(x, 600));
+            Input.mousePosition = finger;
+            Input.SetMouseButton(0, true);
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = finger });
+            grasper.InputCollider.SendMessage("OnMouseDown");
+            Host.Frames(5);
+            Input.SetMouseButton(0, false);
+            Host.Frame();
+            Input.SetTouches();
+            Assert.Null(block.transform.parent);
+            var size = block.GetComponent<BoxCollider2D>().size;
+            block.transform.position = new Vector3(x, below.bounds.max.y + size.y / 2);
+            block.SendMessage("OnCollisionEnter2D", new Collision2D(below));
+        }
+
+        [Fact]
+        public void TowerBuilder_BlocksScoreAndHeightGainsUntilOneFallsOff()
+        {
+            TowerBuilder.Grasper grasper = null;
+            BoxCollider2D ground = null;
+            TowerBuilder.LoseDetector lose = null;
+            var game = MinigameScene.Play("TowerBuilder", elements => grasper = Tower(elements, out ground, out lose));
+            DropBlock(grasper, 0, ground);
+            Assert.Equal(35, game.GetScore()); // 50 a block, less 15 at this difficulty
+            var first = FindObjectOfType<TowerBuilder.Block>(b => b.transform.parent == null);
+            DropBlock(grasper, 0, first.GetComponent<Collider2D>());
+            Assert.Equal(35 + 35 + 80, game.GetScore()); // and 0.8 a unit of height gained
+            lose.SendMessage("OnTriggerEnter2D", first.GetComponent<Collider2D>());
+            Assert.Equal(150, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
+
+        static T FindObjectOfType<T>(Predicate<T> match) where T : UnityEngine.Object
+        {
+            return Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), match);
+        }
+
+        static void Touch(TouchPhase phase, Vector3 world)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = Camera.main.WorldToScreenPoint(world) });
+            Host.Frame();
+        }
+
+        [Fact]
+        public void TPuzzle_PiecesDraggedOntoTheShapeClearItAndScoreByTheTimeItTook()
+        {
+            TPuzzle.MinigameConfig config = null;
+            var game = MinigameScene.Play("TPuzzle", elements => config = Puzzle(elements));
+            Assert.True(Host.RunUntil(() => config.CanRandomNextShape, 100)); // the first round's text
+            Host.Frames(2);
+            Assert.Equal(1, config.Round);
+            var shape = Array.Find(UnityEngine.Object.FindObjectsOfType<TPuzzle.Shape>(), s => s.gameObject.activeInHierarchy);
+            for (int i = 0; i < 4; i++)
+            {
+                // The player drags each piece onto its cell; the cell's trigger hears it there.
+                var piece = config.Elements[i];
+                var cell = shape.Grid[i];
+                Touch(TouchPhase.Began, piece.transform.position);
+                Touch(TouchPhase.Moved, cell.transform.position);
+                Touch(TouchPhase.Ended, cell.transform.position);
+                Input.SetTouches();
+                Assert.Equal((Vector2)cell.transform.position, (Vector2)piece.transform.position);
+                cell.SendMessage("OnTriggerEnter2D", piece.GetComponent<Collider2D>());
+            }
+            Assert.True(Host.RunUntil(() => config.ShapeCleared, 60)); // once the shape has faded in
+            // 300 a round, times 1 to 4 as the cube of the time left of two minutes.
+            float x = Mathf.Pow(1f - (Time.time - BuiltAt) / 120f, 3);
+            int score = Mathf.FloorToInt(300f * Mathf.Lerp(1f, 4f, x));
+            Assert.True(Host.RunUntil(() => config.Round == 2 && config.CanShowNextShape, 200)); // the score counted up, round 2 shown
+            Assert.InRange(game.GetScore(), score - 1, score + 1);
+            Assert.Equal(game.GetScore(), MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
+    }
+}

@@ -1,7 +1,8 @@
 // The host's part, as Unity plays the game's first scene: it creates the objects that the scene
 // holds (Scenes.BuildFirstScene), builds each later scene's objects as the game opens it, and runs
 // the stand-in's frames until the main map or the splash screen is open, or the game quits, for at
-// most MaxFrames frames. It prints each scene change and the game's log.
+// most MaxFrames frames. It prints each scene change and the game's log. The game server's
+// stand-in (stubs/GameServer) listens at the settings' address from before the first scene.
 using System;
 using UnityEngine;
 
@@ -16,6 +17,10 @@ namespace Start
             Debug.LogHandler = (type, message) => Console.WriteLine("[frame {0}] {1}: {2}", Time.frameCount, type, message);
             Host.BuildScene = Scenes.Build;
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[frame {0}] scene opened: {1}", Time.frameCount, scene.name);
+
+            GameServer.Server server = null;
+            try { server = new GameServer.Server(new Uri(ServerSDK.SDK.ServerAddress).Port); }
+            catch (Exception e) { Console.WriteLine("The game server's stand-in did not start at {0}: {1}", ServerSDK.SDK.ServerAddress, e.Message); }
 
             var preloader = Scenes.BuildFirstScene();
             string open = null;
@@ -39,6 +44,7 @@ namespace Start
                 Console.WriteLine("The game opened '{0}' after {1} frames.", open, Time.frameCount);
             else
                 Console.WriteLine("Nothing opened within {0} frames: the preloader waits for the install check, which fails on this device (the game's own Java activity is not on it), as it does on any device where it fails.", MaxFrames);
+            if (server != null) server.Dispose();
             return 0;
         }
     }

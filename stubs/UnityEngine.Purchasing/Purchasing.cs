@@ -273,6 +273,20 @@ namespace UnityEngine.Purchasing
             return approvedPurchases.Remove(productId);
         }
 
+        /// <summary>The receipts of the paid purchases: transaction id, product id and receipt.</summary>
+        private static readonly Dictionary<string, KeyValuePair<string, string>> issuedReceipts = new Dictionary<string, KeyValuePair<string, string>>();
+
+        /// <summary>
+        /// What a server asks the store (the game server's stand-in asks it): whether this store issued
+        /// that receipt for a paid purchase of productId in that transaction.
+        /// </summary>
+        internal static bool IssuedReceipt(string transactionId, string productId, string receipt)
+        {
+            KeyValuePair<string, string> issued;
+            lock (issuedReceipts)
+                return issuedReceipts.TryGetValue(transactionId, out issued) && issued.Key == productId && issued.Value == receipt;
+        }
+
         private class ExtensionProvider : IExtensionProvider
         {
             private readonly AppleExtensions apple = new AppleExtensions();
@@ -321,6 +335,8 @@ namespace UnityEngine.Purchasing
                 }
                 product.transactionID = Guid.NewGuid().ToString("N");
                 product.receipt = string.Format("{{\"Store\":\"TestStore\",\"TransactionID\":\"{0}\",\"Payload\":\"{1}\"}}", product.transactionID, payload);
+                lock (issuedReceipts)
+                    issuedReceipts[product.transactionID] = new KeyValuePair<string, string>(productId, product.receipt);
                 if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending)
                     pending.Add(product);
             }

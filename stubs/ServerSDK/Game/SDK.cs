@@ -7,9 +7,10 @@ using ServerSDK.JSON;
 namespace ServerSDK
 {
 	/// <summary>
-	/// Sends requests to the game's server and hands each reply to its callback as a T. The server is
-	/// not part of this build: ServerAddress is a setting that points at this machine, so a request
-	/// normally ends with a network error, which reaches the callback like any other reply.
+	/// Sends requests to the game's server and hands each reply to its callback as a T. ServerAddress
+	/// is a setting that points at this machine, where the server's stand-in (stubs/GameServer) answers
+	/// when it runs; otherwise a request ends with a network error, which reaches the callback like any
+	/// other reply.
 	/// </summary>
 	public static class SDK
 	{

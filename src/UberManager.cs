@@ -84,6 +84,7 @@ public class UberManager : MonoBehaviour
 	public void Start()
 	{
 		ServerManager.Instance.InitializeServer();
+		MessagesManager.Instance.DownloadMessages();
 		foreach (var manager in managers)
 		{
 			manager.OnStart();

@@ -13,9 +13,10 @@ namespace DataWriter
     /// <summary>
     /// Writes the managers' bundled data (src/Resources/Managers/<Name>.bytes, read by Manager.Load,
     /// and <Name>Default.bytes, read by SerializableManager.RestoreDefaultData) in the managers' Bin
-    /// format (EncryptionType.PrivateKey), signed with the project's private key:
+    /// format (EncryptionType.PrivateKey), signed with the project's private key, and with a second
+    /// folder the remote configurations that the game server's stand-in serves (configurations/):
     ///
-    ///     dotnet run --project tools/DataWriter -- src/Resources/Managers
+    ///     dotnet run --project tools/DataWriter -- src/Resources/Managers stubs/GameServer
     /// </summary>
     public static class Program
     {
@@ -24,9 +25,9 @@ namespace DataWriter
 
         public static int Main(string[] args)
         {
-            if (args.Length != 1)
+            if (args.Length != 1 && args.Length != 2)
             {
-                Console.Error.WriteLine("usage: DataWriter FOLDER");
+                Console.Error.WriteLine("usage: DataWriter FOLDER [SERVER-FOLDER]");
                 return 2;
             }
 
@@ -35,7 +36,7 @@ namespace DataWriter
             Write(folder, "AssetBundlesManager", s => { Field(s, "bundleUrl", LocalServer + "bundles/"); Field(s, "downloadRetryCount", 3); });
             Write(folder, "CloudSaveManager", s => Field(s, "cloudSaveVersion", 1));
             Write(folder, "IslandsManager", WriteIslands);
-            Write(folder, "MessagesManager", s => { });
+            Write(folder, "MessagesManager", WriteMessages);
             Write(folder, "NotificationsManager", s => { });
             Write(folder, "PlayerManager", s => { Field(s, "baseMaxLifes", 5); Field(s, "lifeRegenerationTime", 1200f); Field(s, "dailyAwardsBaseGold", 20); Field(s, "firstZeroLifesReward", 1); });
             Write(folder, "ShopManager", WriteGameProducts);
@@ -57,6 +58,10 @@ namespace DataWriter
                 }
                 Write(Path.Combine(folder, type.Name + "Default.bytes"), s => { Header(s, type.Name); manager.SerializeData(s); });
             }
+
+            // The server's remote configuration: one more life.
+            if (args.Length == 2)
+                Write(Path.Combine(args[1], "configurations"), "PlayerManager", s => Field(s, "baseMaxLifes", 6));
             return 0;
         }
 
@@ -124,6 +129,28 @@ namespace DataWriter
             game.orientation = HorizontalGames.Contains(name) ? Minigame.GameOrientation.Horizontal : Minigame.GameOrientation.Vertical;
             game.starsRequirements = new[] { 100, 250, 500 };
             return game;
+        }
+
+        /// <summary>The built-in messages, their texts in the translations' "messages" group: the lives
+        /// that friends sent, the first start's dialog, the version notes (not shown) and the gift when
+        /// the lives first run out.</summary>
+        static void WriteMessages(Serializer s)
+        {
+            s.WriteStartField("lifeMessage");
+            ManagersHelper.Write(s, new MessagesManager.Message { messageId = "lifes", title = "#[[messages:life_title]]", description = "#[[messages:life_description]]", icon = "", action = ServerSDK.Messages.MessageAction.Hide });
+            s.WriteEndField();
+            Dialog(s, "firstTimeDialog", "first_time", true);
+            Dialog(s, "versionMessage", "version", false);
+            Dialog(s, "firstZeroLife", "first_zero_life", true);
+            Field(s, "versionNumber", 1);
+            Field(s, "messagesDownloadDelay", 3600f);
+        }
+
+        static void Dialog(Serializer s, string field, string text, bool autoShow)
+        {
+            s.WriteStartField(field);
+            ManagersHelper.Write(s, new MessagesManager.MessageDialog { messageId = "", title = "#[[messages:" + text + "_title]]", description = "#[[messages:" + text + "_description]]", image = "", autoShow = autoShow });
+            s.WriteEndField();
         }
 
         /// <summary>The products sold for gold: going on after a loss, and lives.</summary>

@@ -1,0 +1,178 @@
+// The game's server at work, through its stand-in (stubs/GameServer) on a free loopback port: the
+// server's messages on the map, the managers' remote configuration, and the game's own handling of a
+// server that is down.
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ServerTests : IDisposable
+    {
+        readonly string serverAddress = ServerSDK.SDK.ServerAddress, timeServerUrl = InternetTimeDownloader.timeServerUrl;
+        GameServer.Server server;
+
+        public ServerTests() { GameHost.FreshInstall(); }
+
+        public void Dispose()
+        {
+            if (server != null) server.Dispose();
+            ServerSDK.SDK.ServerAddress = serverAddress;
+            InternetTimeDownloader.timeServerUrl = timeServerUrl;
+            GameHost.Restart();
+        }
+
+        /// <summary>A server on a free loopback port, the settings pointing at it.</summary>
+        void StartServer()
+        {
+            server = new GameServer.Server();
+            ServerSDK.SDK.ServerAddress = server.Address;
+            InternetTimeDownloader.timeServerUrl = server.Address;
+        }
+
+        /// <summary>Runs frames until the condition holds, giving the answers real time to come.</summary>
+        static bool Await(Func<bool> condition)
+        {
+            for (int i = 0; i < 500 && !condition(); i++)
+            {
+                Host.Frame();
+                Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        static GameObject Child(GameObject parent, string name, bool active = true)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            child.SetActive(active);
+            return child;
+        }
+
+        /// <summary>MainUI's messages objects, as the map's scene holds them: the messages window (in the
+        /// map's HUD, with its tabs and its entry prefab) and the system message popup, both hidden.</summary>
+        static void MessagesUI()
+        {
+            var map = UnityEngine.Object.FindObjectOfType<MainMap>();
+            var ui = UnityEngine.Object.FindObjectOfType<MainUI>() ?? new GameObject("MainUI").AddComponent<MainUI>();
+            ui.mainMap = map;
+            ui.blocker = Child(ui.gameObject, "blocker", false);
+
+            var window = Child(map.gameObject, "messages", false);
+            var messages = window.AddComponent<Messages>();
+            messages.mainUI = ui;
+            messages.tabs = new[] { "friends", "system" }.Select(tab => new TabbedPopup.TabDefinition { button = Child(window, tab).AddComponent<Button>() }).ToArray();
+            messages.acceptButton = Child(Child(window, "accept"), "button").AddComponent<Button>();
+            messages.entriesContainer = Child(window, "entries").AddComponent<RectTransform>();
+            var entry = Child(Child(window, "prefabs", false), "entry").AddComponent<SystemMessageEntry>();
+            entry.icon = Child(entry.gameObject, "icon").AddComponent<Image>();
+            entry.title = Child(entry.gameObject, "title").AddComponent<Text>();
+            entry.description = Child(entry.gameObject, "description").AddComponent<Text>();
+            entry.timerObject = Child(entry.gameObject, "timer");
+            entry.timerText = Child(entry.timerObject, "text").AddComponent<Text>();
+            entry.actionButton = Child(entry.gameObject, "action").AddComponent<Button>();
+            entry.actionText = Start.Scenes.Text<TranslateText>(entry.actionButton.gameObject, "label", "messages", "action_info");
+            messages.messagePrefab = entry.gameObject;
+            map.messagesWindow = ui.messages = messages;
+
+            var popup = Child(ui.gameObject, "systemMessage", false).AddComponent<SystemMessagesPopup>();
+            popup.mainUI = ui;
+            popup.title = Child(popup.gameObject, "title").AddComponent<Text>();
+            popup.description = Child(popup.gameObject, "description").AddComponent<Text>();
+            popup.image = Child(popup.gameObject, "image").AddComponent<Image>();
+            popup.actionObject = Child(popup.gameObject, "action");
+            popup.actionText = Start.Scenes.Text<TranslateText>(popup.actionObject, "label", "messages", "action_opengameshop");
+            ui.systemMessagesPopup = popup;
+        }
+
+        [Fact]
+        public void TheServersMessagesShowOnTheMapsBadgeAndWindowAndDoTheirActions()
+        {
+            StartServer();
+            Host.BuildScene = scene => { Start.Scenes.Build(scene); if (scene == "main") MessagesUI(); };
+            GameHost.Wake();
+            Assert.True(Await(() => MessagesManager.Instance.Messages.Count == 3));
+            MinigameScene.OpenMap();
+            var ui = UnityEngine.Object.FindObjectOfType<MainUI>();
+            var map = ui.mainMap;
+
+            // The first start's own dialog comes first.
+            Assert.Equal("Welcome to the islands!", ui.systemMessagesPopup.title.text);
+            ui.systemMessagesPopup.Action();
+            Host.Frames(2);
+            Assert.Equal("2", map.messagesText.text); // the contest that ended does not count
+
+            map.ShowMessages();
+            Host.Frames(2);
+            var entries = ui.messages.entriesContainer.GetComponentsInChildren<SystemMessageEntry>();
+            Assert.Equal(new[] { "New islands", "Thank you for playing" }, entries.Select(e => e.title.text));
+            Assert.Equal(new[] { "Read", "OK" }, entries.Select(e => e.actionText.GetComponent<Text>().text));
+
+            entries[1].Action(); // hides the message for good
+            Assert.False(entries[1].gameObject.activeSelf);
+            entries[0].Action(); // shows its dialog
+            Host.Frames(2);
+            Assert.Equal("New islands are coming", ui.systemMessagesPopup.title.text);
+            ui.systemMessagesPopup.Action();
+            Host.Frames(3);
+            Assert.False(ui.messages.gameObject.activeSelf);
+            Assert.Equal("1", map.messagesText.text);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void TheServersConfigurationTweaksTheManagersBeforeTheMap()
+        {
+            StartServer();
+            GameHost.Wake();
+            Assert.True(Await(() => ServerManager.Instance.Configurations.configurations.ContainsKey("PlayerManager")));
+            Assert.Equal(5, PlayerManager.Instance.MaxLifes);
+
+            ServerManager.Instance.TweakManagers(); // as the preloader does before it opens the map
+            Assert.Equal(6, PlayerManager.Instance.MaxLifes);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void ALaterStartAsksOnlyForWhatChangedAndKeepsTheCachedConfiguration()
+        {
+            StartServer();
+            GameHost.Wake();
+            Assert.True(Await(() => ServerManager.Instance.Configurations.lastSynchronization != DateTime.MinValue));
+            DateTime firstSynchronization = ServerManager.Instance.Configurations.lastSynchronization;
+
+            GameHost.Restart();
+            GameHost.Wake();
+            Assert.True(Await(() => ServerManager.Instance.Configurations.lastSynchronization > firstSynchronization));
+            ServerManager.Instance.TweakManagers();
+            Assert.Equal(6, PlayerManager.Instance.MaxLifes);
+        }
+
+        [Fact]
+        public void WithTheServerDownTheGameCarriesOnWithWhatItHas()
+        {
+            StartServer();
+            GameHost.Wake();
+            Assert.True(Await(() => MessagesManager.Instance.Messages.Count == 3 && ServerManager.Instance.Configurations.configurations.Count == 1));
+            Assert.False(ServerSDK.SDK.IsServerDown);
+
+            server.Dispose();
+            GameHost.Restart();
+            Host.BuildScene = Start.Scenes.Build;
+            GameHost.Wake();
+            Assert.True(Await(() => ServerSDK.SDK.IsServerDown));
+            Thread.Sleep(200);
+            Host.Frames(2);
+
+            Assert.Equal(3, MessagesManager.Instance.Messages.Count);
+            ServerManager.Instance.TweakManagers();
+            Assert.Equal(6, PlayerManager.Instance.MaxLifes);
+            MinigameScene.OpenMap();
+            Assert.Equal("2", UnityEngine.Object.FindObjectOfType<MainMap>().messagesText.text);
+            Assert.Empty(Host.Errors);
+        }
+    }
+}

@@ -1,4 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI.ScrollRect: its content's place in the view, read and set as a normalized position; no inertia or elasticity.
+// onValueChanged is told the normalized position in LateUpdate when the content has moved, as in Unity.
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -7,7 +9,22 @@ namespace UnityEngine.UI
     {
         public RectTransform content;
 
+        [System.Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+
         bool dragging;
+        Vector2? previous;
+
+        protected virtual void LateUpdate()
+        {
+            if (content == null) return;
+            var position = normalizedPosition;
+            if (previous == position) return;
+            previous = position;
+            onValueChanged.Invoke(position);
+        }
 
         RectTransform View { get { return RectTransform.Of(gameObject); } }
 

@@ -35,7 +35,7 @@ namespace DataWriter
             Write(folder, "AssetBundlesManager", s => { Field(s, "bundleUrl", LocalServer + "bundles/"); Field(s, "downloadRetryCount", 3); });
             Write(folder, "CloudSaveManager", s => Field(s, "cloudSaveVersion", 1));
             Write(folder, "IslandsManager", WriteIslands);
-            Write(folder, "MessagesManager", s => { });
+            Write(folder, "MessagesManager", WriteDialogs);
             Write(folder, "NotificationsManager", s => { });
             Write(folder, "PlayerManager", s => { Field(s, "baseMaxLifes", 5); Field(s, "lifeRegenerationTime", 1200f); Field(s, "dailyAwardsBaseGold", 20); Field(s, "firstZeroLifesReward", 1); });
             Write(folder, "ShopManager", WriteGameProducts);
@@ -124,6 +124,20 @@ namespace DataWriter
             game.orientation = HorizontalGames.Contains(name) ? Minigame.GameOrientation.Horizontal : Minigame.GameOrientation.Vertical;
             game.starsRequirements = new[] { 100, 250, 500 };
             return game;
+        }
+
+        /// <summary>The map's own dialogs: the welcome shown at the first start, the note of a new
+        /// version (not shown), and the gift when the lives first run out; their texts are
+        /// translation keys.</summary>
+        static void WriteDialogs(Serializer s)
+        {
+            foreach (var name in new[] { "firstTimeDialog", "versionMessage", "firstZeroLife" })
+            {
+                var dialog = new MessagesManager.MessageDialog { title = "#[[messages:" + name + "_title]]", description = "#[[messages:" + name + "]]", autoShow = name != "versionMessage" };
+                s.WriteStartField(name);
+                s.Write(dialog);
+                s.WriteEndField();
+            }
         }
 
         /// <summary>The products sold for gold: going on after a loss, and lives.</summary>

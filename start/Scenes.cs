@@ -1,12 +1,19 @@
 // The host's part: the objects that Unity's scenes hold for the game's classes, with the inspector
-// fields those classes read. Scenes themselves are not written; art is left blank.
+// fields those classes read. Scenes themselves are not written; art is left blank. Buttons call
+// what the scene's inspector wires to them.
+using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Start
 {
     public static class Scenes
     {
+        /// <summary>The height of one island's part of the map, a screen's height: the map's
+        /// canvas is 1080 wide and MainMapCamera fits it to a portrait screen.</summary>
+        public const float MapPartHeight = 1920;
+
         /// <summary>The first scene's managers: UberManager with its music source, back button and UI
         /// sound source (its click sound a blank clip), and the analytics tracker and achievements
         /// objects beside it.</summary>
@@ -44,9 +51,11 @@ namespace Start
             return preloader;
         }
 
-        /// <summary>Builds the objects of a scene that the game has just opened.</summary>
+        /// <summary>Builds the objects of a scene that the game has just opened; an island's own map
+        /// part is the scene named after the island (MapPlaceholder loads it into the map).</summary>
         public static void Build(string scene)
         {
+            IslandsManagerTypes.IslandData island;
             switch (scene)
             {
                 case "corrupted":
@@ -57,6 +66,12 @@ namespace Start
                     break;
                 case "main":
                     BuildMainMap();
+                    break;
+                case "splash_screen":
+                    BuildSplashScreen();
+                    break;
+                default:
+                    if (IslandsManager.Instance.TryGetIslandData(scene, out island)) BuildIslandPart(island);
                     break;
             }
         }
@@ -78,25 +93,455 @@ namespace Start
             warning.SetActive(false);
         }
 
+        /// <summary>The splash screen: its camera, event system and the play button, which the
+        /// inspector wires to the way onto the main map.</summary>
+        static void BuildSplashScreen()
+        {
+            new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            new GameObject("EventSystem", typeof(EventSystem));
+            var canvas = new GameObject("SplashScreen", typeof(RectTransform), typeof(Canvas));
+            Button(canvas, "play", () => SceneManager.Instance.GoToMap(SceneManager.MapSceneType.Main));
+        }
+
+        /// <summary>The main map: the camera that MainMapCamera fits to the map's canvas, the event
+        /// system, the map (a scroll view whose content holds a MapPlaceholder for each island of
+        /// the chain, bottom up, one part each) and the MainUI object with the HUD and its popups.</summary>
         static void BuildMainMap()
         {
             var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
-            camera.AddComponent<MainMapCamera>();
-            var hud = new GameObject("MainMap");
+            camera.AddComponent<MainMapCamera>().enforceCamera = MainMapCamera.EnforceCameraRatio.Horizontal;
+            new GameObject("EventSystem", typeof(EventSystem));
+
+            var islands = new System.Collections.Generic.List<IslandsManagerTypes.IslandData>();
+            for (var data = IslandsManager.Instance.firstIsland; data != null; data = data.GetNextIsland()) islands.Add(data);
+
+            var map = new GameObject("Map");
+            map.SetActive(false);
+            var view = map.AddComponent<RectTransform>();
+            view.sizeDelta = new Vector2(1080, MapPartHeight);
+            map.AddComponent<Canvas>();
+            var scroll = map.AddComponent<ScrollRect>();
+            scroll.content = Part(map, "content", 0, islands.Count);
+            for (int i = 0; i < islands.Count; i++) Placeholder(scroll.content.gameObject, islands[i], i);
+            var saver = map.AddComponent<MapPositionSaver>();
+            saver.partRectSize = MapPartHeight;
+            saver.SkipPartsLoading = 0;
+            saver.loadingAnimation = Inactive(map, "loading");
+            scroll.onValueChanged.AddListener(saver.SavePosition);
+            map.AddComponent<MapAnimationManager>();
+            map.AddComponent<GameMusic>().Music = new[] { new AudioClip { name = "map", length = 60 } };
+            map.SetActive(true);
+
+            BuildMainUI();
+        }
+
+        /// <summary>A part of the map's content: as wide as the map, parts high, its bottom edge at
+        /// index parts above the bottom of its parent.</summary>
+        static RectTransform Part(GameObject parent, string name, int index, int parts)
+        {
+            var part = (RectTransform)Child(parent, name, typeof(RectTransform)).transform;
+            part.anchorMin = part.anchorMax = part.pivot = new Vector2(0.5f, 0);
+            part.sizeDelta = new Vector2(1080, MapPartHeight * parts);
+            part.anchoredPosition = new Vector2(0, MapPartHeight * index);
+            return part;
+        }
+
+        /// <summary>An island's place on the map (named after it, as its map part's scene is): its
+        /// blank picture and, over it, the lock: drifting clouds and the sign that sells the next
+        /// island for gold.</summary>
+        static void Placeholder(GameObject content, IslandsManagerTypes.IslandData data, int index)
+        {
+            var go = Part(content, data.name, index, 1).gameObject;
+            go.AddComponent<Image>();
+            var island = go.AddComponent<Island>();
+            go.AddComponent<MapPlaceholder>();
+            island.lockObject = Child(go, "lock");
+            for (int i = 0; i < 2; i++)
+            {
+                var cloud = Child(island.lockObject, "cloud" + (i + 1));
+                cloud.transform.localPosition = new Vector3(i == 0 ? -300 : 300, 200 * i, 0);
+                cloud.AddComponent<SpriteRenderer>().sprite = Sprite();
+                cloud.AddComponent<IslandLockCloud>();
+            }
+            var sign = Child(island.lockObject, "unlock", typeof(SpriteRenderer));
+            var unlock = sign.AddComponent<IslandUnlock>();
+            unlock.punchObject = Child(sign, "icon", typeof(SpriteRenderer)).transform;
+            Child(sign, "price", typeof(TextMesh));
+        }
+
+        /// <summary>An island's own map part: its IslandPlaceholder with a GameButton (and MapButton)
+        /// named after each of its games, each with its light and its row of three stars; on the
+        /// last island of the chain, the coming-soon board.</summary>
+        static void BuildIslandPart(IslandsManagerTypes.IslandData data)
+        {
+            var go = new GameObject(data.name, typeof(RectTransform));
+            go.SetActive(false);
+            go.AddComponent<IslandPlaceholder>();
+            int i = 0;
+            foreach (var game in data.games.Keys)
+            {
+                var button = Button(go, game);
+                button.transform.localPosition = new Vector3(-400 + 200 * (i % 5), -600 + 300 * (i++ / 5), 0);
+                button.gameObject.AddComponent<GameButton>().sceneToLoad = game;
+                button.gameObject.AddComponent<MapButton>();
+                Child(button.gameObject, "light", typeof(Image));
+                var stars = Inactive(button.gameObject, "stars");
+                Children(stars, "star", 3);
+            }
+            if (data.GetNextIsland() == null) ComingSoon(go);
+            go.SetActive(true);
+        }
+
+        /// <summary>The board that tells when the next island comes: the text of the days left, the
+        /// screenshots with their indicators, and what shows while no date is known.</summary>
+        static void ComingSoon(GameObject parent)
+        {
+            var go = Child(parent, "comingSoon");
+            var board = go.AddComponent<ComingSoonBoard>();
+            board.unknownTimeGroup = Child(go, "unknownTime");
+            board.knownTimeGroup = Child(go, "knownTime");
+            var text = Child(board.knownTimeGroup, "remaining");
+            text.SetActive(false);
+            text.AddComponent<TextMesh>();
+            board.remainingTime = text.AddComponent<ParametrizedTranslateTextMesh>();
+            board.remainingTime.group = "common";
+            board.remainingTime.entry = "coming_time_p";
+            board.remainingTime.parameters = new[] { "0" };
+            text.SetActive(true);
+            board.screenshot = Child(board.knownTimeGroup, "screenshot").AddComponent<SpriteRenderer>();
+            board.screenshots = Sprites(2);
+            board.screenIndicator = new[] { Child(go, "indicator1").AddComponent<SpriteRenderer>(), Child(go, "indicator2").AddComponent<SpriteRenderer>() };
+            board.activeScreenshot = Sprite();
+            board.inactiveScreenshot = Sprite();
+        }
+
+        /// <summary>The MainUI object (MainUI and MainMap): gold, lives, the life timer and the
+        /// messages badge; the buttons of the shop, messages, options and the way back; the
+        /// progress indicator; the popups (pre-game, shop, messages, options, king of the island,
+        /// system messages, message box) whose close buttons take the back button while they
+        /// show, the blocker and the game-of-the-day badge that game buttons copy.</summary>
+        static void BuildMainUI()
+        {
+            var hud = new GameObject("MainUI") { tag = "MainUI" };
             hud.SetActive(false);
-            var map = hud.AddComponent<MainMap>();
-            map.goldText = Child(hud, "gold").AddComponent<Text>();
-            map.lifesText = Child(hud, "lifes").AddComponent<Text>();
-            map.timeText = Child(hud, "time").AddComponent<Text>();
-            map.messagesText = Child(Child(hud, "messagesBadge"), "messages").AddComponent<Text>();
+            var ui = hud.AddComponent<MainUI>();
+            var map = ui.mainMap = hud.AddComponent<MainMap>();
+            map.goldText = Label(hud, "gold");
+            map.lifesText = Label(hud, "lifes");
+            map.timeText = Label(hud, "time");
+            map.messagesText = Label(Child(hud, "messagesBadge"), "messages");
+            Button(hud, "buyGold", map.BuyGold);
+            Button(hud, "buyLifes", map.BuyLifes);
+            Button(hud, "showMessages", map.ShowMessages);
+            Button(hud, "showOptions", map.ShowOptions);
+            var back = Button(hud, "back");
+            back.onClick.AddListener(back.gameObject.AddComponent<ReturnToSplashScreenButton>().ReturnToSplashScreen);
+            back.gameObject.AddComponent<BackButtonHandler>();
+
+            var progress = Child(hud, "progress");
+            map.progressIndicator = progress.AddComponent<IslandProgressIndicator>();
+            map.progressIndicator.progressText = Label(progress, "text");
+            map.progressIndicator.progressBar = Child(progress, "bar").AddComponent<Image>();
+
+            ui.preGamePopup = PreGamePopup(hud).gameObject;
+            ui.messageBox = MessageBox(hud, "messageBox");
+            ui.messageBox.gameObject.SetActive(false);
+            ui.noLifesPopup = map.shop = Shop(hud);
+            map.shop.gameObject.SetActive(false);
+            map.shop.messageBox = ui.messageBox;
+            ui.messages = map.messagesWindow = Messages(hud, ui);
+            map.optionsPopup = Options();
+            map.optionsPopup.transform.SetParent(hud.transform, false);
+            map.kingOfTheIsland = King(hud);
+            ui.systemMessagesPopup = SystemMessages(hud, ui);
+            ui.blocker = Inactive(hud, "blocker");
+            ui.blocker.AddComponent<Image>();
+            ui.gameOfTheDayBadge = Badge(Inactive(hud, "prefabs")).gameObject;
             hud.SetActive(true);
         }
 
-        static GameObject Child(GameObject parent, string name)
+        /// <summary>A popup's close button, which also takes the back button while the popup shows
+        /// (before the map's own; a message box before the popup that it shows over).</summary>
+        static Button Close(GameObject popup, Action close, int priority = 1)
         {
-            var child = new GameObject(name);
+            var button = Button(popup, "close", close);
+            button.gameObject.AddComponent<BackButtonHandler>().Priority = priority;
+            return button;
+        }
+
+        /// <summary>The map's pre-game popup (MainUI's preGamePopup), hidden until a game button shows
+        /// it. Its play button starts the game.</summary>
+        static PreGamePopup PreGamePopup(GameObject parent)
+        {
+            var go = Inactive(parent, "PreGamePopup");
+            go.AddComponent<Image>();
+            var popup = go.AddComponent<PreGamePopup>();
+            var content = Child(go, "content");
+            popup.HighScoreText = Label(content, "highscore");
+            popup.GameName = BestFit(content, "name");
+            popup.Stars = Array.ConvertAll(Children(Child(content, "stars"), "star", 3), s => s.GetComponent<Image>());
+            popup.playButton = Button(content, "play", () => popup.StartGame());
+            Close(content, popup.ClosePopup);
+            var particles = Child(content, "particles");
+            popup.StarsParticles = particles.AddComponent<ParticleSystem>();
+            particles.AddComponent<Animator>();
+            popup.rankProgress = Rank(content);
+            var bundle = Child(content, "bundle");
+            popup.bundleStatus = bundle.AddComponent<BundleStatusDisplay>();
+            popup.bundleStatus.statusIcons = Sprites(3);
+            popup.bundleStatus.targetImage = bundle.AddComponent<Image>();
+            var toggle = Child(content, "tutorial");
+            popup.tutorialToggle = toggle.AddComponent<ToggleObject>();
+            popup.tutorialToggle.selectedObject = Child(toggle, "on");
+            popup.tutorialToggle.deselectedObject = Child(toggle, "off");
+            popup.gameOfTheDayBadge = Badge(content);
+            var goal = Child(content, "goal");
+            popup.goalText = Text<ParametrizedTranslateText>(goal, "text", "pregame", "goal");
+            popup.goalStars = Children(goal, "star", 3);
+            popup.scores = Scores(go, "scores");
+            return popup;
+        }
+
+        /// <summary>The shop (the map's and a minigame's): its gold and lives tabs with the entries'
+        /// prefabs, the headers, the reward popup and the gold display.</summary>
+        public static Shop2 Shop(GameObject parent)
+        {
+            var go = Child(parent, "shop");
+            var shop = go.AddComponent<Shop2>();
+            shop.tabs = new[] { Tab(go, "gold"), Tab(go, "lifes") };
+            shop.timerText = Label(go, "timer");
+            shop.noMoreLifeHeader = Child(go, "noMoreLifesHeader");
+            shop.normalHeader = Child(go, "header");
+            shop.entriesContainer = (RectTransform)Child(Child(go, "viewport", typeof(RectTransform)), "entries", typeof(RectTransform)).transform;
+            var prefabs = Inactive(go, "prefabs");
+            shop.goldEntryPrefab = ShopEntry(prefabs, "goldEntry");
+            shop.lifeEntryPrefab = ShopEntry(prefabs, "lifeEntry");
+            shop.rewardedPrefab = Child(go, "rewarded");
+            Text<ParametrizedTranslateText>(shop.rewardedPrefab, "text", "shop", "watch");
+            shop.loading = Child(go, "loading");
+            shop.lockObject = Child(go, "lock");
+            shop.rewardPopup = Inactive(go, "rewardPopup");
+            shop.rewardText = Text<ParametrizedTranslateText>(shop.rewardPopup, "text", "shop", "reward");
+            var gold = Child(go, "gold");
+            gold.AddComponent<Animator>();
+            shop.goldText = Label(gold, "text");
+            shop.icons = Sprites(2);
+            Close(go, shop.Close);
+            return shop;
+        }
+
+        static GameObject ShopEntry(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            var entry = go.AddComponent<Shop2Entry>();
+            entry.icon = Child(go, "icon").AddComponent<Image>();
+            entry.description = Text<ParametrizedTranslateText>(go, "description", "shop", name);
+            entry.price = Label(go, "price");
+            entry.buy = Button(go, "buy");
+            return go;
+        }
+
+        public static TabbedPopup.TabDefinition Tab(GameObject popup, string name)
+        {
+            return new TabbedPopup.TabDefinition
+            {
+                content = new[] { Child(popup, name + "Content") },
+                button = Button(popup, name + "Tab"),
+                onClickDefaults = new UnityEngine.Events.UnityEvent(),
+            };
+        }
+
+        /// <summary>A message box: its text, its yes/no/ok buttons and its close button (dismiss).</summary>
+        public static MessageBox MessageBox(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            var box = go.AddComponent<MessageBox>();
+            box.text = Label(go, "text");
+            var buttons = Child(go, "buttons");
+            foreach (var button in new[] { "yes", "no", "ok" })
+                Text<TranslateText>(Button(buttons, button).gameObject, "label", "common", button);
+            box.buttonsParent = buttons.transform;
+            box.closeButton = Close(go, box.Dissmiss, 2);
+            return box;
+        }
+
+        /// <summary>The options popup (hidden): the options tab with the music, sounds and hd switches and
+        /// the language, and the notifications tab.</summary>
+        public static OptionsPopup Options()
+        {
+            var go = new GameObject("OptionsPopup");
+            go.SetActive(false);
+            var options = go.AddComponent<OptionsPopup>();
+            var content = Child(go, "content");
+            var fixedOptions = Child(content, "options");
+            options.tabs = new[] { Tab(go, "options"), Tab(go, "notifications") };
+            options.tabs[0].content = new[] { fixedOptions };
+            options.contentObject = content;
+            options.notificationEntryPrefab = Inactive(go, "notificationEntry");
+            options.languageName = Label(fixedOptions, "language");
+            Switch(fixedOptions, "music", options.OnMusicChanged);
+            Switch(fixedOptions, "sounds", options.OnSoundsChanged);
+            Switch(fixedOptions, "hd", options.OnHDChanged);
+            Close(go, options.Close);
+            return options;
+        }
+
+        static void Switch(GameObject parent, string name, UnityEngine.Events.UnityAction<bool> onChange)
+        {
+            var go = Child(Child(parent, name), "switch");
+            go.SetActive(false);
+            var button = go.AddComponent<SwitchButton>();
+            button.backgroundImage = go.AddComponent<Image>();
+            button.onBackground = Sprite();
+            button.offBackground = Sprite();
+            button.handle = (RectTransform)Child(go, "handle", typeof(RectTransform)).transform;
+            button.onValueChanged = new SwitchButton.SwitchEvent();
+            button.onValueChanged.AddListener(onChange);
+            go.SetActive(true);
+        }
+
+        /// <summary>The messages window (a child of the map): the friends' requests tab, with its
+        /// accept button, and the system messages tab, over one list of entries.</summary>
+        static Messages Messages(GameObject parent, MainUI ui)
+        {
+            var go = Inactive(parent, "messagesWindow");
+            var messages = go.AddComponent<Messages>();
+            messages.mainUI = ui;
+            messages.tabs = new[] { Tab(go, "fbItems"), Tab(go, "messages") };
+            messages.acceptButton = Button(Child(go, "accept"), "button", messages.AcceptItems);
+            messages.entriesContainer = (RectTransform)Child(go, "entries", typeof(RectTransform)).transform;
+            var prefabs = Inactive(go, "prefabs");
+            messages.begEntryPrefab = Child(prefabs, "begEntry");
+            messages.lifeEntryPrefab = Child(prefabs, "lifeEntry");
+            messages.messagePrefab = Child(prefabs, "message");
+            Close(go, messages.Close);
+            return messages;
+        }
+
+        /// <summary>The king of the island popup: its content (the first child) with one part for
+        /// each state, and the friends' scores of the island.</summary>
+        static KingOfTheIsland King(GameObject parent)
+        {
+            var go = Inactive(parent, "kingOfTheIsland");
+            go.AddComponent<Image>();
+            var king = go.AddComponent<KingOfTheIsland>();
+            var content = Child(go, "content");
+            king.popupContents = Children(content, "state", 5);
+            king.notLoggedObjects = king.kingObjects = king.otherKingObjects = king.noKingObjects = king.downloadingKingObjets = new GameObject[0];
+            king.infoText = Child(content, "info");
+            king.friendsScores = Scores(go, "scores");
+            Close(content, king.ClosePopup);
+            return king;
+        }
+
+        static SystemMessagesPopup SystemMessages(GameObject parent, MainUI ui)
+        {
+            var go = Inactive(parent, "systemMessagesPopup");
+            var popup = go.AddComponent<SystemMessagesPopup>();
+            popup.mainUI = ui;
+            popup.title = Label(go, "title");
+            popup.description = Label(go, "description");
+            popup.image = Child(go, "image").AddComponent<Image>();
+            popup.actionObject = Button(go, "action", popup.Action).gameObject;
+            popup.actionText = Text<TranslateText>(popup.actionObject, "label", "messages", "action_close");
+            Close(go, popup.Close);
+            return popup;
+        }
+
+        /// <summary>The game-of-the-day badge: free plays left, or the ad to watch.</summary>
+        public static GameOfTheDay Badge(GameObject parent)
+        {
+            var go = Child(parent, "gameOfTheDay");
+            var badge = go.AddComponent<GameOfTheDay>();
+            badge.counter = Label(go, "counter");
+            badge.counterBg = Child(go, "counterBg").AddComponent<Image>();
+            badge.adsImage = Child(go, "ads").AddComponent<Image>();
+            badge.noAdsImage = Child(go, "noAds").AddComponent<Image>();
+            return badge;
+        }
+
+        public static RankProgress Rank(GameObject parent)
+        {
+            var go = Child(parent, "rank");
+            var rank = go.AddComponent<RankProgress>();
+            rank.ranks = Sprites(11);
+            rank.rankIcon = Child(go, "icon").AddComponent<Image>();
+            rank.progressBar = Child(go, "bar").AddComponent<Image>();
+            return rank;
+        }
+
+        /// <summary>The friends' scores board (a child of the pre-game popup, and the summary's
+        /// prefab): hidden until its owner gives it a game.</summary>
+        public static FriendsScores Scores(GameObject parent, string name)
+        {
+            var go = Inactive(parent, name);
+            go.AddComponent<RectTransform>();
+            go.AddComponent<ScrollRect>();
+            var scores = go.AddComponent<FriendsScores>();
+            scores.entryPrefab = Inactive(go, "entry_vert");
+            scores.dividePrefab = Inactive(go, "divide");
+            scores.entriesContainer = Child(go, "entries");
+            scores.buttonsObject = Child(go, "buttons");
+            scores.scoreButtonsObject = Child(go, "scoreButtons");
+            Button(scores.scoreButtonsObject, "global");
+            Button(scores.scoreButtonsObject, "local");
+            scores.loading = Child(go, "loading");
+            scores.facebookObject = Child(go, "facebook");
+            Text<ParametrizedTranslateText>(scores.facebookObject, "reward", "social", "fb_connect");
+            scores.tipsObject = Child(go, "tips");
+            scores.firstObject = Child(go, "first");
+            scores.avatars = Sprites(2);
+            scores.facebookInvite = Child(go, "invite");
+            scores.facebookInvite.AddComponent<LayoutElement>();
+            Button(scores.facebookInvite, "button");
+            return scores;
+        }
+
+        public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
+
+        public static Sprite[] Sprites(int n)
+        {
+            var sprites = new Sprite[n];
+            for (int i = 0; i < n; i++) sprites[i] = Sprite();
+            return sprites;
+        }
+
+        public static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name, components);
             child.transform.SetParent(parent.transform, false);
             return child;
+        }
+
+        public static GameObject Inactive(GameObject parent, string name)
+        {
+            var child = Child(parent, name);
+            child.SetActive(false);
+            return child;
+        }
+
+        public static Text Label(GameObject parent, string name) { return Child(parent, name).AddComponent<Text>(); }
+
+        public static Button Button(GameObject parent, string name, Action onClick = null)
+        {
+            var button = Child(parent, name, typeof(Image)).AddComponent<Button>();
+            if (onClick != null) button.onClick.AddListener(() => onClick());
+            return button;
+        }
+
+        public static GameObject[] Children(GameObject parent, string name, int n)
+        {
+            var children = new GameObject[n];
+            for (int i = 0; i < n; i++) children[i] = Child(parent, name + (i + 1), typeof(Image));
+            return children;
+        }
+
+        public static Text BestFit(GameObject parent, string name)
+        {
+            var go = Child(parent, name, typeof(RectTransform));
+            var text = go.AddComponent<Text>();
+            go.AddComponent<CustomBestFit>().text = text;
+            return text;
         }
 
         /// <summary>A translated text child, its parameters (if any) set before it first shows.</summary>

@@ -29,16 +29,16 @@ namespace Game.Tests
 
         static IslandsManager.GameData Blo { get { return IslandsManager.Instance.GetGameData("island1", "BLO"); } }
 
-        /// <summary>Wakes the game, opens the map and plays BLO from its pre-game popup (shown as BLO's
-        /// game button shows it), with the tutorial box ticked or not.</summary>
+        /// <summary>Wakes the game, opens the map and plays BLO from the pre-game popup that BLO's game
+        /// button opens, with the tutorial box ticked or not.</summary>
         static Minigame Play(bool tutorial, bool tapToStart = false)
         {
             MinigameScene.Wake();
             MinigameScene.OpenMap();
             // Played as one of the tap-to-start games, whose scene holds GameStarterMain.
             if (tapToStart) Blo.autostart = false;
+            MinigameScene.Click(MinigameScene.ButtonOfGame("BLO"));
             var popup = MinigameScene.PreGame;
-            popup.ShowPopup("BLO", Blo);
             Host.Frames(20);
             Assert.True(popup.tutorialToggle.Selected); // a game not played yet offers its tutorial
             Assert.Equal("100", popup.goalText.parameters[0]);

@@ -1,12 +1,15 @@
-// The host's part for the minigame frame: the objects that the map's pre-game popup, a minigame's
-// scene (its MinigameLoader and the prefabs it makes: the Minigame with its popups, the shop, the
-// message box, the scores and the cloud indicator), the options popup and the daily award machine
-// hold, with the inspector fields and the children that their classes read and look up. Buttons
+// The host's part for the minigame frame: the objects that a minigame's scene (its MinigameLoader
+// and the prefabs it makes: the Minigame with its popups, the shop, the message box, the scores and
+// the cloud indicator) and the daily award machine hold, with the inspector fields and the children
+// that their classes read and look up, beside the start example's scenes (start/Scenes.cs: the map
+// with its game buttons and pre-game popup, the shop, the message box, the options popup). Buttons
 // call what the scene's inspector wires to them. Art is left blank.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static Start.Scenes;
 
 namespace Game.Tests
 {
@@ -29,14 +32,12 @@ namespace Game.Tests
         }
 
         /// <summary>Builds the objects of a scene that the game has just opened: the start example's
-        /// loading scene and map (with the map's pre-game popup), and the minigame scenes, named after
+        /// scenes (loading, the map and its islands' parts), and the minigame scenes, named after
         /// their games.</summary>
         public static void Build(string scene)
         {
             Start.Scenes.Build(scene);
-            if (scene == "main")
-                PreGamePopup();
-            else if (GameData(scene) != null)
+            if (GameData(scene) != null)
                 Minigame(scene);
         }
 
@@ -52,14 +53,16 @@ namespace Game.Tests
         /// game_elementparent (which the loader moves into the minigame's) or at the scene's top.</summary>
         static Action<GameObject> gameObjects;
 
-        /// <summary>Wakes the game, opens the map and plays a game from its pre-game popup (tutorial
-        /// off), its scene holding the objects that gameObjects builds; runs until the game is open.</summary>
+        /// <summary>Wakes the game, opens the map where the game's island is (reached: see Reach) and
+        /// plays the game from the pre-game popup that its game button opens (tutorial off), its scene
+        /// holding the objects that gameObjects builds; runs until the game is open.</summary>
         public static Minigame Play(string game, Action<GameObject> gameObjects)
         {
             Wake();
+            Reach((IslandsManagerTypes.IslandData)GameData(game).island);
             OpenMap();
             MinigameScene.gameObjects = gameObjects;
-            PreGame.ShowPopup(game, GameData(game));
+            Click(ButtonOfGame(game));
             Host.Frames(20);
             if (PreGame.tutorialToggle.Selected) Click(PreGame.tutorialToggle);
             Click(PreGame.playButton);
@@ -85,6 +88,30 @@ namespace Game.Tests
             return game.summaryObject;
         }
 
+        /// <summary>The player's progress up to an island, as the game keeps it: each island on the
+        /// way unlocked (as IslandUnlock unlocks one) and its unlock already shown, and the map left
+        /// at that island's part (as MapPositionSaver keeps it), so the map opens with its buttons.</summary>
+        public static void Reach(IslandsManagerTypes.IslandData island)
+        {
+            int parts = 0;
+            for (var i = island; i != null; i = i.GetParentIsland(), parts++)
+            {
+                if (i.GetParentIsland() != null) i.Unlock();
+                i.wasUnlocked = true;
+            }
+            IslandsManager.Instance.mapPosition = (parts - 1) * MapPartHeight;
+        }
+
+        /// <summary>The game's button on the open map, once its island's part is on the map (runs
+        /// frames until it is).</summary>
+        public static GameButton ButtonOfGame(string game)
+        {
+            GameButton found = null;
+            if (!Host.RunUntil(() => (found = UnityEngine.Object.FindObjectsOfType<GameButton>().FirstOrDefault(b => b.name == game && b.GameData != null && b.GetComponentInParent<Island>() != null)) != null, 300))
+                throw new InvalidOperationException("no button of " + game + " on the map");
+            return found;
+        }
+
         /// <summary>Opens the main map through the loading scene, as the game does.</summary>
         public static void OpenMap()
         {
@@ -106,136 +133,8 @@ namespace Game.Tests
             Host.Frame();
         }
 
-        static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
-
-        static Sprite[] Sprites(int n)
-        {
-            var sprites = new Sprite[n];
-            for (int i = 0; i < n; i++) sprites[i] = Sprite();
-            return sprites;
-        }
-
-        static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            var child = new GameObject(name, components);
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
-        static GameObject Inactive(GameObject parent, string name)
-        {
-            var child = Child(parent, name);
-            child.SetActive(false);
-            return child;
-        }
-
-        static Text Label(GameObject parent, string name) { return Child(parent, name).AddComponent<Text>(); }
-
-        static Button Button(GameObject parent, string name, Action onClick = null)
-        {
-            var button = Child(parent, name, typeof(Image)).AddComponent<Button>();
-            if (onClick != null) button.onClick.AddListener(() => onClick());
-            return button;
-        }
-
-        static GameObject[] Children(GameObject parent, string name, int n)
-        {
-            var children = new GameObject[n];
-            for (int i = 0; i < n; i++) children[i] = Child(parent, name + (i + 1), typeof(Image));
-            return children;
-        }
-
-        static Text BestFit(GameObject parent, string name)
-        {
-            var go = Child(parent, name, typeof(RectTransform));
-            var text = go.AddComponent<Text>();
-            go.AddComponent<CustomBestFit>().text = text;
-            return text;
-        }
-
-        static GameOfTheDay Badge(GameObject parent)
-        {
-            var go = Child(parent, "gameOfTheDay");
-            var badge = go.AddComponent<GameOfTheDay>();
-            badge.counter = Label(go, "counter");
-            badge.counterBg = Child(go, "counterBg").AddComponent<Image>();
-            badge.adsImage = Child(go, "ads").AddComponent<Image>();
-            badge.noAdsImage = Child(go, "noAds").AddComponent<Image>();
-            return badge;
-        }
-
-        static RankProgress Rank(GameObject parent)
-        {
-            var go = Child(parent, "rank");
-            var rank = go.AddComponent<RankProgress>();
-            rank.ranks = Sprites(11);
-            rank.rankIcon = Child(go, "icon").AddComponent<Image>();
-            rank.progressBar = Child(go, "bar").AddComponent<Image>();
-            return rank;
-        }
-
-        /// <summary>The friends' scores board (a child of the pre-game popup, and the summary's
-        /// prefab): hidden until its owner gives it a game.</summary>
-        static FriendsScores Scores(GameObject parent, string name)
-        {
-            var go = Inactive(parent, name);
-            go.AddComponent<RectTransform>();
-            go.AddComponent<ScrollRect>();
-            var scores = go.AddComponent<FriendsScores>();
-            scores.entryPrefab = Inactive(go, "entry_vert");
-            scores.dividePrefab = Inactive(go, "divide");
-            scores.entriesContainer = Child(go, "entries");
-            scores.buttonsObject = Child(go, "buttons");
-            scores.scoreButtonsObject = Child(go, "scoreButtons");
-            Button(scores.scoreButtonsObject, "global");
-            Button(scores.scoreButtonsObject, "local");
-            scores.loading = Child(go, "loading");
-            scores.facebookObject = Child(go, "facebook");
-            Start.Scenes.Text<ParametrizedTranslateText>(scores.facebookObject, "reward", "social", "fb_connect");
-            scores.tipsObject = Child(go, "tips");
-            scores.firstObject = Child(go, "first");
-            scores.avatars = Sprites(2);
-            scores.facebookInvite = Child(go, "invite");
-            scores.facebookInvite.AddComponent<LayoutElement>();
-            Button(scores.facebookInvite, "button");
-            return scores;
-        }
-
-        /// <summary>The map's pre-game popup (MainUI's preGamePopup), hidden until a game button shows it.
-        /// Its play button starts the game.</summary>
         /// <summary>The open map's pre-game popup.</summary>
-        public static PreGamePopup PreGame { get; private set; }
-
-        static void PreGamePopup()
-        {
-            var go = new GameObject("PreGamePopup");
-            go.SetActive(false);
-            go.AddComponent<Image>();
-            var popup = go.AddComponent<PreGamePopup>();
-            var content = Child(go, "content");
-            popup.HighScoreText = Label(content, "highscore");
-            popup.GameName = BestFit(content, "name");
-            popup.Stars = Array.ConvertAll(Children(Child(content, "stars"), "star", 3), s => s.GetComponent<Image>());
-            popup.playButton = Button(content, "play", () => popup.StartGame());
-            var particles = Child(content, "particles");
-            popup.StarsParticles = particles.AddComponent<ParticleSystem>();
-            particles.AddComponent<Animator>();
-            popup.rankProgress = Rank(content);
-            var bundle = Child(content, "bundle");
-            popup.bundleStatus = bundle.AddComponent<BundleStatusDisplay>();
-            popup.bundleStatus.statusIcons = Sprites(3);
-            popup.bundleStatus.targetImage = bundle.AddComponent<Image>();
-            var toggle = Child(content, "tutorial");
-            popup.tutorialToggle = toggle.AddComponent<ToggleObject>();
-            popup.tutorialToggle.selectedObject = Child(toggle, "on");
-            popup.tutorialToggle.deselectedObject = Child(toggle, "off");
-            popup.gameOfTheDayBadge = Badge(content);
-            var goal = Child(content, "goal");
-            popup.goalText = Start.Scenes.Text<ParametrizedTranslateText>(goal, "text", "pregame", "goal");
-            popup.goalStars = Children(goal, "star", 3);
-            popup.scores = Scores(go, "scores");
-            PreGame = popup;
-        }
+        public static PreGamePopup PreGame { get { return UnityEngine.Object.FindObjectOfType<MainUI>().preGamePopup.GetComponent<PreGamePopup>(); } }
 
         /// <summary>A minigame scene: its MinigameLoader with the prefabs it makes and, in its
         /// game_elementparent, the game's tap-to-start object (GameStarterMain and its worker).</summary>
@@ -250,8 +149,8 @@ namespace Game.Tests
             loader.island = GameData(game).island.name;
             loader.game = game;
             loader.minigamePrefab = MinigamePrefab(prefabs);
-            loader.shopPrefab = ShopPrefab(prefabs);
-            loader.messageBoxPrefab = MessageBoxPrefab(prefabs);
+            loader.shopPrefab = Shop(prefabs).gameObject;
+            loader.messageBoxPrefab = MessageBox(prefabs, "messageBox").gameObject;
             loader.scoresPrefab = Scores(prefabs, "scores").gameObject;
             loader.scoresPrefab.SetActive(true);
             loader.cloudSyncPrefab = Child(prefabs, "cloudSync", typeof(RectTransform), typeof(Image));
@@ -423,88 +322,8 @@ namespace Game.Tests
             return summary;
         }
 
-        static GameObject ShopPrefab(GameObject prefabs)
-        {
-            var go = Child(prefabs, "shop");
-            var shop = go.AddComponent<Shop2>();
-            shop.tabs = new[] { Tab(go, "gold"), Tab(go, "lifes") };
-            shop.timerText = Label(go, "timer");
-            shop.noMoreLifeHeader = Child(go, "noMoreLifesHeader");
-            shop.normalHeader = Child(go, "header");
-            shop.entriesContainer = (RectTransform)Child(Child(go, "viewport", typeof(RectTransform)), "entries", typeof(RectTransform)).transform;
-            shop.goldEntryPrefab = Inactive(go, "goldEntry");
-            shop.lifeEntryPrefab = Inactive(go, "lifeEntry");
-            shop.rewardedPrefab = Child(go, "rewarded");
-            Start.Scenes.Text<ParametrizedTranslateText>(shop.rewardedPrefab, "text", "shop", "watch");
-            shop.loading = Child(go, "loading");
-            shop.lockObject = Child(go, "lock");
-            shop.rewardPopup = Inactive(go, "rewardPopup");
-            shop.rewardText = Start.Scenes.Text<ParametrizedTranslateText>(shop.rewardPopup, "text", "shop", "reward");
-            var gold = Child(go, "gold");
-            gold.AddComponent<Animator>();
-            shop.goldText = Label(gold, "text");
-            shop.icons = Sprites(2);
-            Button(go, "close");
-            return go;
-        }
-
-        static TabbedPopup.TabDefinition Tab(GameObject popup, string name)
-        {
-            return new TabbedPopup.TabDefinition
-            {
-                content = new[] { Child(popup, name + "Content") },
-                button = Button(popup, name + "Tab"),
-                onClickDefaults = new UnityEngine.Events.UnityEvent(),
-            };
-        }
-
-        static GameObject MessageBoxPrefab(GameObject prefabs)
-        {
-            var go = Child(prefabs, "messageBox");
-            var box = go.AddComponent<MessageBox>();
-            box.text = Label(go, "text");
-            var buttons = Child(go, "buttons");
-            foreach (var name in new[] { "yes", "no", "ok" })
-                Start.Scenes.Text<TranslateText>(Button(buttons, name).gameObject, "label", "common", name);
-            box.buttonsParent = buttons.transform;
-            box.closeButton = Button(go, "close");
-            return go;
-        }
-
-        /// <summary>The options popup (hidden): the options tab with the music, sounds and hd switches and
-        /// the language, and the notifications tab.</summary>
-        public static OptionsPopup Options()
-        {
-            var go = new GameObject("OptionsPopup");
-            go.SetActive(false);
-            var options = go.AddComponent<OptionsPopup>();
-            var content = Child(go, "content");
-            var fixedOptions = Child(content, "options");
-            options.tabs = new[] { Tab(go, "options"), Tab(go, "notifications") };
-            options.tabs[0].content = new[] { fixedOptions };
-            options.contentObject = content;
-            options.notificationEntryPrefab = Inactive(go, "notificationEntry");
-            options.languageName = Label(fixedOptions, "language");
-            Switch(fixedOptions, "music", options.OnMusicChanged);
-            Switch(fixedOptions, "sounds", options.OnSoundsChanged);
-            Switch(fixedOptions, "hd", options.OnHDChanged);
-            Button(go, "close", options.Close);
-            return options;
-        }
-
-        static void Switch(GameObject parent, string name, UnityEngine.Events.UnityAction<bool> onChange)
-        {
-            var go = Child(Child(parent, name), "switch");
-            go.SetActive(false);
-            var button = go.AddComponent<SwitchButton>();
-            button.backgroundImage = go.AddComponent<Image>();
-            button.onBackground = Sprite();
-            button.offBackground = Sprite();
-            button.handle = (RectTransform)Child(go, "handle", typeof(RectTransform)).transform;
-            button.onValueChanged = new SwitchButton.SwitchEvent();
-            button.onValueChanged.AddListener(onChange);
-            go.SetActive(true);
-        }
+        /// <summary>The options popup (hidden), as the map holds it.</summary>
+        public static OptionsPopup Options() { return Start.Scenes.Options(); }
 
         public static SwitchButton SwitchOf(OptionsPopup options, string name)
         {

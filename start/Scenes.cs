@@ -413,7 +413,15 @@ namespace Start
             var prefabs = Inactive(go, "prefabs");
             messages.begEntryPrefab = Child(prefabs, "begEntry");
             messages.lifeEntryPrefab = Child(prefabs, "lifeEntry");
-            messages.messagePrefab = Child(prefabs, "message");
+            var entry = Child(prefabs, "message").AddComponent<SystemMessageEntry>();
+            entry.icon = Child(entry.gameObject, "icon").AddComponent<Image>();
+            entry.title = Label(entry.gameObject, "title");
+            entry.description = Label(entry.gameObject, "description");
+            entry.timerObject = Child(entry.gameObject, "timer");
+            entry.timerText = Label(entry.timerObject, "text");
+            entry.actionButton = Button(entry.gameObject, "action");
+            entry.actionText = Text<TranslateText>(entry.actionButton.gameObject, "label", "messages", "action_info");
+            messages.messagePrefab = entry.gameObject;
             Close(go, messages.Close);
             return messages;
         }

@@ -44,62 +44,18 @@ namespace Game.Tests
             return condition();
         }
 
-        static GameObject Child(GameObject parent, string name, bool active = true)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            child.SetActive(active);
-            return child;
-        }
-
-        /// <summary>MainUI's messages objects, as the map's scene holds them: the messages window (in the
-        /// map's HUD, with its tabs and its entry prefab) and the system message popup, both hidden.</summary>
-        static void MessagesUI()
-        {
-            var map = UnityEngine.Object.FindObjectOfType<MainMap>();
-            var ui = UnityEngine.Object.FindObjectOfType<MainUI>() ?? new GameObject("MainUI").AddComponent<MainUI>();
-            ui.mainMap = map;
-            ui.blocker = Child(ui.gameObject, "blocker", false);
-
-            var window = Child(map.gameObject, "messages", false);
-            var messages = window.AddComponent<Messages>();
-            messages.mainUI = ui;
-            messages.tabs = new[] { "friends", "system" }.Select(tab => new TabbedPopup.TabDefinition { button = Child(window, tab).AddComponent<Button>() }).ToArray();
-            messages.acceptButton = Child(Child(window, "accept"), "button").AddComponent<Button>();
-            messages.entriesContainer = Child(window, "entries").AddComponent<RectTransform>();
-            var entry = Child(Child(window, "prefabs", false), "entry").AddComponent<SystemMessageEntry>();
-            entry.icon = Child(entry.gameObject, "icon").AddComponent<Image>();
-            entry.title = Child(entry.gameObject, "title").AddComponent<Text>();
-            entry.description = Child(entry.gameObject, "description").AddComponent<Text>();
-            entry.timerObject = Child(entry.gameObject, "timer");
-            entry.timerText = Child(entry.timerObject, "text").AddComponent<Text>();
-            entry.actionButton = Child(entry.gameObject, "action").AddComponent<Button>();
-            entry.actionText = Start.Scenes.Text<TranslateText>(entry.actionButton.gameObject, "label", "messages", "action_info");
-            messages.messagePrefab = entry.gameObject;
-            map.messagesWindow = ui.messages = messages;
-
-            var popup = Child(ui.gameObject, "systemMessage", false).AddComponent<SystemMessagesPopup>();
-            popup.mainUI = ui;
-            popup.title = Child(popup.gameObject, "title").AddComponent<Text>();
-            popup.description = Child(popup.gameObject, "description").AddComponent<Text>();
-            popup.image = Child(popup.gameObject, "image").AddComponent<Image>();
-            popup.actionObject = Child(popup.gameObject, "action");
-            popup.actionText = Start.Scenes.Text<TranslateText>(popup.actionObject, "label", "messages", "action_opengameshop");
-            ui.systemMessagesPopup = popup;
-        }
-
         [Fact]
         public void TheServersMessagesShowOnTheMapsBadgeAndWindowAndDoTheirActions()
         {
             StartServer();
-            Host.BuildScene = scene => { Start.Scenes.Build(scene); if (scene == "main") MessagesUI(); };
-            GameHost.Wake();
+            MinigameScene.Wake();
             Assert.True(Await(() => MessagesManager.Instance.Messages.Count == 3));
             MinigameScene.OpenMap();
             var ui = UnityEngine.Object.FindObjectOfType<MainUI>();
             var map = ui.mainMap;
 
             // The first start's own dialog comes first.
+            Assert.True(Host.RunUntil(() => ui.systemMessagesPopup.gameObject.activeSelf, 3000));
             Assert.Equal("Welcome to the islands!", ui.systemMessagesPopup.title.text);
             ui.systemMessagesPopup.Action();
             Host.Frames(2);

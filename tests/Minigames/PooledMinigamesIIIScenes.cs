@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Game.Tests
 {
-    static class PooledScenes
+    static class PooledScenesIII
     {
         public static GameObject Child(GameObject parent, string name, params Type[] components)
         {

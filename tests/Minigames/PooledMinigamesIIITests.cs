@@ -17,7 +17,7 @@ namespace Game.Tests
         public void MMM_TheRoadScoresEachStepAndAHitCostsAHundred()
         {
             MMM_GameController controller = null;
-            var game = MinigameScene.Play("MMM", elements => controller = PooledScenes.MMM(elements));
+            var game = MinigameScene.Play("MMM", elements => controller = PooledScenesIII.MMM(elements));
             var finger = controller.finger.transform;
             Input.SetTouches(Finger(new Vector2(640, 200), TouchPhase.Began));
             Assert.True(Host.RunUntil(() => game.isGameStarted, 5));
@@ -70,7 +70,7 @@ namespace Game.Tests
         {
             UnityEngine.Random.InitState(13);
             MT_GameManager manager = null;
-            var game = MinigameScene.Play("MT", elements => manager = PooledScenes.MT(elements));
+            var game = MinigameScene.Play("MT", elements => manager = PooledScenesIII.MT(elements));
             var viking = manager.touchManager.vikingTransform;
             float leftBound = -Camera.main.orthographicSize * Camera.main.aspect * 1.15f;
             Assert.True(Host.RunUntil(() => manager.jotuns.Count > 0 && manager.jotuns[0].transform.position.x > leftBound + 50, 500));

@@ -5,11 +5,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using static Game.Tests.PooledScenes;
+using static Game.Tests.PooledScenesII;
 
 namespace Game.Tests
 {
-    static class PooledScenes
+    static class PooledScenesII
     {
         /// <summary>A child of parent (or a top object when parent is null) with those components.</summary>
         public static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.PooledScenes;
+using static Game.Tests.PooledScenesII;
 
 namespace Game.Tests
 {

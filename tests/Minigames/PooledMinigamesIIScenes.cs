@@ -309,4 +309,58 @@ namespace Game.Tests
             return game;
         }
     }
+
+    /// <summary>FLA's scene: the scrolling background (built before the game, whose start lays it
+    /// out), the game with its towers' and candies' pools, the ufo with its smoke and explosion, the
+    /// input and the camera that follows the ufo.</summary>
+    static class FlaScene
+    {
+        public static FLA_GameController Build(GameObject elements)
+        {
+            var bg = Add<FLA_BgLoop>(elements, "background");
+            bg.towersPool = Pool(bg.gameObject, "towers", Prefab("bgTower", typeof(Animator), typeof(SpriteRenderer)), 5);
+            bg.cloudsPool = Pool(bg.gameObject, "clouds", Prefab("cloud", typeof(Animator), typeof(SpriteRenderer)), 5);
+            bg.shipsPool = Pool(bg.gameObject, "ships", Prefab("ship", typeof(Animator), typeof(SpriteRenderer)), 5);
+
+            var root = Child(elements, "game");
+            var game = root.AddComponent<FLA_GameController>();
+            game.background = bg;
+            Child(root, "towers");
+            Child(root, "candies");
+            game.minigameCanvas = Child(elements, "canvas", typeof(RectTransform));
+            game.steamSound = Add<AudioSource>(root, "steam");
+            game.explosionSound = Add<AudioSource>(root, "explosion");
+            game.candySound = Add<AudioSource>(root, "candy");
+            game.hitWallSound = Add<AudioSource>(root, "hitWall");
+            var tower = Prefab("tower", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(FLA_Tower));
+            tower.tag = "Deadly";
+            Child(tower, "moving_part", typeof(SpriteRenderer));
+            game.blueTowersPool = Pool(root, "blue", tower, 5);
+            game.orangeTowersPool = Pool(root, "orange", tower, 5);
+            game.redTowersPool = Pool(root, "red", tower, 5);
+            game.movingTowersPool = Pool(root, "moving", tower, 5);
+            var candy = Prefab("candy", typeof(SpriteRenderer), typeof(Animator), typeof(CircleCollider2D), typeof(FLA_Candy));
+            candy.tag = "PointsObject";
+            candy.GetComponent<CircleCollider2D>().isTrigger = true;
+            Child(candy, "candy_eye1", typeof(SpriteRenderer));
+            Child(candy, "candy_eye2", typeof(SpriteRenderer));
+            game.candiesPool = Pool(root, "candiesPool", candy);
+            var points = Prefab("plusPoints", typeof(RectTransform), typeof(FLA_PlusPoints));
+            Child(points, "plusPoints", typeof(Text));
+            game.addPointsPool = Pool(root, "pointsPool", points, 5);
+
+            var ufo = game.ufo = bg.ufo = Add<FLA_Ufo>(root, "ufo", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(Animator), typeof(CircleCollider2D));
+            ufo.transform.position = new Vector3(-550, 0, 0);
+            ufo.game = game;
+            ufo.smoke = Child(ufo.gameObject, "smoke", typeof(Animator));
+            ufo.explosion = Child(ufo.gameObject, "explosion", typeof(Animator));
+
+            var input = Add<FLA_InputController>(root, "input");
+            input.ufo = ufo;
+            input.smoke = ufo.smoke;
+            input.game = game;
+            MainCamera(null, 540, new Vector3(0, 0, -10), typeof(FLA_CameraFollow)).GetComponent<FLA_CameraFollow>().ufo = ufo.gameObject;
+            return game;
+        }
+    }
 }

@@ -114,5 +114,38 @@ namespace Game.Tests
             Assert.Equal(50, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void FlaTheUfoScoresItsDistanceAndItsCandiesTillATowerBlowsItUp()
+        {
+            FLA_GameController fla = null;
+            MinigameScene.Play("FLA", elements => fla = FlaScene.Build(elements));
+            var ufo = fla.ufo;
+            var body = ufo.GetComponent<Rigidbody2D>();
+            Assert.True(Game.isRunning);
+            Assert.True(body.isKinematic);
+
+            // The first tap launches the ufo forward and up.
+            MinigameScene.Tap();
+            Assert.True(ufo.isMoving && !body.isKinematic);
+            Assert.Equal(new Vector2(501, 600), body.velocity); // 500 forward, and the jump's impulse
+
+            // It flies (moved there, as physics would) into the first candy, by the first tower: a
+            // point each 30 units and 20 for the candy with a bonus of 10.
+            var candy = fla.currentCandies[0];
+            ufo.transform.position = candy.transform.position;
+            ufo.SendMessage("OnTriggerEnter2D", candy.GetComponent<Collider2D>());
+            Host.Frames(2); // the score follows the distance a frame later
+            int score = (int)((candy.transform.position.x + 550) / 30) + 30;
+            Assert.Equal(score, Game.GetScore());
+            Assert.DoesNotContain(candy, fla.currentCandies);
+
+            var tower = fla.transform.Find("towers").GetChild(0);
+            ufo.SendMessage("OnTriggerEnter2D", tower.GetComponent<Collider2D>());
+            Assert.True(ufo.isDead && ufo.explosion.activeSelf);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(score, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -363,4 +363,78 @@ namespace Game.Tests
             return game;
         }
     }
+
+    /// <summary>INV's scene: the player's machine on the right with its gears, the fruit choppers'
+    /// spawner on the left, the bonus crate on its parachute, the clouds and the camera.</summary>
+    static class InvScene
+    {
+        /// <summary>The object with its hidden "explosion".</summary>
+        static GameObject Exploding(GameObject go)
+        {
+            Child(go, "explosion", typeof(Animator), typeof(SpriteRenderer)).SetActive(false);
+            return go;
+        }
+
+        public static INV_GameController Build(GameObject elements)
+        {
+            MainCamera(null, 540, new Vector3(0, 0, -10));
+            Child(null, "EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<INV_GameController>();
+            foreach (var field in typeof(INV_GameController).GetFields())
+                if (field.FieldType == typeof(AudioSource)) field.SetValue(game, Add<AudioSource>(root, field.Name));
+            var bullet = Prefab("banana", typeof(BoxCollider2D), typeof(INV_Bullet));
+            bullet.tag = "Player";
+            bullet.GetComponent<BoxCollider2D>().size = new Vector2(40, 40);
+            bullet.GetComponent<BoxCollider2D>().isTrigger = true;
+            Child(bullet, "banana", typeof(SpriteRenderer));
+            game.bulletsPool = Pool(root, "bullets", bullet);
+            game.currentBullets = new List<GameObject>();
+            game.boost = Child(root, "boost");
+            Child(game.boost, "antena");
+            Child(game.boost, "antenaDamaged");
+            Child(game.boost, "smoke", typeof(Animator));
+
+            var player = game.player = Exploding(Child(root, "player", typeof(Animator), typeof(Rigidbody2D), typeof(SpriteRenderer), typeof(BoxCollider2D))).AddComponent<INV_PlayerController>();
+            player.transform.position = new Vector3(637, 0, 0);
+            player.GetComponent<Rigidbody2D>().isKinematic = true;
+            player.playerCollider = player.GetComponent<BoxCollider2D>();
+            ((BoxCollider2D)player.playerCollider).size = new Vector2(150, 150);
+            player.playerCollider.isTrigger = true;
+            player.treeCollider = Add<BoxCollider2D>(player.gameObject, "tree");
+            player.sparks = Add<ParticleSystem>(player.gameObject, "sparks");
+            player.sparks2 = Add<ParticleSystem>(player.gameObject, "sparks2");
+            foreach (var gear in new[] { "gearUpRight", "gearUpLeft", "gearDownRight", "gearDownLeft" })
+                Child(player.gameObject, gear, typeof(Rigidbody2D), typeof(SpriteRenderer)).GetComponent<Rigidbody2D>().isKinematic = true;
+            Child(player.gameObject, "boost");
+
+            var spawner = game.spawner = player.spawner = Add<INV_EnemiesSpawner>(root, "enemies");
+            var enemy = Exploding(Prefab("chopper", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(INV_Enemy)));
+            enemy.tag = "Deadly";
+            enemy.GetComponent<BoxCollider2D>().size = new Vector2(150, 100);
+            enemy.GetComponent<BoxCollider2D>().isTrigger = true;
+            Child(enemy, "chopper", typeof(SpriteRenderer));
+            spawner.enemyBananasPool = Pool(spawner.gameObject, "bananas", enemy);
+            spawner.enemyMelonsPool = Pool(spawner.gameObject, "melons", enemy);
+            spawner.enemyPearsPool = Pool(spawner.gameObject, "pears", enemy);
+            var enemyBullet = Prefab("enemyBullet", typeof(SpriteRenderer), typeof(BoxCollider2D));
+            enemyBullet.GetComponent<BoxCollider2D>().size = new Vector2(30, 30);
+            spawner.enemyBulletsPool = Pool(spawner.gameObject, "enemyBullets", enemyBullet);
+            spawner.currentBullets = new List<GameObject>();
+
+            var bonus = game.bonusSpawner = Add<INV_BonusSpawner>(root, "bonus", typeof(SpriteRenderer));
+            bonus.transform.position = new Vector3(-1230, 750, 0);
+            bonus.game = game;
+            bonus.rotationPoint = Child(bonus.gameObject, "rotationPoint");
+            bonus.parachute = Exploding(Child(bonus.rotationPoint, "parachute", typeof(SpriteRenderer), typeof(BoxCollider2D)));
+            bonus.crate = Exploding(Child(bonus.rotationPoint, "crate", typeof(SpriteRenderer), typeof(BoxCollider2D)));
+
+            var clouds = Add<INV_BackgroundClouds>(root, "clouds");
+            var cloud = Prefab("cloud", typeof(SpriteRenderer));
+            clouds.clouds1 = Pool(clouds.gameObject, "clouds1", cloud, 3);
+            clouds.clouds2 = Pool(clouds.gameObject, "clouds2", cloud, 3);
+            clouds.clouds3 = Pool(clouds.gameObject, "clouds3", cloud, 3);
+            return game;
+        }
+    }
 }

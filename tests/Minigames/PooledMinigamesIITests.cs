@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.PooledScenes;
@@ -145,6 +146,40 @@ namespace Game.Tests
             Assert.True(ufo.isDead && ufo.explosion.activeSelf);
             var summary = MinigameScene.RunToSummary();
             Assert.Equal(score, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void InvTheMachineDraggedToAChoppersHeightShootsItDownForItsFruitsPoints()
+        {
+            INV_GameController inv = null;
+            MinigameScene.Play("INV", elements => inv = InvScene.Build(elements));
+            var player = inv.player;
+            // A chopper comes in from the left, at a height that the machine reaches (it stops 345 above the middle).
+            Func<GameObject> reachable = () => inv.spawner.currentEnemies.FirstOrDefault(e => Math.Abs(e.transform.position.y) < 300);
+            Assert.True(Host.RunUntil(() => reachable() != null, 1000));
+            var chopper = reachable().GetComponent<INV_Enemy>();
+
+            // Dragged to the chopper's height, the machine's next banana flies (31 lower) at it.
+            float y = chopper.transform.position.y + 31;
+            Input.SetTouches(new Touch { phase = TouchPhase.Moved, position = Camera.main.WorldToScreenPoint(new Vector3(0, y, 0)) });
+            player.SendMessage("OnMouseDrag");
+            Host.Frames(5);
+            Input.SetTouches();
+            Assert.Equal(y, player.transform.position.y, 1);
+
+            Collider2D banana = null;
+            Assert.True(Host.RunUntil(() => (banana = inv.currentBullets.Select(b => b.GetComponent<Collider2D>()).FirstOrDefault(b => b.IsTouching(chopper.GetComponent<Collider2D>()))) != null, 300));
+            chopper.SendMessage("OnTriggerEnter2D", banana);
+            banana.SendMessage("OnTriggerEnter2D", chopper.GetComponent<Collider2D>());
+            int points = new[] { 125, 75, 100 }[chopper.id];
+            Assert.Equal(points, Game.GetScore());
+            Host.Frame();
+            Assert.DoesNotContain(banana.gameObject, inv.currentBullets);
+            Assert.True(Host.RunUntil(() => !chopper.gameObject.activeSelf, 60));
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(points, summary.score);
             Assert.Empty(Host.Errors);
         }
     }

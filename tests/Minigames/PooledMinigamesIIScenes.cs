@@ -437,4 +437,59 @@ namespace Game.Tests
             return game;
         }
     }
+
+    /// <summary>JOT's scene: the game root with the giants' spawner ("enemys"), the balista with its
+    /// pointer and arrows, the two vikings, the hits, the lives and the points' labels.</summary>
+    static class JotScene
+    {
+        public static JOT_GameController Build(GameObject elements)
+        {
+            MainCamera(null, 960, new Vector3(0, 0, -10));
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<JOT_GameController>();
+            foreach (var field in typeof(JOT_GameController).GetFields())
+                if (field.FieldType == typeof(AudioSource)) field.SetValue(game, Add<AudioSource>(root, field.Name));
+            game.gingerViking = Add<Animator>(root, "ginger");
+            game.blondeViking = Add<Animator>(root, "blonde");
+            foreach (var name in new[] { "hit", "hit2", "hit3" })
+            {
+                var hit = Child(root, name, typeof(Animator));
+                Child(hit, "hitParticles", typeof(ParticleSystem));
+                hit.SetActive(false);
+                typeof(JOT_GameController).GetField(name).SetValue(game, hit);
+            }
+            game.pointsParent = Add<RectTransform>(root, "points");
+            game.pointsPool = Pool(root, "pointsPool", Prefab("points", typeof(RectTransform), typeof(Text), typeof(JOT_Points)));
+            game.life1 = Add<Image>(root, "life1");
+            game.life2 = Add<Image>(root, "life2");
+            game.life3 = Add<Image>(root, "life3");
+
+            var spawner = game.spawner = Add<JOT_EnemySpawner>(root, "enemys");
+            spawner.game = game;
+            var giant = Prefab("jotun", typeof(Animator), typeof(BoxCollider2D), typeof(JOT_Enemy));
+            giant.GetComponent<BoxCollider2D>().size = new Vector2(200, 400);
+            giant.GetComponent<BoxCollider2D>().isTrigger = true;
+            Child(giant, "body", typeof(SpriteRenderer), typeof(JOT_EnemySprite));
+            spawner.jotunBrownPool = Pool(spawner.gameObject, "brown", giant, 4);
+            spawner.jotunIcePool = Pool(spawner.gameObject, "ice", giant, 4);
+            spawner.jotunPalePool = Pool(spawner.gameObject, "pale", giant, 4);
+            spawner.currentEnemys = new List<GameObject>();
+
+            var balista = game.balista = Add<JOT_Balista>(root, "balista", typeof(Animator), typeof(AudioSource));
+            balista.transform.position = new Vector3(0, -500, 0);
+            balista.game = game;
+            balista.pointer = Child(balista.gameObject, "pointer");
+            for (int i = 0; i < 5; i++) Child(balista.pointer, "segment" + i, typeof(SpriteRenderer));
+            var arrow = Prefab("arrow", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(JOT_Arrow));
+            arrow.tag = "Deadly";
+            arrow.GetComponent<BoxCollider2D>().isTrigger = true;
+            balista.arrowsPool = Pool(root, "arrows", arrow, 5);
+            balista.currentArrows = new List<GameObject>();
+
+            var input = game.input = Add<JOT_Input>(root, "input");
+            input.balista = balista;
+            input.spawner = spawner;
+            return game;
+        }
+    }
 }

@@ -182,5 +182,41 @@ namespace Game.Tests
             Assert.Equal(points, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void JotAnArrowFromTheBalistaScoresAGiantByItsLaneAndFourGiantsGettingThroughEndIt()
+        {
+            JOT_GameController jot = null;
+            MinigameScene.Play("JOT", elements => jot = JotScene.Build(elements));
+            var giant = Assert.Single(jot.spawner.currentEnemys).GetComponent<JOT_Enemy>();
+            Assert.True(Host.RunUntil(() => giant.transform.Find("body").GetComponent<SpriteRenderer>().isVisible, 200));
+
+            // Touched below the balista, it loads an arrow; pulled back away from the giant and let go, it shoots at it.
+            var aim = Camera.main.WorldToScreenPoint(new Vector3(-giant.transform.position.x / 4, -800, 0));
+            Touch(TouchPhase.Began, aim);
+            Assert.True(jot.balista.loading);
+            var arrow = jot.balista.currentArrow;
+            Input.SetTouches(new Touch { phase = TouchPhase.Stationary, position = aim });
+            Host.Frames(30);
+            Touch(TouchPhase.Ended, aim, 2);
+            var body = arrow.GetComponent<Rigidbody2D>();
+            Assert.False(body.isKinematic);
+            Assert.Equal(Math.Sign(giant.transform.position.x), Math.Sign(body.velocity.x));
+            Assert.True(body.velocity.y > 0);
+
+            // It flies into the giant (moved there, as physics would): 50, 75 or 100 by the giant's lane.
+            int points = new[] { 50, 75, 100 }[giant.occupiedSpace];
+            arrow.transform.position = giant.transform.position;
+            giant.SendMessage("OnTriggerEnter2D", arrow.GetComponent<Collider2D>());
+            Assert.Equal(points, Game.GetScore());
+            Assert.True(giant.dead);
+            Assert.True(Host.RunUntil(() => !giant.gameObject.activeSelf, 30));
+
+            // The giants that walk through take the three lives, and the fourth ends the game.
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(0, jot.lifes);
+            Assert.Equal(points, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

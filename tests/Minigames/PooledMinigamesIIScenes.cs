@@ -492,4 +492,60 @@ namespace Game.Tests
             return game;
         }
     }
+
+    /// <summary>JP's scene: the game ("game") with its platforms' pool, the hero, the death splash,
+    /// the scenery at the sides, the three columns (p1, p2, p3), the start marks, the water, the
+    /// camera that follows the hero and the three symbol buttons (left, centre, right).</summary>
+    static class JpScene
+    {
+        public static JP_GameManager Build(GameObject elements, out Button[] buttons)
+        {
+            var root = Child(elements, "game", typeof(AudioSource));
+            var game = root.AddComponent<JP_GameManager>();
+            game.platforms = new List<GameObject>();
+            game.idsSymbolsPlatforms = new List<int>();
+            game.audioClips = new List<AudioClip> { new AudioClip { name = "jump", length = 0.3f }, new AudioClip { name = "splash", length = 1 } };
+            var platform = Prefab("platform", typeof(SpriteRenderer));
+            // A platform 200 units high (its art left blank): the steps between platforms follow its height.
+            platform.GetComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 0.02f);
+            Child(platform, "symbol", typeof(SpriteRenderer));
+            var platforms = platform.AddComponent<JP_Platform>();
+            platforms.sprLeft = Sprite();
+            platforms.sprCenter = Sprite();
+            platforms.sprRight = Sprite();
+            game.platformSpawner = Pool(root, "platforms", platform, 25);
+
+            game.hero = Child(root, "hero", typeof(Animator), typeof(SpriteRenderer));
+            game.heroScript = game.hero.AddComponent<JP_Hero>();
+            game.death = Child(root, "death");
+            Child(game.death, "skull", typeof(Animator));
+            game.stuffsLeft = Child(root, "stuffsLeft");
+            game.stuffsRight = Child(root, "stuffsRight");
+            for (int i = 0; i < 2; i++)
+            {
+                Add<JP_Stuff>(game.stuffsLeft, "stuff" + i, typeof(SpriteRenderer)).id = i;
+                Add<JP_Stuff>(game.stuffsRight, "stuff" + i, typeof(SpriteRenderer)).id = i + 2;
+            }
+            for (int i = 1; i <= 3; i++) Child(root, "p" + i).transform.position = new Vector3(300 * (i - 2), 0, 0);
+            Child(root, "start").transform.position = new Vector3(0, 400, 0);
+            Child(root, "cameraStart").transform.position = new Vector3(0, 400, 0);
+            Child(root, "bg2", typeof(SpriteRenderer));
+            Child(root, "bgz", typeof(SpriteRenderer));
+            Child(root, "bg_water", typeof(SpriteRenderer), typeof(SpriteScroller));
+
+            var follow = MainCamera(null, 960, new Vector3(0, 0, -10), typeof(UnityStandardAssets._2D.JP_Camera2DFollow)).GetComponent<UnityStandardAssets._2D.JP_Camera2DFollow>();
+            follow.target = game.hero.transform;
+            follow.verticalonly = true;
+
+            var canvas = Child(elements, "buttons", typeof(RectTransform));
+            buttons = new Button[3];
+            foreach (var i in new[] { 0, 1, 2 })
+            {
+                buttons[i] = Add<Button>(canvas, new[] { "left", "center", "right" }[i], typeof(Image), typeof(AudioSource));
+                buttons[i].onClick.AddListener(() => game.OnButtonClik(i));
+            }
+            game.centerButton = buttons[1].gameObject;
+            return game;
+        }
+    }
 }

@@ -218,5 +218,33 @@ namespace Game.Tests
             Assert.Equal(points, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void JpTheButtonOfTheNextPlatformsSymbolJumpsTheHeroDownForPointsAndAWrongOneKillsHim()
+        {
+            JP_GameManager jp = null;
+            UnityEngine.UI.Button[] buttons = null;
+            MinigameScene.Play("JP", elements => jp = JpScene.Build(elements, out buttons));
+            Host.Frames(55); // taps count a second after the start, once more than ten platforms are laid
+            Assert.Equal(20, jp.platforms.Count);
+            Assert.False(buttons[1].gameObject.activeSelf); // the centre symbol comes later in the game
+
+            int symbol = jp.idsSymbolsPlatforms[0];
+            var next = jp.platforms[1];
+            Assert.True(next.transform.position.y < jp.platforms[0].transform.position.y);
+            MinigameScene.Click(buttons[symbol]);
+            Assert.Equal(25, Game.GetScore());
+            Assert.Same(next.transform, jp.hero.transform.parent);
+            Host.Frames(20);
+            Assert.Equal(next.transform.position.x, jp.hero.transform.position.x);
+
+            // The other side's button misses the following platform: the hero falls and the game ends.
+            int wrong = jp.idsSymbolsPlatforms[1] == 0 ? 2 : 0;
+            MinigameScene.Click(buttons[wrong]);
+            Assert.True(jp.death.activeSelf);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(25, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

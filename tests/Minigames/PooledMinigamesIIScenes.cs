@@ -49,9 +49,9 @@ namespace Game.Tests
         }
 
         /// <summary>The scene's orthographic camera tagged MainCamera.</summary>
-        public static Camera MainCamera(GameObject parent, float size, Vector3 position, params Type[] components)
+        public static Camera MainCamera(float size, Vector3 position, params Type[] components)
         {
-            var go = Child(parent, "Main Camera", components);
+            var go = Child(null, "Main Camera", components);
             go.tag = "MainCamera";
             go.transform.position = position;
             var camera = go.AddComponent<Camera>();
@@ -86,7 +86,7 @@ namespace Game.Tests
         {
             var root = Child(elements, "game_root");
             var game = root.AddComponent<CAT_GameController>();
-            var cameraFollow = MainCamera(null, 600, new Vector3(-35, 0, -10), typeof(CAT_CameraFollow)).GetComponent<CAT_CameraFollow>();
+            var cameraFollow = MainCamera(600, new Vector3(-35, 0, -10), typeof(CAT_CameraFollow)).GetComponent<CAT_CameraFollow>();
             game.minigameCanvas = Child(elements, "canvas", typeof(RectTransform)).transform;
             foreach (var sound in new[] { "frog", "collect", "portal", "earthquake", "magnet" })
                 Child(root, sound + "Sound", typeof(AudioSource));
@@ -192,7 +192,7 @@ namespace Game.Tests
     {
         public static DODO_GameController Build(GameObject elements)
         {
-            MainCamera(null, 540, new Vector3(0, 0, -10));
+            MainCamera(540, new Vector3(0, 0, -10));
             var game = Add<DODO_GameController>(elements, "game");
             game.layer = 1 << 8;
             game.bgUp = Scenery(elements, true);
@@ -269,7 +269,7 @@ namespace Game.Tests
     {
         public static FIST_GameController Build(GameObject elements)
         {
-            MainCamera(null, 960, new Vector3(0, 0, -10));
+            MainCamera(960, new Vector3(0, 0, -10));
             var root = Child(elements, "game_root");
             var game = root.AddComponent<FIST_GameController>();
             game.waterfallSound = Add<AudioSource>(root, "waterfall");
@@ -359,7 +359,7 @@ namespace Game.Tests
             input.ufo = ufo;
             input.smoke = ufo.smoke;
             input.game = game;
-            MainCamera(null, 540, new Vector3(0, 0, -10), typeof(FLA_CameraFollow)).GetComponent<FLA_CameraFollow>().ufo = ufo.gameObject;
+            MainCamera(540, new Vector3(0, 0, -10), typeof(FLA_CameraFollow)).GetComponent<FLA_CameraFollow>().ufo = ufo.gameObject;
             return game;
         }
     }
@@ -377,7 +377,7 @@ namespace Game.Tests
 
         public static INV_GameController Build(GameObject elements)
         {
-            MainCamera(null, 540, new Vector3(0, 0, -10));
+            MainCamera(540, new Vector3(0, 0, -10));
             Child(null, "EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
             var root = Child(elements, "game_root");
             var game = root.AddComponent<INV_GameController>();
@@ -444,7 +444,7 @@ namespace Game.Tests
     {
         public static JOT_GameController Build(GameObject elements)
         {
-            MainCamera(null, 960, new Vector3(0, 0, -10));
+            MainCamera(960, new Vector3(0, 0, -10));
             var root = Child(elements, "game_root");
             var game = root.AddComponent<JOT_GameController>();
             foreach (var field in typeof(JOT_GameController).GetFields())
@@ -533,7 +533,7 @@ namespace Game.Tests
             Child(root, "bgz", typeof(SpriteRenderer));
             Child(root, "bg_water", typeof(SpriteRenderer), typeof(SpriteScroller));
 
-            var follow = MainCamera(null, 960, new Vector3(0, 0, -10), typeof(UnityStandardAssets._2D.JP_Camera2DFollow)).GetComponent<UnityStandardAssets._2D.JP_Camera2DFollow>();
+            var follow = MainCamera(960, new Vector3(0, 0, -10), typeof(UnityStandardAssets._2D.JP_Camera2DFollow)).GetComponent<UnityStandardAssets._2D.JP_Camera2DFollow>();
             follow.target = game.hero.transform;
             follow.verticalonly = true;
 

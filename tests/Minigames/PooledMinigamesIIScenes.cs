@@ -49,9 +49,9 @@ namespace Game.Tests
         }
 
         /// <summary>The scene's orthographic camera tagged MainCamera.</summary>
-        public static Camera MainCamera(GameObject parent, float size, Vector3 position, params Type[] components)
+        public static Camera MainCamera(float size, Vector3 position, params Type[] components)
         {
-            var go = Child(parent, "Main Camera", components);
+            var go = Child(null, "Main Camera", components);
             go.tag = "MainCamera";
             go.transform.position = position;
             var camera = go.AddComponent<Camera>();
@@ -86,7 +86,7 @@ namespace Game.Tests
         {
             var root = Child(elements, "game_root");
             var game = root.AddComponent<CAT_GameController>();
-            var cameraFollow = MainCamera(null, 600, new Vector3(-35, 0, -10), typeof(CAT_CameraFollow)).GetComponent<CAT_CameraFollow>();
+            var cameraFollow = MainCamera(600, new Vector3(-35, 0, -10), typeof(CAT_CameraFollow)).GetComponent<CAT_CameraFollow>();
             game.minigameCanvas = Child(elements, "canvas", typeof(RectTransform)).transform;
             foreach (var sound in new[] { "frog", "collect", "portal", "earthquake", "magnet" })
                 Child(root, sound + "Sound", typeof(AudioSource));
@@ -192,7 +192,7 @@ namespace Game.Tests
     {
         public static DODO_GameController Build(GameObject elements)
         {
-            MainCamera(null, 540, new Vector3(0, 0, -10));
+            MainCamera(540, new Vector3(0, 0, -10));
             var game = Add<DODO_GameController>(elements, "game");
             game.layer = 1 << 8;
             game.bgUp = Scenery(elements, true);
@@ -269,7 +269,7 @@ namespace Game.Tests
     {
         public static FIST_GameController Build(GameObject elements)
         {
-            MainCamera(null, 960, new Vector3(0, 0, -10));
+            MainCamera(960, new Vector3(0, 0, -10));
             var root = Child(elements, "game_root");
             var game = root.AddComponent<FIST_GameController>();
             game.waterfallSound = Add<AudioSource>(root, "waterfall");
@@ -306,6 +306,245 @@ namespace Game.Tests
             spawner.rightSpawnPoint = new Vector3(700, 0, 0);
             spawner.currentEnemies = new List<GameObject>();
             spawner.currentHits = new List<GameObject>();
+            return game;
+        }
+    }
+
+    /// <summary>FLA's scene: the scrolling background (built before the game, whose start lays it
+    /// out), the game with its towers' and candies' pools, the ufo with its smoke and explosion, the
+    /// input and the camera that follows the ufo.</summary>
+    static class FlaScene
+    {
+        public static FLA_GameController Build(GameObject elements)
+        {
+            var bg = Add<FLA_BgLoop>(elements, "background");
+            bg.towersPool = Pool(bg.gameObject, "towers", Prefab("bgTower", typeof(Animator), typeof(SpriteRenderer)), 5);
+            bg.cloudsPool = Pool(bg.gameObject, "clouds", Prefab("cloud", typeof(Animator), typeof(SpriteRenderer)), 5);
+            bg.shipsPool = Pool(bg.gameObject, "ships", Prefab("ship", typeof(Animator), typeof(SpriteRenderer)), 5);
+
+            var root = Child(elements, "game");
+            var game = root.AddComponent<FLA_GameController>();
+            game.background = bg;
+            Child(root, "towers");
+            Child(root, "candies");
+            game.minigameCanvas = Child(elements, "canvas", typeof(RectTransform));
+            game.steamSound = Add<AudioSource>(root, "steam");
+            game.explosionSound = Add<AudioSource>(root, "explosion");
+            game.candySound = Add<AudioSource>(root, "candy");
+            game.hitWallSound = Add<AudioSource>(root, "hitWall");
+            var tower = Prefab("tower", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(FLA_Tower));
+            tower.tag = "Deadly";
+            Child(tower, "moving_part", typeof(SpriteRenderer));
+            game.blueTowersPool = Pool(root, "blue", tower, 5);
+            game.orangeTowersPool = Pool(root, "orange", tower, 5);
+            game.redTowersPool = Pool(root, "red", tower, 5);
+            game.movingTowersPool = Pool(root, "moving", tower, 5);
+            var candy = Prefab("candy", typeof(SpriteRenderer), typeof(Animator), typeof(CircleCollider2D), typeof(FLA_Candy));
+            candy.tag = "PointsObject";
+            candy.GetComponent<CircleCollider2D>().isTrigger = true;
+            Child(candy, "candy_eye1", typeof(SpriteRenderer));
+            Child(candy, "candy_eye2", typeof(SpriteRenderer));
+            game.candiesPool = Pool(root, "candiesPool", candy);
+            var points = Prefab("plusPoints", typeof(RectTransform), typeof(FLA_PlusPoints));
+            Child(points, "plusPoints", typeof(Text));
+            game.addPointsPool = Pool(root, "pointsPool", points, 5);
+
+            var ufo = game.ufo = bg.ufo = Add<FLA_Ufo>(root, "ufo", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(Animator), typeof(CircleCollider2D));
+            ufo.transform.position = new Vector3(-550, 0, 0);
+            ufo.game = game;
+            ufo.smoke = Child(ufo.gameObject, "smoke", typeof(Animator));
+            ufo.explosion = Child(ufo.gameObject, "explosion", typeof(Animator));
+
+            var input = Add<FLA_InputController>(root, "input");
+            input.ufo = ufo;
+            input.smoke = ufo.smoke;
+            input.game = game;
+            MainCamera(540, new Vector3(0, 0, -10), typeof(FLA_CameraFollow)).GetComponent<FLA_CameraFollow>().ufo = ufo.gameObject;
+            return game;
+        }
+    }
+
+    /// <summary>INV's scene: the player's machine on the right with its gears, the fruit choppers'
+    /// spawner on the left, the bonus crate on its parachute, the clouds and the camera.</summary>
+    static class InvScene
+    {
+        /// <summary>The object with its hidden "explosion".</summary>
+        static GameObject Exploding(GameObject go)
+        {
+            Child(go, "explosion", typeof(Animator), typeof(SpriteRenderer)).SetActive(false);
+            return go;
+        }
+
+        public static INV_GameController Build(GameObject elements)
+        {
+            MainCamera(540, new Vector3(0, 0, -10));
+            Child(null, "EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<INV_GameController>();
+            foreach (var field in typeof(INV_GameController).GetFields())
+                if (field.FieldType == typeof(AudioSource)) field.SetValue(game, Add<AudioSource>(root, field.Name));
+            var bullet = Prefab("banana", typeof(BoxCollider2D), typeof(INV_Bullet));
+            bullet.tag = "Player";
+            bullet.GetComponent<BoxCollider2D>().size = new Vector2(40, 40);
+            bullet.GetComponent<BoxCollider2D>().isTrigger = true;
+            Child(bullet, "banana", typeof(SpriteRenderer));
+            game.bulletsPool = Pool(root, "bullets", bullet);
+            game.currentBullets = new List<GameObject>();
+            game.boost = Child(root, "boost");
+            Child(game.boost, "antena");
+            Child(game.boost, "antenaDamaged");
+            Child(game.boost, "smoke", typeof(Animator));
+
+            var player = game.player = Exploding(Child(root, "player", typeof(Animator), typeof(Rigidbody2D), typeof(SpriteRenderer), typeof(BoxCollider2D))).AddComponent<INV_PlayerController>();
+            player.transform.position = new Vector3(637, 0, 0);
+            player.GetComponent<Rigidbody2D>().isKinematic = true;
+            player.playerCollider = player.GetComponent<BoxCollider2D>();
+            ((BoxCollider2D)player.playerCollider).size = new Vector2(150, 150);
+            player.playerCollider.isTrigger = true;
+            player.treeCollider = Add<BoxCollider2D>(player.gameObject, "tree");
+            player.sparks = Add<ParticleSystem>(player.gameObject, "sparks");
+            player.sparks2 = Add<ParticleSystem>(player.gameObject, "sparks2");
+            foreach (var gear in new[] { "gearUpRight", "gearUpLeft", "gearDownRight", "gearDownLeft" })
+                Child(player.gameObject, gear, typeof(Rigidbody2D), typeof(SpriteRenderer)).GetComponent<Rigidbody2D>().isKinematic = true;
+            Child(player.gameObject, "boost");
+
+            var spawner = game.spawner = player.spawner = Add<INV_EnemiesSpawner>(root, "enemies");
+            var enemy = Exploding(Prefab("chopper", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(INV_Enemy)));
+            enemy.tag = "Deadly";
+            enemy.GetComponent<BoxCollider2D>().size = new Vector2(150, 100);
+            enemy.GetComponent<BoxCollider2D>().isTrigger = true;
+            Child(enemy, "chopper", typeof(SpriteRenderer));
+            spawner.enemyBananasPool = Pool(spawner.gameObject, "bananas", enemy);
+            spawner.enemyMelonsPool = Pool(spawner.gameObject, "melons", enemy);
+            spawner.enemyPearsPool = Pool(spawner.gameObject, "pears", enemy);
+            var enemyBullet = Prefab("enemyBullet", typeof(SpriteRenderer), typeof(BoxCollider2D));
+            enemyBullet.GetComponent<BoxCollider2D>().size = new Vector2(30, 30);
+            spawner.enemyBulletsPool = Pool(spawner.gameObject, "enemyBullets", enemyBullet);
+            spawner.currentBullets = new List<GameObject>();
+
+            var bonus = game.bonusSpawner = Add<INV_BonusSpawner>(root, "bonus", typeof(SpriteRenderer));
+            bonus.transform.position = new Vector3(-1230, 750, 0);
+            bonus.game = game;
+            bonus.rotationPoint = Child(bonus.gameObject, "rotationPoint");
+            bonus.parachute = Exploding(Child(bonus.rotationPoint, "parachute", typeof(SpriteRenderer), typeof(BoxCollider2D)));
+            bonus.crate = Exploding(Child(bonus.rotationPoint, "crate", typeof(SpriteRenderer), typeof(BoxCollider2D)));
+
+            var clouds = Add<INV_BackgroundClouds>(root, "clouds");
+            var cloud = Prefab("cloud", typeof(SpriteRenderer));
+            clouds.clouds1 = Pool(clouds.gameObject, "clouds1", cloud, 3);
+            clouds.clouds2 = Pool(clouds.gameObject, "clouds2", cloud, 3);
+            clouds.clouds3 = Pool(clouds.gameObject, "clouds3", cloud, 3);
+            return game;
+        }
+    }
+
+    /// <summary>JOT's scene: the game root with the giants' spawner ("enemys"), the balista with its
+    /// pointer and arrows, the two vikings, the hits, the lives and the points' labels.</summary>
+    static class JotScene
+    {
+        public static JOT_GameController Build(GameObject elements)
+        {
+            MainCamera(960, new Vector3(0, 0, -10));
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<JOT_GameController>();
+            foreach (var field in typeof(JOT_GameController).GetFields())
+                if (field.FieldType == typeof(AudioSource)) field.SetValue(game, Add<AudioSource>(root, field.Name));
+            game.gingerViking = Add<Animator>(root, "ginger");
+            game.blondeViking = Add<Animator>(root, "blonde");
+            foreach (var name in new[] { "hit", "hit2", "hit3" })
+            {
+                var hit = Child(root, name, typeof(Animator));
+                Child(hit, "hitParticles", typeof(ParticleSystem));
+                hit.SetActive(false);
+                typeof(JOT_GameController).GetField(name).SetValue(game, hit);
+            }
+            game.pointsParent = Add<RectTransform>(root, "points");
+            game.pointsPool = Pool(root, "pointsPool", Prefab("points", typeof(RectTransform), typeof(Text), typeof(JOT_Points)));
+            game.life1 = Add<Image>(root, "life1");
+            game.life2 = Add<Image>(root, "life2");
+            game.life3 = Add<Image>(root, "life3");
+
+            var spawner = game.spawner = Add<JOT_EnemySpawner>(root, "enemys");
+            spawner.game = game;
+            var giant = Prefab("jotun", typeof(Animator), typeof(BoxCollider2D), typeof(JOT_Enemy));
+            giant.GetComponent<BoxCollider2D>().size = new Vector2(200, 400);
+            giant.GetComponent<BoxCollider2D>().isTrigger = true;
+            Child(giant, "body", typeof(SpriteRenderer), typeof(JOT_EnemySprite));
+            spawner.jotunBrownPool = Pool(spawner.gameObject, "brown", giant, 4);
+            spawner.jotunIcePool = Pool(spawner.gameObject, "ice", giant, 4);
+            spawner.jotunPalePool = Pool(spawner.gameObject, "pale", giant, 4);
+            spawner.currentEnemys = new List<GameObject>();
+
+            var balista = game.balista = Add<JOT_Balista>(root, "balista", typeof(Animator), typeof(AudioSource));
+            balista.transform.position = new Vector3(0, -500, 0);
+            balista.game = game;
+            balista.pointer = Child(balista.gameObject, "pointer");
+            for (int i = 0; i < 5; i++) Child(balista.pointer, "segment" + i, typeof(SpriteRenderer));
+            var arrow = Prefab("arrow", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(JOT_Arrow));
+            arrow.tag = "Deadly";
+            arrow.GetComponent<BoxCollider2D>().isTrigger = true;
+            balista.arrowsPool = Pool(root, "arrows", arrow, 5);
+            balista.currentArrows = new List<GameObject>();
+
+            var input = game.input = Add<JOT_Input>(root, "input");
+            input.balista = balista;
+            input.spawner = spawner;
+            return game;
+        }
+    }
+
+    /// <summary>JP's scene: the game ("game") with its platforms' pool, the hero, the death splash,
+    /// the scenery at the sides, the three columns (p1, p2, p3), the start marks, the water, the
+    /// camera that follows the hero and the three symbol buttons (left, centre, right).</summary>
+    static class JpScene
+    {
+        public static JP_GameManager Build(GameObject elements, out Button[] buttons)
+        {
+            var root = Child(elements, "game", typeof(AudioSource));
+            var game = root.AddComponent<JP_GameManager>();
+            game.platforms = new List<GameObject>();
+            game.idsSymbolsPlatforms = new List<int>();
+            game.audioClips = new List<AudioClip> { new AudioClip { name = "jump", length = 0.3f }, new AudioClip { name = "splash", length = 1 } };
+            var platform = Prefab("platform", typeof(SpriteRenderer));
+            // A platform 200 units high (its art left blank): the steps between platforms follow its height.
+            platform.GetComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 0.02f);
+            Child(platform, "symbol", typeof(SpriteRenderer));
+            var platforms = platform.AddComponent<JP_Platform>();
+            platforms.sprLeft = Sprite();
+            platforms.sprCenter = Sprite();
+            platforms.sprRight = Sprite();
+            game.platformSpawner = Pool(root, "platforms", platform, 25);
+
+            game.hero = Child(root, "hero", typeof(Animator), typeof(SpriteRenderer));
+            game.heroScript = game.hero.AddComponent<JP_Hero>();
+            game.death = Child(root, "death");
+            Child(game.death, "skull", typeof(Animator));
+            game.stuffsLeft = Child(root, "stuffsLeft");
+            game.stuffsRight = Child(root, "stuffsRight");
+            for (int i = 0; i < 2; i++)
+            {
+                Add<JP_Stuff>(game.stuffsLeft, "stuff" + i, typeof(SpriteRenderer)).id = i;
+                Add<JP_Stuff>(game.stuffsRight, "stuff" + i, typeof(SpriteRenderer)).id = i + 2;
+            }
+            for (int i = 1; i <= 3; i++) Child(root, "p" + i).transform.position = new Vector3(300 * (i - 2), 0, 0);
+            Child(root, "start").transform.position = new Vector3(0, 400, 0);
+            Child(root, "cameraStart").transform.position = new Vector3(0, 400, 0);
+            Child(root, "bg2", typeof(SpriteRenderer));
+            Child(root, "bgz", typeof(SpriteRenderer));
+            Child(root, "bg_water", typeof(SpriteRenderer), typeof(SpriteScroller));
+
+            var follow = MainCamera(960, new Vector3(0, 0, -10), typeof(UnityStandardAssets._2D.JP_Camera2DFollow)).GetComponent<UnityStandardAssets._2D.JP_Camera2DFollow>();
+            follow.target = game.hero.transform;
+            follow.verticalonly = true;
+
+            var canvas = Child(elements, "buttons", typeof(RectTransform));
+            buttons = new Button[3];
+            foreach (var i in new[] { 0, 1, 2 })
+            {
+                buttons[i] = Add<Button>(canvas, new[] { "left", "center", "right" }[i], typeof(Image), typeof(AudioSource));
+                buttons[i].onClick.AddListener(() => game.OnButtonClik(i));
+            }
+            game.centerButton = buttons[1].gameObject;
             return game;
         }
     }

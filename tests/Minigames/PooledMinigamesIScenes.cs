@@ -1,0 +1,338 @@
+// The host's part for the pooled minigames of the first set (BLO, BR, BRN, BUB, CAR, CS, DP, HH, LW,
+// M3, MEM): each game's own objects as its scene holds them, with the inspector fields, children,
+// pools and prefabs that its classes read. Art is left blank.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game.Tests
+{
+    static class PooledScenes
+    {
+        public static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var child = new GameObject(name, components);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        public static T Child<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
+
+        /// <summary>A prefab: an object under the scene's inactive prefabs holder, which the game copies.</summary>
+        public static GameObject Prefab(GameObject prefabs, string name, params Type[] components) { return Child(prefabs, name, components); }
+
+        /// <summary>An ObjectsPool of copies of the prefab (made when the scene wakes).</summary>
+        public static ObjectsPool Pool(GameObject parent, string name, GameObject prefab, int size = 10)
+        {
+            var pool = Child<ObjectsPool>(parent, name);
+            pool.sourceObject = prefab;
+            pool.singlePoolSize = size;
+            return pool;
+        }
+
+        public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
+
+        /// <summary>A blank sprite of that size in world units, centred on its object.</summary>
+        public static Sprite Sprite(float width, float height) { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), 1); }
+
+        public static AudioSource Audio(GameObject parent, string name) { return Child<AudioSource>(parent, name); }
+
+        public static AudioClip Clip(string name) { return new AudioClip { name = name, length = 1 }; }
+
+        /// <summary>The scene's camera, tagged MainCamera: half the view's height in world units.</summary>
+        public static Camera Camera(float orthographicSize)
+        {
+            var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
+            camera.orthographicSize = orthographicSize;
+            return camera;
+        }
+
+        /// <summary>The screen point that shows a world point through the main camera.</summary>
+        public static Vector3 Screen(Vector3 world) { return UnityEngine.Camera.main.WorldToScreenPoint(world); }
+
+        /// <summary>BLO: the controller on game_root with its input, the platforms, the zeppelin, the
+        /// blocks' and snowballs' parents, the ball's sound, the points canvas and the pools (small ice
+        /// blocks of mass 0.2, big ones of 0.8, TNT of 0.25 and 1, stones of 1.5).</summary>
+        public static void Blo(GameObject elements)
+        {
+            Camera(540);
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<BLO_GameController>();
+            game.currentBlocks = new System.Collections.Generic.List<GameObject>();
+            game.currentSnowballs = new System.Collections.Generic.List<GameObject>();
+            game.currentStones = new System.Collections.Generic.List<GameObject>();
+            game.currentTNTs = new System.Collections.Generic.List<GameObject>();
+            game.blocksToDesintegrate = new System.Collections.Generic.List<GameObject>();
+            Child(elements, "blocks");
+            Child(elements, "snowballs");
+            Audio(elements, "ballSound");
+
+            game.blocksPool = Pool(root, "blocks", Block(prefabs, "ice", "Interactive", 0.2f), 30);
+            game.bigBlocksPool = Pool(root, "bigBlocks", Block(prefabs, "bigIce", "Interactive", 0.8f));
+            game.tntPool = Pool(root, "tnt", Block(prefabs, "tnt", "Deadly", 0.25f), 20);
+            game.bigTntPool = Pool(root, "bigTnt", Block(prefabs, "bigTnt", "Deadly", 1f));
+            game.stonesPool = Pool(root, "stones", Block(prefabs, "stone", "Interactive", 1.5f), 15);
+            game.snowballsPool = Pool(root, "snowballs", Snowball(prefabs, "snowball"));
+            game.desitegrationBallsPool = Pool(root, "desintegrationBalls", Snowball(prefabs, "desintegrationBall"));
+            var plus = Prefab(prefabs, "plus", typeof(RectTransform), typeof(BLO_PlusPoints));
+            Child(plus, "plusPoints", typeof(RectTransform), typeof(Text));
+            game.plusPointsPool = Pool(root, "plusPoints", plus);
+            game.minusPointsPool = Pool(root, "minusPoints", Prefab(prefabs, "minus", typeof(RectTransform), typeof(Text)));
+            game.explosionPool = Pool(root, "explosions", Prefab(prefabs, "explosion", typeof(Animator), typeof(BLO_Explosion)));
+
+            game.platforms = Child(elements, "platforms");
+            for (int i = 1; i <= 8; i++) Child(game.platforms, i.ToString(), typeof(SpriteRenderer));
+            game.leftPlatform = game.rightPlatform = game.centerPlatform = Sprite();
+            game.zeppelin = Child(elements, "zeppelin", typeof(SpriteRenderer));
+            game.myCanvas = Child(elements, "canvas", typeof(RectTransform), typeof(Canvas));
+            game.snowballsLimitText = Child<Text>(game.myCanvas, "limit");
+            game.endLevelPoints = Child<Text>(game.myCanvas, "endLevelPoints");
+            game.currentLevelPointsText = Child<Text>(game.myCanvas, "levelPoints");
+            game.progressBar = Child<Image>(game.myCanvas, "progress");
+            game.woodParticles = Child<ParticleSystem>(elements, "woodParticles");
+            game.iceParticles = Child<ParticleSystem>(elements, "iceParticles");
+            game.explosionSound = Audio(root, "explosionSound");
+            game.iceBlocksSound = Audio(root, "iceSound");
+            game.woodBlocksSound = Audio(root, "woodSound");
+            game.stoneBlocksSound = Audio(root, "stoneSound");
+            game.pointsSound = Audio(root, "pointsSound");
+
+            var inputObject = Child(elements, "input", typeof(BoxCollider2D));
+            ((BoxCollider2D)inputObject.GetComponent<Collider2D>()).size = new Vector2(1920, 1080);
+            var input = inputObject.AddComponent<BLO_Input>();
+            game.input = input;
+            input.game = game;
+            input.currentSnowballlCost = Child<Text>(game.myCanvas, "cost");
+            input.arrow = Child(elements, "arrow", typeof(SpriteRenderer));
+            Child(input.arrow, "end").transform.localPosition = new Vector3(200, 0);
+            input.arrowHead = Child(elements, "arrowHead", typeof(SpriteRenderer));
+            input.snowballBtn = Child(game.myCanvas, "snowballButton", typeof(Image)).AddComponent<Button>();
+            input.desintegrationBtn = Child(game.myCanvas, "desintegrationButton", typeof(Image)).AddComponent<Button>();
+        }
+
+        static GameObject Block(GameObject prefabs, string name, string tag, float mass)
+        {
+            var block = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(BLO_Block));
+            block.tag = tag;
+            block.GetComponent<Rigidbody2D>().mass = mass;
+            ((BoxCollider2D)block.GetComponent<Collider2D>()).size = new Vector2(87, 87);
+            return block;
+        }
+
+        static GameObject Snowball(GameObject prefabs, string name)
+        {
+            var ball = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(TrailRenderer), typeof(BLO_Snowball));
+            var snowball = ball.GetComponent<BLO_Snowball>();
+            snowball.swish = Clip("swish");
+            snowball.beforeShoot = Clip("beforeShoot");
+            return ball;
+        }
+
+        /// <summary>A named marker at a world point (the scene's start and end points).</summary>
+        public static GameObject Marker(GameObject parent, string name, float x, float y)
+        {
+            var marker = Child(parent, name);
+            marker.transform.position = new Vector3(x, y);
+            return marker;
+        }
+
+        static SpriteRenderer Renderer(GameObject parent, string name)
+        {
+            var renderer = Child<SpriteRenderer>(parent, name);
+            renderer.sprite = Sprite();
+            return renderer;
+        }
+
+        static BoxCollider2D Box(GameObject go, float width, float height)
+        {
+            var box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(width, height);
+            return box;
+        }
+
+        /// <summary>BR (in pixels: the camera shows 1920x1080): the manager on "game"; boats carry fish,
+        /// meat or vege (ids 0..2) from startBoat to endBoat; dino01s (which want vege) rise from endYPos
+        /// to startYdino01 at four start points; the shelves in the corner hold the food icons.</summary>
+        public static void Br(GameObject elements)
+        {
+            Camera(540).transform.position = new Vector3(0, 0, -10);
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            var go = Child(elements, "game");
+            var game = go.AddComponent<BR_GameManager>();
+            Audio(elements, "river");
+            Marker(elements, "startBoat", -1200, -400);
+            Marker(elements, "endBoat", 1200, -400);
+            Marker(elements, "checkPointBoat", 0, -400);
+            Marker(elements, "endYPos", 0, -900);
+            Marker(elements, "startYdino01", 0, -300);
+            Marker(elements, "tipsPos", 0, 0);
+            game.startPositions = new System.Collections.Generic.List<GameObject>();
+            foreach (var x in new[] { -600, -200, 200, 600 }) game.startPositions.Add(Marker(elements, "start" + x, x, -300));
+            game.eatLine = Marker(elements, "eatLine", 0, 0);
+
+            var boat = Prefab(prefabs, "boat", typeof(SpriteRenderer), typeof(Animator), typeof(BR_Boat));
+            Box(boat, 200, 100);
+            var boatScript = boat.GetComponent<BR_Boat>();
+            boatScript.anim = boat.GetComponent<Animator>();
+            boatScript.food = new System.Collections.Generic.List<GameObject>();
+            foreach (var food in new[] { "fish", "meat", "vege" }) boatScript.food.Add(Renderer(boat, food).gameObject);
+            game.boatSpawner = Pool(go, "boats", boat, 6);
+            game.dinosSpawner = new System.Collections.Generic.List<ObjectsPool> { Pool(go, "dinos", Dino(prefabs), 4) };
+
+            game.bar = Child<Image>(elements, "bar");
+            game.waterParticles = Child<ParticleSystem>(elements, "water");
+            game.leafRiver = Child(elements, "leaf", typeof(SpriteRenderer), typeof(Animator));
+            game.shell = Child(elements, "shell", typeof(SpriteRenderer));
+            game.waves = Child(elements, "waves", typeof(SpriteRenderer), typeof(SpriteScroller));
+            game.stegosaur = Renderer(elements, "stegosaur").gameObject;
+            game.tips = Child(elements, "tips", typeof(MeshRenderer), typeof(TextMesh));
+            game.happy = Child(elements, "happy", typeof(SpriteRenderer));
+            game.angry = Child(elements, "angry", typeof(SpriteRenderer));
+            game.mlask = Child(elements, "mlask", typeof(AudioSource)).AddComponent<Animation>();
+            game.shelfs = Child(elements, "shelfs");
+            string[] icons = { "fishIcon", "meatIcon", "vegeIcon" };
+            for (int i = 0; i < 3; i++)
+            {
+                var shelf = Renderer(game.shelfs, "polka" + (i + 1)).gameObject;
+                shelf.transform.localPosition = new Vector3(100 + 200 * i, -100);
+                var icon = Child(shelf, icons[i]);
+                Box(icon, 100, 100);
+                icon.AddComponent<BR_Food>().foodId = i;
+                Child(icon, "count", typeof(MeshRenderer), typeof(TextMesh));
+            }
+        }
+
+        static GameObject Dino(GameObject prefabs)
+        {
+            var go = Prefab(prefabs, "dino01", typeof(SpriteRenderer), typeof(Animator), typeof(AudioSource));
+            Box(go, 200, 400);
+            var dino = go.AddComponent<BR_Dino>();
+            dino.animator = go.GetComponent<Animator>();
+            dino.audioSource = go.GetComponent<AudioSource>();
+            dino.audioSources = new System.Collections.Generic.List<AudioClip> { Clip("up"), Clip("happy"), Clip("barf") };
+            dino.cloud = Renderer(go, "cloud").gameObject;
+            dino.cloud.transform.localPosition = new Vector3(0, 300);
+            dino.foodToEat = new System.Collections.Generic.List<GameObject>();
+            foreach (var food in new[] { "fish", "meat", "vege" }) dino.foodToEat.Add(Renderer(dino.cloud, food).gameObject);
+            dino.head = Renderer(go, "head").gameObject;
+            dino.head.transform.localPosition = new Vector3(0, 100);
+            Box(dino.head, 200, 100);
+            dino.head.AddComponent<BR_Eat>().parent = go;
+            Child(dino.head, "point");
+            dino.neck = new System.Collections.Generic.List<GameObject> { Renderer(go, "neck1").gameObject, Renderer(go, "neck2").gameObject };
+            return go;
+        }
+
+        /// <summary>BRN (in pixels: the camera shows 1080x1920 and follows the boat): the manager with
+        /// three wall pools (layer 11, 400x1200), a centre wall pool, two barrel pools, a gold pool and a
+        /// boost pool (with its helper collider); the boat with its collider child, life bar and texts.</summary>
+        public static void Brn(GameObject elements)
+        {
+            var camera = Camera(960);
+            camera.aspect = 1080f / 1920;
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            Marker(elements, "startBoatPos", 0, -600);
+            var game = Child(elements, "game").AddComponent<BRN_GameManager>();
+            game.wallSpawner = new System.Collections.Generic.List<ObjectsPool>();
+            for (int i = 0; i < 3; i++) game.wallSpawner.Add(Pool(game.gameObject, "walls" + i, Stuff(prefabs, "wall" + i, 400, 1200, 11, 0.5f), 4));
+            game.centerSpawner = new System.Collections.Generic.List<ObjectsPool> { Pool(game.gameObject, "center", Stuff(prefabs, "wallCenter", 300, 300, 11, 0.5f), 3) };
+            game.barrierSpawner = new System.Collections.Generic.List<ObjectsPool>();
+            for (int i = 0; i < 2; i++) game.barrierSpawner.Add(Pool(game.gameObject, "barriers" + i, Stuff(prefabs, "beka" + i, 100, 100, 4, 0.25f), 6));
+            game.goldSpawner = new System.Collections.Generic.List<ObjectsPool> { Pool(game.gameObject, "golds", Stuff(prefabs, "gold", 80, 80, 0, 0), 6) };
+            var boost = Stuff(prefabs, "boost", 80, 80, 0, 0.25f);
+            var helper = Child(boost, "helper", typeof(SpriteRenderer), typeof(CircleCollider2D));
+            helper.GetComponent<Collider2D>().isTrigger = true;
+            var helperStuff = helper.AddComponent<BRN_Stuff>();
+            helperStuff.colliderHelper = true;
+            boost.GetComponent<BRN_Stuff>().colliderHelperObjScript = helperStuff;
+            game.boostSpawner = Pool(game.gameObject, "boosts", boost, 3);
+            game.vikingClips = new System.Collections.Generic.List<AudioClip> { Clip("viking") };
+            game.cieslaClip = Clip("ciesla");
+            game.birds = new System.Collections.Generic.List<GameObject>();
+            game.vikingAudioSource = Audio(elements, "viking");
+            game.riverAudioSource = Audio(elements, "river");
+
+            var go = Child(elements, "boat", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(Animator));
+            var boat = go.AddComponent<BRN_Boat>();
+            game.boatScript = boat;
+            boat.gameManager = game;
+            boat.boatStates = new System.Collections.Generic.List<Sprite>();
+            for (int i = 0; i < 8; i++) boat.boatStates.Add(Sprite(100, 200));
+            boat.hitClips = new System.Collections.Generic.List<AudioClip> { Clip("hit") };
+            boat.boatClips = new System.Collections.Generic.List<AudioClip> { Clip("row") };
+            boat.explosionAudioClip = Clip("explosion");
+            boat.myAudioHits = Audio(go, "hits");
+            boat.myAudioSwim = Audio(go, "swim");
+            boat.explosion = Child(elements, "explosion", typeof(SpriteRenderer), typeof(Animator));
+            boat.cameraObject = camera.gameObject;
+            boat.textPoints = Child(elements, "points", typeof(MeshRenderer), typeof(TextMesh));
+            boat.cieslaIcon = Child(elements, "ciesla", typeof(SpriteRenderer));
+            boat.wood = Child<ParticleSystem>(elements, "wood");
+            var collider = Child(go, "collider");
+            Box(collider, 80, 180);
+            boat.boatCollider = collider.transform;
+            boat.waves = Child(go, "waves").transform;
+            boat.trail = go.AddComponent<TrailRenderer>();
+            boat.lifeBar = Child<Image>(go, "life");
+            boat.camera2DFollowScript = camera.gameObject.AddComponent<UnityStandardAssets._2D.Camera2DFollow>();
+            boat.camera2DFollowScript.target = go.transform;
+            boat.camera2DFollowScript.verticalonly = true;
+        }
+
+        /// <summary>A river piece of BRN: its sprite, collider (a trigger unless it is a wall), layer and
+        /// the share of the boat's life that hitting it costs.</summary>
+        static GameObject Stuff(GameObject prefabs, string name, float width, float height, int layer, float life)
+        {
+            var go = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(AudioSource));
+            go.layer = layer;
+            go.GetComponent<SpriteRenderer>().sprite = Sprite(width, height);
+            Box(go, width, height).isTrigger = layer != 11;
+            var stuff = go.AddComponent<BRN_Stuff>();
+            stuff.getBoatLife = life;
+            return go;
+        }
+
+        /// <summary>BUB (in pixels: the camera shows 1080x1920): the controller on game_root, the board's
+        /// "balls" parent, the ball pool (balls tagged Player with a 45-unit collider and a trail), the
+        /// slingshot with its rubber and pointer at (0, -500), the oil, the texts and sounds.</summary>
+        public static void Bub(GameObject elements)
+        {
+            Camera(960).aspect = 1080f / 1920;
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<BUB_GameController>();
+            Child(elements, "balls");
+            var ball = Prefab(prefabs, "ball", typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(CircleCollider2D));
+            ball.tag = "Player";
+            ((CircleCollider2D)ball.GetComponent<Collider2D>()).radius = 45;
+            ball.AddComponent<BUB_Ball>().neighbors = new System.Collections.Generic.List<BUB_Ball>();
+            Child(ball, "trail", typeof(TrailRenderer));
+            game.ballsPool = Pool(root, "balls", ball, 60);
+            var plus = Prefab(prefabs, "plus", typeof(RectTransform), typeof(BUB_PlusPoints));
+            Child(plus, "plusPoints", typeof(RectTransform), typeof(Text));
+            game.plusPointsPool = Pool(root, "plusPoints", plus);
+            game.minigameCanvas = Child(elements, "canvas", typeof(RectTransform), typeof(Canvas));
+            game.movesText = Child<Text>(game.minigameCanvas, "moves");
+            game.comboText = Child<Text>(game.minigameCanvas, "combo");
+            game.oil = Child(elements, "oil", typeof(SpriteRenderer), typeof(Animator));
+            foreach (var sound in new[] { "slingshot", "hitWall", "hitBall", "destroy", "points", "slideDown" })
+                typeof(BUB_GameController).GetField(sound + "Sound").SetValue(game, Audio(root, sound));
+            game.shotSound = Clip("shot");
+            game.pullSound = Clip("pull");
+
+            var slingshotObject = Child(elements, "slingshot");
+            slingshotObject.transform.position = new Vector3(0, -500);
+            var rubber = Renderer(slingshotObject, "rubber");
+            rubber.gameObject.AddComponent<Animator>();
+            var slingshot = slingshotObject.AddComponent<BUB_Slingshot>();
+            slingshot.game = game;
+            slingshot.pointer = Renderer(slingshotObject, "pointer").gameObject;
+            game.slingshot = slingshot;
+        }
+    }
+}

@@ -1,0 +1,211 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The pooled minigames of the first set, each played from the map's pre-game popup to its
+    /// summary; and the pool that they spawn their objects from.</summary>
+    public class PooledMinigamesITests : IDisposable
+    {
+        public PooledMinigamesITests() { GameHost.FreshInstall(); }
+
+        public void Dispose() { GameHost.Restart(); }
+
+        static Minigame Game { get { return MinigameScene.Current; } }
+
+        /// <summary>The mouse over a world point, as the main camera shows it.</summary>
+        static void MouseAt(Vector3 world) { Input.mousePosition = PooledScenes.Screen(world); }
+
+        [Fact]
+        public void APoolReusesFreedObjectsChainsANewPoolWhenFullAndKillAllFreesEverySlot()
+        {
+            var prefab = new GameObject("ball");
+            var go = new GameObject("pool");
+            go.SetActive(false);
+            var pool = go.AddComponent<ObjectsPool>();
+            pool.sourceObject = prefab;
+            pool.singlePoolSize = 2;
+            go.SetActive(true);
+            Assert.Equal(2, go.transform.childCount);
+
+            var a = pool.Spawn();
+            var b = pool.Spawn();
+            Assert.NotSame(a, b);
+            a.SetActive(false);
+            Assert.Same(a, pool.Spawn());
+            var c = pool.Spawn();
+            Assert.Equal(4, go.transform.childCount);
+            Assert.True(a.activeSelf && b.activeSelf && c.activeSelf);
+
+            pool.KillAll();
+            Assert.All(go.transform.Cast<Transform>(), t => Assert.False(t.gameObject.activeSelf));
+            var spawned = Enumerable.Range(0, 4).Select(i => pool.Spawn()).ToList();
+            Assert.Equal(4, spawned.Distinct().Count());
+            Assert.Equal(4, go.transform.childCount);
+        }
+
+        /// <summary>BLO: a charged snowball thrown from the slingshot field; the level's 24 ice blocks fall
+        /// off (20 each), the unused throws give 10 each, and level 2 waits until the clock ends.</summary>
+        [Fact]
+        public void BloScoresTheFallenBlocksAndTheUnusedThrows()
+        {
+            MinigameScene.Play("BLO", PooledScenes.Blo);
+            var blo = UnityEngine.Object.FindObjectOfType<BLO_GameController>();
+            Assert.Equal(24, blo.currentBlocks.Count);
+
+            MouseAt(new Vector3(600, 0));
+            Input.SetMouseButton(0, true);
+            blo.input.SendMessage("OnMouseDown");
+            MouseAt(new Vector3(800, -100));
+            for (int i = 0; i < 50; i++) { blo.input.SendMessage("OnMouseDrag"); Host.Frame(); }
+            Input.SetMouseButton(0, false);
+            blo.input.SendMessage("OnMouseUp");
+            Host.Frame();
+            var ball = blo.currentSnowballs.Single();
+            Assert.True(ball.GetComponent<Rigidbody2D>().velocity.x < 0);
+            Assert.Equal(4, blo.input.snowballsCounter);
+            Assert.Equal("4/15", blo.snowballsLimitText.text);
+
+            foreach (var block in blo.currentBlocks) block.transform.position = new Vector3(block.transform.position.x, -700);
+            Assert.True(Host.RunUntil(() => Game.GetScore() > 0, 200));
+            Assert.Equal(24 * 20 + (15 - 4) * 10, Game.GetScore());
+            Host.Frames(60);
+            Assert.Equal(36, blo.currentBlocks.Count + blo.currentTNTs.Count);
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(590, summary.score);
+            Assert.Equal(3, summary.starsCount);
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>A tap at a world point: the mouse button down over it for a frame, then up.</summary>
+        static void TapAt(Vector3 world)
+        {
+            MouseAt(world);
+            MinigameScene.Tap();
+        }
+
+        /// <summary>BR: vege ordered from its shelf rides the next boat; a dino01 (which wants vege)
+        /// tapped as the boat passes under its head eats it (75); the other dino's time runs out and the
+        /// empty mood bar ends the game.</summary>
+        [Fact]
+        public void BrFeedsTheOrderedFoodFromABoatToTheDinoThatWantsIt()
+        {
+            MinigameScene.Play("BR", PooledScenes.Br);
+            var br = UnityEngine.Object.FindObjectOfType<BR_GameManager>();
+            Assert.True(Game.isRunning);
+            Assert.Equal(2, br.dinos.Count);
+
+            TapAt(br.shelfs.transform.Find("polka3").GetChild(0).position);
+            Assert.True(Host.RunUntil(() => br.boatFood.Count == 1, 100));
+            var vege = br.boatFood[0];
+            Assert.Equal("vege", vege.name);
+
+            var dino = br.dinos[0].GetComponent<BR_Dino>();
+            var point = dino.head.transform.Find("point");
+            Assert.True(Host.RunUntil(() => vege.transform.position.x >= point.position.x - 200, 300));
+            TapAt(dino.transform.position);
+            var head = dino.head.GetComponent<BR_Eat>();
+            Assert.Equal(1, head.happy);
+            Assert.False(vege.activeSelf);
+            dino.animator.Play("happy"); // where the eat state's blend of 0.5 leads
+            Host.Frame();
+            Assert.Equal(75, Game.GetScore());
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(75, summary.score);
+            Assert.Equal(0f, br.bar.fillAmount);
+            Assert.True(Game.RemainingTime > 0);
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>BRN: a touch on the right turns the boat and sets it off; rowing up gives a point for
+        /// each 20 frames that it rises, a gold that it takes 125; two hits on a wall (half its life
+        /// each) sink it, and the game ends two seconds later.</summary>
+        [Fact]
+        public void BrnScoresTheWayUpAndTheGoldUntilTheWallsSinkTheBoat()
+        {
+            MinigameScene.Play("BRN", PooledScenes.Brn);
+            var brn = UnityEngine.Object.FindObjectOfType<BRN_GameManager>();
+            var boat = brn.boatScript;
+            var body = boat.GetComponent<Rigidbody2D>();
+            Assert.True(Game.isRunning);
+            Host.Frame();
+            Assert.Equal(Vector2.zero, body.velocity);
+
+            Input.SetTouches(new Touch { position = new Vector2(1200, 360), phase = TouchPhase.Began });
+            MinigameScene.Tap();
+            Input.SetTouches();
+            Assert.True(body.velocity.x > 0 && body.velocity.y > 0);
+            for (int i = 0; i < 63; i++)
+            {
+                boat.transform.position += (Vector3)body.velocity * Time.fixedDeltaTime; // the physics' step
+                Host.Frame();
+            }
+            Assert.Equal(3, Game.GetScore());
+
+            var gold = UnityEngine.Object.FindObjectsOfType<BRN_Stuff>().First(s => s.name.StartsWith("gold"));
+            boat.transform.position = gold.transform.position;
+            gold.SendMessage("OnTriggerEnter2D", boat.boatCollider.GetComponent<Collider2D>());
+            Assert.Equal(128, Game.GetScore());
+            Assert.False(gold.gameObject.activeSelf);
+
+            var wall = UnityEngine.Object.FindObjectsOfType<BRN_Stuff>().First(s => s.gameObject.layer == 11).GetComponent<Collider2D>();
+            boat.SendMessage("OnCollisionEnter2D", new Collision2D(wall, boat.boatCollider.GetComponent<Collider2D>()));
+            Host.Frames(20);
+            Assert.Equal(0.5f, boat.lifeBar.fillAmount, 3);
+            boat.SendMessage("OnCollisionEnter2D", new Collision2D(wall, boat.boatCollider.GetComponent<Collider2D>()));
+            Host.Frames(20);
+            Assert.Equal(0f, boat.lifeBar.fillAmount);
+            Assert.True(Game.isRunning);
+
+            var summary = MinigameScene.RunToSummary(200);
+            Assert.Equal(128, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>BUB: each shot is aimed (the pointer pulled back the opposite way) at a lowest ball of
+        /// its own colour and stops on the first ball that it touches; once three or more of a colour
+        /// meet they burst, 30 points each, and the game goes on until the clock ends.</summary>
+        [Fact]
+        public void BubBurstsAGroupOfThreeOrMoreOfOneColour()
+        {
+            MinigameScene.Play("BUB", PooledScenes.Bub);
+            var bub = UnityEngine.Object.FindObjectOfType<BUB_GameController>();
+            var slingshot = bub.slingshot;
+            Assert.Equal(45, bub.currentBalls.Count);
+            Host.Frame();
+
+            int burst = 0;
+            for (int shot = 0; shot < 30 && burst == 0; shot++)
+            {
+                var ball = slingshot.GetComponentInChildren<BUB_Ball>();
+                var target = bub.currentBalls.Select(b => b.GetComponent<BUB_Ball>())
+                    .OrderBy(b => b.id == ball.id ? 0 : 1).ThenByDescending(b => b.row).First();
+                var pointer = slingshot.pointer.transform.position;
+                MouseAt(pointer - (target.transform.position - pointer).normalized * 300);
+                slingshot.TouchStarted();
+                Host.Frames(15);
+                slingshot.TouchEnded();
+                // The physics' part: the flying ball stops on the first ball that it touches.
+                BUB_Ball touched = null;
+                Assert.True(Host.RunUntil(() => (touched = bub.currentBalls.Select(b => b.GetComponent<BUB_Ball>())
+                    .FirstOrDefault(b => Vector2.Distance(b.transform.position, ball.transform.position) < 90)) != null, 100));
+                ball.SendMessage("OnCollisionEnter2D", new Collision2D(touched.GetComponent<Collider2D>(), ball.GetComponent<Collider2D>()));
+                Host.Frames(20);
+                burst = bub.currentBalls.Count(b => b.GetComponent<BUB_Ball>().fading);
+                Assert.Equal(0, Game.GetScore());
+                Host.Frames(40);
+            }
+            Assert.InRange(burst, 3, 45);
+            Assert.Equal(30 * burst, Game.GetScore());
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(30 * burst, summary.score);
+            Assert.Equal(0f, Game.RemainingTime);
+            Assert.Empty(Host.Errors);
+        }
+    }
+}

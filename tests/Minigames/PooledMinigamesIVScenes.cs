@@ -37,10 +37,6 @@ namespace Game.Tests
             return go;
         }
 
-        /// <summary>The bundled data lists some games as starting by themselves whose own input
-        /// starts them on the first tap (they call StartGame): played as their scenes are made.</summary>
-        public static void TapToStart(string game) { MinigameScene.GameData(game).autostart = false; }
-
         /// <summary>A tap on the touch screen: a touch begins for a frame, ends the next.</summary>
         public static void Touch(Vector2 at)
         {

@@ -62,7 +62,7 @@ namespace Game.Tests
         public void SPLMummyTakesACoinThenBurnsOnAFireball()
         {
             SPL_GameController game = null;
-            MinigameScene.Play("SPL", elements => { TapToStart("SPL"); game = SPL(elements); });
+            MinigameScene.Play("SPL", elements => game = SPL(elements));
             var mummy = game.mummy;
             Host.Frames(20);
             Assert.False(Game.isGameStarted);
@@ -170,7 +170,7 @@ namespace Game.Tests
         public void WATFishLeapsToTheNextBlockForItsPointsThenShrinksAway()
         {
             WAT_GameController game = null;
-            MinigameScene.Play("WAT", elements => { TapToStart("WAT"); game = WAT(elements); });
+            MinigameScene.Play("WAT", elements => game = WAT(elements));
             var screen = new Vector2(Screen.width / 2f, Screen.height / 2f);
             Host.Frames(20);
             Assert.False(Game.isGameStarted);

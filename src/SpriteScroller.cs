@@ -24,6 +24,15 @@ public class SpriteScroller : MonoBehaviour
     }
 
     /// <summary>
+    /// Keeps the scroller where it is on screen when the camera is moved to position: the scroller
+    /// moves by the camera's shift, so the strip does not jump.
+    /// </summary>
+    public void ResetCamera(Vector3 position)
+    {
+        transform.position += position - Camera.main.transform.position;
+    }
+
+    /// <summary>
     /// Gives the size of one texture tile of the renderer in world units.
     /// </summary>
     public static void SetupSpriteRender(SpriteRenderer renderer, ref Vector2 tileInWorldSpace)

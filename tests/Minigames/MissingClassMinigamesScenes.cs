@@ -271,5 +271,68 @@ namespace Game.Tests
             area.Chameleon = chameleon;
             area.PausePlace = At(Child(root, "pausePlace"), 5000, 5000).AddComponent<BoxCollider2D>();
         }
+
+        /// <summary>ICY: the tower's pools (small, big and cracked platforms with their particles,
+        /// meat, cannons with their snowball), the jetpack, spring and bonus, the fox, the input with
+        /// its hints, the scrolling wall behind and the camera that follows the fox.</summary>
+        public static void Icy(GameObject elements)
+        {
+            var camera = MainCamera(960);
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<ICY_GameController>();
+            Child(root, "platforms");
+            game.smallPlatformsPool = Pool(root, "small", Platform("Safe"), 20);
+            game.bigPlatformsPool = Pool(root, "big", Platform("Safe"), 20);
+            game.crackedPlatformsPool = Pool(root, "cracked", Platform("Deadly"), 20);
+            var meat = Prefab("meat", typeof(SpriteRenderer), typeof(Animator), typeof(ICY_Meat));
+            meat.tag = "Interactive";
+            meat.AddComponent<BoxCollider2D>().size = new Vector2(60, 60);
+            game.meatPool = Pool(root, "meat", meat, 20);
+            var cannon = Prefab("cannon", typeof(SpriteRenderer), typeof(Animator), typeof(ICY_Cannon));
+            var snowball = SpriteObject(cannon, "snowball");
+            snowball.AddComponent<Animator>();
+            snowball.AddComponent<CircleCollider2D>().radius = 20;
+            snowball.AddComponent<ICY_Snowball>();
+            game.cannonsPool = Pool(root, "cannons", cannon, 5);
+            game.jetpack = At(SpriteObject(root, "jetpack", 80), -800, -200);
+            Child(game.jetpack, "flames");
+            game.spring = At(Child(root, "spring", typeof(Animator)), -800, 20);
+            SpriteObject(game.spring, "spring_platform", 80);
+            game.bonus = At(SpriteObject(root, "bonus", 80), -800, 300);
+            game.bonus.GetComponent<SpriteRenderer>().enabled = false;
+            var sounds = new AudioSource[6];
+            for (int i = 0; i < 6; i++) sounds[i] = root.AddComponent<AudioSource>();
+            game.jumpSound = sounds[0]; game.platformSound = sounds[1]; game.bonusSound = sounds[2];
+            game.meatSound = sounds[3]; game.cannonSound = sounds[4]; game.snowballSound = sounds[5];
+            game.normalJump = Clip("jump"); game.highJump = Clip("high"); game.springJump = Clip("spring");
+            game.jetpackClip = Clip("jetpack"); game.snowballPlayer = Clip("hit"); game.snowballWall = Clip("wall");
+
+            var fox = At(SpriteObject(root, "fox", 100), 0, -483);
+            fox.tag = "Player";
+            fox.AddComponent<Animator>();
+            fox.AddComponent<Rigidbody2D>();
+            Child(fox, "protection");
+            game.fox = fox.AddComponent<ICY_Fox>();
+            game.fox.game = game;
+            var input = Child(root, "input").AddComponent<ICY_Input>();
+            input.fox = game.fox;
+            input.right = Add<Image>(root, "rightHint");
+            input.left = Add<Image>(root, "leftHint");
+            game.input = input;
+            game.bg = SpriteObject(root, "wall").AddComponent<SpriteScroller>();
+
+            var follow = camera.gameObject.AddComponent<ICY_CameraFollow>();
+            follow.target = fox.transform;
+            follow.fox = fox;
+        }
+
+        static GameObject Platform(string tag)
+        {
+            var platform = Prefab("platform", typeof(SpriteRenderer), typeof(Animator), typeof(ICY_Platform));
+            platform.tag = tag;
+            platform.AddComponent<BoxCollider2D>().size = new Vector2(200, 40);
+            Child(platform, "particles", typeof(ParticleSystem));
+            return platform;
+        }
     }
 }

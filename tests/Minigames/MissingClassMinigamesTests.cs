@@ -198,5 +198,48 @@ namespace Game.Tests
             Assert.Equal(10, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void IcyTheFoxClimbsSteersCollectsMeatAndFallsOutOfView()
+        {
+            var game = MinigameScene.Play("ICY", MissingClassScenes.Icy);
+            var icy = UnityEngine.Object.FindObjectOfType<ICY_GameController>();
+            var fox = icy.fox;
+            var body = fox.GetComponent<Rigidbody2D>();
+            Assert.InRange(icy.currentPlatforms.Count(p => p.activeSelf), 4, 8); // four, some with a second beside
+            Touch(100, 100, TouchPhase.Began);
+            Assert.True(game.isGameStarted);
+            Assert.Equal(2000f, body.velocity.y);
+
+            var right = new Vector2(Screen.width - 10, 100);
+            Touch(right.x, right.y, TouchPhase.Began);
+            Input.SetTouches(new Touch { fingerId = 0, position = right, phase = TouchPhase.Stationary });
+            Host.Frames(10);
+            Input.SetTouches();
+            Assert.True(icy.input.movingRight);
+            Assert.Equal(900f, body.velocity.x, 1);
+
+            // The fox rises as physics would move it, takes a meat on the way and climbs past the
+            // height where everything is shifted down.
+            fox.transform.position = new Vector3(0, 1000);
+            Host.Frames(2);
+            Assert.Equal(50, game.GetScore());
+            fox.SendMessage("OnTriggerEnter2D", icy.currentMeats[0].GetComponent<Collider2D>());
+            Host.Frame();
+            Assert.Equal(60, game.GetScore());
+            Host.Frames(100);
+            float wall = icy.bg.transform.position.y;
+            fox.transform.position = new Vector3(0, 32000);
+            Host.Frame();
+            Assert.Equal(2000f, fox.transform.position.y);
+            Assert.Equal(wall - 30000, icy.bg.transform.position.y); // the wall keeps its place on screen
+            Host.Frame();
+            Assert.Equal(2000 / 20 + 10 + 1500, game.GetScore());
+
+            fox.transform.position = new Vector3(0, Camera.main.transform.position.y - 1200);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(1610, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -334,5 +334,73 @@ namespace Game.Tests
             Child(platform, "particles", typeof(ParticleSystem));
             return platform;
         }
+
+        /// <summary>CD: the rooster with its tray, running and idle poses, the ground, the two rows
+        /// of nests, five hens with their egg points, the lives, clouds and the marks the manager
+        /// and the eggs look up, and the pool of eggs with their shadow and cracked pictures.</summary>
+        public static void Cd(GameObject elements)
+        {
+            MainCamera(960);
+            var root = Child(elements, "game_root");
+            var game = Child(root, "game").AddComponent<CD_GameManager>();
+            var marks = new[] { "cockOriginY", "eggShadowPos", "rayCastDown", "rayCastUp", "controlPointLeft", "controlPointRight",
+                "cloudControlLeft", "cloudControlRight", "controlEggLeft", "controlEggRight" };
+            var at = new[] { new Vector2(0, -700), new Vector2(0, -850), new Vector2(0, -200), new Vector2(0, 300), new Vector2(-400, 0),
+                new Vector2(400, 0), new Vector2(-800, 0), new Vector2(800, 0), new Vector2(-540, 0), new Vector2(540, 0) };
+            for (int i = 0; i < marks.Length; i++) At(Child(root, marks[i]), at[i].x, at[i].y);
+            Child(root, "rope", typeof(AudioSource));
+            At(SpriteObject(root, "ground", 100), 0, -900).AddComponent<AudioSource>();
+            root.transform.Find("ground").GetComponent<BoxCollider2D>().size = new Vector2(2000, 100);
+
+            var cock = At(Child(root, "cock", typeof(AudioSource), typeof(Rigidbody2D)), 0, -700);
+            var tray = At(Child(cock, "tray"), 0, -550);
+            tray.AddComponent<BoxCollider2D>().size = new Vector2(200, 20);
+            At(Child(tray, "leftPoint"), -100, -550);
+            At(Child(tray, "rightPoint"), 100, -550);
+            game.cock = cock;
+            game.cockIdle = Child(cock, "idle");
+            game.cockRun = Child(cock, "run", typeof(Animator), typeof(AudioSource));
+            game.cockRun.GetComponent<Animator>().Play("watch"); // the controller's first state
+            var body = SpriteObject(game.cockRun, "body");
+            body.transform.localScale = new Vector3(5000, 1, 1); // 200 wide
+            game.cockRunSprites = new List<SpriteRenderer> { body.GetComponent<SpriteRenderer>() };
+
+            game.nests = new List<GameObject>();
+            foreach (var nest in new[] { "nest1l", "nest1r", "nest2l", "nest2r" })
+            {
+                var go = At(SpriteObject(root, nest, 150), nest.EndsWith("l") ? -400 : 400, nest.StartsWith("nest1") ? -300 : 100);
+                go.AddComponent<AudioSource>();
+                go.AddComponent<CD_Nest>();
+                game.nests.Add(go);
+            }
+            At(Child(game.nests[0], "nest1l_front"), -400, -300);
+
+            game.chickens = new List<GameObject>();
+            for (int i = 0; i < 5; i++)
+            {
+                var hen = At(Child(root, "chicken" + i, typeof(Animator)), -400 + i * 200, 800);
+                At(Child(hen, "eggPoint"), -400 + i * 200, 750);
+                game.chickens.Add(hen);
+            }
+            game.counter = new List<GameObject>();
+            for (int i = 0; i < 4; i++) game.counter.Add(SpriteObject(Child(root, "life" + i), "icon").transform.parent.gameObject);
+            game.ropeAudioSources = new List<AudioSource> { root.AddComponent<AudioSource>(), root.AddComponent<AudioSource>() };
+            game.ropeAudioClips = new List<AudioClip> { Clip("rope1"), Clip("rope2") };
+            game.tips = Child(root, "tips");
+            game.cloudUp = Child(root, "cloudUp");
+            game.cloudDown = Child(root, "cloudDown");
+            game.eggs = new List<GameObject>();
+            game.eggsBroken = new List<GameObject>();
+
+            var egg = Prefab("egg", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(AudioSource));
+            egg.AddComponent<CircleCollider2D>().radius = 30;
+            var cdEgg = egg.AddComponent<CD_Egg>();
+            cdEgg.shadow = SpriteObject(egg, "shadow");
+            cdEgg.eggSpr = cdEgg.eggGoodSpr = cdEgg.eggBadSpr = cdEgg.eggSprBroken = cdEgg.eggBrokenBadSpr = Blank();
+            cdEgg.eggBrokenSprites = new List<Sprite> { Blank(), Blank(), Blank() };
+            cdEgg.eggGolgBrokenSprites = new List<Sprite> { Blank(), Blank(), Blank() };
+            cdEgg.eggBadBrokenSprites = new List<Sprite> { Blank(), Blank(), Blank() };
+            game.eggSpawner = Pool(root, "eggs", egg, 10);
+        }
     }
 }

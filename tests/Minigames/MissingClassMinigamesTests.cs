@@ -241,5 +241,43 @@ namespace Game.Tests
             Assert.Equal(1610, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void CdTheRoosterRunsToATouchANestCatchesAnEggAndFourBrokenEggsEndIt()
+        {
+            var game = MinigameScene.Play("CD", MissingClassScenes.Cd);
+            var cd = UnityEngine.Object.FindObjectOfType<CD_GameManager>();
+            Assert.True(game.isGameStarted);
+
+            var right = Camera.main.WorldToScreenPoint(new Vector3(300, 0));
+            Touch(right.x, right.y, TouchPhase.Began);
+            Input.SetTouches(new Touch { fingerId = 0, position = right, phase = TouchPhase.Stationary });
+            Host.Frames(10);
+            Input.SetTouches();
+            Assert.InRange(cd.cock.transform.position.x, 8 * 12f - 1, 9 * 12f + 1); // 600 a second once running
+
+            Assert.True(Host.RunUntil(() => cd.eggs.Count == 1, 200)); // a hen lays after 2.2 s
+            var egg = cd.eggs[0];
+            // It falls as physics would move it, over the lower left nest.
+            egg.transform.position = new Vector3(-400, -250);
+            egg.GetComponent<Rigidbody2D>().velocity = new Vector2(0, -300);
+            Host.Frame();
+            Assert.Equal(100, game.GetScore());
+            Assert.Empty(cd.eggs);
+            Host.Frames(100);
+            Assert.False(egg.activeSelf);
+
+            var ground = GameObject.Find("ground").GetComponent<Collider2D>();
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.True(Host.RunUntil(() => cd.eggs.Count == 1, 200));
+                Assert.True(game.isRunning);
+                cd.eggs[0].SendMessage("OnCollisionEnter2D", new Collision2D(ground));
+            }
+            Assert.False(game.isRunning);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(100, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

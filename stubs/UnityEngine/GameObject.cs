@@ -46,10 +46,23 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
+        /// <summary>A new component of the type. Unity makes one whose constructors all take arguments
+        /// without running them: the nearest base type's parameterless constructor sets up the rest.</summary>
+        static Component NewComponent(Type type)
+        {
+            const System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            if (type.GetConstructor(any, null, Type.EmptyTypes, null) != null) return (Component)Activator.CreateInstance(type, true);
+            var component = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            var baseType = type.BaseType;
+            while (baseType.GetConstructor(any, null, Type.EmptyTypes, null) == null) baseType = baseType.BaseType;
+            baseType.GetConstructor(any, null, Type.EmptyTypes, null).Invoke(component, null);
+            return (Component)component;
+        }
+
         public Component AddComponent(Type type)
         {
             if (typeof(Transform).IsAssignableFrom(type) && type.IsInstanceOfType(transform)) return transform;
-            var component = (Component)Activator.CreateInstance(type, true);
+            var component = NewComponent(type);
             if (component is Transform t)
             {
                 // A RectTransform takes the place of the plain Transform, keeping its place in the tree.

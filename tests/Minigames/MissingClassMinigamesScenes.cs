@@ -402,5 +402,56 @@ namespace Game.Tests
             cdEgg.eggBadBrokenSprites = new List<Sprite> { Blank(), Blank(), Blank() };
             game.eggSpawner = Pool(root, "eggs", egg, 10);
         }
+
+        /// <summary>BUB2: the centre ball ("srodek") that carries the cluster, the bug with its
+        /// launcher, the walls, the pools of balls (two colours) and points labels, the sounds and
+        /// the input.</summary>
+        public static void Bub2(GameObject elements)
+        {
+            MainCamera(960);
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<BUB2_GameController>();
+            game.startRings = 1;
+            game.ballSound = root.AddComponent<AudioSource>();
+            game.gameSound = root.AddComponent<AudioSource>();
+            game.shootClip = Clip("shoot"); game.hitBallClip = Clip("hit"); game.hitWallClip = Clip("wall");
+            game.resetBallClip = Clip("reset"); game.loadClip = Clip("load"); game.lostClip = Clip("lost");
+            game.ballSprites = new List<Sprite> { Blank(), Blank() };
+            game.centerBall = Ball(At(Child(root, "srodek"), 0, 200));
+            game.centerBall.isCenterBall = true;
+            game.bug = At(Child(root, "bug", typeof(Animator)), 0, -500);
+            Child(game.bug, "czolki3");
+            var walls = new List<Collider2D>();
+            foreach (var wall in new[] { "left", "right", "top" })
+            {
+                var go = Child(root, wall);
+                go.tag = "Wall";
+                walls.Add(go.AddComponent<BoxCollider2D>());
+            }
+            game.BoundsColliders = walls.ToArray();
+            game.wallParticles = Add<ParticleSystem>(root, "wallParticles");
+            var ball = Prefab("ball");
+            Ball(ball);
+            game.ballsPool = Pool(root, "balls", ball, 60);
+            game.plusPointsPool = Pool(root, "plusPoints", PointsLabel<BUB2_PlusPoints>("points"), 10);
+            game.pointsParent = Child(root, "pointsCanvas", typeof(RectTransform), typeof(Canvas)).transform;
+            game.currentBalls = new List<GameObject>();
+            game.newBalls = new List<BUB2_Ball>();
+            var input = Child(root, "input").AddComponent<BUB2_Input>();
+            input.bug = game.bug;
+            input.game = game;
+        }
+
+        static BUB2_Ball Ball(GameObject go)
+        {
+            go.tag = "Interactive";
+            go.AddComponent<SpriteRenderer>().sprite = Blank();
+            go.AddComponent<Rigidbody2D>();
+            go.AddComponent<CircleCollider2D>().radius = 40;
+            go.AddComponent<Animator>();
+            var ball = go.AddComponent<BUB2_Ball>();
+            ball.neighbors = new List<BUB2_Ball>();
+            return ball;
+        }
     }
 }

@@ -279,5 +279,50 @@ namespace Game.Tests
             Assert.Equal(100, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void Bub2AShotAimedAtTheClusterBurstsThreeOfItsColourAndABallOutOfTheFieldEndsIt()
+        {
+            var game = MinigameScene.Play("BUB2", MissingClassScenes.Bub2);
+            var bub = UnityEngine.Object.FindObjectOfType<BUB2_GameController>();
+            var cluster = bub.currentBalls.Select(b => b.GetComponent<BUB2_Ball>()).ToList();
+            Assert.Equal(6, cluster.Count); // a ring around the centre
+            Touch(300, 300, TouchPhase.Began);
+            Assert.True(game.isGameStarted);
+            Host.Frame();
+            var shot = bub.currentBall;
+            Assert.True(shot.readyToShoot);
+
+            // Aimed straight up (a touch below the bug, in the middle), released: shot.
+            var below = Camera.main.WorldToScreenPoint(new Vector3(0, -800));
+            Touch(below.x, below.y, TouchPhase.Began);
+            Touch(below.x, below.y, TouchPhase.Ended);
+            Assert.Same(shot, bub.movingBall);
+            Assert.Equal(new Vector2(0, bub.shootForce), shot.Rigid.velocity);
+            Host.Frame();
+            Assert.NotNull(bub.currentBall); // the next one is loaded meanwhile
+            Assert.False(bub.currentBall.readyToShoot);
+
+            // One colour for the shot and the two balls of the ring at its landing place (right
+            // and upper right of the centre), the other for the rest.
+            Func<int, int, BUB2_Ball> at = (x, y) => cluster.Single(b => b.x == x && b.y == y);
+            foreach (var b in cluster) b.id = 1;
+            at(1, 0).id = at(0, 1).id = shot.id = 0;
+            var slot = bub.centerBall.transform.TransformPoint(new Vector3(1.5f * 80, 0.866f * 80));
+            shot.transform.position = slot + new Vector3(5, -5); // where it flew, as physics would move it
+            shot.SendMessage("OnCollisionEnter2D", new Collision2D(at(0, 1).GetComponent<Collider2D>()));
+            Assert.Equal(new Vector3(1.5f * 80, 0.866f * 80), shot.transform.localPosition);
+            Assert.True(shot.destroyed && at(1, 0).destroyed && at(0, 1).destroyed);
+            Host.Frames(40);
+            Assert.Equal(30, game.GetScore());
+            Assert.Equal(4, bub.currentBalls.Count);
+            Assert.False(at(1, 0).gameObject.activeSelf);
+            Assert.True(bub.currentBall.readyToShoot);
+
+            at(-1, 0).transform.position = new Vector3(-500, 200); // the spinning cluster hits the side
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(30, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -380,10 +380,7 @@ public class BUB2_GameController : MonoBehaviour
 
 	public Vector2 RotateVector2 (Vector2 vector, float degrees)
 	{
-		float radians = degrees * Mathf.Deg2Rad;
-		float cos = Mathf.Cos (radians);
-		float sin = Mathf.Sin (radians);
-		return new Vector2 (vector.x * cos - vector.y * sin, vector.x * sin + vector.y * cos);
+		return vector.RotatedAround (Vector2.zero, degrees * Mathf.Deg2Rad);
 	}
 
 	//a ball of the cluster out of the field ends the game after a second

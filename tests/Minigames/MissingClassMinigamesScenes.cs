@@ -453,5 +453,71 @@ namespace Game.Tests
             ball.neighbors = new List<BUB2_Ball>();
             return ball;
         }
+
+        /// <summary>ARK: the paddle in its three sizes carried by two cavemen (with their legs), the
+        /// ball waiting on it with its trail, a wall of three blocks (red, orange, magneta), the
+        /// walls with the trigger below, the lives and the drag area.</summary>
+        public static void Ark(GameObject elements)
+        {
+            MainCamera(960);
+            var root = Child(elements, "game_root", typeof(AudioSource));
+            var game = root.AddComponent<ARK_GameController>();
+            game.ballSound = root.GetComponent<AudioSource>();
+            game.hitPlatform = Clip("platform"); game.hitGlue = Clip("glue"); game.hitBlock = Clip("block");
+            game.hitWall = Clip("wall"); game.explode = Clip("explode");
+            game.platformNormal = Paddle(root, "platformNormal", 350);
+            game.platformShort = Paddle(root, "platformShort", 230);
+            game.platformExtended = Paddle(root, "platformExtended", 450);
+            game.platformShort.SetActive(false);
+            game.platformExtended.SetActive(false);
+            game.currentPlatform = game.platformNormal;
+            game.caveman1 = At(Child(root, "caveman1"), -120, -560);
+            game.caveman2 = At(Child(root, "caveman2"), 107, -560);
+            Child(game.caveman1, "legs", typeof(Animator));
+            Child(game.caveman2, "legs", typeof(Animator));
+            game.extraLife1 = Child(root, "extraLife1");
+            game.extraLife2 = Child(root, "extraLife2");
+            game.rope = Child(root, "rope");
+
+            var ball = At(SpriteObject(game.platformNormal, "ball"), 0, -460);
+            ball.tag = "Interactive";
+            ball.AddComponent<CircleCollider2D>().radius = 20;
+            ball.AddComponent<Rigidbody2D>().isKinematic = true;
+            Child(ball, "trail").AddComponent<TrailRenderer>();
+            game.balls = new List<ARK_Ball> { ball.AddComponent<ARK_Ball>() };
+
+            game.currentBlocks = new List<ARK_Block>();
+            var colours = new[] { "red", "orange", "magneta" };
+            for (int i = 0; i < 3; i++)
+            {
+                var block = At(SpriteObject(root, "block" + i, 100), -200 + i * 200, 400);
+                block.tag = "Deadly";
+                block.AddComponent<Animator>();
+                Child(block, "nextBlockSprite");
+                var arkBlock = block.AddComponent<ARK_Block>();
+                arkBlock.startColor = colours[i];
+                game.currentBlocks.Add(arkBlock);
+            }
+            foreach (var wall in new[] { "left", "right", "top", "bottom" })
+            {
+                var go = Child(root, wall);
+                go.tag = "Wall";
+                go.AddComponent<BoxCollider2D>().isTrigger = wall == "bottom";
+            }
+            game.currentBoosts = new List<GameObject>();
+            game.timers = new List<ARK_Timer>();
+            var input = Child(root, "dragArea").AddComponent<ARK_InputController>();
+            input.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2000, 2000);
+            input.game = game;
+            game.input = input;
+        }
+
+        static GameObject Paddle(GameObject root, string name, float length)
+        {
+            var paddle = At(SpriteObject(root, name), 0, -500);
+            paddle.AddComponent<BoxCollider2D>().size = new Vector2(length, 30);
+            foreach (var part in new[] { "glue", "cannon_left", "cannon_right" }) Child(paddle, part).SetActive(false);
+            return paddle;
+        }
     }
 }

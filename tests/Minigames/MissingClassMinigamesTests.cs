@@ -324,5 +324,55 @@ namespace Game.Tests
             Assert.Equal(30, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void ArkTheDraggedPaddleLaunchesTheBallBlocksBreakByTheirColourAndThreeLostBallsEndIt()
+        {
+            var game = MinigameScene.Play("ARK", MissingClassScenes.Ark);
+            var ark = UnityEngine.Object.FindObjectOfType<ARK_GameController>();
+            var ball = ark.balls[0];
+            var blocks = ark.currentBlocks.ToArray();
+            Assert.Equal(new[] { 3, 2, 1 }, blocks.Select(b => b.lifes));
+
+            // The player holds the paddle and drags it right; the waiting ball goes with it.
+            ark.input.SendMessage("OnMouseDown");
+            var target = Camera.main.WorldToScreenPoint(new Vector3(200, -500));
+            Input.SetTouches(new Touch { fingerId = 0, position = target, phase = TouchPhase.Moved });
+            for (int i = 0; i < 40; i++) { ark.input.SendMessage("OnMouseDrag"); Host.Frame(); }
+            Input.SetTouches();
+            Assert.InRange(ark.currentPlatform.transform.position.x, 190f, 200f);
+            Assert.Equal(ark.currentPlatform.transform.position.x, ball.transform.position.x, 1);
+            ark.input.SendMessage("OnMouseUp");
+            Assert.True(ball.moving);
+            Assert.Equal(new Vector2(0, ark.speed), ball.GetComponent<Rigidbody2D>().velocity);
+
+            // It flies as physics would move it and hits the orange block twice, then the magneta one.
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
+            Assert.Equal(1, blocks[1].lifes);
+            Assert.Equal(0, game.GetScore());
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[2].GetComponent<Collider2D>()));
+            Assert.Equal(2 * 10 + 10, game.GetScore());
+            Host.Frame();
+            Assert.Equal(new[] { blocks[0] }, ark.currentBlocks);
+            blocks[1].SendMessage("DestroyEnd"); // the end of its destroy clip
+            Assert.False(blocks[1].gameObject.activeSelf);
+
+            var below = GameObject.Find("bottom").GetComponent<Collider2D>();
+            ball.SendMessage("OnTriggerEnter2D", below);
+            Assert.False(ark.extraLife1.activeSelf);
+            Host.Frame();
+            Assert.Equal(new[] { ball }, ark.balls); // a new ball waits on the paddle
+            Assert.False(ball.moving);
+            Assert.Same(ark.currentPlatform.transform, ball.transform.parent);
+            ball.SendMessage("OnTriggerEnter2D", below);
+            Host.Frame();
+            Assert.True(game.isRunning);
+            ball.SendMessage("OnTriggerEnter2D", below);
+            Assert.False(game.isRunning);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(30, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

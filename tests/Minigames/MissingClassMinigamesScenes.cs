@@ -519,5 +519,102 @@ namespace Game.Tests
             foreach (var part in new[] { "glue", "cannon_left", "cannon_right" }) Child(paddle, part).SetActive(false);
             return paddle;
         }
+
+        /// <summary>A sprite of that size in world units.</summary>
+        static GameObject Picture(GameObject parent, string name, int width, int height)
+        {
+            var go = Child(parent, name);
+            go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), 1);
+            return go;
+        }
+
+        /// <summary>BC: the octopus with its shield, the walls that go with the camera, two wall
+        /// beams on each side with their top and turning points, two background gradients, the far
+        /// background, the pools of columns, creatures, fish, gold and shields, the texts and the
+        /// marks the manager looks up.</summary>
+        public static void Bc(GameObject elements)
+        {
+            var camera = MainCamera(960);
+            var follow = camera.gameObject.AddComponent<BC_CameraFollow>();
+            foreach (var wall in new[] { "wallLeft", "wallRight" })
+                Child(camera.gameObject, wall).AddComponent<BoxCollider2D>().size = new Vector2(40, 4000);
+            var root = Child(elements, "game_root");
+            var game = root.AddComponent<BC_GameManager>();
+            follow.gameManager = game;
+            game.cameraFollow = follow;
+            var marks = new[] { "cameraStart", "startPoint", "gradient1Start", "gradient2Start", "bg2Start", "plantLeft", "plantRight", "fish1Start", "fish2Start" };
+            var at = new[] { new Vector2(0, 0), new Vector2(0, -300), new Vector2(0, 0), new Vector2(0, 2000), new Vector2(0, 0),
+                new Vector2(-450, 0), new Vector2(450, 0), new Vector2(-300, 500), new Vector2(300, 500) };
+            for (int i = 0; i < marks.Length; i++) At(Child(root, marks[i]), at[i].x, at[i].y);
+            root.transform.Find("cameraStart").position = new Vector3(0, 0, -10);
+            Child(root, "bg2").AddComponent<BC_BackgroundParallax>();
+
+            var octopus = Child(root, "octopus", typeof(Rigidbody2D), typeof(Animator), typeof(ParticleSystem), typeof(AudioSource));
+            octopus.AddComponent<CircleCollider2D>().radius = 50;
+            Child(octopus, "shieldOcto", typeof(SpriteRenderer), typeof(Animator));
+            game.octoScript = octopus.AddComponent<BC_Octopus>();
+            game.octoScript.gameManager = game;
+            game.octopus = octopus;
+            game.fishBody = octopus.GetComponent<Rigidbody2D>();
+            game.octopusStartPos = root.transform.Find("startPoint");
+            follow.target = octopus.transform;
+
+            game.gradient01 = Picture(root, "gradient01", 100, 2000);
+            game.gradient02 = Picture(root, "gradient02", 100, 2000);
+            game.gradients = new List<Transform> { game.gradient01.transform, game.gradient02.transform };
+            game.leftBeams1 = Beams(root, "leftBeams1", out game.lastLeftBeam1, out game.beamPoint1);
+            game.leftBeams2 = Beams(root, "leftBeams2", out game.lastLeftBeam2, out game.beamPoint2);
+            Transform unused;
+            game.rightBeams1 = Beams(root, "rightBeams1", out game.lastRightBeam1, out unused);
+            game.rightBeams2 = Beams(root, "rightBeams2", out game.lastRightBeam2, out unused);
+            game.barrierPointLeft = At(Child(root, "barrierLeft"), -450, 0).transform;
+            game.barrierPointRight = At(Child(root, "barrierRight"), 450, 0).transform;
+
+            game.shieldTimer = Child(root, "shieldTimer");
+            Child(game.shieldTimer, "timer_front").AddComponent<Image>();
+            game.pointsText = Child(root, "pointsText", typeof(MeshRenderer), typeof(TextMesh));
+            game.superJump = Child(root, "superJump", typeof(RectTransform), typeof(Text));
+            game.waves = Child(root, "waves");
+            game.fish1 = Child(root, "fish1");
+            game.fish2 = Child(root, "fish2");
+            game.collectAnim = Child(root, "collect", typeof(SpriteRenderer)).AddComponent<Animator>();
+            game.audioOcto = root.AddComponent<AudioSource>();
+            game.clipShield = Clip("shield"); game.clipWall = Clip("wall"); game.clipGold = Clip("gold");
+            game.clipSuperJump = Clip("superJump"); game.clipEnd = Clip("end");
+            game.clipJump = new List<AudioClip> { Clip("jump1"), Clip("jump2"), Clip("jump3") };
+
+            game.leftSpawner = Pool(root, "columnsLeft", Barrier("column", 0, false));
+            game.rightSpawner = Pool(root, "columnsRight", Barrier("column", 1, false));
+            game.goldSpawner = Pool(root, "gold", Barrier("gold", 2, true), 10);
+            game.shieldSpawner = Pool(root, "shields", Barrier("shield", 3, true), 5);
+            game.purpleLeftSpawner = Pool(root, "purpleLeft", Barrier("purple", 4, false), 10);
+            game.purpleRightSpawner = Pool(root, "purpleRight", Barrier("purple", 5, false), 10);
+            game.fishSpawner = Pool(root, "fishes", Barrier("fish", 6, false), 10);
+            game.barriersLeft = new List<GameObject>(); game.barriersRight = new List<GameObject>();
+            game.gold = new List<GameObject>(); game.shields = new List<GameObject>();
+            game.purpleCreaturesLeft = new List<GameObject>(); game.purpleCreaturesRight = new List<GameObject>();
+            game.fishes = new List<GameObject>();
+        }
+
+        /// <summary>A wall beam 3000 high: its top, and the point the camera passes once it is all
+        /// below the view.</summary>
+        static GameObject Beams(GameObject root, string name, out GameObject top, out Transform point)
+        {
+            var beams = Child(root, name);
+            top = Child(beams, "top");
+            top.transform.localPosition = new Vector3(0, 3000);
+            point = Child(beams, "point").transform;
+            point.localPosition = new Vector3(0, 3960);
+            return beams;
+        }
+
+        static GameObject Barrier(string name, int id, bool pickUp)
+        {
+            var barrier = Prefab(name, typeof(SpriteRenderer));
+            barrier.AddComponent<BoxCollider2D>().size = new Vector2(100, 100);
+            barrier.GetComponent<BoxCollider2D>().isTrigger = pickUp;
+            barrier.AddComponent<BC_Barrier>().idBarrier = id;
+            return barrier;
+        }
     }
 }

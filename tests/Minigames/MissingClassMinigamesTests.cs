@@ -374,5 +374,42 @@ namespace Game.Tests
             Assert.Equal(30, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void BcTheOctopusClimbsOnTapsTakesGoldAndDiesOnAColumn()
+        {
+            var game = MinigameScene.Play("BC", MissingClassScenes.Bc);
+            var bc = UnityEngine.Object.FindObjectOfType<BC_GameManager>();
+            var octopus = bc.octoScript;
+            Host.Frames(30);
+            Assert.True(bc.barriersLeft.Count >= 10 && bc.barriersRight.Count >= 10);
+            Assert.Equal(5, bc.gold.Count);
+
+            var right = Camera.main.WorldToScreenPoint(new Vector3(200, 0));
+            Touch(right.x, right.y, TouchPhase.Began);
+            Assert.False(bc.fishBody.isKinematic);
+            Assert.Equal(new Vector2(500, 940), bc.fishBody.velocity);
+
+            // It rises as physics would move it: a point for each frame at a new height.
+            for (int i = 0; i < 50; i++)
+            {
+                octopus.transform.position += new Vector3(0, 20);
+                Host.Frame();
+            }
+            Assert.Equal(50, game.GetScore());
+            Assert.InRange(Camera.main.transform.position.y, 300f, 700f);
+
+            var coin = bc.gold[0];
+            coin.SendMessage("OnTriggerEnter2D", octopus.GetComponent<Collider2D>());
+            Assert.Equal(100, game.GetScore());
+            Assert.False(coin.activeSelf);
+            Assert.DoesNotContain(coin, bc.gold);
+
+            octopus.SendMessage("OnCollisionEnter2D", new Collision2D(bc.barriersLeft[0].GetComponent<Collider2D>()));
+            Assert.True(game.isRunning); // the death clip plays for 1.5 s first
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(100, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

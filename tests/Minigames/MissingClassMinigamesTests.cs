@@ -13,8 +13,6 @@ namespace Game.Tests
 
         public void Dispose() { GameHost.Restart(); }
 
-        static Minigame Current { get { return MinigameScene.Current; } }
-
         static void Hold(float x, float y) { Input.mousePosition = new Vector3(x, y, 0); Input.SetMouseButton(0, true); }
 
         static void Release() { Input.SetMouseButton(0, false); }

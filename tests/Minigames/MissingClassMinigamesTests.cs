@@ -13,8 +13,6 @@ namespace Game.Tests
 
         public void Dispose() { GameHost.Restart(); }
 
-        static Minigame Current { get { return MinigameScene.Current; } }
-
         static void Hold(float x, float y) { Input.mousePosition = new Vector3(x, y, 0); Input.SetMouseButton(0, true); }
 
         static void Release() { Input.SetMouseButton(0, false); }
@@ -196,6 +194,219 @@ namespace Game.Tests
 
             var summary = MinigameScene.RunToSummary();
             Assert.Equal(10, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void IcyTheFoxClimbsSteersCollectsMeatAndFallsOutOfView()
+        {
+            var game = MinigameScene.Play("ICY", MissingClassScenes.Icy);
+            var icy = UnityEngine.Object.FindObjectOfType<ICY_GameController>();
+            var fox = icy.fox;
+            var body = fox.GetComponent<Rigidbody2D>();
+            Assert.InRange(icy.currentPlatforms.Count(p => p.activeSelf), 4, 8); // four, some with a second beside
+            Touch(100, 100, TouchPhase.Began);
+            Assert.True(game.isGameStarted);
+            Assert.Equal(2000f, body.velocity.y);
+
+            var right = new Vector2(Screen.width - 10, 100);
+            Touch(right.x, right.y, TouchPhase.Began);
+            Input.SetTouches(new Touch { fingerId = 0, position = right, phase = TouchPhase.Stationary });
+            Host.Frames(10);
+            Input.SetTouches();
+            Assert.True(icy.input.movingRight);
+            Assert.Equal(900f, body.velocity.x, 1);
+
+            // The fox rises as physics would move it, takes a meat on the way and climbs past the
+            // height where everything is shifted down.
+            fox.transform.position = new Vector3(0, 1000);
+            Host.Frames(2);
+            Assert.Equal(50, game.GetScore());
+            fox.SendMessage("OnTriggerEnter2D", icy.currentMeats[0].GetComponent<Collider2D>());
+            Host.Frame();
+            Assert.Equal(60, game.GetScore());
+            Host.Frames(100);
+            float wall = icy.bg.transform.position.y;
+            fox.transform.position = new Vector3(0, 32000);
+            Host.Frame();
+            Assert.Equal(2000f, fox.transform.position.y);
+            Assert.Equal(wall - 30000, icy.bg.transform.position.y); // the wall keeps its place on screen
+            Host.Frame();
+            Assert.Equal(2000 / 20 + 10 + 1500, game.GetScore());
+
+            fox.transform.position = new Vector3(0, Camera.main.transform.position.y - 1200);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(1610, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void CdTheRoosterRunsToATouchANestCatchesAnEggAndFourBrokenEggsEndIt()
+        {
+            var game = MinigameScene.Play("CD", MissingClassScenes.Cd);
+            var cd = UnityEngine.Object.FindObjectOfType<CD_GameManager>();
+            Assert.True(game.isGameStarted);
+
+            var right = Camera.main.WorldToScreenPoint(new Vector3(300, 0));
+            Touch(right.x, right.y, TouchPhase.Began);
+            Input.SetTouches(new Touch { fingerId = 0, position = right, phase = TouchPhase.Stationary });
+            Host.Frames(10);
+            Input.SetTouches();
+            Assert.InRange(cd.cock.transform.position.x, 8 * 12f - 1, 9 * 12f + 1); // 600 a second once running
+
+            Assert.True(Host.RunUntil(() => cd.eggs.Count == 1, 200)); // a hen lays after 2.2 s
+            var egg = cd.eggs[0];
+            // It falls as physics would move it, over the lower left nest.
+            egg.transform.position = new Vector3(-400, -250);
+            egg.GetComponent<Rigidbody2D>().velocity = new Vector2(0, -300);
+            Host.Frame();
+            Assert.Equal(100, game.GetScore());
+            Assert.Empty(cd.eggs);
+            Host.Frames(100);
+            Assert.False(egg.activeSelf);
+
+            var ground = GameObject.Find("ground").GetComponent<Collider2D>();
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.True(Host.RunUntil(() => cd.eggs.Count == 1, 200));
+                Assert.True(game.isRunning);
+                cd.eggs[0].SendMessage("OnCollisionEnter2D", new Collision2D(ground));
+            }
+            Assert.False(game.isRunning);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(100, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void Bub2AShotAimedAtTheClusterBurstsThreeOfItsColourAndABallOutOfTheFieldEndsIt()
+        {
+            var game = MinigameScene.Play("BUB2", MissingClassScenes.Bub2);
+            var bub = UnityEngine.Object.FindObjectOfType<BUB2_GameController>();
+            var cluster = bub.currentBalls.Select(b => b.GetComponent<BUB2_Ball>()).ToList();
+            Assert.Equal(6, cluster.Count); // a ring around the centre
+            Touch(300, 300, TouchPhase.Began);
+            Assert.True(game.isGameStarted);
+            Host.Frame();
+            var shot = bub.currentBall;
+            Assert.True(shot.readyToShoot);
+
+            // Aimed straight up (a touch below the bug, in the middle), released: shot.
+            var below = Camera.main.WorldToScreenPoint(new Vector3(0, -800));
+            Touch(below.x, below.y, TouchPhase.Began);
+            Touch(below.x, below.y, TouchPhase.Ended);
+            Assert.Same(shot, bub.movingBall);
+            Assert.Equal(new Vector2(0, bub.shootForce), shot.Rigid.velocity);
+            Host.Frame();
+            Assert.NotNull(bub.currentBall); // the next one is loaded meanwhile
+            Assert.False(bub.currentBall.readyToShoot);
+
+            // One colour for the shot and the two balls of the ring at its landing place (right
+            // and upper right of the centre), the other for the rest.
+            Func<int, int, BUB2_Ball> at = (x, y) => cluster.Single(b => b.x == x && b.y == y);
+            foreach (var b in cluster) b.id = 1;
+            at(1, 0).id = at(0, 1).id = shot.id = 0;
+            var slot = bub.centerBall.transform.TransformPoint(new Vector3(1.5f * 80, 0.866f * 80));
+            shot.transform.position = slot + new Vector3(5, -5); // where it flew, as physics would move it
+            shot.SendMessage("OnCollisionEnter2D", new Collision2D(at(0, 1).GetComponent<Collider2D>()));
+            Assert.Equal(new Vector3(1.5f * 80, 0.866f * 80), shot.transform.localPosition);
+            Assert.True(shot.destroyed && at(1, 0).destroyed && at(0, 1).destroyed);
+            Host.Frames(40);
+            Assert.Equal(30, game.GetScore());
+            Assert.Equal(4, bub.currentBalls.Count);
+            Assert.False(at(1, 0).gameObject.activeSelf);
+            Assert.True(bub.currentBall.readyToShoot);
+
+            at(-1, 0).transform.position = new Vector3(-500, 200); // the spinning cluster hits the side
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(30, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void ArkTheDraggedPaddleLaunchesTheBallBlocksBreakByTheirColourAndThreeLostBallsEndIt()
+        {
+            var game = MinigameScene.Play("ARK", MissingClassScenes.Ark);
+            var ark = UnityEngine.Object.FindObjectOfType<ARK_GameController>();
+            var ball = ark.balls[0];
+            var blocks = ark.currentBlocks.ToArray();
+            Assert.Equal(new[] { 3, 2, 1 }, blocks.Select(b => b.lifes));
+
+            // The player holds the paddle and drags it right; the waiting ball goes with it.
+            ark.input.SendMessage("OnMouseDown");
+            var target = Camera.main.WorldToScreenPoint(new Vector3(200, -500));
+            Input.SetTouches(new Touch { fingerId = 0, position = target, phase = TouchPhase.Moved });
+            for (int i = 0; i < 40; i++) { ark.input.SendMessage("OnMouseDrag"); Host.Frame(); }
+            Input.SetTouches();
+            Assert.InRange(ark.currentPlatform.transform.position.x, 190f, 200f);
+            Assert.Equal(ark.currentPlatform.transform.position.x, ball.transform.position.x, 1);
+            ark.input.SendMessage("OnMouseUp");
+            Assert.True(ball.moving);
+            Assert.Equal(new Vector2(0, ark.speed), ball.GetComponent<Rigidbody2D>().velocity);
+
+            // It flies as physics would move it and hits the orange block twice, then the magneta one.
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
+            Assert.Equal(1, blocks[1].lifes);
+            Assert.Equal(0, game.GetScore());
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[2].GetComponent<Collider2D>()));
+            Assert.Equal(2 * 10 + 10, game.GetScore());
+            Host.Frame();
+            Assert.Equal(new[] { blocks[0] }, ark.currentBlocks);
+            blocks[1].SendMessage("DestroyEnd"); // the end of its destroy clip
+            Assert.False(blocks[1].gameObject.activeSelf);
+
+            var below = GameObject.Find("bottom").GetComponent<Collider2D>();
+            ball.SendMessage("OnTriggerEnter2D", below);
+            Assert.False(ark.extraLife1.activeSelf);
+            Host.Frame();
+            Assert.Equal(new[] { ball }, ark.balls); // a new ball waits on the paddle
+            Assert.False(ball.moving);
+            Assert.Same(ark.currentPlatform.transform, ball.transform.parent);
+            ball.SendMessage("OnTriggerEnter2D", below);
+            Host.Frame();
+            Assert.True(game.isRunning);
+            ball.SendMessage("OnTriggerEnter2D", below);
+            Assert.False(game.isRunning);
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(30, summary.score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void BcTheOctopusClimbsOnTapsTakesGoldAndDiesOnAColumn()
+        {
+            var game = MinigameScene.Play("BC", MissingClassScenes.Bc);
+            var bc = UnityEngine.Object.FindObjectOfType<BC_GameManager>();
+            var octopus = bc.octoScript;
+            Host.Frames(30);
+            Assert.True(bc.barriersLeft.Count >= 10 && bc.barriersRight.Count >= 10);
+            Assert.Equal(5, bc.gold.Count);
+
+            var right = Camera.main.WorldToScreenPoint(new Vector3(200, 0));
+            Touch(right.x, right.y, TouchPhase.Began);
+            Assert.False(bc.fishBody.isKinematic);
+            Assert.Equal(new Vector2(500, 940), bc.fishBody.velocity);
+
+            // It rises as physics would move it: a point for each frame at a new height.
+            for (int i = 0; i < 50; i++)
+            {
+                octopus.transform.position += new Vector3(0, 20);
+                Host.Frame();
+            }
+            Assert.Equal(50, game.GetScore());
+            Assert.InRange(Camera.main.transform.position.y, 300f, 700f);
+
+            var coin = bc.gold[0];
+            coin.SendMessage("OnTriggerEnter2D", octopus.GetComponent<Collider2D>());
+            Assert.Equal(100, game.GetScore());
+            Assert.False(coin.activeSelf);
+            Assert.DoesNotContain(coin, bc.gold);
+
+            octopus.SendMessage("OnCollisionEnter2D", new Collision2D(bc.barriersLeft[0].GetComponent<Collider2D>()));
+            Assert.True(game.isRunning); // the death clip plays for 1.5 s first
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(100, summary.score);
             Assert.Empty(Host.Errors);
         }
     }

@@ -199,5 +199,45 @@ namespace Game.Tests
             shape.PossibleSets = new[] { set };
             return shape;
         }
+
+        static Collider2D Orbit(GameObject go, string tag)
+        {
+            var orbit = go.AddComponent<CircleCollider2D>();
+            orbit.radius = 150;
+            orbit.isTrigger = true;
+            go.tag = tag;
+            return orbit;
+        }
+
+        /// <summary>SpaceJourney: the scrolling camera, the space station with its spawn point, the
+        /// astronaut with its jetpack and particles, the screen's tap area, four planets in a row
+        /// with their orbits and a black hole after them.</summary>
+        public static SpaceJourney.SpaceJourneyPlayer Space(GameObject elements, out SpaceJourney.SpaceJourneyPlayerInput input, out Collider2D[] orbits)
+        {
+            Scene(540).gameObject.AddComponent<CameraHorizontalScroller>();
+            var station = Child(elements, "SpaceStation", typeof(Animator), typeof(AudioSource));
+            Child(station, "Spawn").transform.localPosition = new Vector3(100, 0);
+            var go = SpriteObject(elements, "astronaut", typeof(Rigidbody2D), typeof(Animator), typeof(CircleCollider2D));
+            var player = go.AddComponent<SpaceJourney.SpaceJourneyPlayer>();
+            player.spaceStation = station;
+            player.jetpack = Child(go, "jetpack", typeof(Animator)).GetComponent<Animator>();
+            player.particles = Child(go, "particles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            player.jetpackSound = player.explosion = player.dieInHole = player.orbitSound = new AudioClip { name = "sound" };
+            input = Child(elements, "input", typeof(Image)).AddComponent<SpaceJourney.SpaceJourneyPlayerInput>();
+            input.player = player;
+            orbits = new Collider2D[5];
+            for (int i = 0; i < 4; i++)
+            {
+                var planet = Child(elements, "planet" + i);
+                planet.transform.position = new Vector3(-400 + i * 400, 0, 0);
+                planet.AddComponent<SpaceJourney.SpaceJourneyOrbit>().planetIndex = i;
+                orbits[i] = Orbit(Child(planet, "orbit"), "Orbit");
+            }
+            var hole = Child(elements, "blackhole");
+            hole.transform.position = new Vector3(1200, 0, 0);
+            orbits[4] = Orbit(hole, "Orbit");
+            hole.AddComponent<SpaceJourney.SpaceJourneyBlackHole>();
+            return player;
+        }
     }
 }

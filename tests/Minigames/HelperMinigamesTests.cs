@@ -162,5 +162,46 @@ namespace Game.Tests
             Assert.Equal(game.GetScore(), MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>SpaceJourney: the astronaut, sent off, comes (as physics would move it) to the
+        /// edge of an orbit and enters its trigger.</summary>
+        static void FlyInto(SpaceJourney.SpaceJourneyPlayer player, Collider2D orbit)
+        {
+            var body = player.GetComponent<Rigidbody2D>();
+            Assert.False(body.isKinematic);
+            Assert.NotEqual(Vector2.zero, body.velocity);
+            player.transform.position = orbit.transform.position + Vector3.left * 150;
+            player.SendMessage("OnTriggerEnter2D", orbit);
+        }
+
+        [Fact]
+        public void SpaceJourney_JumpsFromOrbitToOrbitScoreUntilABlackHoleSucksTheAstronautIn()
+        {
+            SpaceJourney.SpaceJourneyPlayer player = null;
+            SpaceJourney.SpaceJourneyPlayerInput input = null;
+            Collider2D[] orbits = null;
+            var game = MinigameScene.Play("SpaceJourney", elements => player = Space(elements, out input, out orbits));
+            Host.Frames(150); // the station opens
+            MinigameScene.Click(input);
+            FlyInto(player, orbits[0]); // the first planet scores nothing
+            Host.Frames(10);
+            MinigameScene.Click(input); // a quick eject: combo
+            FlyInto(player, orbits[1]);
+            Assert.Equal(12, game.GetScore()); // 10 a planet, 2.5 a combo, rounded to even
+            Host.Frames(100);
+            MinigameScene.Click(input); // no combo
+            FlyInto(player, orbits[3]);
+            Assert.Equal(12 + 20, game.GetScore()); // two planets on
+            Assert.False(player.spaceStation.activeSelf);
+            Host.Frames(60);
+            Assert.Equal(0.25f, Camera.main.WorldToViewportPoint(orbits[3].transform.position).x, 3); // scrolled to the planet
+
+            MinigameScene.Click(input);
+            FlyInto(player, orbits[4]); // the black hole's orbit holds nothing: it draws in
+            orbits[4].SendMessage("OnTriggerEnter2D", player.GetComponent<Collider2D>());
+            Assert.Equal(32, MinigameScene.RunToSummary().score);
+            Assert.True(game.RemainingTime > 40); // lost, not timed out
+            Assert.Empty(Host.Errors);
+        }
     }
 }

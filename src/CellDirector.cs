@@ -545,7 +545,7 @@ public class CellDirector : MonoBehaviour {
 			{
 				// Each live cell's look is randomized again against the new player level; cells
 				// that die from this are respawned at once.
-				cell.AssignGameObject(cell.assignedGameObject, this, animate:false, forceRandomize:true);
+				cell.AssignGameObject(cell.assignedGameObject, this, reset:false, canSpawnInVisibleArea:true);
 				if (!cell.alive)
 				{
 					--totalCells;
@@ -615,7 +615,7 @@ public class CellDirector : MonoBehaviour {
 						// Sets the level 1 to 2 times minimumLevelDiff below the player's, so the
 						// cell becomes something the player can eat.
 						cell.level = UnityEngine.Random.Range(player.level - 2 * minimumLevelDiff, player.level - minimumLevelDiff);
-						cell.AssignGameObject(cell.assignedGameObject, this, animate:false);
+						cell.AssignGameObject(cell.assignedGameObject, this, reset:false, canSpawnInVisibleArea:false);
 						break;
 					}
 				}
@@ -639,7 +639,7 @@ public class CellDirector : MonoBehaviour {
 						// Sets the level minimumLevelDiff to 4 times minimumLevelDiff above the
 						// player's, making the cell a threat.
 						cell.level = UnityEngine.Random.Range(player.level + minimumLevelDiff, player.level + 4 * minimumLevelDiff);
-						cell.AssignGameObject(cell.assignedGameObject, this, animate:false);
+						cell.AssignGameObject(cell.assignedGameObject, this, reset:false, canSpawnInVisibleArea:false);
 						break;
 					}
 				}
@@ -708,7 +708,7 @@ public class CellDirector : MonoBehaviour {
 		var pool = pools[UnityEngine.Random.Range(0, pools.Length)];
 		var go = pool.Spawn();
 		go.GetComponent<CellBehaviour>().director = this;
-		cell.AssignGameObject(go, this, animate:true, forceRandomize:gameStart, grid:grid);
+		cell.AssignGameObject(go, this, reset:true, canSpawnInVisibleArea:gameStart, gridCell:grid);
 	}
 
 	public void ManageCellSounds(CellBehaviour obj, bool addInstance)

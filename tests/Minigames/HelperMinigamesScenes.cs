@@ -239,5 +239,50 @@ namespace Game.Tests
             hole.AddComponent<SpaceJourney.SpaceJourneyBlackHole>();
             return player;
         }
+
+        /// <summary>Cell: the director (with its pool of cells, the sound slots and the inspector's
+        /// tuning), the player cell with an arrow, the power-up with its arrow and bar, the scrolled
+        /// background, the "green" level-up sound and the tap-to-start area.</summary>
+        public static CellDirector Cell(GameObject elements, out CellTouchArea touch)
+        {
+            var camera = Scene(500);
+            var go = Child(elements, "director");
+            var director = go.AddComponent<CellDirector>();
+            director.camera = camera;
+            director.cellsCount = director.minCellsCount = 30;
+            director.gridSize = 2;
+            director.gameAreaSize = 1500;
+            director.levelScaleDiff = 0.1f; // the player starts at half scale
+            director.moveSpeed = 300;
+            director.minSeeDistance = director.maxSeeDistance = 0;
+            var clip = new AudioClip { name = "cell" };
+            director.SoundSlots = new AudioSource[6];
+            for (int i = 0; i < 6; i++) (director.SoundSlots[i] = Sound(go, "slot" + i)).clip = clip;
+            var pool = Child(go, "cells").AddComponent<ObjectsPool>();
+            pool.singlePoolSize = 30;
+            pool.sourceObject = SpriteObject(null, "cell", typeof(CircleCollider2D), typeof(Animator));
+            pool.sourceObject.layer = LayerMask.NameToLayer("Enemies");
+            pool.sourceObject.GetComponent<CircleCollider2D>().radius = 100;
+            pool.sourceObject.AddComponent<CellBehaviour>().cellsound = clip;
+
+            director.playerObject = SpriteObject(elements, "player", typeof(CircleCollider2D));
+            director.playerObject.GetComponent<CircleCollider2D>().radius = 100;
+            var arrow = SpriteObject(director.playerObject, "arrow", typeof(CellArrow));
+            arrow.SetActive(false);
+            director.arrows = new[] { arrow.GetComponent<CellArrow>() };
+            var powerup = SpriteObject(elements, "powerup", typeof(CircleCollider2D), typeof(AudioSource)).AddComponent<CellPowerUp>();
+            powerup.tag = "Interactive";
+            powerup.level = director;
+            director.powerupArrow = SpriteObject(director.playerObject, "powerupArrow", typeof(CellPowerupArrow)).GetComponent<CellPowerupArrow>();
+            director.powerupArrow.powerup = powerup;
+            director.powerUpProgress = Child(Child(elements, "powerupBar"), "fill", typeof(Image)).GetComponent<Image>();
+            var background = Child(elements, "background", typeof(MeshRenderer));
+            background.transform.localScale = new Vector3(2000, 2000, 1);
+            director.background = background.AddComponent<UVScrolledBackground>();
+            Sound(elements, "green");
+            touch = Child(elements, "touch", typeof(Image)).AddComponent<CellTouchArea>();
+            director.touchObject = touch.gameObject;
+            return director;
+        }
     }
 }

@@ -203,5 +203,42 @@ namespace Game.Tests
             Assert.True(game.RemainingTime > 40); // lost, not timed out
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>Cell: the finger holds on the nearest active cell of that tag until the game's
+        /// score changes or it ends (at most maxFrames).</summary>
+        static void Chase(string tag, Func<bool> until, int maxFrames)
+        {
+            var phase = TouchPhase.Began;
+            for (int i = 0; i < maxFrames && !until(); i++)
+            {
+                var player = GameObject.Find("player").transform.position;
+                var prey = Array.FindAll(UnityEngine.Object.FindObjectsOfType<CellBehaviour>(), c => c.CompareTag(tag));
+                Array.Sort(prey, (a, b) => (a.transform.position - player).sqrMagnitude.CompareTo((b.transform.position - player).sqrMagnitude));
+                Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = Camera.main.WorldToScreenPoint(prey[0].transform.position) });
+                phase = TouchPhase.Moved;
+                Host.Frame();
+            }
+            Input.SetTouches();
+        }
+
+        [Fact]
+        public void Cell_EatingASmallerCellScoresByTheLevelGapUntilABiggerOneEatsThePlayer()
+        {
+            CellTouchArea touch = null;
+            var game = MinigameScene.Play("Cell", elements => { Cell(elements, out touch); UnityEngine.Random.InitState(5); }); // a fixed draw of cells
+            Host.Frames(10);
+            Assert.False(game.isGameStarted);
+            MinigameScene.Click(touch);
+            Assert.True(game.isGameStarted);
+
+            Chase("Interactive", () => game.GetScore() > 0, 1500);
+            // 300 a level; a cell three or fewer levels smaller gives 0.4 of a level, four 0.2.
+            Assert.Contains(game.GetScore(), new[] { 120, 60 });
+            int score = game.GetScore();
+            Chase("Deadly", () => !game.isRunning, 1500);
+            Assert.True(game.RemainingTime > 0); // eaten, not timed out
+            Assert.Equal(score, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

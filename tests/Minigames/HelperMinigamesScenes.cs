@@ -284,5 +284,50 @@ namespace Game.Tests
             director.touchObject = touch.gameObject;
             return director;
         }
+
+        /// <summary>Counts the balls that hear they popped (a test's listener on the ball prefab).</summary>
+        public class PopCounter : MonoBehaviour
+        {
+            public static int Count;
+            void OnBallPopped() { Count++; }
+        }
+
+        /// <summary>An image below a holder that its owner shows and hides.</summary>
+        static Image Bar(GameObject parent, string name) { return Child(Child(parent, name), "fill", typeof(Image)).GetComponent<Image>(); }
+
+        /// <summary>Zuma: the logic with its spawner and path (left to right across the top, then
+        /// down), a ball of one colour, a power-up; the combo counter; the monkey with its launcher,
+        /// aimed by the mouse.</summary>
+        public static ZumaLogic Zuma(GameObject elements, out ZA_RotateMonkey monkey)
+        {
+            Scene(540);
+            PopCounter.Count = 0;
+            var go = Child(elements, "zuma", typeof(AudioSource));
+            var path = go.AddComponent<CurvedPath>();
+            path.points = new[] { new Vector3(-600, 400), new Vector3(0, 400), new Vector3(600, 400), new Vector3(600, 0) };
+            var ball = SpriteObject(null, "ball", typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(MoveAlongPath), typeof(UVScrolledBackground), typeof(AutoScroller), typeof(ZumaBall), typeof(ZM2BallTrail), typeof(PopCounter));
+            ball.GetComponent<ZM2BallTrail>().trail = Child(ball, "trail");
+            var spawner = go.AddComponent<ZumaSpawner>();
+            spawner.path = path;
+            spawner.balls = new[] { ball.GetComponent<ZumaBall>() };
+            var logic = go.AddComponent<ZumaLogic>();
+            logic.stopDisplay = Bar(elements, "stop");
+            logic.powerups = new[] { SpriteObject(null, "rewind", typeof(ZumaPowerupRewind)) };
+            logic.ballArrivalSounds = logic.ballPopSounds = new AudioClip[0];
+            var combo = Child(elements, "combo").AddComponent<BFComboLogic>();
+            combo.comboDisplay = Bar(elements, "comboBar");
+            combo.multiplierDisplay = Child(elements, "multiplier", typeof(Text)).GetComponent<Text>();
+
+            var body = Child(elements, "monkey", typeof(AudioSource));
+            body.transform.position = new Vector3(0, -300);
+            var launcher = body.AddComponent<ZumaLauncher>();
+            launcher.currentBallParent = Child(body, "current").transform;
+            launcher.nextBallParent = Child(body, "next").transform;
+            launcher.launchSounds = new AudioClip[0];
+            monkey = body.AddComponent<ZA_RotateMonkey>();
+            monkey.bazooka = launcher.currentBallParent;
+            monkey.blink = Child(body, "blink");
+            return logic;
+        }
     }
 }

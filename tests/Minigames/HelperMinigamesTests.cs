@@ -240,5 +240,30 @@ namespace Game.Tests
             Assert.Equal(score, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void Zuma_AShotBallPopsTheRunItJoinsUntilTheChainReachesTheEnd()
+        {
+            ZA_RotateMonkey monkey = null;
+            var game = MinigameScene.Play("Zuma", elements => { Zuma(elements, out monkey); });
+            var logic = ZumaLogic.Instance;
+            Assert.True(Host.RunUntil(() => logic.currentBalls.Count >= 8, 300)); // the chain rolls in
+
+            // The player aims at the chain's middle and lets the mouse button go.
+            Input.mousePosition = Camera.main.WorldToScreenPoint(logic.currentBalls[4].transform.position);
+            Input.SetMouseButton(0, true);
+            Host.Frame();
+            Input.SetMouseButton(0, false);
+            Assert.True(Host.RunUntil(() => game.GetScore() > 0, 200));
+            // The shot ball joins the run; a run of n balls pops for 50 a ball past two.
+            Assert.InRange(PopCounter.Count, 3, 20);
+            Assert.Equal(50 * (PopCounter.Count - 2), game.GetScore());
+
+            int score = game.GetScore();
+            Assert.True(Host.RunUntil(() => logic.finished, 3000)); // the chain reaches the end
+            Assert.True(game.RemainingTime > 0);
+            Assert.Equal(score, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

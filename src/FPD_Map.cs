@@ -719,7 +719,7 @@ public class FPD_Map : MonoBehaviour
 		}
 		else
 		{	
-			mObstaclesPool.KillAll(null, false);
+			mObstaclesPool.KillAll(null);
 			mObstacles.Clear();
 		}
 	}
@@ -797,14 +797,14 @@ public class FPD_Map : MonoBehaviour
 		worldSpace -= transform.position;
 		// Moves the origin from the map centre to the top-left corner and flips y, so local y
 		// grows downward. For example, the world centre becomes (300, 422.5).
-		Vector2 localSpace = mMapSize * 0.5f + worldSpace.SetY(-worldSpace.y);
+		Vector2 localSpace = mMapSize * 0.5f + (Vector2)worldSpace.SetY(-worldSpace.y);
 		return localSpace;
 	}
 	
 	private Vector3 LocalToWorld(Vector2 localSpace) {
 		localSpace -= mMapSize * 0.5f;
 		// Exact inverse of WorldToLocal: shift back to the centre and flip y again.
-		return localSpace.SetY(-localSpace.y) + transform.position;
+		return (Vector3)localSpace.SetY(-localSpace.y) + transform.position;
 	}
 	
 	// ------------------------

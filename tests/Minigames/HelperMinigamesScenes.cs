@@ -329,5 +329,34 @@ namespace Game.Tests
             monkey.blink = Child(body, "blink");
             return logic;
         }
+
+        /// <summary>FPD: the map (its box takes the swipes, its pool the fires), the health bar, the
+        /// fireman with his hose and the car below the building, and the prefabs of the windows,
+        /// bricks with their pointers and people who wait at the windows.</summary>
+        public static FPD_Map Fire(GameObject elements)
+        {
+            Scene(500);
+            var go = Child(elements, "map", typeof(BoxCollider2D));
+            go.GetComponent<BoxCollider2D>().size = new Vector2(600, 845);
+            var pool = go.AddComponent<ObjectsPool>();
+            pool.singlePoolSize = 9;
+            pool.sourceObject = SpriteObject(null, "fire ", typeof(ParticleSystem), typeof(BoxCollider2D), typeof(FPD_Fire));
+            var map = go.AddComponent<FPD_Map>();
+            map.Healthbar = Child(elements, "health", typeof(RectTransform));
+            map.Fireman = SpriteObject(elements, "fireman", typeof(Animator), typeof(BoxCollider2D), typeof(FPD_Fireman)).GetComponent<FPD_Fireman>();
+            map.Fireman.transform.position = new Vector3(0, -500);
+            Child(map.Fireman.gameObject, "hose", typeof(ParticleSystem), typeof(FPD_Hose));
+            map.Car = SpriteObject(elements, "car", typeof(Animator), typeof(FPD_Fireman)).GetComponent<FPD_Fireman>();
+            map.Car.transform.position = new Vector3(0, -550);
+            map.Window = SpriteObject(null, "window", typeof(FPD_Window));
+            map.Pointer = SpriteObject(null, "pointer", typeof(FPD_Pointer));
+            var brick = SpriteObject(null, "brick", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(FPD_Brick));
+            brick.GetComponent<FPD_Brick>().fireman = map.Fireman;
+            map.Elements = new[] { brick, brick, brick };
+            var person = SpriteObject(null, "person", typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(FPD_Person));
+            person.GetComponent<FPD_Person>().warning = SpriteObject(person, "warning", typeof(FPD_Warning));
+            map.people = new[] { person, person, person };
+            return map;
+        }
     }
 }

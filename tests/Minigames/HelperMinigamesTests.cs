@@ -265,5 +265,57 @@ namespace Game.Tests
             Assert.Equal(score, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>FPD: the 3 by 3 cell of a world point on the 600 by 845 map (row 0 at the top).</summary>
+        static (int x, int y) CellOf(Vector3 position)
+        {
+            return (Mathf.FloorToInt((position.x + 300) / 200), Mathf.FloorToInt((422.5f - position.y) / (845f / 3)));
+        }
+
+        /// <summary>FPD: a swipe on the map, the mouse going down, moving 100 pixels and going up.</summary>
+        static void Swipe(FPD_Map map, Vector2 direction)
+        {
+            var from = new Vector3(Screen.width / 2f, Screen.height / 2f);
+            Input.mousePosition = from;
+            map.SendMessage("OnMouseDown");
+            Input.mousePosition = from + (Vector3)direction * 100;
+            map.SendMessage("OnMouseUp");
+            Assert.True(Host.RunUntil(() => !map.Fireman.IsOnAnim, 100));
+        }
+
+        [Fact]
+        public void FPD_TheFiremanSwipedToAFireScoresWhileHePutsItOutUntilTheClockEnds()
+        {
+            FPD_Map map = null;
+            // The map is laid out when the game resumes: on the tap that starts it, which the bundled
+            // data does not yet ask for.
+            var game = MinigameScene.Play("FPD", elements => { map = Fire(elements); MinigameScene.GameData("FPD").autostart = false; });
+            MinigameScene.Tap();
+            Host.Frames(100); // the car comes, the fireman walks to the bottom middle
+            var fireman = map.Fireman;
+            Assert.Equal((1, 2), CellOf(fireman.transform.position));
+
+            // The player swipes him to the nearest fire, along the row, then the column.
+            var fires = Array.FindAll(UnityEngine.Object.FindObjectsOfType<FPD_Fire>(), f => f.enabled);
+            Assert.Equal(3, fires.Length);
+            Func<FPD_Fire, int> steps = f => { var c = CellOf(f.transform.position); return Math.Abs(c.x - 1) + Math.Abs(c.y - 2); };
+            Array.Sort(fires, (a, b) => steps(a).CompareTo(steps(b)));
+            var fire = fires[0];
+            var cell = CellOf(fire.transform.position);
+            for (int x = 1; x != cell.x; x += Math.Sign(cell.x - 1)) Swipe(map, Vector2.right * Math.Sign(cell.x - 1));
+            for (int y = 2; y != cell.y; y--) Swipe(map, Vector2.up);
+            Assert.Equal(cell, CellOf(fireman.transform.position));
+
+            fire.SendMessage("OnTriggerEnter2D", fireman.GetComponent<Collider2D>());
+            fireman.GetComponentInChildren<FPD_Hose>().SendMessage("OnTriggerEnter2D", fire.GetComponent<Collider2D>());
+            float size = fire.scale;
+            Assert.True(Host.RunUntil(() => fire == null, 1000)); // put out and gone
+            // A point a physics step while the fire shrinks by 1.5 a second down to 0.1.
+            int points = Mathf.CeilToInt((size - 0.1f) / (Time.fixedDeltaTime * fire.fireHpFallAmount));
+            Assert.InRange(game.GetScore(), points - 1, points + 1);
+            int score = game.GetScore();
+            Assert.Equal(score, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

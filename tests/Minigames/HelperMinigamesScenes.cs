@@ -199,5 +199,164 @@ namespace Game.Tests
             shape.PossibleSets = new[] { set };
             return shape;
         }
+
+        static Collider2D Orbit(GameObject go, string tag)
+        {
+            var orbit = go.AddComponent<CircleCollider2D>();
+            orbit.radius = 150;
+            orbit.isTrigger = true;
+            go.tag = tag;
+            return orbit;
+        }
+
+        /// <summary>SpaceJourney: the scrolling camera, the space station with its spawn point, the
+        /// astronaut with its jetpack and particles, the screen's tap area, four planets in a row
+        /// with their orbits and a black hole after them.</summary>
+        public static SpaceJourney.SpaceJourneyPlayer Space(GameObject elements, out SpaceJourney.SpaceJourneyPlayerInput input, out Collider2D[] orbits)
+        {
+            Scene(540).gameObject.AddComponent<CameraHorizontalScroller>();
+            var station = Child(elements, "SpaceStation", typeof(Animator), typeof(AudioSource));
+            Child(station, "Spawn").transform.localPosition = new Vector3(100, 0);
+            var go = SpriteObject(elements, "astronaut", typeof(Rigidbody2D), typeof(Animator), typeof(CircleCollider2D));
+            var player = go.AddComponent<SpaceJourney.SpaceJourneyPlayer>();
+            player.spaceStation = station;
+            player.jetpack = Child(go, "jetpack", typeof(Animator)).GetComponent<Animator>();
+            player.particles = Child(go, "particles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            player.jetpackSound = player.explosion = player.dieInHole = player.orbitSound = new AudioClip { name = "sound" };
+            input = Child(elements, "input", typeof(Image)).AddComponent<SpaceJourney.SpaceJourneyPlayerInput>();
+            input.player = player;
+            orbits = new Collider2D[5];
+            for (int i = 0; i < 4; i++)
+            {
+                var planet = Child(elements, "planet" + i);
+                planet.transform.position = new Vector3(-400 + i * 400, 0, 0);
+                planet.AddComponent<SpaceJourney.SpaceJourneyOrbit>().planetIndex = i;
+                orbits[i] = Orbit(Child(planet, "orbit"), "Orbit");
+            }
+            var hole = Child(elements, "blackhole");
+            hole.transform.position = new Vector3(1200, 0, 0);
+            orbits[4] = Orbit(hole, "Orbit");
+            hole.AddComponent<SpaceJourney.SpaceJourneyBlackHole>();
+            return player;
+        }
+
+        /// <summary>Cell: the director (with its pool of cells, the sound slots and the inspector's
+        /// tuning), the player cell with an arrow, the power-up with its arrow and bar, the scrolled
+        /// background, the "green" level-up sound and the tap-to-start area.</summary>
+        public static CellDirector Cell(GameObject elements, out CellTouchArea touch)
+        {
+            var camera = Scene(500);
+            var go = Child(elements, "director");
+            var director = go.AddComponent<CellDirector>();
+            director.camera = camera;
+            director.cellsCount = director.minCellsCount = 30;
+            director.gridSize = 2;
+            director.gameAreaSize = 1500;
+            director.levelScaleDiff = 0.1f; // the player starts at half scale
+            director.moveSpeed = 300;
+            director.minSeeDistance = director.maxSeeDistance = 0;
+            var clip = new AudioClip { name = "cell" };
+            director.SoundSlots = new AudioSource[6];
+            for (int i = 0; i < 6; i++) (director.SoundSlots[i] = Sound(go, "slot" + i)).clip = clip;
+            var pool = Child(go, "cells").AddComponent<ObjectsPool>();
+            pool.singlePoolSize = 30;
+            pool.sourceObject = SpriteObject(null, "cell", typeof(CircleCollider2D), typeof(Animator));
+            pool.sourceObject.layer = LayerMask.NameToLayer("Enemies");
+            pool.sourceObject.GetComponent<CircleCollider2D>().radius = 100;
+            pool.sourceObject.AddComponent<CellBehaviour>().cellsound = clip;
+
+            director.playerObject = SpriteObject(elements, "player", typeof(CircleCollider2D));
+            director.playerObject.GetComponent<CircleCollider2D>().radius = 100;
+            var arrow = SpriteObject(director.playerObject, "arrow", typeof(CellArrow));
+            arrow.SetActive(false);
+            director.arrows = new[] { arrow.GetComponent<CellArrow>() };
+            var powerup = SpriteObject(elements, "powerup", typeof(CircleCollider2D), typeof(AudioSource)).AddComponent<CellPowerUp>();
+            powerup.tag = "Interactive";
+            powerup.level = director;
+            director.powerupArrow = SpriteObject(director.playerObject, "powerupArrow", typeof(CellPowerupArrow)).GetComponent<CellPowerupArrow>();
+            director.powerupArrow.powerup = powerup;
+            director.powerUpProgress = Child(Child(elements, "powerupBar"), "fill", typeof(Image)).GetComponent<Image>();
+            var background = Child(elements, "background", typeof(MeshRenderer));
+            background.transform.localScale = new Vector3(2000, 2000, 1);
+            director.background = background.AddComponent<UVScrolledBackground>();
+            Sound(elements, "green");
+            touch = Child(elements, "touch", typeof(Image)).AddComponent<CellTouchArea>();
+            director.touchObject = touch.gameObject;
+            return director;
+        }
+
+        /// <summary>Counts the balls that hear they popped (a test's listener on the ball prefab).</summary>
+        public class PopCounter : MonoBehaviour
+        {
+            public static int Count;
+            void OnBallPopped() { Count++; }
+        }
+
+        /// <summary>An image below a holder that its owner shows and hides.</summary>
+        static Image Bar(GameObject parent, string name) { return Child(Child(parent, name), "fill", typeof(Image)).GetComponent<Image>(); }
+
+        /// <summary>Zuma: the logic with its spawner and path (left to right across the top, then
+        /// down), a ball of one colour, a power-up; the combo counter; the monkey with its launcher,
+        /// aimed by the mouse.</summary>
+        public static ZumaLogic Zuma(GameObject elements, out ZA_RotateMonkey monkey)
+        {
+            Scene(540);
+            PopCounter.Count = 0;
+            var go = Child(elements, "zuma", typeof(AudioSource));
+            var path = go.AddComponent<CurvedPath>();
+            path.points = new[] { new Vector3(-600, 400), new Vector3(0, 400), new Vector3(600, 400), new Vector3(600, 0) };
+            var ball = SpriteObject(null, "ball", typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(MoveAlongPath), typeof(UVScrolledBackground), typeof(AutoScroller), typeof(ZumaBall), typeof(ZM2BallTrail), typeof(PopCounter));
+            ball.GetComponent<ZM2BallTrail>().trail = Child(ball, "trail");
+            var spawner = go.AddComponent<ZumaSpawner>();
+            spawner.path = path;
+            spawner.balls = new[] { ball.GetComponent<ZumaBall>() };
+            var logic = go.AddComponent<ZumaLogic>();
+            logic.stopDisplay = Bar(elements, "stop");
+            logic.powerups = new[] { SpriteObject(null, "rewind", typeof(ZumaPowerupRewind)) };
+            logic.ballArrivalSounds = logic.ballPopSounds = new AudioClip[0];
+            var combo = Child(elements, "combo").AddComponent<BFComboLogic>();
+            combo.comboDisplay = Bar(elements, "comboBar");
+            combo.multiplierDisplay = Child(elements, "multiplier", typeof(Text)).GetComponent<Text>();
+
+            var body = Child(elements, "monkey", typeof(AudioSource));
+            body.transform.position = new Vector3(0, -300);
+            var launcher = body.AddComponent<ZumaLauncher>();
+            launcher.currentBallParent = Child(body, "current").transform;
+            launcher.nextBallParent = Child(body, "next").transform;
+            launcher.launchSounds = new AudioClip[0];
+            monkey = body.AddComponent<ZA_RotateMonkey>();
+            monkey.bazooka = launcher.currentBallParent;
+            monkey.blink = Child(body, "blink");
+            return logic;
+        }
+
+        /// <summary>FPD: the map (its box takes the swipes, its pool the fires), the health bar, the
+        /// fireman with his hose and the car below the building, and the prefabs of the windows,
+        /// bricks with their pointers and people who wait at the windows.</summary>
+        public static FPD_Map Fire(GameObject elements)
+        {
+            Scene(500);
+            var go = Child(elements, "map", typeof(BoxCollider2D));
+            go.GetComponent<BoxCollider2D>().size = new Vector2(600, 845);
+            var pool = go.AddComponent<ObjectsPool>();
+            pool.singlePoolSize = 9;
+            pool.sourceObject = SpriteObject(null, "fire ", typeof(ParticleSystem), typeof(BoxCollider2D), typeof(FPD_Fire));
+            var map = go.AddComponent<FPD_Map>();
+            map.Healthbar = Child(elements, "health", typeof(RectTransform));
+            map.Fireman = SpriteObject(elements, "fireman", typeof(Animator), typeof(BoxCollider2D), typeof(FPD_Fireman)).GetComponent<FPD_Fireman>();
+            map.Fireman.transform.position = new Vector3(0, -500);
+            Child(map.Fireman.gameObject, "hose", typeof(ParticleSystem), typeof(FPD_Hose));
+            map.Car = SpriteObject(elements, "car", typeof(Animator), typeof(FPD_Fireman)).GetComponent<FPD_Fireman>();
+            map.Car.transform.position = new Vector3(0, -550);
+            map.Window = SpriteObject(null, "window", typeof(FPD_Window));
+            map.Pointer = SpriteObject(null, "pointer", typeof(FPD_Pointer));
+            var brick = SpriteObject(null, "brick", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(FPD_Brick));
+            brick.GetComponent<FPD_Brick>().fireman = map.Fireman;
+            map.Elements = new[] { brick, brick, brick };
+            var person = SpriteObject(null, "person", typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(FPD_Person));
+            person.GetComponent<FPD_Person>().warning = SpriteObject(person, "warning", typeof(FPD_Warning));
+            map.people = new[] { person, person, person };
+            return map;
+        }
     }
 }

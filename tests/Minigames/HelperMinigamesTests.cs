@@ -162,5 +162,160 @@ namespace Game.Tests
             Assert.Equal(game.GetScore(), MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>SpaceJourney: the astronaut, sent off, comes (as physics would move it) to the
+        /// edge of an orbit and enters its trigger.</summary>
+        static void FlyInto(SpaceJourney.SpaceJourneyPlayer player, Collider2D orbit)
+        {
+            var body = player.GetComponent<Rigidbody2D>();
+            Assert.False(body.isKinematic);
+            Assert.NotEqual(Vector2.zero, body.velocity);
+            player.transform.position = orbit.transform.position + Vector3.left * 150;
+            player.SendMessage("OnTriggerEnter2D", orbit);
+        }
+
+        [Fact]
+        public void SpaceJourney_JumpsFromOrbitToOrbitScoreUntilABlackHoleSucksTheAstronautIn()
+        {
+            SpaceJourney.SpaceJourneyPlayer player = null;
+            SpaceJourney.SpaceJourneyPlayerInput input = null;
+            Collider2D[] orbits = null;
+            var game = MinigameScene.Play("SpaceJourney", elements => player = Space(elements, out input, out orbits));
+            Host.Frames(150); // the station opens
+            MinigameScene.Click(input);
+            FlyInto(player, orbits[0]); // the first planet scores nothing
+            Host.Frames(10);
+            MinigameScene.Click(input); // a quick eject: combo
+            FlyInto(player, orbits[1]);
+            Assert.Equal(12, game.GetScore()); // 10 a planet, 2.5 a combo, rounded to even
+            Host.Frames(100);
+            MinigameScene.Click(input); // no combo
+            FlyInto(player, orbits[3]);
+            Assert.Equal(12 + 20, game.GetScore()); // two planets on
+            Assert.False(player.spaceStation.activeSelf);
+            Host.Frames(60);
+            Assert.Equal(0.25f, Camera.main.WorldToViewportPoint(orbits[3].transform.position).x, 3); // scrolled to the planet
+
+            MinigameScene.Click(input);
+            FlyInto(player, orbits[4]); // the black hole's orbit holds nothing: it draws in
+            orbits[4].SendMessage("OnTriggerEnter2D", player.GetComponent<Collider2D>());
+            Assert.Equal(32, MinigameScene.RunToSummary().score);
+            Assert.True(game.RemainingTime > 40); // lost, not timed out
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>Cell: the finger holds on the nearest active cell of that tag until the game's
+        /// score changes or it ends (at most maxFrames).</summary>
+        static void Chase(string tag, Func<bool> until, int maxFrames)
+        {
+            var phase = TouchPhase.Began;
+            for (int i = 0; i < maxFrames && !until(); i++)
+            {
+                var player = GameObject.Find("player").transform.position;
+                var prey = Array.FindAll(UnityEngine.Object.FindObjectsOfType<CellBehaviour>(), c => c.CompareTag(tag));
+                Array.Sort(prey, (a, b) => (a.transform.position - player).sqrMagnitude.CompareTo((b.transform.position - player).sqrMagnitude));
+                Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = Camera.main.WorldToScreenPoint(prey[0].transform.position) });
+                phase = TouchPhase.Moved;
+                Host.Frame();
+            }
+            Input.SetTouches();
+        }
+
+        [Fact]
+        public void Cell_EatingASmallerCellScoresByTheLevelGapUntilABiggerOneEatsThePlayer()
+        {
+            CellTouchArea touch = null;
+            var game = MinigameScene.Play("Cell", elements => { Cell(elements, out touch); UnityEngine.Random.InitState(5); }); // a fixed draw of cells
+            Host.Frames(10);
+            Assert.False(game.isGameStarted);
+            MinigameScene.Click(touch);
+            Assert.True(game.isGameStarted);
+
+            Chase("Interactive", () => game.GetScore() > 0, 1500);
+            // 300 a level; a cell three or fewer levels smaller gives 0.4 of a level, four 0.2.
+            Assert.Contains(game.GetScore(), new[] { 120, 60 });
+            int score = game.GetScore();
+            Chase("Deadly", () => !game.isRunning, 1500);
+            Assert.True(game.RemainingTime > 0); // eaten, not timed out
+            Assert.Equal(score, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void Zuma_AShotBallPopsTheRunItJoinsUntilTheChainReachesTheEnd()
+        {
+            ZA_RotateMonkey monkey = null;
+            var game = MinigameScene.Play("Zuma", elements => { Zuma(elements, out monkey); });
+            var logic = ZumaLogic.Instance;
+            Assert.True(Host.RunUntil(() => logic.currentBalls.Count >= 8, 300)); // the chain rolls in
+
+            // The player aims at the chain's middle and lets the mouse button go.
+            Input.mousePosition = Camera.main.WorldToScreenPoint(logic.currentBalls[4].transform.position);
+            Input.SetMouseButton(0, true);
+            Host.Frame();
+            Input.SetMouseButton(0, false);
+            Assert.True(Host.RunUntil(() => game.GetScore() > 0, 200));
+            // The shot ball joins the run; a run of n balls pops for 50 a ball past two.
+            Assert.InRange(PopCounter.Count, 3, 20);
+            Assert.Equal(50 * (PopCounter.Count - 2), game.GetScore());
+
+            int score = game.GetScore();
+            Assert.True(Host.RunUntil(() => logic.finished, 3000)); // the chain reaches the end
+            Assert.True(game.RemainingTime > 0);
+            Assert.Equal(score, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>FPD: the 3 by 3 cell of a world point on the 600 by 845 map (row 0 at the top).</summary>
+        static (int x, int y) CellOf(Vector3 position)
+        {
+            return (Mathf.FloorToInt((position.x + 300) / 200), Mathf.FloorToInt((422.5f - position.y) / (845f / 3)));
+        }
+
+        /// <summary>FPD: a swipe on the map, the mouse going down, moving 100 pixels and going up.</summary>
+        static void Swipe(FPD_Map map, Vector2 direction)
+        {
+            var from = new Vector3(Screen.width / 2f, Screen.height / 2f);
+            Input.mousePosition = from;
+            map.SendMessage("OnMouseDown");
+            Input.mousePosition = from + (Vector3)direction * 100;
+            map.SendMessage("OnMouseUp");
+            Assert.True(Host.RunUntil(() => !map.Fireman.IsOnAnim, 100));
+        }
+
+        [Fact]
+        public void FPD_TheFiremanSwipedToAFireScoresWhileHePutsItOutUntilTheClockEnds()
+        {
+            FPD_Map map = null;
+            // The map is laid out when the game resumes: on the tap that starts it, which the bundled
+            // data does not yet ask for.
+            var game = MinigameScene.Play("FPD", elements => { map = Fire(elements); MinigameScene.GameData("FPD").autostart = false; });
+            MinigameScene.Tap();
+            Host.Frames(100); // the car comes, the fireman walks to the bottom middle
+            var fireman = map.Fireman;
+            Assert.Equal((1, 2), CellOf(fireman.transform.position));
+
+            // The player swipes him to the nearest fire, along the row, then the column.
+            var fires = Array.FindAll(UnityEngine.Object.FindObjectsOfType<FPD_Fire>(), f => f.enabled);
+            Assert.Equal(3, fires.Length);
+            Func<FPD_Fire, int> steps = f => { var c = CellOf(f.transform.position); return Math.Abs(c.x - 1) + Math.Abs(c.y - 2); };
+            Array.Sort(fires, (a, b) => steps(a).CompareTo(steps(b)));
+            var fire = fires[0];
+            var cell = CellOf(fire.transform.position);
+            for (int x = 1; x != cell.x; x += Math.Sign(cell.x - 1)) Swipe(map, Vector2.right * Math.Sign(cell.x - 1));
+            for (int y = 2; y != cell.y; y--) Swipe(map, Vector2.up);
+            Assert.Equal(cell, CellOf(fireman.transform.position));
+
+            fire.SendMessage("OnTriggerEnter2D", fireman.GetComponent<Collider2D>());
+            fireman.GetComponentInChildren<FPD_Hose>().SendMessage("OnTriggerEnter2D", fire.GetComponent<Collider2D>());
+            float size = fire.scale;
+            Assert.True(Host.RunUntil(() => fire == null, 1000)); // put out and gone
+            // A point a physics step while the fire shrinks by 1.5 a second down to 0.1.
+            int points = Mathf.CeilToInt((size - 0.1f) / (Time.fixedDeltaTime * fire.fireHpFallAmount));
+            Assert.InRange(game.GetScore(), points - 1, points + 1);
+            int score = game.GetScore();
+            Assert.Equal(score, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -289,7 +289,7 @@ namespace Game.Tests
             FPD_Map map = null;
             // The map is laid out when the game resumes: on the tap that starts it, which the bundled
             // data does not yet ask for.
-            var game = MinigameScene.Play("FPD", elements => { map = Fire(elements); MinigameScene.GameData("FPD").autostart = false; });
+            var game = MinigameScene.Play("FPD", elements => map = Fire(elements));
             MinigameScene.Tap();
             Host.Frames(100); // the car comes, the fireman walks to the bottom middle
             var fireman = map.Fireman;

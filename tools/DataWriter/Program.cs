@@ -113,7 +113,7 @@ namespace DataWriter
         };
 
         /// <summary>The games whose own scripts start them on the player's tap (they call StartGame).</summary>
-        static readonly HashSet<string> TapToStartGames = new HashSet<string> { "BC", "BF", "BOU", "BR", "BRN", "BUB2", "CAT", "CD", "CF", "CON", "Cell", "DODO", "DP", "EAS", "EC", "FIST", "FruitSnake", "HH", "HY", "ICY", "MMM", "MT", "PM", "RUN", "SAV", "SPI", "SPL", "SRU", "TowerBuilder2", "WAT", "kf" };
+        static readonly HashSet<string> TapToStartGames = new HashSet<string> { "BC", "BF", "BOU", "BR", "BRN", "BUB2", "CAT", "CD", "CF", "CON", "Cell", "DODO", "DP", "EAS", "EC", "FIST", "FPD", "FruitSnake", "HH", "HY", "ICY", "MMM", "MT", "PM", "RUN", "SAV", "SPI", "SPL", "SRU", "TowerBuilder2", "WAT", "kf" };
 
         static readonly HashSet<string> HorizontalGames = new HashSet<string> { "EC", "FPD", "kf", "TowerBuilder", "TowerBuilder2", "SpaceJourney" };
 

@@ -334,5 +334,62 @@ namespace Game.Tests
             slingshot.pointer = Renderer(slingshotObject, "pointer").gameObject;
             game.slingshot = slingshot;
         }
+
+        /// <summary>A particle system with its renderer (Unity's ParticleSystemRenderer, a Renderer).</summary>
+        static ParticleSystem Particles(GameObject parent, string name)
+        {
+            var particles = Child<ParticleSystem>(parent, name);
+            particles.gameObject.AddComponent<Renderer>();
+            return particles;
+        }
+
+        /// <summary>CAR (in pixels: the camera shows 1080x1920): the controller with its background and
+        /// the pools of gold and lava (20x20 boxes) and of the gold dropped on the tracks; the trolley at
+        /// y -400 with its collector (tagged Player, 150x60, 50 above it), its wheels' collider below, its
+        /// wheels, shadows, gold piles and tipped sprites.</summary>
+        public static void Car(GameObject elements)
+        {
+            Camera(960).aspect = 1080f / 1920;
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            var root = Child(elements, "game");
+            var game = root.AddComponent<CAR_GameController>();
+            Renderer(Child(root, "background"), "bg01");
+            game.goldPool = Pool(root, "golds", Thrown(prefabs, "gold", typeof(CAR_Gold)));
+            game.lavaPool = Pool(root, "lavas", Thrown(prefabs, "lava", typeof(CAR_Lava)));
+            var dropped = Prefab(prefabs, "droppedGold", typeof(SpriteRenderer), typeof(Animator), typeof(CAR_DroppedGold));
+            Box(dropped, 20, 20);
+            game.droppedGoldPool = Pool(root, "droppedGolds", dropped);
+            game.explosion = Child<Animator>(elements, "explosion");
+            game.points = Child<Text>(elements, "points");
+            game.pointsParticle = Particles(elements, "pointsParticle");
+            foreach (var sound in new[] { "sparks", "trolley", "volcano", "tracks" })
+                typeof(CAR_GameController).GetField(sound + "Sound").SetValue(game, Audio(root, sound));
+            foreach (var clip in new[] { "collectGold", "collectLava", "turnOverFull", "turnOverMedium", "turnOverEmpty", "throwGold", "throwLava", "dropSmall", "dropBig" })
+                typeof(CAR_GameController).GetField(clip).SetValue(game, Clip(clip));
+
+            var go = Renderer(elements, "trolley").gameObject;
+            go.transform.position = new Vector3(0, -400);
+            var trolley = go.AddComponent<CAR_TrolleyController>();
+            game.trolley = trolley;
+            trolley.game = game;
+            foreach (var part in new[] { "tripped1left", "tripped2left", "tripped1right", "tripped2right", "goldPile1", "goldPile1.5", "goldPile2", "goldPile2.5", "goldPile3", "wheel1", "wheel2", "wheelShadow1", "wheelShadow2" })
+                Renderer(go, part);
+            var collector = Child(go, "collector");
+            collector.tag = "Player";
+            collector.transform.localPosition = new Vector3(0, 50);
+            Box(collector, 150, 60).isTrigger = true;
+            trolley.wheelsCollider = Child(go, "wheels");
+            trolley.wheelsCollider.transform.localPosition = new Vector3(0, -60);
+            Box(trolley.wheelsCollider, 40, 20);
+            trolley.wheelsParticle = Particles(go, "wheelsParticle");
+        }
+
+        static GameObject Thrown(GameObject prefabs, string name, Type script)
+        {
+            var go = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(TrailRenderer), script);
+            Box(go, 20, 20).isTrigger = true;
+            return go;
+        }
     }
 }

@@ -207,5 +207,54 @@ namespace Game.Tests
             Assert.Equal(0f, Game.RemainingTime);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>A frame, then the physics' step: each thrown body moves by its velocity.</summary>
+        static void PhysicsFrame()
+        {
+            Host.Frame();
+            foreach (var body in UnityEngine.Object.FindObjectsOfType<Rigidbody2D>())
+                if (!body.isKinematic) body.transform.position += (Vector3)body.velocity * Time.fixedDeltaTime;
+        }
+
+        /// <summary>Drags the trolley under a falling piece and, when the piece meets its collector,
+        /// sends the trigger that physics would.</summary>
+        static void Catch(CAR_TrolleyController trolley, GameObject piece)
+        {
+            var collector = trolley.transform.Find("collector").GetComponent<Collider2D>();
+            Input.SetTouches(new Touch { position = PooledScenes.Screen(new Vector3(piece.transform.position.x, -400)) });
+            trolley.SendMessage("OnMouseDrag");
+            trolley.SendMessage("OnMouseUp");
+            Input.SetTouches();
+            for (int i = 0; i < 300 && !collector.IsTouching(piece.GetComponent<Collider2D>()); i++) PhysicsFrame();
+            Assert.True(collector.IsTouching(piece.GetComponent<Collider2D>()));
+            piece.SendMessage("OnTriggerEnter2D", collector);
+        }
+
+        /// <summary>CAR: the volcano throws gold and lava up and drops each back where it left the top;
+        /// the trolley, dragged under the first falling gold, catches it (90, 75 or 60 by its kind), then
+        /// under the first falling lava, which blows it up and ends the game.</summary>
+        [Fact]
+        public void CarCatchesAFallingGoldThenALavaThatEndsTheGame()
+        {
+            MinigameScene.Play("CAR", PooledScenes.Car);
+            var trolley = UnityEngine.Object.FindObjectOfType<CAR_TrolleyController>();
+            CAR_Gold gold = null;
+            Assert.True(Host.RunUntil(() => { PhysicsFrame(); return (gold = UnityEngine.Object.FindObjectsOfType<CAR_Gold>().FirstOrDefault(g => g.falling)) != null; }, 1000));
+            int value = new[] { 90, 75, 60 }[gold.goldID];
+            Catch(trolley, gold.gameObject);
+            Host.Frame();
+            Assert.Equal(value, Game.GetScore());
+            Assert.False(gold.gameObject.activeSelf);
+
+            CAR_Lava lava = null;
+            Assert.True(Host.RunUntil(() => { PhysicsFrame(); return (lava = UnityEngine.Object.FindObjectsOfType<CAR_Lava>().FirstOrDefault(l => l.falling && l.transform.position.y > 0)) != null; }, 2000));
+            Catch(trolley, lava.gameObject);
+            Host.Frame();
+            Assert.False(trolley.gameObject.activeSelf);
+
+            var summary = MinigameScene.RunToSummary(200);
+            Assert.Equal(value, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

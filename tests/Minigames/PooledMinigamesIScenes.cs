@@ -21,6 +21,14 @@ namespace Game.Tests
         /// <summary>A prefab: an object under the scene's inactive prefabs holder, which the game copies.</summary>
         public static GameObject Prefab(GameObject prefabs, string name, params Type[] components) { return Child(prefabs, name, components); }
 
+        /// <summary>The scene's inactive holder of the prefabs that the game copies.</summary>
+        public static GameObject Prefabs(GameObject elements)
+        {
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            return prefabs;
+        }
+
         /// <summary>An ObjectsPool of copies of the prefab (made when the scene wakes).</summary>
         public static ObjectsPool Pool(GameObject parent, string name, GameObject prefab, int size = 10)
         {
@@ -39,11 +47,13 @@ namespace Game.Tests
 
         public static AudioClip Clip(string name) { return new AudioClip { name = name, length = 1 }; }
 
-        /// <summary>The scene's camera, tagged MainCamera: half the view's height in world units.</summary>
-        public static Camera Camera(float orthographicSize)
+        /// <summary>The scene's camera, tagged MainCamera: half the view's height in world units; a
+        /// vertical game's camera shows 9:16.</summary>
+        public static Camera Camera(float orthographicSize, bool vertical = false)
         {
             var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
             camera.orthographicSize = orthographicSize;
+            if (vertical) camera.aspect = 9f / 16;
             return camera;
         }
 
@@ -56,8 +66,7 @@ namespace Game.Tests
         public static void Blo(GameObject elements)
         {
             Camera(540);
-            var prefabs = Child(elements, "prefabs");
-            prefabs.SetActive(false);
+            var prefabs = Prefabs(elements);
             var root = Child(elements, "game_root");
             var game = root.AddComponent<BLO_GameController>();
             game.currentBlocks = new System.Collections.Generic.List<GameObject>();
@@ -158,8 +167,7 @@ namespace Game.Tests
         public static void Br(GameObject elements)
         {
             Camera(540).transform.position = new Vector3(0, 0, -10);
-            var prefabs = Child(elements, "prefabs");
-            prefabs.SetActive(false);
+            var prefabs = Prefabs(elements);
             var go = Child(elements, "game");
             var game = go.AddComponent<BR_GameManager>();
             Audio(elements, "river");
@@ -231,10 +239,8 @@ namespace Game.Tests
         /// boost pool (with its helper collider); the boat with its collider child, life bar and texts.</summary>
         public static void Brn(GameObject elements)
         {
-            var camera = Camera(960);
-            camera.aspect = 1080f / 1920;
-            var prefabs = Child(elements, "prefabs");
-            prefabs.SetActive(false);
+            var camera = Camera(960, true);
+            var prefabs = Prefabs(elements);
             Marker(elements, "startBoatPos", 0, -600);
             var game = Child(elements, "game").AddComponent<BRN_GameManager>();
             game.wallSpawner = new System.Collections.Generic.List<ObjectsPool>();
@@ -301,9 +307,8 @@ namespace Game.Tests
         /// slingshot with its rubber and pointer at (0, -500), the oil, the texts and sounds.</summary>
         public static void Bub(GameObject elements)
         {
-            Camera(960).aspect = 1080f / 1920;
-            var prefabs = Child(elements, "prefabs");
-            prefabs.SetActive(false);
+            Camera(960, true);
+            var prefabs = Prefabs(elements);
             var root = Child(elements, "game_root");
             var game = root.AddComponent<BUB_GameController>();
             Child(elements, "balls");
@@ -349,9 +354,8 @@ namespace Game.Tests
         /// wheels, shadows, gold piles and tipped sprites.</summary>
         public static void Car(GameObject elements)
         {
-            Camera(960).aspect = 1080f / 1920;
-            var prefabs = Child(elements, "prefabs");
-            prefabs.SetActive(false);
+            Camera(960, true);
+            var prefabs = Prefabs(elements);
             var root = Child(elements, "game");
             var game = root.AddComponent<CAR_GameController>();
             Renderer(Child(root, "background"), "bg01");
@@ -389,6 +393,78 @@ namespace Game.Tests
         {
             var go = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(TrailRenderer), script);
             Box(go, 20, 20).isTrigger = true;
+            return go;
+        }
+
+        /// <summary>CS (in pixels: the camera shows 1920x1080): the manager on "game" with its bounds and
+        /// start points, the scenery that it recycles, the ankh (+300), the ghost and the forks, the
+        /// platform pool (layer 11) and the poof pool; the hero (the cow) on the start platform.</summary>
+        public static void Cs(GameObject elements)
+        {
+            Camera(540);
+            var prefabs = Prefabs(elements);
+            foreach (var marker in new[] { "boundHigh:400", "boundCenterUp:150", "boundCenterDown:-100", "boundLow:-350", "startForksPoint:-450",
+                "startFlames1:-500", "startTorch:0", "startSign:100", "startSignLong:0", "startColumn:-200", "startCamera:0", "startHeroPoint:-300" })
+                Marker(elements, marker.Split(':')[0], 0, float.Parse(marker.Split(':')[1]));
+            Box(Marker(elements, "start", 0, -330), 300, 20);
+            Child(elements, "podest");
+            var go = Child(elements, "game");
+            var game = go.AddComponent<CS_GameManager>();
+            foreach (var part in new[] { "torch", "column", "sign", "signLong", "flames1", "flames2", "bat", "boundsUp", "boundsCenterUp" })
+                typeof(CS_GameManager).GetField(part).SetValue(game, Renderer(elements, part).gameObject);
+            game.ankh = Pickup(elements, "ankh", 3);
+            game.ghost = Pickup(elements, "ghost", 4);
+            game.forks = Pickup(elements, "forks", 1);
+            game.forks.GetComponent<Collider2D>().isTrigger = false;
+            game.stopSymbol = Child(elements, "stopSymbol");
+            game.stopFront = Child<Image>(game.stopSymbol, "stopFront");
+            game.stopIcons = new System.Collections.Generic.List<Image>();
+            for (int i = 0; i < 3; i++) game.stopIcons.Add(Child<Image>(game.stopSymbol, "icon" + i));
+            game.textPoints = Child(elements, "points", typeof(MeshRenderer), typeof(TextMesh));
+            game.platforms = new System.Collections.Generic.List<GameObject>();
+            game.poofs = new System.Collections.Generic.List<GameObject>();
+            var platform = Pickup(prefabs, "platform", 0);
+            platform.layer = 11;
+            platform.GetComponent<Collider2D>().isTrigger = false;
+            game.spawnerPlatform = Pool(go, "platforms", platform);
+            game.spawnerForks = Pool(go, "forks", Pickup(prefabs, "fork", 1), 2);
+            game.spawnerPoof = Pool(go, "poofs", Prefab(prefabs, "poof", typeof(ParticleSystem)), 4);
+
+            var hero = Renderer(elements, "hero").gameObject;
+            hero.AddComponent<Rigidbody2D>();
+            var cow = hero.AddComponent<CS_Cow>();
+            game.cow = hero;
+            game.cowScrpit = cow;
+            cow.gameManager = game;
+            cow.colCow = Box(hero, 100, 100);
+            cow.animCow = Child<Animator>(hero, "cow_anim");
+            Child(Child(cow.animCow.gameObject, "body"), "head_0");
+            cow.poofNose1 = Child<ParticleSystem>(hero, "poofNose1");
+            cow.poofNose2 = Child<ParticleSystem>(hero, "poofNose2");
+            cow.poofStuff = Child<ParticleSystem>(elements, "poofStuff");
+            cow.audioPlatform = new System.Collections.Generic.List<AudioClip> { Clip("platform") };
+            cow.cowPoints = Clip("points");
+            cow.cowDie = Clip("die");
+            cow.cowStop = Clip("stop");
+            cow.platformSuperJump = Clip("superJump");
+            cow.audioPlayCow = Audio(hero, "cow");
+            cow.audioPlayCow2 = Audio(hero, "cow2");
+            cow.audioPlayPlatform = Audio(hero, "platform");
+            cow.shieldCow = Child(hero, "shield");
+            cow.buttonLeft = Child<Image>(elements, "left");
+            cow.buttonRight = Child<Image>(elements, "right");
+        }
+
+        /// <summary>A CS_Stuff of that kind (0 platform, 1 forks, 3 ankh, 4 ghost) with its sprites and a
+        /// trigger box.</summary>
+        static GameObject Pickup(GameObject parent, string name, int id)
+        {
+            var go = Renderer(parent, name).gameObject;
+            Box(go, 200, 40).isTrigger = true;
+            var stuff = go.AddComponent<CS_Stuff>();
+            stuff.id = id;
+            stuff.sprNormaln = Sprite();
+            stuff.sprSpecial = Sprite();
             return go;
         }
     }

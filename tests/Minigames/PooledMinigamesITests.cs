@@ -256,5 +256,39 @@ namespace Game.Tests
             Assert.Equal(value, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>CS: a press starts the cow's run with a jump; the ankh that appears a second later
+        /// gives 300 when the cow reaches it; while the right side is held the cow flies forward, and
+        /// the accumulated 1.5 a forward frame gives two points each time it passes 2; the cow falls
+        /// below the death line and the game ends.</summary>
+        [Fact]
+        public void CsScoresTheAnkhAndTheWayForward()
+        {
+            MinigameScene.Play("CS", PooledScenes.Cs);
+            var cs = UnityEngine.Object.FindObjectOfType<CS_GameManager>();
+            var cow = cs.cowScrpit;
+            MouseAt(new Vector3(500, 0));
+            MinigameScene.Tap();
+            Assert.True(Host.RunUntil(() => cs.ankh.activeSelf, 100));
+            Host.Frame();
+            Assert.True(cs.platforms.Count >= 3);
+            Assert.True(cow.GetComponent<Rigidbody2D>().velocity.y > 0);
+
+            cow.transform.position = cs.ankh.transform.position; // where its jump carries it
+            cs.ankh.SendMessage("OnTriggerEnter2D", cow.colCow);
+            Host.Frame();
+            Assert.Equal(300, Game.GetScore());
+            Assert.False(cs.ankh.activeSelf);
+
+            Input.SetMouseButton(0, true);
+            for (int i = 0; i < 40; i++) PhysicsFrame();
+            Assert.Equal(300 + 2 * 29, Game.GetScore());
+            Input.SetMouseButton(0, false);
+
+            cow.transform.position = new Vector3(cow.transform.position.x, -3000); // a fall past every platform
+            var summary = MinigameScene.RunToSummary(200);
+            Assert.Equal(358, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -11,8 +11,9 @@ namespace Game.Tests
     {
         public static GameObject Child(GameObject parent, string name, params Type[] components)
         {
-            var child = new GameObject(name, components);
+            var child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);
+            foreach (var component in components) child.AddComponent(component); // woken where they stand
             return child;
         }
 
@@ -466,6 +467,27 @@ namespace Game.Tests
             stuff.sprNormaln = Sprite();
             stuff.sprSpecial = Sprite();
             return go;
+        }
+
+        /// <summary>DP (in pixels: the camera shows 1920x1080): the manager on "game" with the grids'
+        /// start points (a grid of r x c lays its dinosaurs at multiples of the point's x/c and y/r),
+        /// the tip and the pool of dinosaurs ("trice": body, eye and splash, a 150-unit box).</summary>
+        public static void Dp(GameObject elements)
+        {
+            Camera(540);
+            var prefabs = Prefabs(elements);
+            foreach (var start in new[] { "01", "03", "04", "06", "07", "08", "09", "10", "11" }) Marker(elements, "start" + start, 600, 400);
+            var go = Child(elements, "game");
+            var game = go.AddComponent<DP_GameManager>();
+            game.dinosList = new System.Collections.Generic.List<GameObject>();
+            game.sounds = new System.Collections.Generic.List<AudioClip> { Clip("paint") };
+            game.audio01 = Audio(go, "audio01");
+            game.audio02 = Audio(go, "audio02");
+            game.tips = Child(elements, "tips", typeof(MeshRenderer), typeof(TextMesh));
+            var dino = Prefab(prefabs, "trice", typeof(Animator), typeof(DP_Dino));
+            Box(dino, 150, 150);
+            foreach (var part in new[] { "body", "oko", "splash" }) Renderer(dino, part);
+            game.dinoToSpawn = Pool(go, "dinos", dino, 12);
         }
     }
 }

@@ -290,5 +290,45 @@ namespace Game.Tests
             Assert.Equal(358, summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>A touch that begins over a world point, for a frame.</summary>
+        static void TouchAt(Vector3 world)
+        {
+            Input.SetTouches(new Touch { position = PooledScenes.Screen(world), phase = TouchPhase.Began });
+            Host.Frame();
+            Input.SetTouches();
+        }
+
+        /// <summary>Taps each dinosaur of the grid's smaller colour once, which paints it the other.</summary>
+        static void SolveDpGrid(DP_GameManager dp)
+        {
+            var yellow = new Color(0.99f, 0.8f, 0.45f, 1);
+            bool yellowMore = dp.dinosYello >= dp.dinosGreen;
+            foreach (var dino in dp.dinosList.ToList())
+                if ((dino.transform.Find("body").GetComponent<SpriteRenderer>().color == yellow) != yellowMore)
+                    TouchAt(dino.transform.position);
+        }
+
+        /// <summary>DP: a grid is solved when a tap makes all its dinosaurs one colour; the first
+        /// round's grid scores nothing and leads to round 2, whose grids score 70 each; with no more
+        /// taps the clock ends the game.</summary>
+        [Fact]
+        public void DpScoresTheSolvedGridsOfRoundTwo()
+        {
+            MinigameScene.Play("DP", PooledScenes.Dp);
+            var dp = UnityEngine.Object.FindObjectOfType<DP_GameManager>();
+            Assert.Equal(3, dp.dinosList.Count);
+            SolveDpGrid(dp);
+            Assert.Equal(2, dp.round);
+            Assert.Equal(0, Game.GetScore());
+            SolveDpGrid(dp);
+            SolveDpGrid(dp);
+            Assert.Equal(140, Game.GetScore());
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(140, summary.score);
+            Assert.Equal(0f, Game.RemainingTime);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

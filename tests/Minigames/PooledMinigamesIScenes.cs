@@ -489,5 +489,72 @@ namespace Game.Tests
             foreach (var part in new[] { "body", "oko", "splash" }) Renderer(dino, part);
             game.dinoToSpawn = Pool(go, "dinos", dino, 12);
         }
+
+        /// <summary>HH (in pixels: the camera shows 1920x1080): the manager on "game" with its scenery,
+        /// tutorial clouds, hearts and the food pool (good and bad sprites, thrown from three points on
+        /// each side at x -900 and 900); the hydra's "body" with its animator's layers, its touch zones
+        /// (left of -200, right of 200) and three heads, each with its tongue (a trigger at x -300, 0 or
+        /// 300) and points text.</summary>
+        public static void Hh(GameObject elements)
+        {
+            Camera(540);
+            var prefabs = Prefabs(elements);
+            foreach (var marker in new[] { "startCloud1", "startCloud2", "startCloud1First", "startCloud2First" }) Marker(elements, marker, 1000, 400);
+            Marker(elements, "fishStart", -1000, -400);
+            Marker(elements, "boatStart", 1000, -300);
+            var go = Child(elements, "game", typeof(AudioSource));
+            var game = go.AddComponent<HH_GameManager>();
+            foreach (var part in new[] { "boat", "fish", "monster", "cloud1", "cloud2", "heartBroken" })
+                typeof(HH_GameManager).GetField(part).SetValue(game, Renderer(elements, part).gameObject);
+            game.cloudTut1 = Child(elements, "cloudTut1", typeof(Animator));
+            game.cloudTut2 = Child(elements, "cloudTut2", typeof(Animator));
+            game.endPointCloud = Marker(elements, "endCloud", -1000, 400).transform;
+            game.hydraWakeUp = Clip("wakeUp");
+            game.foods = new System.Collections.Generic.List<GameObject>();
+            game.leftPoints = new System.Collections.Generic.List<GameObject>();
+            game.rightPoints = new System.Collections.Generic.List<GameObject>();
+            for (int i = 0; i < 3; i++)
+            {
+                game.leftPoints.Add(Marker(elements, "left" + i, -900, 50 * (i - 1)));
+                game.rightPoints.Add(Marker(elements, "right" + i, 900, 50 * (i - 1)));
+            }
+            game.hearts = new System.Collections.Generic.List<GameObject>();
+            game.heartsBroken = new System.Collections.Generic.List<GameObject>();
+            for (int i = 0; i < 3; i++)
+            {
+                game.hearts.Add(Child(elements, "heart" + i, typeof(Image)));
+                game.heartsBroken.Add(Child(elements, "heartBroken" + i, typeof(Image)));
+            }
+            game.texts = new System.Collections.Generic.List<GameObject>();
+            var food = Prefab(prefabs, "food", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(AudioSource), typeof(CircleCollider2D));
+            ((CircleCollider2D)food.GetComponent<Collider2D>()).radius = 30;
+            var foodScript = food.AddComponent<HH_Food>();
+            foodScript.good = Sprite();
+            foodScript.bad = Sprite();
+            foodScript.bubbles = Child(food, "bubbles", typeof(ParticleSystem));
+            foodScript.waterUp = Child(food, "waterUp", typeof(ParticleSystem));
+            game.foodSpawner = Pool(go, "foods", food);
+
+            var body = Child(elements, "body", typeof(AudioSource));
+            var animator = body.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController { layers = new[] { "Base Layer", "HeadLeft", "HeadMid", "HeadRight",
+                "HeadLeftSleep", "HeadMidSleep", "HeadRightSleep", "HeadLeftSick", "HeadMidSick", "HeadRightSick" } };
+            var hydra = body.AddComponent<HH_Hydra>();
+            hydra.leftPoint = Marker(elements, "leftPoint", -200, 0);
+            hydra.rightPoint = Marker(elements, "rightPoint", 200, 0);
+            hydra.barf = Clip("barf");
+            hydra.normal = Clip("normal");
+            Renderer(elements, "icon_mid");
+            foreach (var head in new[] { "HeadLeft:-300", "HeadMid:0", "HeadRight:300" })
+            {
+                var headObject = Marker(body, head.Split(':')[0], float.Parse(head.Split(':')[1]), 0);
+                var tongue = Child(headObject, "tongue", typeof(AudioSource));
+                Box(tongue, 100, 400).isTrigger = true;
+                Child(tongue, "particles", typeof(ParticleSystem));
+                var text = Child(headObject, "text", typeof(MeshRenderer), typeof(TextMesh));
+                game.texts.Add(text);
+                Child(headObject, "textPoint");
+            }
+        }
     }
 }

@@ -330,5 +330,48 @@ namespace Game.Tests
             Assert.Equal(0f, Game.RemainingTime);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>HH: a tap hides the tutorial's food; two fingers then hold the side heads open, and
+        /// each food thrown at a head is eaten as it meets its tongue: a good one gives 60, a bad one
+        /// costs a heart, and the third lost heart ends the game.</summary>
+        [Fact]
+        public void HhScoresTheGoodFoodEatenUntilThreeBadOnesEndTheGame()
+        {
+            MinigameScene.Play("HH", PooledScenes.Hh);
+            var hh = UnityEngine.Object.FindObjectOfType<HH_GameManager>();
+            TouchAt(Vector3.zero);
+            Host.Frames(30);
+            Assert.False(hh.cloudTut2.activeSelf);
+            Host.Frames(200); // the hydra wakes
+            Input.SetTouches(new Touch { fingerId = 0, position = PooledScenes.Screen(new Vector3(-600, 0)), phase = TouchPhase.Began },
+                new Touch { fingerId = 1, position = PooledScenes.Screen(new Vector3(600, 0)), phase = TouchPhase.Began });
+            Host.Frame();
+            Input.SetTouches(new Touch { fingerId = 0, position = PooledScenes.Screen(new Vector3(-600, 0)), phase = TouchPhase.Stationary },
+                new Touch { fingerId = 1, position = PooledScenes.Screen(new Vector3(600, 0)), phase = TouchPhase.Stationary });
+
+            var tongues = UnityEngine.Object.FindObjectsOfType<Collider2D>().Where(c => c.name == "tongue").ToList();
+            var eaten = new System.Collections.Generic.HashSet<GameObject>();
+            int good = 0, bad = 0;
+            for (int i = 0; i < 3000 && bad < 3; i++)
+            {
+                PhysicsFrame();
+                foreach (var food in hh.foods.Where(f => f.activeSelf && !eaten.Contains(f)).ToList())
+                {
+                    // The physics' part: the trigger of the tongue that the food meets.
+                    var tongue = tongues.FirstOrDefault(t => t.IsTouching(food.GetComponent<Collider2D>()));
+                    if (tongue == null) continue;
+                    eaten.Add(food);
+                    if (food.GetComponent<SpriteRenderer>().sprite == food.GetComponent<HH_Food>().good) good++; else bad++;
+                    food.SendMessage("OnTriggerEnter2D", tongue);
+                    Assert.Equal(60 * good, Game.GetScore());
+                }
+            }
+            Assert.Equal(3, bad);
+            Input.SetTouches();
+            var summary = MinigameScene.RunToSummary(100);
+            Assert.Equal(60 * good, summary.score);
+            Assert.True(Game.RemainingTime > 0);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

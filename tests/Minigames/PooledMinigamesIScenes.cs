@@ -556,5 +556,53 @@ namespace Game.Tests
                 Child(headObject, "textPoint");
             }
         }
+
+        /// <summary>LW (in pixels: the camera shows 1080x1920): the belt on "game" (layer Player) with
+        /// its three parts (x 300, 640 apart) carrying the items up from the spawn point (y -500) to the
+        /// kill point (y 600); three trash cans (layer Enemies, tagged Interactive) at x -400 covering
+        /// y -450 to 450; the item pool (an icon, a splash and the invalid mark).</summary>
+        public static void Lw(GameObject elements)
+        {
+            Camera(960, true);
+            var prefabs = Prefabs(elements);
+            Audio(elements, "sounds");
+            var go = Child(elements, "game", typeof(AudioSource));
+            go.layer = LayerMask.NameToLayer("Player");
+            var belt = go.AddComponent<LW_Belt>();
+            belt.killPoint = Marker(elements, "kill", 300, 600).transform;
+            belt.spawnPoint = Marker(elements, "spawn", 300, -500).transform;
+            belt.audioSource = Audio(elements, "beltSounds").gameObject;
+            belt.fish = belt.exhaust = belt.shoe = belt.bottle = belt.fail = Clip("item");
+            belt.foodSprites = new[] { Sprite(), Sprite() };
+            belt.trashSprites = new[] { Sprite(), Sprite() };
+            belt.foodColors = new[] { Color.red, Color.green };
+            belt.beltParts = new Transform[3];
+            for (int i = 0; i < 3; i++)
+            {
+                var part = Marker(go, "part_" + i, 300, -640 * i);
+                Box(part, 600, 640);
+                belt.beltParts[i] = part.transform;
+            }
+            belt.trashCans = new LW_Trash[3];
+            for (int i = 0; i < 3; i++)
+            {
+                var can = Marker(elements, "can" + i, -400, 300 * (i - 1));
+                can.layer = LayerMask.NameToLayer("Enemies");
+                can.tag = "Interactive";
+                foreach (var type in new[] { typeof(SpriteRenderer), typeof(Animator), typeof(AudioSource) }) can.AddComponent(type);
+                Box(can, 200, 300);
+                var trash = can.AddComponent<LW_Trash>();
+                trash.statusText = Child<TextMesh>(can, "status");
+                trash.audioSource = belt.audioSource;
+                belt.trashCans[i] = trash;
+            }
+            var item = Prefab(prefabs, "item", typeof(Animator), typeof(CircleCollider2D));
+            ((CircleCollider2D)item.GetComponent<Collider2D>()).radius = 50;
+            var beltItem = item.AddComponent<LW_BeltItem>();
+            beltItem.iconRenderer = Child<SpriteRenderer>(item, "icon");
+            beltItem.splashRenderer = Child<SpriteRenderer>(item, "splash");
+            beltItem.invalidObject = Child(item, "invalid");
+            belt.pool = Pool(go, "items", item);
+        }
     }
 }

@@ -373,5 +373,32 @@ namespace Game.Tests
             Assert.True(Game.RemainingTime > 0);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>LW: the belt carries food and waste up; the first waste is swiped left into the can
+        /// beside it (100); food that reaches the end gives 100, waste that reaches it costs time, until
+        /// the clock ends the game.</summary>
+        [Fact]
+        public void LwScoresWasteSwipedIntoACanAndFoodThatReachesTheEnd()
+        {
+            MinigameScene.Play("LW", PooledScenes.Lw);
+            var belt = UnityEngine.Object.FindObjectOfType<LW_Belt>();
+            LW_BeltItem waste = null;
+            Assert.True(Host.RunUntil(() => (waste = UnityEngine.Object.FindObjectsOfType<LW_BeltItem>().FirstOrDefault(i => i.CompareTag("Deadly"))) != null, 1000));
+            Host.RunUntil(() => waste.transform.position.y > -50, 300);
+            var from = waste.transform.position;
+            Input.SetTouches(new Touch { position = PooledScenes.Screen(from), phase = TouchPhase.Began });
+            Host.Frame();
+            Input.SetTouches(new Touch { position = PooledScenes.Screen(from + new Vector3(-350, 0)), phase = TouchPhase.Moved });
+            Host.Frame();
+            Input.SetTouches();
+            Assert.Same(belt.transform, waste.transform.parent);
+            Assert.Equal("1 / 5", belt.trashCans[1].statusText.text);
+
+            var summary = MinigameScene.RunToSummary();
+            int food = belt.GetComponentsInChildren<LW_BeltItem>().Count(i => i.CompareTag("Safe") && i.transform.parent == belt.transform);
+            Assert.True(food > 0);
+            Assert.Equal(100 * (1 + food), summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -604,5 +604,39 @@ namespace Game.Tests
             beltItem.invalidObject = Child(item, "invalid");
             belt.pool = Pool(go, "items", item);
         }
+
+        /// <summary>M3 (in pixels: the camera shows 1080x1920): the board at the origin (tiles 130
+        /// apart from (-455, -530)) with its explosion and sounds, and the pools of tiles, bombs (tagged
+        /// Deadly) and hourglasses (TimeObject): each a 130-unit box with its moves counter, ice, glow and
+        /// sparkle.</summary>
+        public static void M3(GameObject elements)
+        {
+            Camera(960, true);
+            var prefabs = Prefabs(elements);
+            var go = Child(elements, "board");
+            var board = go.AddComponent<M3_BoardControll>();
+            board.blocksPool = Pool(go, "blocks", Tile(prefabs, "block", "Untagged"), 80);
+            board.bombsPool = Pool(go, "bombs", Tile(prefabs, "bomb", "Deadly"), 8);
+            board.hourglassesPool = Pool(go, "hourglasses", Tile(prefabs, "hourglass", "TimeObject"), 8);
+            board.explosion = Child(elements, "explosion", typeof(Animator));
+            foreach (var sound in new[] { "bomb", "destroy", "swap", "slideDown", "hourglass", "ticking", "finalExplosion", "fire" })
+                typeof(M3_BoardControll).GetField(sound + "Sound").SetValue(board, Audio(go, sound));
+        }
+
+        static GameObject Tile(GameObject prefabs, string name, string tag)
+        {
+            var tile = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(Animator));
+            tile.tag = tag;
+            Box(tile, 130, 130);
+            var block = tile.AddComponent<M3_BlockControll>();
+            block.isBomb = tag == "Deadly";
+            block.isHourglass = tag == "TimeObject";
+            var moves = Child(tile, "moves", typeof(Animator));
+            Child(moves, "effect");
+            Child(tile, "ice");
+            Child(tile, "glow", typeof(Animator));
+            Renderer(tile, "sparkle");
+            return tile;
+        }
     }
 }

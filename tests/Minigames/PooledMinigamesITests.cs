@@ -400,5 +400,60 @@ namespace Game.Tests
             Assert.Equal(100 * (1 + food), summary.score);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>The tiles that a cell's lines of three or more of its colour (its row, its column or
+        /// both) clear.</summary>
+        static int Cleared(int[,] colors, int y, int x)
+        {
+            int c = colors[y, x], row = 1, column = 1;
+            for (int i = x - 1; i >= 0 && colors[y, i] == c; i--) row++;
+            for (int i = x + 1; i < 8 && colors[y, i] == c; i++) row++;
+            for (int i = y - 1; i >= 0 && colors[i, x] == c; i--) column++;
+            for (int i = y + 1; i < 8 && colors[i, x] == c; i++) column++;
+            if (row < 3) row = 0;
+            if (column < 3) column = 0;
+            return row > 0 && column > 0 ? row + column - 1 : row + column;
+        }
+
+        /// <summary>M3: a tile dragged onto its neighbour swaps with it; a swap that lines up three of a
+        /// colour clears them for 20; the clock ends the game.</summary>
+        [Fact]
+        public void M3ScoresASwapThatLinesUpThree()
+        {
+            MinigameScene.Play("M3", PooledScenes.M3);
+            var board = UnityEngine.Object.FindObjectOfType<M3_BoardControll>().board;
+            var colors = new int[8, 8];
+            for (int y = 0; y < 8; y++) for (int x = 0; x < 8; x++) colors[y, x] = board[y, x].GetComponent<M3_BlockControll>().colorID;
+
+            // A swap with the right or upper neighbour after which one of the two tiles ends in a
+            // line of exactly three and the other in none.
+            var move = (from y in Enumerable.Range(0, 8) from x in Enumerable.Range(0, 8) from d in new[] { (x: 1, y: 0), (x: 0, y: 1) }
+                        where x + d.x < 8 && y + d.y < 8
+                        let swapped = (int[,])colors.Clone()
+                        let _ = swapped[y, x] = colors[y + d.y, x + d.x]
+                        let __ = swapped[y + d.y, x + d.x] = colors[y, x]
+                        let cleared = new[] { Cleared(swapped, y, x), Cleared(swapped, y + d.y, x + d.x) }
+                        where cleared.Max() == 3 && cleared.Min() == 0
+                        select new { y, x, d }).First();
+            var from = board[move.y, move.x].transform.position;
+            MouseAt(from);
+            Input.SetMouseButton(0, true);
+            Host.Frame();
+            for (int step = 1; step <= 5; step++)
+            {
+                MouseAt(from + new Vector3(move.d.x, move.d.y) * 30 * step);
+                Host.Frame();
+            }
+            Input.SetMouseButton(0, false);
+            Host.Frame();
+            Assert.True(Host.RunUntil(() => Game.GetScore() > 0, 100));
+            Assert.Equal(20, Game.GetScore());
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(Game.GetScore(), summary.score);
+            Assert.True(summary.score >= 20);
+            Assert.Equal(0f, Game.RemainingTime);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

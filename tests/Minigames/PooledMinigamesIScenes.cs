@@ -638,5 +638,33 @@ namespace Game.Tests
             Renderer(tile, "sparkle");
             return tile;
         }
+
+        /// <summary>MEM (in pixels: the camera shows 1920x1080): the controller on "board" with its texts,
+        /// icons and sounds, and the card pool (back, front, shadow and symbol); a bug that crawls over
+        /// the board.</summary>
+        public static void Mem(GameObject elements)
+        {
+            Camera(540);
+            var prefabs = Prefabs(elements);
+            var go = Child(elements, "board");
+            var game = go.AddComponent<MEM_GameController>();
+            foreach (var text in new[] { "movesText", "comboText", "bonusText", "toShuffleText", "nextRoundText" })
+                typeof(MEM_GameController).GetField(text).SetValue(game, Child<Text>(elements, text));
+            game.errors = Child<Image>(elements, "errors");
+            game.shuffle = Child<Image>(elements, "shuffle");
+            foreach (var sound in new[] { "turnOver", "shuffle", "fadeOut", "lose" })
+                typeof(MEM_GameController).GetField(sound + "Sound").SetValue(game, Audio(go, sound));
+            var card = Prefab(prefabs, "card", typeof(MEM_CardController));
+            Box(card, 200, 280);
+            foreach (var side in new[] { "back_side", "front_side", "shadow", "symbol" }) Renderer(card, side);
+            card.transform.Find("symbol").gameObject.AddComponent<Animator>();
+            game.cardsPool = Pool(go, "cards", card, 12);
+
+            var bug = Child(elements, "bug");
+            var mem = bug.AddComponent<MEM_Bug>();
+            mem.smashBugSound = Audio(bug, "smash");
+            mem.limbs = new System.Collections.Generic.List<GameObject> { Renderer(bug, "legs").gameObject };
+            Renderer(bug, "dead_bug");
+        }
     }
 }

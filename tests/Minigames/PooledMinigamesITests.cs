@@ -455,5 +455,36 @@ namespace Game.Tests
             Assert.Equal(0f, Game.RemainingTime);
             Assert.Empty(Host.Errors);
         }
+
+        /// <summary>MEM: the cards show for three seconds and turn over; each pair turned up in a row
+        /// gives 75 and 25 more than the last in-a-row bonus (825 for the six pairs of the first
+        /// round); the clock ends the game in the second round.</summary>
+        [Fact]
+        public void MemScoresPairsTurnedUpInARow()
+        {
+            MinigameScene.Play("MEM", PooledScenes.Mem);
+            var cards = UnityEngine.Object.FindObjectsOfType<MEM_CardController>().ToList();
+            Assert.Equal(12, cards.Count);
+            Assert.True(Host.RunUntil(() => cards.All(c => !c.turned && !c.turning), 300));
+            Host.Frame();
+
+            foreach (var pair in cards.GroupBy(c => c.id))
+            {
+                foreach (var card in pair)
+                {
+                    card.SendMessage("OnMouseDown"); // a click on the card
+                    Host.Frames(30);
+                }
+                Assert.True(Host.RunUntil(() => pair.All(c => !c.gameObject.activeSelf), 100));
+                Host.Frame(); // the cards left can be turned again
+            }
+            Assert.Equal(6 * 75 + 25 * (1 + 2 + 3 + 4 + 5), Game.GetScore());
+            Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<MEM_CardController>().Length == 12, 100)); // round 2
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(825, summary.score);
+            Assert.Equal(0f, Game.RemainingTime);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -86,6 +86,7 @@ public class BR_GameManager : MonoBehaviour
 			cameraEnd = Camera.main.transform.position.x + Camera.main.orthographicSize * Camera.main.aspect;
 			stegoStartY = stegosaur.transform.position.y;
 			stegoSpriter = stegosaur.GetComponent<SpriteRenderer>();
+			shelfs.GetComponent<BR_Shelf>().InitData();
 			InitData();
 		}
 	

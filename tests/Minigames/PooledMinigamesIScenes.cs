@@ -164,7 +164,8 @@ namespace Game.Tests
 
         /// <summary>BR (in pixels: the camera shows 1920x1080): the manager on "game"; boats carry fish,
         /// meat or vege (ids 0..2) from startBoat to endBoat; dino01s (which want vege) rise from endYPos
-        /// to startYdino01 at four start points; the shelves in the corner hold the food icons.</summary>
+        /// to startYdino01 at four start points; the shelves in the corner, which the game fills with food
+        /// icons from their pools.</summary>
         public static void Br(GameObject elements)
         {
             Camera(540).transform.position = new Vector3(0, 0, -10);
@@ -202,15 +203,19 @@ namespace Game.Tests
             game.angry = Child(elements, "angry", typeof(SpriteRenderer));
             game.mlask = Child(elements, "mlask", typeof(AudioSource)).AddComponent<Animation>();
             game.shelfs = Child(elements, "shelfs");
+            var shelfs = game.shelfs.AddComponent<BR_Shelf>();
+            shelfs.foodSpawner = new System.Collections.Generic.List<ObjectsPool>();
             string[] icons = { "fishIcon", "meatIcon", "vegeIcon" };
             for (int i = 0; i < 3; i++)
             {
-                var shelf = Renderer(game.shelfs, "polka" + (i + 1)).gameObject;
+                var shelf = Renderer(game.shelfs, "polka" + (i + 1));
+                shelf.sprite = Sprite(150, 100);
                 shelf.transform.localPosition = new Vector3(100 + 200 * i, -100);
-                var icon = Child(shelf, icons[i]);
+                var icon = Prefab(prefabs, icons[i]);
                 Box(icon, 100, 100);
                 icon.AddComponent<BR_Food>().foodId = i;
                 Child(icon, "count", typeof(MeshRenderer), typeof(TextMesh));
+                shelfs.foodSpawner.Add(Pool(go, icons[i], icon, 1));
             }
         }
 

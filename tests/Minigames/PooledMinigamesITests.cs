@@ -68,6 +68,7 @@ namespace Game.Tests
             Assert.Equal(4, blo.input.snowballsCounter);
             Assert.Equal("4/15", blo.snowballsLimitText.text);
 
+            // The physics' part: the ball knocks the tower over and its blocks fall off the platforms.
             foreach (var block in blo.currentBlocks) block.transform.position = new Vector3(block.transform.position.x, -700);
             Assert.True(Host.RunUntil(() => Game.GetScore() > 0, 200));
             Assert.Equal(24 * 20 + (15 - 4) * 10, Game.GetScore());

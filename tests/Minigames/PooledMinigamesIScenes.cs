@@ -11,8 +11,9 @@ namespace Game.Tests
     {
         public static GameObject Child(GameObject parent, string name, params Type[] components)
         {
-            var child = new GameObject(name, components);
+            var child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);
+            foreach (var component in components) child.AddComponent(component); // woken where they stand
             return child;
         }
 
@@ -20,6 +21,14 @@ namespace Game.Tests
 
         /// <summary>A prefab: an object under the scene's inactive prefabs holder, which the game copies.</summary>
         public static GameObject Prefab(GameObject prefabs, string name, params Type[] components) { return Child(prefabs, name, components); }
+
+        /// <summary>The scene's inactive holder of the prefabs that the game copies.</summary>
+        public static GameObject Prefabs(GameObject elements)
+        {
+            var prefabs = Child(elements, "prefabs");
+            prefabs.SetActive(false);
+            return prefabs;
+        }
 
         /// <summary>An ObjectsPool of copies of the prefab (made when the scene wakes).</summary>
         public static ObjectsPool Pool(GameObject parent, string name, GameObject prefab, int size = 10)
@@ -39,11 +48,13 @@ namespace Game.Tests
 
         public static AudioClip Clip(string name) { return new AudioClip { name = name, length = 1 }; }
 
-        /// <summary>The scene's camera, tagged MainCamera: half the view's height in world units.</summary>
-        public static Camera Camera(float orthographicSize)
+        /// <summary>The scene's camera, tagged MainCamera: half the view's height in world units; a
+        /// vertical game's camera shows 9:16.</summary>
+        public static Camera Camera(float orthographicSize, bool vertical = false)
         {
             var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
             camera.orthographicSize = orthographicSize;
+            if (vertical) camera.aspect = 9f / 16;
             return camera;
         }
 
@@ -56,8 +67,7 @@ namespace Game.Tests
         public static void Blo(GameObject elements)
         {
             Camera(540);
-            var prefabs = Child(elements, "prefabs");
-            prefabs.SetActive(false);
+            var prefabs = Prefabs(elements);
             var root = Child(elements, "game_root");
             var game = root.AddComponent<BLO_GameController>();
             game.currentBlocks = new System.Collections.Generic.List<GameObject>();
@@ -154,12 +164,12 @@ namespace Game.Tests
 
         /// <summary>BR (in pixels: the camera shows 1920x1080): the manager on "game"; boats carry fish,
         /// meat or vege (ids 0..2) from startBoat to endBoat; dino01s (which want vege) rise from endYPos
-        /// to startYdino01 at four start points; the shelves in the corner hold the food icons.</summary>
+        /// to startYdino01 at four start points; the shelves in the corner, which the game fills with food
+        /// icons from their pools.</summary>
         public static void Br(GameObject elements)
         {
             Camera(540).transform.position = new Vector3(0, 0, -10);
-            var prefabs = Child(elements, "prefabs");
-            prefabs.SetActive(false);
+            var prefabs = Prefabs(elements);
             var go = Child(elements, "game");
             var game = go.AddComponent<BR_GameManager>();
             Audio(elements, "river");
@@ -193,15 +203,19 @@ namespace Game.Tests
             game.angry = Child(elements, "angry", typeof(SpriteRenderer));
             game.mlask = Child(elements, "mlask", typeof(AudioSource)).AddComponent<Animation>();
             game.shelfs = Child(elements, "shelfs");
+            var shelfs = game.shelfs.AddComponent<BR_Shelf>();
+            shelfs.foodSpawner = new System.Collections.Generic.List<ObjectsPool>();
             string[] icons = { "fishIcon", "meatIcon", "vegeIcon" };
             for (int i = 0; i < 3; i++)
             {
-                var shelf = Renderer(game.shelfs, "polka" + (i + 1)).gameObject;
+                var shelf = Renderer(game.shelfs, "polka" + (i + 1));
+                shelf.sprite = Sprite(150, 100);
                 shelf.transform.localPosition = new Vector3(100 + 200 * i, -100);
-                var icon = Child(shelf, icons[i]);
+                var icon = Prefab(prefabs, icons[i]);
                 Box(icon, 100, 100);
                 icon.AddComponent<BR_Food>().foodId = i;
                 Child(icon, "count", typeof(MeshRenderer), typeof(TextMesh));
+                shelfs.foodSpawner.Add(Pool(go, icons[i], icon, 1));
             }
         }
 
@@ -231,10 +245,8 @@ namespace Game.Tests
         /// boost pool (with its helper collider); the boat with its collider child, life bar and texts.</summary>
         public static void Brn(GameObject elements)
         {
-            var camera = Camera(960);
-            camera.aspect = 1080f / 1920;
-            var prefabs = Child(elements, "prefabs");
-            prefabs.SetActive(false);
+            var camera = Camera(960, true);
+            var prefabs = Prefabs(elements);
             Marker(elements, "startBoatPos", 0, -600);
             var game = Child(elements, "game").AddComponent<BRN_GameManager>();
             game.wallSpawner = new System.Collections.Generic.List<ObjectsPool>();
@@ -301,9 +313,8 @@ namespace Game.Tests
         /// slingshot with its rubber and pointer at (0, -500), the oil, the texts and sounds.</summary>
         public static void Bub(GameObject elements)
         {
-            Camera(960).aspect = 1080f / 1920;
-            var prefabs = Child(elements, "prefabs");
-            prefabs.SetActive(false);
+            Camera(960, true);
+            var prefabs = Prefabs(elements);
             var root = Child(elements, "game_root");
             var game = root.AddComponent<BUB_GameController>();
             Child(elements, "balls");
@@ -333,6 +344,332 @@ namespace Game.Tests
             slingshot.game = game;
             slingshot.pointer = Renderer(slingshotObject, "pointer").gameObject;
             game.slingshot = slingshot;
+        }
+
+        /// <summary>A particle system with its renderer (Unity's ParticleSystemRenderer, a Renderer).</summary>
+        static ParticleSystem Particles(GameObject parent, string name)
+        {
+            var particles = Child<ParticleSystem>(parent, name);
+            particles.gameObject.AddComponent<Renderer>();
+            return particles;
+        }
+
+        /// <summary>CAR (in pixels: the camera shows 1080x1920): the controller with its background and
+        /// the pools of gold and lava (20x20 boxes) and of the gold dropped on the tracks; the trolley at
+        /// y -400 with its collector (tagged Player, 150x60, 50 above it), its wheels' collider below, its
+        /// wheels, shadows, gold piles and tipped sprites.</summary>
+        public static void Car(GameObject elements)
+        {
+            Camera(960, true);
+            var prefabs = Prefabs(elements);
+            var root = Child(elements, "game");
+            var game = root.AddComponent<CAR_GameController>();
+            Renderer(Child(root, "background"), "bg01");
+            game.goldPool = Pool(root, "golds", Thrown(prefabs, "gold", typeof(CAR_Gold)));
+            game.lavaPool = Pool(root, "lavas", Thrown(prefabs, "lava", typeof(CAR_Lava)));
+            var dropped = Prefab(prefabs, "droppedGold", typeof(SpriteRenderer), typeof(Animator), typeof(CAR_DroppedGold));
+            Box(dropped, 20, 20);
+            game.droppedGoldPool = Pool(root, "droppedGolds", dropped);
+            game.explosion = Child<Animator>(elements, "explosion");
+            game.points = Child<Text>(elements, "points");
+            game.pointsParticle = Particles(elements, "pointsParticle");
+            foreach (var sound in new[] { "sparks", "trolley", "volcano", "tracks" })
+                typeof(CAR_GameController).GetField(sound + "Sound").SetValue(game, Audio(root, sound));
+            foreach (var clip in new[] { "collectGold", "collectLava", "turnOverFull", "turnOverMedium", "turnOverEmpty", "throwGold", "throwLava", "dropSmall", "dropBig" })
+                typeof(CAR_GameController).GetField(clip).SetValue(game, Clip(clip));
+
+            var go = Renderer(elements, "trolley").gameObject;
+            go.transform.position = new Vector3(0, -400);
+            var trolley = go.AddComponent<CAR_TrolleyController>();
+            game.trolley = trolley;
+            trolley.game = game;
+            foreach (var part in new[] { "tripped1left", "tripped2left", "tripped1right", "tripped2right", "goldPile1", "goldPile1.5", "goldPile2", "goldPile2.5", "goldPile3", "wheel1", "wheel2", "wheelShadow1", "wheelShadow2" })
+                Renderer(go, part);
+            var collector = Child(go, "collector");
+            collector.tag = "Player";
+            collector.transform.localPosition = new Vector3(0, 50);
+            Box(collector, 150, 60).isTrigger = true;
+            trolley.wheelsCollider = Child(go, "wheels");
+            trolley.wheelsCollider.transform.localPosition = new Vector3(0, -60);
+            Box(trolley.wheelsCollider, 40, 20);
+            trolley.wheelsParticle = Particles(go, "wheelsParticle");
+        }
+
+        static GameObject Thrown(GameObject prefabs, string name, Type script)
+        {
+            var go = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(TrailRenderer), script);
+            Box(go, 20, 20).isTrigger = true;
+            return go;
+        }
+
+        /// <summary>CS (in pixels: the camera shows 1920x1080): the manager on "game" with its bounds and
+        /// start points, the scenery that it recycles, the ankh (+300), the ghost and the forks, the
+        /// platform pool (layer 11) and the poof pool; the hero (the cow) on the start platform.</summary>
+        public static void Cs(GameObject elements)
+        {
+            Camera(540);
+            var prefabs = Prefabs(elements);
+            foreach (var marker in new[] { "boundHigh:400", "boundCenterUp:150", "boundCenterDown:-100", "boundLow:-350", "startForksPoint:-450",
+                "startFlames1:-500", "startTorch:0", "startSign:100", "startSignLong:0", "startColumn:-200", "startCamera:0", "startHeroPoint:-300" })
+                Marker(elements, marker.Split(':')[0], 0, float.Parse(marker.Split(':')[1]));
+            Box(Marker(elements, "start", 0, -330), 300, 20);
+            Child(elements, "podest");
+            var go = Child(elements, "game");
+            var game = go.AddComponent<CS_GameManager>();
+            foreach (var part in new[] { "torch", "column", "sign", "signLong", "flames1", "flames2", "bat", "boundsUp", "boundsCenterUp" })
+                typeof(CS_GameManager).GetField(part).SetValue(game, Renderer(elements, part).gameObject);
+            game.ankh = Pickup(elements, "ankh", 3);
+            game.ghost = Pickup(elements, "ghost", 4);
+            game.forks = Pickup(elements, "forks", 1);
+            game.forks.GetComponent<Collider2D>().isTrigger = false;
+            game.stopSymbol = Child(elements, "stopSymbol");
+            game.stopFront = Child<Image>(game.stopSymbol, "stopFront");
+            game.stopIcons = new System.Collections.Generic.List<Image>();
+            for (int i = 0; i < 3; i++) game.stopIcons.Add(Child<Image>(game.stopSymbol, "icon" + i));
+            game.textPoints = Child(elements, "points", typeof(MeshRenderer), typeof(TextMesh));
+            game.platforms = new System.Collections.Generic.List<GameObject>();
+            game.poofs = new System.Collections.Generic.List<GameObject>();
+            var platform = Pickup(prefabs, "platform", 0);
+            platform.layer = 11;
+            platform.GetComponent<Collider2D>().isTrigger = false;
+            game.spawnerPlatform = Pool(go, "platforms", platform);
+            game.spawnerForks = Pool(go, "forks", Pickup(prefabs, "fork", 1), 2);
+            game.spawnerPoof = Pool(go, "poofs", Prefab(prefabs, "poof", typeof(ParticleSystem)), 4);
+
+            var hero = Renderer(elements, "hero").gameObject;
+            hero.AddComponent<Rigidbody2D>();
+            var cow = hero.AddComponent<CS_Cow>();
+            game.cow = hero;
+            game.cowScrpit = cow;
+            cow.gameManager = game;
+            cow.colCow = Box(hero, 100, 100);
+            cow.animCow = Child<Animator>(hero, "cow_anim");
+            Child(Child(cow.animCow.gameObject, "body"), "head_0");
+            cow.poofNose1 = Child<ParticleSystem>(hero, "poofNose1");
+            cow.poofNose2 = Child<ParticleSystem>(hero, "poofNose2");
+            cow.poofStuff = Child<ParticleSystem>(elements, "poofStuff");
+            cow.audioPlatform = new System.Collections.Generic.List<AudioClip> { Clip("platform") };
+            cow.cowPoints = Clip("points");
+            cow.cowDie = Clip("die");
+            cow.cowStop = Clip("stop");
+            cow.platformSuperJump = Clip("superJump");
+            cow.audioPlayCow = Audio(hero, "cow");
+            cow.audioPlayCow2 = Audio(hero, "cow2");
+            cow.audioPlayPlatform = Audio(hero, "platform");
+            cow.shieldCow = Child(hero, "shield");
+            cow.buttonLeft = Child<Image>(elements, "left");
+            cow.buttonRight = Child<Image>(elements, "right");
+        }
+
+        /// <summary>A CS_Stuff of that kind (0 platform, 1 forks, 3 ankh, 4 ghost) with its sprites and a
+        /// trigger box.</summary>
+        static GameObject Pickup(GameObject parent, string name, int id)
+        {
+            var go = Renderer(parent, name).gameObject;
+            Box(go, 200, 40).isTrigger = true;
+            var stuff = go.AddComponent<CS_Stuff>();
+            stuff.id = id;
+            stuff.sprNormaln = Sprite();
+            stuff.sprSpecial = Sprite();
+            return go;
+        }
+
+        /// <summary>DP (in pixels: the camera shows 1920x1080): the manager on "game" with the grids'
+        /// start points (a grid of r x c lays its dinosaurs at multiples of the point's x/c and y/r),
+        /// the tip and the pool of dinosaurs ("trice": body, eye and splash, a 150-unit box).</summary>
+        public static void Dp(GameObject elements)
+        {
+            Camera(540);
+            var prefabs = Prefabs(elements);
+            foreach (var start in new[] { "01", "03", "04", "06", "07", "08", "09", "10", "11" }) Marker(elements, "start" + start, 600, 400);
+            var go = Child(elements, "game");
+            var game = go.AddComponent<DP_GameManager>();
+            game.dinosList = new System.Collections.Generic.List<GameObject>();
+            game.sounds = new System.Collections.Generic.List<AudioClip> { Clip("paint") };
+            game.audio01 = Audio(go, "audio01");
+            game.audio02 = Audio(go, "audio02");
+            game.tips = Child(elements, "tips", typeof(MeshRenderer), typeof(TextMesh));
+            var dino = Prefab(prefabs, "trice", typeof(Animator), typeof(DP_Dino));
+            Box(dino, 150, 150);
+            foreach (var part in new[] { "body", "oko", "splash" }) Renderer(dino, part);
+            game.dinoToSpawn = Pool(go, "dinos", dino, 12);
+        }
+
+        /// <summary>HH (in pixels: the camera shows 1920x1080): the manager on "game" with its scenery,
+        /// tutorial clouds, hearts and the food pool (good and bad sprites, thrown from three points on
+        /// each side at x -900 and 900); the hydra's "body" with its animator's layers, its touch zones
+        /// (left of -200, right of 200) and three heads, each with its tongue (a trigger at x -300, 0 or
+        /// 300) and points text.</summary>
+        public static void Hh(GameObject elements)
+        {
+            Camera(540);
+            var prefabs = Prefabs(elements);
+            foreach (var marker in new[] { "startCloud1", "startCloud2", "startCloud1First", "startCloud2First" }) Marker(elements, marker, 1000, 400);
+            Marker(elements, "fishStart", -1000, -400);
+            Marker(elements, "boatStart", 1000, -300);
+            var go = Child(elements, "game", typeof(AudioSource));
+            var game = go.AddComponent<HH_GameManager>();
+            foreach (var part in new[] { "boat", "fish", "monster", "cloud1", "cloud2", "heartBroken" })
+                typeof(HH_GameManager).GetField(part).SetValue(game, Renderer(elements, part).gameObject);
+            game.cloudTut1 = Child(elements, "cloudTut1", typeof(Animator));
+            game.cloudTut2 = Child(elements, "cloudTut2", typeof(Animator));
+            game.endPointCloud = Marker(elements, "endCloud", -1000, 400).transform;
+            game.hydraWakeUp = Clip("wakeUp");
+            game.foods = new System.Collections.Generic.List<GameObject>();
+            game.leftPoints = new System.Collections.Generic.List<GameObject>();
+            game.rightPoints = new System.Collections.Generic.List<GameObject>();
+            for (int i = 0; i < 3; i++)
+            {
+                game.leftPoints.Add(Marker(elements, "left" + i, -900, 50 * (i - 1)));
+                game.rightPoints.Add(Marker(elements, "right" + i, 900, 50 * (i - 1)));
+            }
+            game.hearts = new System.Collections.Generic.List<GameObject>();
+            game.heartsBroken = new System.Collections.Generic.List<GameObject>();
+            for (int i = 0; i < 3; i++)
+            {
+                game.hearts.Add(Child(elements, "heart" + i, typeof(Image)));
+                game.heartsBroken.Add(Child(elements, "heartBroken" + i, typeof(Image)));
+            }
+            game.texts = new System.Collections.Generic.List<GameObject>();
+            var food = Prefab(prefabs, "food", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(AudioSource), typeof(CircleCollider2D));
+            ((CircleCollider2D)food.GetComponent<Collider2D>()).radius = 30;
+            var foodScript = food.AddComponent<HH_Food>();
+            foodScript.good = Sprite();
+            foodScript.bad = Sprite();
+            foodScript.bubbles = Child(food, "bubbles", typeof(ParticleSystem));
+            foodScript.waterUp = Child(food, "waterUp", typeof(ParticleSystem));
+            game.foodSpawner = Pool(go, "foods", food);
+
+            var body = Child(elements, "body", typeof(AudioSource));
+            var animator = body.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController { layers = new[] { "Base Layer", "HeadLeft", "HeadMid", "HeadRight",
+                "HeadLeftSleep", "HeadMidSleep", "HeadRightSleep", "HeadLeftSick", "HeadMidSick", "HeadRightSick" } };
+            var hydra = body.AddComponent<HH_Hydra>();
+            hydra.leftPoint = Marker(elements, "leftPoint", -200, 0);
+            hydra.rightPoint = Marker(elements, "rightPoint", 200, 0);
+            hydra.barf = Clip("barf");
+            hydra.normal = Clip("normal");
+            Renderer(elements, "icon_mid");
+            foreach (var head in new[] { "HeadLeft:-300", "HeadMid:0", "HeadRight:300" })
+            {
+                var headObject = Marker(body, head.Split(':')[0], float.Parse(head.Split(':')[1]), 0);
+                var tongue = Child(headObject, "tongue", typeof(AudioSource));
+                Box(tongue, 100, 400).isTrigger = true;
+                Child(tongue, "particles", typeof(ParticleSystem));
+                var text = Child(headObject, "text", typeof(MeshRenderer), typeof(TextMesh));
+                game.texts.Add(text);
+                Child(headObject, "textPoint");
+            }
+        }
+
+        /// <summary>LW (in pixels: the camera shows 1080x1920): the belt on "game" (layer Player) with
+        /// its three parts (x 300, 640 apart) carrying the items up from the spawn point (y -500) to the
+        /// kill point (y 600); three trash cans (layer Enemies, tagged Interactive) at x -400 covering
+        /// y -450 to 450; the item pool (an icon, a splash and the invalid mark).</summary>
+        public static void Lw(GameObject elements)
+        {
+            Camera(960, true);
+            var prefabs = Prefabs(elements);
+            Audio(elements, "sounds");
+            var go = Child(elements, "game", typeof(AudioSource));
+            go.layer = LayerMask.NameToLayer("Player");
+            var belt = go.AddComponent<LW_Belt>();
+            belt.killPoint = Marker(elements, "kill", 300, 600).transform;
+            belt.spawnPoint = Marker(elements, "spawn", 300, -500).transform;
+            belt.audioSource = Audio(elements, "beltSounds").gameObject;
+            belt.fish = belt.exhaust = belt.shoe = belt.bottle = belt.fail = Clip("item");
+            belt.foodSprites = new[] { Sprite(), Sprite() };
+            belt.trashSprites = new[] { Sprite(), Sprite() };
+            belt.foodColors = new[] { Color.red, Color.green };
+            belt.beltParts = new Transform[3];
+            for (int i = 0; i < 3; i++)
+            {
+                var part = Marker(go, "part_" + i, 300, -640 * i);
+                Box(part, 600, 640);
+                belt.beltParts[i] = part.transform;
+            }
+            belt.trashCans = new LW_Trash[3];
+            for (int i = 0; i < 3; i++)
+            {
+                var can = Marker(elements, "can" + i, -400, 300 * (i - 1));
+                can.layer = LayerMask.NameToLayer("Enemies");
+                can.tag = "Interactive";
+                foreach (var type in new[] { typeof(SpriteRenderer), typeof(Animator), typeof(AudioSource) }) can.AddComponent(type);
+                Box(can, 200, 300);
+                var trash = can.AddComponent<LW_Trash>();
+                trash.statusText = Child<TextMesh>(can, "status");
+                trash.audioSource = belt.audioSource;
+                belt.trashCans[i] = trash;
+            }
+            var item = Prefab(prefabs, "item", typeof(Animator), typeof(CircleCollider2D));
+            ((CircleCollider2D)item.GetComponent<Collider2D>()).radius = 50;
+            var beltItem = item.AddComponent<LW_BeltItem>();
+            beltItem.iconRenderer = Child<SpriteRenderer>(item, "icon");
+            beltItem.splashRenderer = Child<SpriteRenderer>(item, "splash");
+            beltItem.invalidObject = Child(item, "invalid");
+            belt.pool = Pool(go, "items", item);
+        }
+
+        /// <summary>M3 (in pixels: the camera shows 1080x1920): the board at the origin (tiles 130
+        /// apart from (-455, -530)) with its explosion and sounds, and the pools of tiles, bombs (tagged
+        /// Deadly) and hourglasses (TimeObject): each a 130-unit box with its moves counter, ice, glow and
+        /// sparkle.</summary>
+        public static void M3(GameObject elements)
+        {
+            Camera(960, true);
+            var prefabs = Prefabs(elements);
+            var go = Child(elements, "board");
+            var board = go.AddComponent<M3_BoardControll>();
+            board.blocksPool = Pool(go, "blocks", Tile(prefabs, "block", "Untagged"), 80);
+            board.bombsPool = Pool(go, "bombs", Tile(prefabs, "bomb", "Deadly"), 8);
+            board.hourglassesPool = Pool(go, "hourglasses", Tile(prefabs, "hourglass", "TimeObject"), 8);
+            board.explosion = Child(elements, "explosion", typeof(Animator));
+            foreach (var sound in new[] { "bomb", "destroy", "swap", "slideDown", "hourglass", "ticking", "finalExplosion", "fire" })
+                typeof(M3_BoardControll).GetField(sound + "Sound").SetValue(board, Audio(go, sound));
+        }
+
+        static GameObject Tile(GameObject prefabs, string name, string tag)
+        {
+            var tile = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(Animator));
+            tile.tag = tag;
+            Box(tile, 130, 130);
+            var block = tile.AddComponent<M3_BlockControll>();
+            block.isBomb = tag == "Deadly";
+            block.isHourglass = tag == "TimeObject";
+            var moves = Child(tile, "moves", typeof(Animator));
+            Child(moves, "effect");
+            Child(tile, "ice");
+            Child(tile, "glow", typeof(Animator));
+            Renderer(tile, "sparkle");
+            return tile;
+        }
+
+        /// <summary>MEM (in pixels: the camera shows 1920x1080): the controller on "board" with its texts,
+        /// icons and sounds, and the card pool (back, front, shadow and symbol); a bug that crawls over
+        /// the board.</summary>
+        public static void Mem(GameObject elements)
+        {
+            Camera(540);
+            var prefabs = Prefabs(elements);
+            var go = Child(elements, "board");
+            var game = go.AddComponent<MEM_GameController>();
+            foreach (var text in new[] { "movesText", "comboText", "bonusText", "toShuffleText", "nextRoundText" })
+                typeof(MEM_GameController).GetField(text).SetValue(game, Child<Text>(elements, text));
+            game.errors = Child<Image>(elements, "errors");
+            game.shuffle = Child<Image>(elements, "shuffle");
+            foreach (var sound in new[] { "turnOver", "shuffle", "fadeOut", "lose" })
+                typeof(MEM_GameController).GetField(sound + "Sound").SetValue(game, Audio(go, sound));
+            var card = Prefab(prefabs, "card", typeof(MEM_CardController));
+            Box(card, 200, 280);
+            foreach (var side in new[] { "back_side", "front_side", "shadow", "symbol" }) Renderer(card, side);
+            card.transform.Find("symbol").gameObject.AddComponent<Animator>();
+            game.cardsPool = Pool(go, "cards", card, 12);
+
+            var bug = Child(elements, "bug");
+            var mem = bug.AddComponent<MEM_Bug>();
+            mem.smashBugSound = Audio(bug, "smash");
+            mem.limbs = new System.Collections.Generic.List<GameObject> { Renderer(bug, "legs").gameObject };
+            Renderer(bug, "dead_bug");
         }
     }
 }

@@ -17,12 +17,19 @@ namespace Game.Tests
             return child;
         }
 
-        /// <summary>A prefab: an inactive object at the scene's top that the game only copies.</summary>
+        static GameObject prefabs;
+
+        /// <summary>A prefab, which the game only copies: an active object in a hidden holder, so
+        /// that its copies wake as they are made.</summary>
         public static GameObject Prefab(string name, params Type[] components)
         {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            foreach (var type in components) go.AddComponent(type);
+            if (prefabs == null)
+            {
+                prefabs = new GameObject("prefabs");
+                prefabs.SetActive(false);
+            }
+            var go = new GameObject(name, components);
+            go.transform.SetParent(prefabs.transform, false);
             return go;
         }
 
@@ -84,7 +91,8 @@ namespace Game.Tests
             return controller;
         }
 
-        public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
+        /// <summary>A blank sprite, size world units wide and high, centred on its pivot.</summary>
+        public static Sprite Sprite(float size = 0.04f) { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 4 / size); }
 
         public static List<Sprite> Sprites(int n)
         {
@@ -208,6 +216,98 @@ namespace Game.Tests
             light.isBig = big;
             light.destroy = true;
             return go;
+        }
+            static GameObject Sprited(GameObject parent, string name, float x, float y, float size, params Type[] components)
+        {
+            var go = Child(parent, name, components);
+            go.transform.position = new Vector3(x, y, 0);
+            (go.GetComponent<SpriteRenderer>() ?? go.AddComponent<SpriteRenderer>()).sprite = Sprite(size);
+            return go;
+        }
+
+        static AudioClip Clip(string name) { return new AudioClip { name = name, length = 1 }; }
+
+        /// <summary>PEN: the yeti on the start cliff with his arm, gun, rope and harpoon (its rest
+        /// points along the gun's line, 70 degrees below the arm's), the platforms' pools (200 units wide),
+        /// the bonus, spikes and arrows, the chain, bat and rock, and the camera's and level's marks.</summary>
+        public static PEN_Yeti PEN(GameObject elements)
+        {
+            var camera = MainCamera(1000);
+            camera.name = "camera";
+            camera.gameObject.AddComponent<UnityStandardAssets._2D.Camera2DFollow>();
+            foreach (var mark in new[] { "startPosCam:0:1000", "endPosCam:0:-1500", "bgPos:0:0", "fogPoint:0:-900", "chainStart:-300:800",
+                "startForCam:0:0", "startForHero:-600:-300", "startPoint:0:500", "pointUp:0:700", "pointDown:0:300", "movePoint:0:600",
+                "startSpike:0:-1800", "shadowEnd:-300:-400", "heroPosition:0:0" })
+            {
+                var parts = mark.Split(':');
+                At<Transform>(elements, parts[0], float.Parse(parts[1]), float.Parse(parts[2]));
+            }
+            Sprited(elements, "endGame", 0, -2000, 1000, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().isTrigger = true;
+            Sprited(elements, "start_cliff", -600, -450, 200, typeof(BoxCollider2D));
+            Sprited(elements, "bgGame", 0, 0, 2000);
+            Sprited(elements, "fog", 0, -900, 2000);
+            Sprited(elements, "bat", 0, -2000, 100, typeof(Animation), typeof(AudioSource));
+            Sprited(elements, "rock", 0, 0, 100, typeof(CircleCollider2D));
+            Sprited(elements, "yeti_shadow", 0, 0, 100);
+            Child(elements, "addPoints", typeof(TextMesh));
+            Child(elements, "collect", typeof(Animation));
+            Child(elements, "particles", typeof(ParticleSystem));
+            Child(elements, "particles2", typeof(ParticleSystem));
+            Sprited(elements, "harpoonSprite", 0, 0, 20);
+            var chain = Child(elements, "chainInGame");
+            Child(chain, "chain_part", typeof(BoxCollider2D));
+            Child(chain, "link", typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(HingeJoint2D));
+
+            var hero = Sprited(elements, "hero", -600, -300, 100, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Animator), typeof(AudioSource));
+            var start = hero.AddComponent<Animation>();
+            start.AddClip(new AnimationClip { name = "startAnimation", length = 1 }, "startAnimation");
+            start.AddClip(new AnimationClip { name = "startAnimation2", length = 1 }, "startAnimation2");
+            var yeti = hero.AddComponent<PEN_Yeti>();
+            yeti.happy1 = Clip("happy1"); yeti.happy2 = Clip("happy2"); yeti.happy3 = Clip("happy3");
+            yeti.sad1 = Clip("sad1"); yeti.sad2 = Clip("sad2"); yeti.steps = Clip("steps");
+            yeti.wow = Clip("wow"); yeti.eat = Clip("eat"); yeti.snowSlide = Clip("snowSlide");
+            foreach (var part in new[] { "face", "happy_face", "scared_face", "l_leg", "r_leg" }) Sprited(hero, part, -600, -300, 50);
+            Child(hero, "posForHand");
+            var arm = Child(hero, "r_arm");
+            var gun = Child(arm, "gun");
+            var ropeController = Child(gun, "ropeController", typeof(AudioSource));
+            ropeController.transform.localEulerAngles = new Vector3(0, 0, -70);
+            Sprited(ropeController, "rope", 0, 0, 10, typeof(AudioSource)).transform.localPosition = Vector3.zero;
+            var harpoon = Child(ropeController, "harpoon", typeof(AudioSource), typeof(CircleCollider2D));
+            harpoon.transform.localPosition = new Vector3(15, 0, 0);
+            var harpoonScript = harpoon.AddComponent<PEN_Harpoon>();
+            harpoonScript.gunGo = Clip("gunGo"); harpoonScript.gunBack = Clip("gunBack"); harpoonScript.chain = Clip("chain"); harpoonScript.pain = Clip("pain");
+            Child(harpoon, "roundPoint").transform.localPosition = new Vector3(2, 0, 0);
+            foreach (var mark in new[] { "startPointHarpoon:15", "orgRoundPoint:17", "roundPointPos:17" })
+                Child(ropeController, mark.Split(':')[0]).transform.localPosition = new Vector3(float.Parse(mark.Split(':')[1]), 0, 0);
+            camera.GetComponent<UnityStandardAssets._2D.Camera2DFollow>().target = hero.transform;
+            // after the hero, whose harpoon is set up first (the game's start puts the rope back)
+            var game = Child(elements, "game").AddComponent<PEN_GameManager>();
+
+            var at = game.gameObject;
+            game.platformLeft = Pool(at, "left", Piece("platform_left"));
+            game.platformCenter = Pool(at, "center", Piece("platform_center"));
+            game.platformRight = Pool(at, "right", Piece("platform_right"));
+            game.bonusPoints = Pool(at, "bonus", Piece("bonus"), 2);
+            var spike = Piece("spike");
+            var spikes = spike.GetComponent<PEN_Platform>();
+            spikes.spike1 = spikes.spike2 = spikes.spike3 = Sprite(200);
+            game.spike01 = Pool(at, "spike01", spike, 1);
+            game.spike02 = Pool(at, "spike02", spike, 1);
+            game.spike03 = Pool(at, "spike03", spike, 1);
+            var arrow = Prefab("arrow", typeof(SpriteRenderer));
+            arrow.GetComponent<SpriteRenderer>().sprite = Sprite(50);
+            game.arrow = Pool(at, "arrows", arrow, 2);
+            return yeti;
+        }
+
+        /// <summary>A level piece of PEN, 200 units wide: its kind is read from its name.</summary>
+        static GameObject Piece(string name)
+        {
+            var piece = Prefab(name, typeof(BoxCollider2D), typeof(PEN_Platform));
+            piece.AddComponent<SpriteRenderer>().sprite = Sprite(200);
+            piece.GetComponent<BoxCollider2D>().size = new Vector2(200, 50);
+            return piece;
         }
     }
 }

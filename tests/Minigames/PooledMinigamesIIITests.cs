@@ -89,5 +89,31 @@ namespace Game.Tests
             Assert.Equal(60 * struck, summary.score);
             Assert.Empty(Host.Errors);
         }
+            [Fact]
+        public void PEN_TheYetiSwingsOnTheHarpoonScoresGoingRightAndFallsToTheEnd()
+        {
+            PEN_Yeti yeti = null;
+            var game = MinigameScene.Play("PEN", elements => yeti = PooledScenes.PEN(elements));
+            var hero = yeti.transform;
+            Assert.True(Host.RunUntil(() => !yeti.GetComponent<Animation>().isPlaying, 100)); // the slide onto the cliff
+            Input.mousePosition = Camera.main.WorldToScreenPoint(GameObject.Find("startPoint").transform.position); // the first platform
+            Input.SetMouseButton(0, true);
+            Assert.True(Host.RunUntil(() => hero.parent.name == "roundPoint", 30)); // the harpoon holds
+            Assert.True(Host.RunUntil(() => game.GetScore() > 0, 50));
+            Assert.True(hero.position.x > 0); // points only right of the start
+            Host.Frames(40);
+            Input.SetMouseButton(0, false);
+            Host.Frames(2);
+            Assert.Equal("game", hero.parent.name);
+            var endGame = GameObject.Find("endGame");
+            Assert.True(Host.RunUntil(() => hero.position.y < endGame.transform.position.y, 500));
+            int score = game.GetScore();
+            Assert.True(score > 0);
+            hero.gameObject.SendMessage("OnTriggerEnter2D", endGame.GetComponent<Collider2D>());
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(score, summary.score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

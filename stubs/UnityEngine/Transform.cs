@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Transform: parent and children, local and world position,
-// rotation and scale, Find by name or path, sibling order, Translate and Rotate.
+// rotation (normalized when set, as in Unity: an all-zero one is the identity) and scale, Find by
+// name or path, sibling order, Translate and Rotate.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -14,7 +15,7 @@ namespace UnityEngine
         Vector3 localScl = Vector3.one;
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
-        public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
+        public Quaternion localRotation { get { return localRot; } set { localRot = Quaternion.NormalizeSafe(value); } }
         public Vector3 localScale { get { return localScl; } set { localScl = value; } }
         public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
 
@@ -27,7 +28,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
-            set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+            set { localRot = Quaternion.NormalizeSafe(parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value); }
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }

@@ -309,5 +309,129 @@ namespace Game.Tests
             piece.GetComponent<BoxCollider2D>().size = new Vector2(200, 50);
             return piece;
         }
+            static Animation Clip(GameObject go, string name, float length, bool loop = false)
+        {
+            var animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
+            animation.clip = new AnimationClip { name = name, length = length, wrapMode = loop ? WrapMode.Loop : WrapMode.Default };
+            return animation;
+        }
+
+        static CircleCollider2D Circle(GameObject go, float radius)
+        {
+            var circle = go.AddComponent<CircleCollider2D>();
+            circle.radius = radius;
+            return circle;
+        }
+
+        /// <summary>PM: the ship at the centre with its hole (scope, radius 100), its cannon (dzialko, whose
+        /// gradient is its mouth, 40 units up), tail and explosion; the enemies' pool, the scene's idle
+        /// "enemy", the comet and its button, and the cannon's two buttons.</summary>
+        public static PM_GameManager PM(GameObject elements)
+        {
+            MainCamera(500);
+            var ship = Sprited(elements, "ship", 0, 0, 60, typeof(AudioSource));
+            Circle(ship, 15).isTrigger = true;
+            var shipScript = ship.AddComponent<PM_Ship>();
+            shipScript.spr1 = Sprite(60); shipScript.spr2 = Sprite(60); shipScript.spr3 = Sprite(60);
+            shipScript.dzialkoSpr1 = Sprite(20); shipScript.dzialkoSpr2 = Sprite(20); shipScript.dzialkoSpr3 = Sprite(20);
+            shipScript.explo = Clip("explo"); shipScript.die = Clip("die");
+            var scope = Sprited(ship, "scope", 0, 0, 200, typeof(PM_Scope));
+            Circle(scope, 100).isTrigger = true;
+            Sprited(scope, "dust", 0, 0, 200, typeof(ParticleSystem));
+            var dzialko = Child(ship, "dzialko", typeof(AudioSource), typeof(PM_InputManager));
+            Circle(dzialko, 100).isTrigger = true;
+            var gradient = Sprited(dzialko, "gradient", 0, 45, 20, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            gradient.size = new Vector2(40, 20);
+            gradient.isTrigger = true;
+            Sprited(ship, "dzialkoGrafika", 0, 0, 20);
+            Sprited(Clip(Child(ship, "tail"), "tail", 1, true).gameObject, "flame", 0, -40, 20);
+            var explosion = Clip(Child(ship, "explosion"), "explosion", 0.5f).gameObject;
+            Sprited(explosion, "blast", 0, 0, 60);
+
+            var comet = Clip(Sprited(elements, "comet", 0, 1000, 50, typeof(BoxCollider2D)), "comet", 7);
+            comet.GetComponent<BoxCollider2D>().size = new Vector2(50, 50);
+            var button = Child(elements, "cometButton", typeof(UnityEngine.UI.Image));
+            var icon = Clip(Child(Child(button, "icon"), "glow"), "ready", 1, true).gameObject;
+            for (int i = 1; i <= 3; i++) Child(icon, i.ToString(), typeof(UnityEngine.UI.Image));
+            Child(button, "comButtonFrame", typeof(UnityEngine.UI.Image));
+            Child(elements, "buttonL", typeof(UnityEngine.UI.Image));
+            Child(elements, "buttonR", typeof(UnityEngine.UI.Image));
+            Child(elements, "ice", typeof(ParticleSystem));
+
+            Enemy(elements).name = "enemy";
+            var game = Child(elements, "game", typeof(AudioSource)).AddComponent<PM_GameManager>();
+            game.comButtonStart = Sprite(); game.comButtonStartBg = Sprite();
+            game.gas = Clip("gas"); game.startGas = Clip("startGas");
+            game.enemyToSpawn = Pool(game.gameObject, "enemies", Enemy(Prefab("enemies")), 5);
+            game.enemiesSpawner = new List<ObjectsPool> { game.enemyToSpawn };
+            Child(elements, "host").AddComponent<PMHost>();
+            return game;
+        }
+
+        /// <summary>An enemy ship of PM, 40 units wide, loaded with its bullet.</summary>
+        static GameObject Enemy(GameObject parent)
+        {
+            var go = Sprited(parent, "enemyShip", 0, 2000, 40, typeof(AudioSource));
+            Circle(go, 20).isTrigger = true;
+            var enemy = go.AddComponent<PM_Enemy>();
+            enemy.spr1 = Sprite(40); enemy.spr2 = Sprite(40); enemy.spr3 = Sprite(40);
+            enemy.comButtonFinal = Sprite(); enemy.comButtonFinalBg = Sprite();
+            enemy.fire = Clip("fire"); enemy.die = Clip("die"); enemy.hole = Clip("hole");
+            Sprited(Clip(Child(go, "explosion"), "explosion", 0.5f).gameObject, "blast", 0, 2000, 40);
+            Sprited(Clip(Child(go, "tail"), "tail", 1, true).gameObject, "flame", 0, 2000, 20);
+            Sprited(go, "gase", 0, 2000, 10, typeof(ParticleSystem));
+            Sprited(go, "sparks", 0, 2000, 40);
+            Child(go, "point").transform.localPosition = new Vector3(-20, 0, 0);
+            var bullet = Sprited(go, "bullet", 0, 2000, 10, typeof(Rigidbody2D), typeof(TrailRenderer));
+            Circle(bullet, 5);
+            bullet.GetComponent<Rigidbody2D>().isKinematic = true;
+            Child(bullet, "scopeEffect", typeof(ParticleSystem));
+            return go;
+        }
+    }
+
+    /// <summary>The host's physics and rendering for PM, each fixed step: bullets fly by their
+    /// velocity and bounce off a solid collider (the cannon's mouth once it has sent one back); an
+    /// enemy that comes into view hears OnBecameVisible; the triggers that touch hear of it (an enemy
+    /// at the hole or hit by a bullet, a bullet in the cannon's reach, at its mouth or at the ship).</summary>
+    class PMHost : MonoBehaviour
+    {
+        readonly HashSet<Component> inCannon = new HashSet<Component>();
+        readonly HashSet<KeyValuePair<Component, Component>> entered = new HashSet<KeyValuePair<Component, Component>>();
+
+        void FixedUpdate()
+        {
+            var ship = GameObject.Find("ship");
+            var scope = GameObject.Find("scope").GetComponent<Collider2D>();
+            var cannon = GameObject.Find("dzialko");
+            var gradient = cannon.transform.Find("gradient").GetComponent<Collider2D>();
+            var enemies = Array.FindAll(FindObjectsOfType<PM_Enemy>(), e => e.name != "enemy");
+            foreach (var enemy in enemies)
+            {
+                if (enemy.notSeen && enemy.GetComponent<SpriteRenderer>().isVisible) enemy.SendMessage("OnBecameVisible");
+                Enter(enemy, scope);
+            }
+            foreach (var bullet in FindObjectsOfType<PM_Bullet>())
+            {
+                var body = bullet.GetComponent<Rigidbody2D>();
+                var collider = bullet.GetComponent<Collider2D>();
+                if (!body.isKinematic) bullet.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
+                if (!gradient.isTrigger && collider.IsTouching(gradient) && Vector3.Dot(body.velocity, bullet.transform.position - gradient.transform.position) < 0)
+                    body.velocity = -body.velocity;
+                if (collider.IsTouching(cannon.GetComponent<Collider2D>())) { inCannon.Add(bullet); cannon.SendMessage("OnTriggerStay2D", collider); }
+                else if (inCannon.Remove(bullet)) cannon.SendMessage("OnTriggerExit2D", collider);
+                if (bullet && collider.IsTouching(gradient)) bullet.SendMessage("OnTriggerStay2D", gradient);
+                if (bullet && collider.IsTouching(ship.GetComponent<Collider2D>())) ship.SendMessage("OnTriggerStay2D", collider);
+                foreach (var enemy in enemies) if (bullet) Enter(enemy, collider);
+            }
+        }
+
+        void Enter(Component receiver, Collider2D other)
+        {
+            var own = receiver.GetComponent<Collider2D>();
+            var pair = new KeyValuePair<Component, Component>(receiver, other);
+            if (!own.IsTouching(other)) entered.Remove(pair);
+            else if (entered.Add(pair)) receiver.SendMessage("OnTriggerEnter2D", other);
+        }
     }
 }

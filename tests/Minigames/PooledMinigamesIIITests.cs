@@ -115,5 +115,37 @@ namespace Game.Tests
             Assert.Equal(score, summary.score);
             Assert.Empty(Host.Errors);
         }
+            /// <summary>Holds the mouse on the screen's half that turns the cannon's mouth toward the
+        /// direction, or lets go once it is within 5 degrees of it.</summary>
+        static void Aim(Transform cannon, Vector2 direction)
+        {
+            float angle = Vector2.Angle(cannon.up, direction) * Mathf.Sign(cannon.up.x * direction.y - cannon.up.y * direction.x);
+            Input.mousePosition = new Vector3(angle > 0 ? Screen.width * 0.25f : Screen.width * 0.75f, Screen.height * 0.25f);
+            Input.SetMouseButton(0, Mathf.Abs(angle) > 5);
+        }
+
+        [Fact]
+        public void PM_TheCannonSendsAnEnemysShotBackToItAndTheHoleShrinksWithEachEnemyItSwallows()
+        {
+            UnityEngine.Random.InitState(13);
+            PM_GameManager manager = null;
+            var game = MinigameScene.Play("PM", elements => manager = PooledScenes.PM(elements));
+            var cannon = GameObject.Find("dzialko").transform;
+            PM_Bullet shot = null;
+            Assert.True(Host.RunUntil(() => (shot = GameObject.FindObjectOfType<PM_Bullet>()) != null, 600));
+            Assert.True(Host.RunUntil(() =>
+            {
+                if (shot) Aim(cannon, shot.transform.position - cannon.position);
+                return game.GetScore() > 0;
+            }, 300));
+            Input.SetMouseButton(0, false);
+            Assert.Equal(70, game.GetScore()); // the enemy it came from
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(70, summary.score);
+            Assert.Equal(0f, game.RemainingTime);
+            Assert.True(GameObject.Find("scope").transform.localScale.x < 1); // it shrinks with each enemy it swallows
+            Assert.Empty(Host.Errors);
+        }
     }
 }

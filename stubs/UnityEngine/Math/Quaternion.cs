@@ -268,7 +268,7 @@ namespace UnityEngine
             return dot > 1.0f - kEpsilon;
         }
 
-        private static Quaternion NormalizeSafe(Quaternion q)
+        internal static Quaternion NormalizeSafe(Quaternion q)
         {
             float mag = (float)Math.Sqrt(Dot(q, q));
             if (mag < Vector3.kEpsilon) return identity;

@@ -388,6 +388,44 @@ namespace Game.Tests
             Child(bullet, "scopeEffect", typeof(ParticleSystem));
             return go;
         }
+
+        /// <summary>RUN: the viking on the board's first tile, the rune on the second, the ravens' pool
+        /// (tagged Enemy), the points' pool on a canvas, and the host's triggers for the viking.</summary>
+        public static RUN_GameController RUN(GameObject elements)
+        {
+            MainCamera(1000);
+            var game = Child(elements, "game").AddComponent<RUN_GameController>();
+            game.tiles = new List<Vector3>();
+            game.ravensSound = Child(elements, "ravensSound").AddComponent<AudioSource>();
+            game.vikingSound = Child(elements, "vikingSound").AddComponent<AudioSource>();
+            game.runeSound = Child(elements, "runeSound").AddComponent<AudioSource>();
+            game.hitClip = Clip("hit");
+            game.moveClip = Clip("move");
+            game.pointsParent = Child(elements, "canvas", typeof(RectTransform), typeof(Canvas)).GetComponent<RectTransform>();
+            var points = Prefab("points", typeof(RectTransform), typeof(UnityEngine.UI.Text), typeof(RUN_Points));
+            game.pointsPool = Pool(game.pointsParent.gameObject, "points", points, 3);
+
+            var viking = game.viking = Sprited(game.gameObject, "viking", -120, 35, 100, typeof(BoxCollider2D)).AddComponent<RUN_Viking>();
+            viking.GetComponent<BoxCollider2D>().size = new Vector2(100, 100);
+            Child(viking.gameObject, "viking_shadow");
+            var rune = game.rune = Sprited(elements, "rune", 5, 35, 100, typeof(BoxCollider2D)).AddComponent<RUN_Rune>();
+            rune.tag = "Interactive";
+            rune.GetComponent<BoxCollider2D>().size = new Vector2(100, 100);
+            Sprited(rune.gameObject, "symbol", 5, 35, 100);
+            Child(rune.gameObject, "runeParticles", typeof(ParticleSystem));
+            var input = game.input = Child(elements, "input").AddComponent<RUN_Input>();
+            var spawner = game.spawner = Child(elements, "spawner").AddComponent<RUN_RavenSpawner>();
+            spawner.currentRavens = new List<GameObject>();
+            var raven = Prefab("raven", typeof(BoxCollider2D), typeof(Animator), typeof(RUN_Raven));
+            raven.tag = "Enemy";
+            raven.GetComponent<BoxCollider2D>().size = new Vector2(100, 100);
+            spawner.ravensPool = Pool(spawner.gameObject, "ravens", raven, 5);
+            viking.game = rune.game = spawner.game = game;
+            viking.rune = rune;
+            rune.viking = input.viking = spawner.viking = viking;
+            Child(elements, "host").AddComponent<TriggerHost>().receivers = new Collider2D[] { viking.GetComponent<Collider2D>() };
+            return game;
+        }
     }
 
     /// <summary>The host's physics and rendering for PM, each fixed step: bullets fly by their
@@ -432,6 +470,26 @@ namespace Game.Tests
             var pair = new KeyValuePair<Component, Component>(receiver, other);
             if (!own.IsTouching(other)) entered.Remove(pair);
             else if (entered.Add(pair)) receiver.SendMessage("OnTriggerEnter2D", other);
+        }
+    }
+
+    /// <summary>The host's physics for triggers, each fixed step: a receiver hears OnTriggerEnter2D
+    /// from each collider that comes to touch it, and OnTriggerExit2D once they part.</summary>
+    class TriggerHost : MonoBehaviour
+    {
+        public Collider2D[] receivers;
+        readonly HashSet<KeyValuePair<Collider2D, Collider2D>> touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+
+        void FixedUpdate()
+        {
+            var colliders = FindObjectsOfType<Collider2D>();
+            foreach (var receiver in receivers)
+                foreach (var other in colliders)
+                {
+                    var pair = new KeyValuePair<Collider2D, Collider2D>(receiver, other);
+                    if (receiver.IsTouching(other)) { if (touching.Add(pair)) receiver.SendMessage("OnTriggerEnter2D", other); }
+                    else if (touching.Remove(pair)) receiver.SendMessage("OnTriggerExit2D", other, SendMessageOptions.DontRequireReceiver);
+                }
         }
     }
 }

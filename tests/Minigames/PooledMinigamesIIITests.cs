@@ -147,5 +147,37 @@ namespace Game.Tests
             Assert.True(GameObject.Find("scope").transform.localScale.x < 1); // it shrinks with each enemy it swallows
             Assert.Empty(Host.Errors);
         }
+            /// <summary>One finger's touch, a frame for each phase: down at from, moving to to, up there.</summary>
+        static void Swipe(Vector2 from, Vector2 to)
+        {
+            foreach (var touch in new[] { Finger(from, TouchPhase.Began), Finger(to, TouchPhase.Moved), Finger(to, TouchPhase.Ended) })
+            {
+                Input.SetTouches(touch);
+                Host.Frame();
+            }
+            Input.SetTouches();
+        }
+
+        [Fact]
+        public void RUN_TheVikingSwipesOntoTheRuneForItsPointsAndARavenEndsTheRun()
+        {
+            UnityEngine.Random.InitState(13);
+            RUN_GameController controller = null;
+            var game = MinigameScene.Play("RUN", elements => controller = PooledScenes.RUN(elements));
+            var centre = new Vector2(Screen.width / 2, Screen.height / 2);
+            Swipe(centre, centre); // the tap that starts the game
+            Assert.True(game.isGameStarted);
+            Host.Frames(110); // the rune's worth falls to 50 in 2 s
+            Swipe(centre, centre + new Vector2(60, 0));
+            Assert.Equal(1, controller.viking.currentPositionId);
+            Assert.True(Host.RunUntil(() => game.GetScore() > 0, 30)); // it reaches the rune
+            Assert.Equal(50, game.GetScore());
+            Assert.NotEqual(controller.viking.targetPos, controller.rune.transform.position); // the rune moves on
+
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(50, summary.score);
+            Assert.Equal("raven(Clone)", controller.viking.transform.parent.name);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

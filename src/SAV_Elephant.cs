@@ -38,8 +38,12 @@ public class SAV_Elephant : MonoBehaviour {
 		get { return _animator; }
 	}
 
-	void Start () {
+	// Taken on waking: the game's first PauseGame, sent as it starts, may come before Start.
+	void Awake () {
 		_animator = GetComponent<Animator> ();
+	}
+
+	void Start () {
 		// The dust particle system is reached through game.elephant, so that field must point to
 		// this same object.
 		dust = game.elephant.transform.FindChild ("dust").gameObject.GetComponent<ParticleSystem> ();

@@ -426,6 +426,86 @@ namespace Game.Tests
             Child(elements, "host").AddComponent<TriggerHost>().receivers = new Collider2D[] { viking.GetComponent<Collider2D>() };
             return game;
         }
+
+        static BoxCollider2D Box(GameObject go, float width, float height, string tag = null)
+        {
+            var box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(width, height);
+            box.isTrigger = true;
+            if (tag != null) go.tag = tag;
+            return box;
+        }
+
+        static GameObject Element(string name, params Type[] components)
+        {
+            var go = Prefab(name, components);
+            go.AddComponent<Animator>();
+            go.AddComponent<SAV_Element>();
+            return go;
+        }
+
+        /// <summary>SAV: the elephant on the road, the canyons (their gap tagged Deadly) with their
+        /// bridges (a Safe trigger below the gap, a Finish one above it), the creatures' spawners, the
+        /// scenery's pools, and the host's triggers for the elephant.</summary>
+        public static SAV_GameController SAV(GameObject elements)
+        {
+            MainCamera(1000);
+            var game = Child(elements, "game_root").AddComponent<SAV_GameController>();
+            game.elephantSound = Child(elements, "elephantSound").AddComponent<AudioSource>();
+            game.bridgeSound = Child(elements, "bridgeSound").AddComponent<AudioSource>();
+            game.enemysSound = Child(elements, "enemysSound").AddComponent<AudioSource>();
+            game.pickUpClip = Clip("pickUp"); game.putDownBridgeClip = Clip("putDown");
+            game.runClip = Clip("run"); game.woodRunClip = Clip("woodRun"); game.stopClip = Clip("stop");
+            game.bg = Child(elements, "bg", typeof(SpriteRenderer)).AddComponent<SpriteScroller>();
+
+            var elephant = game.elephant = Sprited(elements, "elephant", 0, -600, 100, typeof(Animator)).AddComponent<SAV_Elephant>();
+            Box(elephant.gameObject, 100, 60);
+            elephant.game = game;
+            Child(elephant.gameObject, "dust", typeof(ParticleSystem));
+            Child(elephant.gameObject, "poof").SetActive(false);
+
+            var canyons = game.canyons = Child(elements, "canyons").AddComponent<SAV_CanyonController>();
+            canyons.currentCanyons = new List<GameObject>();
+            canyons.currentBridges = new List<GameObject>();
+            var canyon = Prefab("canyon", typeof(Animator), typeof(SAV_Canyon));
+            Box(canyon, 1200, 100, "Deadly");
+            Child(canyon, "woda");
+            Child(canyon, "mask");
+            canyons.canyonPool = Pool(canyons.gameObject, "canyons", canyon, 4);
+            var bridge = Prefab("bridge", typeof(Animator), typeof(SAV_Bridge));
+            Box(bridge, 150, 100);
+            Box(Child(bridge, "safe"), 150, 50, "Safe").offset = new Vector2(0, -100);
+            Box(Child(bridge, "finish"), 150, 50, "Finish").offset = new Vector2(0, 120);
+            canyons.bridgePool = Pool(canyons.gameObject, "bridges", bridge, 4);
+            canyons.dots1Pool = Pool(canyons.gameObject, "dots1", Prefab("dot", typeof(SpriteRenderer)), 4);
+            canyons.dots2Pool = Pool(canyons.gameObject, "dots2", Prefab("dot", typeof(SpriteRenderer)), 4);
+
+            var spawners = game.spawners = Child(elements, "spawners").AddComponent<SAV_EnemySpawnersController>();
+            spawners.canyons = canyons;
+            var spawner = Element("spawner", typeof(SAV_EnemySpawner));
+            spawner.GetComponent<SAV_EnemySpawner>().currentEnemies = new List<GameObject>();
+            spawners.enemySpawnersPool = Pool(spawners.gameObject, "spawners", spawner, 3);
+            var creature = Prefab("creature", typeof(Animator), typeof(SAV_Enemy));
+            Box(creature, 100, 60, "Enemy");
+            Box(Child(creature, "collider"), 100, 60);
+            Sprited(Child(creature, "creature"), "body", 0, 0, 100);
+            spawners.enemys1Pool = Pool(spawners.gameObject, "creatures1", creature, 3);
+            spawners.enemys2Pool = Pool(spawners.gameObject, "creatures2", creature, 3);
+            spawners.enemys3Pool = Pool(spawners.gameObject, "creatures3", creature, 3);
+
+            var background = game.background = Child(elements, "background").AddComponent<SAV_BgLoop>();
+            background.game = game;
+            background.canyons = canyons;
+            background.spawners = spawners;
+            background.stonesPool = Pool(background.gameObject, "stones", Element("stone"), 8);
+            background.plantsPool = Pool(background.gameObject, "plants", Element("plant"), 8);
+            background.bushesPool = Pool(background.gameObject, "bushes", Element("bush"), 4);
+            background.treesPool = Pool(background.gameObject, "trees", Element("tree"), 4);
+
+            Child(elements, "input").AddComponent<SAV_Input>().game = game;
+            Child(elements, "host").AddComponent<TriggerHost>().receivers = new Collider2D[] { elephant.GetComponent<Collider2D>() };
+            return game;
+        }
     }
 
     /// <summary>The host's physics and rendering for PM, each fixed step: bullets fly by their

@@ -179,5 +179,39 @@ namespace Game.Tests
             Assert.Equal("raven(Clone)", controller.viking.transform.parent.name);
             Assert.Empty(Host.Errors);
         }
+            static Vector2 OnScreen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
+
+        [Fact]
+        public void SAV_ABridgeDraggedUnderTheElephantCarriesItOverTheCanyonUntilAGapEndsTheRun()
+        {
+            UnityEngine.Random.InitState(13);
+            SAV_GameController game = null;
+            var minigame = MinigameScene.Play("SAV", elements => game = PooledScenes.SAV(elements));
+            var elephant = game.elephant;
+            Input.SetTouches(Finger(new Vector2(Screen.width / 2, Screen.height / 2), TouchPhase.Began));
+            Host.Frame();
+            Input.SetTouches();
+            Assert.True(minigame.isGameStarted);
+            int start = Time.frameCount;
+            var canyon = game.canyons.currentCanyons[0].transform;
+            var bridge = game.canyons.currentBridges[0].transform;
+            Assert.True(Host.RunUntil(() => canyon.position.y < 0, 300));
+            Input.SetTouches(Finger(OnScreen(bridge.position + Vector3.down * 40), TouchPhase.Began)); // on the bridge, below the gap
+            Host.Frame();
+            Assert.True(Host.RunUntil(() =>
+            {
+                Input.SetTouches(Finger(OnScreen(new Vector3(elephant.transform.position.x, bridge.position.y)), TouchPhase.Moved));
+                return elephant.safe;
+            }, 200));
+            Input.SetTouches();
+            Assert.True(Host.RunUntil(() => canyon.position.y < -800, 100));
+            Assert.False(elephant.dead); // over the gap on the bridge
+
+            Assert.True(Host.RunUntil(() => elephant.dead, 3000));
+            int steps = Time.frameCount - start;
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(steps + 1, summary.score); // a point each 0.02 s step of the run, up to the one after the fall
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -423,7 +423,7 @@ namespace Game.Tests
             viking.game = rune.game = spawner.game = game;
             viking.rune = rune;
             rune.viking = input.viking = spawner.viking = viking;
-            Child(elements, "host").AddComponent<TriggerHost>().receivers = new Collider2D[] { viking.GetComponent<Collider2D>() };
+            Child(elements, "host").AddComponent<TriggerHost>().receivers = () => new[] { viking.GetComponent<Collider2D>() };
             return game;
         }
 
@@ -436,11 +436,10 @@ namespace Game.Tests
             return box;
         }
 
-        static GameObject Element(string name, params Type[] components)
+        static GameObject Animated(string name, params Type[] components)
         {
             var go = Prefab(name, components);
             go.AddComponent<Animator>();
-            go.AddComponent<SAV_Element>();
             return go;
         }
 
@@ -482,7 +481,7 @@ namespace Game.Tests
 
             var spawners = game.spawners = Child(elements, "spawners").AddComponent<SAV_EnemySpawnersController>();
             spawners.canyons = canyons;
-            var spawner = Element("spawner", typeof(SAV_EnemySpawner));
+            var spawner = Animated("spawner", typeof(SAV_Element), typeof(SAV_EnemySpawner));
             spawner.GetComponent<SAV_EnemySpawner>().currentEnemies = new List<GameObject>();
             spawners.enemySpawnersPool = Pool(spawners.gameObject, "spawners", spawner, 3);
             var creature = Prefab("creature", typeof(Animator), typeof(SAV_Enemy));
@@ -497,14 +496,78 @@ namespace Game.Tests
             background.game = game;
             background.canyons = canyons;
             background.spawners = spawners;
-            background.stonesPool = Pool(background.gameObject, "stones", Element("stone"), 8);
-            background.plantsPool = Pool(background.gameObject, "plants", Element("plant"), 8);
-            background.bushesPool = Pool(background.gameObject, "bushes", Element("bush"), 4);
-            background.treesPool = Pool(background.gameObject, "trees", Element("tree"), 4);
+            background.stonesPool = Pool(background.gameObject, "stones", Animated("stone", typeof(SAV_Element)), 8);
+            background.plantsPool = Pool(background.gameObject, "plants", Animated("plant", typeof(SAV_Element)), 8);
+            background.bushesPool = Pool(background.gameObject, "bushes", Animated("bush", typeof(SAV_Element)), 4);
+            background.treesPool = Pool(background.gameObject, "trees", Animated("tree", typeof(SAV_Element)), 4);
 
             Child(elements, "input").AddComponent<SAV_Input>().game = game;
-            Child(elements, "host").AddComponent<TriggerHost>().receivers = new Collider2D[] { elephant.GetComponent<Collider2D>() };
+            Child(elements, "host").AddComponent<TriggerHost>().receivers = () => new[] { elephant.GetComponent<Collider2D>() };
             return game;
+        }
+
+        /// <summary>SH: the character on the first platform, the three platforms' pools (200, 100 and
+        /// 150 wide, their top a Safe trigger with a perfect zone, 60 wide, in its middle and a good one
+        /// on either side), the bridge and its segments' pool (14 units long when laid down), the
+        /// background's layers, and the host's triggers for the segments.</summary>
+        public static SH_GameController SH(GameObject elements)
+        {
+            MainCamera(600);
+            var character = Sprited(elements, "character", -255, -96, 50, typeof(Rigidbody2D), typeof(Animator));
+            character.GetComponent<Rigidbody2D>().isKinematic = true;
+            foreach (var part in new[] { "leg1", "leg2", "eye0" }) Sprited(character, part, -255, -96, 10, typeof(Animator));
+            var game = character.AddComponent<SH_GameController>();
+            foreach (var sound in new[] { "segment", "hitGround", "perfect", "lost", "footsteps", "fire" })
+            {
+                var source = Child(elements, sound + "Sound").AddComponent<AudioSource>();
+                typeof(SH_GameController).GetField(sound + "Sound").SetValue(game, source);
+            }
+
+            var platforms = game.platforms = Child(elements, "platforms").AddComponent<SH_PlatformsController>();
+            platforms.currentPlatforms = new List<GameObject>();
+            platforms.platform1 = Pool(platforms.gameObject, "platforms1", Platform(200), 4);
+            platforms.platform2 = Pool(platforms.gameObject, "platforms2", Platform(100), 4);
+            platforms.platform3 = Pool(platforms.gameObject, "platforms3", Platform(150), 4);
+
+            var bridge = game.bridgeController = Child(elements, "bridgeController").AddComponent<SH_BridgeController>();
+            bridge.game = game;
+            bridge.bridgeObject = Child(elements, "bridge", typeof(Rigidbody2D));
+            bridge.bridgeObject.GetComponent<Rigidbody2D>().isKinematic = true;
+            var segment = Prefab("segment", typeof(SpriteRenderer), typeof(SH_Segment));
+            Box(segment, 20, 20);
+            bridge.segments = Pool(bridge.gameObject, "segments", segment, 10);
+
+            var background = game.background = Child(elements, "background").AddComponent<SH_BackgroundLoop>();
+            var layers = background.gameObject;
+            background.bgBackTiles = Pool(layers, "back", Animated("back", typeof(SpriteRenderer)), 4);
+            var front = Animated("front", typeof(SpriteRenderer));
+            Child(front, "sparks", typeof(SpriteRenderer));
+            background.bgFrontTiles = Pool(layers, "front", front, 4);
+            background.chains = Pool(layers, "chains", Animated("chain", typeof(SpriteRenderer)), 4);
+            background.rocks = Pool(layers, "rocks", Animated("rock", typeof(SpriteRenderer)), 4);
+            background.rocks2 = Pool(layers, "rocks2", Animated("rock2", typeof(SpriteRenderer)), 4);
+            background.lavaPool = Pool(layers, "lava", Animated("lava", typeof(SpriteRenderer)), 4);
+            background.lavaGlowPool = Pool(layers, "glows", Animated("glow", typeof(SpriteRenderer), typeof(SH_LavaGlow)), 6);
+            background.currentBackTiles = new List<GameObject>();
+            background.currentFrontTiles = new List<GameObject>();
+            background.currentChains = new List<GameObject>();
+            background.currentRocks = new List<GameObject>();
+            background.currentRocks2 = new List<GameObject>();
+            background.currentLava = new List<GameObject>();
+            background.currentLavaGlow = new List<GameObject>();
+
+            Child(elements, "host").AddComponent<TriggerHost>().receivers = () => UnityEngine.Object.FindObjectsOfType<SH_Segment>().Select(s => s.GetComponent<Collider2D>());
+            return game;
+        }
+
+        static GameObject Platform(float width)
+        {
+            var platform = Prefab("platform" + width, typeof(SpriteRenderer));
+            Box(At<Transform>(platform, "top", 0, 146).gameObject, width, 10, "Safe");
+            Box(At<Transform>(platform, "perfect", 0, 146).gameObject, 60, 10);
+            Box(At<Transform>(platform, "good", -60, 146).gameObject, 60, 10);
+            Box(At<Transform>(platform, "good", 60, 146).gameObject, 60, 10);
+            return platform;
         }
     }
 
@@ -553,23 +616,24 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>The host's physics for triggers, each fixed step: a receiver hears OnTriggerEnter2D
-    /// from each collider that comes to touch it, and OnTriggerExit2D once they part.</summary>
+    /// <summary>The host's physics for triggers, each fixed step: each receiver hears OnTriggerEnter2D
+    /// from a collider that comes to touch it, and OnTriggerExit2D once they part.</summary>
     class TriggerHost : MonoBehaviour
     {
-        public Collider2D[] receivers;
-        readonly HashSet<KeyValuePair<Collider2D, Collider2D>> touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+        public Func<IEnumerable<Collider2D>> receivers;
+        HashSet<KeyValuePair<Collider2D, Collider2D>> touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
 
         void FixedUpdate()
         {
             var colliders = FindObjectsOfType<Collider2D>();
-            foreach (var receiver in receivers)
+            var now = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+            foreach (var receiver in receivers().ToArray())
                 foreach (var other in colliders)
-                {
-                    var pair = new KeyValuePair<Collider2D, Collider2D>(receiver, other);
-                    if (receiver.IsTouching(other)) { if (touching.Add(pair)) receiver.SendMessage("OnTriggerEnter2D", other); }
-                    else if (touching.Remove(pair)) receiver.SendMessage("OnTriggerExit2D", other, SendMessageOptions.DontRequireReceiver);
-                }
+                    if (receiver.IsTouching(other) && now.Add(new KeyValuePair<Collider2D, Collider2D>(receiver, other)) && !touching.Contains(new KeyValuePair<Collider2D, Collider2D>(receiver, other)))
+                        receiver.SendMessage("OnTriggerEnter2D", other);
+            foreach (var pair in touching)
+                if (!now.Contains(pair) && pair.Key.gameObject.activeInHierarchy) pair.Key.SendMessage("OnTriggerExit2D", pair.Value, SendMessageOptions.DontRequireReceiver);
+            touching = now;
         }
     }
 }

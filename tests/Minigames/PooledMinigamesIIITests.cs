@@ -11,13 +11,23 @@ namespace Game.Tests
 
         public void Dispose() { GameHost.Restart(); }
 
+        /// <summary>Plays the game (its random draws seeded) in a scene with the objects that build makes.</summary>
+        static Minigame Play<T>(string game, Func<GameObject, T> build, out T built)
+        {
+            UnityEngine.Random.InitState(13);
+            T objects = default(T);
+            var minigame = MinigameScene.Play(game, elements => objects = build(elements));
+            built = objects;
+            return minigame;
+        }
+
         static Touch Finger(Vector2 position, TouchPhase phase) { return new Touch { fingerId = 1, position = position, phase = phase }; }
 
         [Fact]
         public void MMM_TheRoadScoresEachStepAndAHitCostsAHundred()
         {
-            MMM_GameController controller = null;
-            var game = MinigameScene.Play("MMM", elements => controller = PooledScenes.MMM(elements));
+            MMM_GameController controller;
+            var game = Play("MMM", PooledScenes.MMM, out controller);
             var finger = controller.finger.transform;
             Input.SetTouches(Finger(new Vector2(640, 200), TouchPhase.Began));
             Assert.True(Host.RunUntil(() => game.isGameStarted, 5));
@@ -68,9 +78,8 @@ namespace Game.Tests
         [Fact]
         public void MT_TheRuneOfAShieldStrikesItsJotunAndThreeJotunsAtTheVikingEndTheGame()
         {
-            UnityEngine.Random.InitState(13);
-            MT_GameManager manager = null;
-            var game = MinigameScene.Play("MT", elements => manager = PooledScenes.MT(elements));
+            MT_GameManager manager;
+            var game = Play("MT", PooledScenes.MT, out manager);
             var viking = manager.touchManager.vikingTransform;
             float leftBound = -Camera.main.orthographicSize * Camera.main.aspect * 1.15f;
             Assert.True(Host.RunUntil(() => manager.jotuns.Count > 0 && manager.jotuns[0].transform.position.x > leftBound + 50, 500));
@@ -92,8 +101,8 @@ namespace Game.Tests
             [Fact]
         public void PEN_TheYetiSwingsOnTheHarpoonScoresGoingRightAndFallsToTheEnd()
         {
-            PEN_Yeti yeti = null;
-            var game = MinigameScene.Play("PEN", elements => yeti = PooledScenes.PEN(elements));
+            PEN_Yeti yeti;
+            var game = Play("PEN", PooledScenes.PEN, out yeti);
             var hero = yeti.transform;
             Assert.True(Host.RunUntil(() => !yeti.GetComponent<Animation>().isPlaying, 100)); // the slide onto the cliff
             Input.mousePosition = Camera.main.WorldToScreenPoint(GameObject.Find("startPoint").transform.position); // the first platform
@@ -127,9 +136,8 @@ namespace Game.Tests
         [Fact]
         public void PM_TheCannonSendsAnEnemysShotBackToItAndTheHoleShrinksWithEachEnemyItSwallows()
         {
-            UnityEngine.Random.InitState(13);
-            PM_GameManager manager = null;
-            var game = MinigameScene.Play("PM", elements => manager = PooledScenes.PM(elements));
+            PM_GameManager manager;
+            var game = Play("PM", PooledScenes.PM, out manager);
             var cannon = GameObject.Find("dzialko").transform;
             PM_Bullet shot = null;
             Assert.True(Host.RunUntil(() => (shot = GameObject.FindObjectOfType<PM_Bullet>()) != null, 600));
@@ -161,9 +169,8 @@ namespace Game.Tests
         [Fact]
         public void RUN_TheVikingSwipesOntoTheRuneForItsPointsAndARavenEndsTheRun()
         {
-            UnityEngine.Random.InitState(13);
-            RUN_GameController controller = null;
-            var game = MinigameScene.Play("RUN", elements => controller = PooledScenes.RUN(elements));
+            RUN_GameController controller;
+            var game = Play("RUN", PooledScenes.RUN, out controller);
             var centre = new Vector2(Screen.width / 2, Screen.height / 2);
             Swipe(centre, centre); // the tap that starts the game
             Assert.True(game.isGameStarted);
@@ -184,9 +191,8 @@ namespace Game.Tests
         [Fact]
         public void SAV_ABridgeDraggedUnderTheElephantCarriesItOverTheCanyonUntilAGapEndsTheRun()
         {
-            UnityEngine.Random.InitState(13);
-            SAV_GameController game = null;
-            var minigame = MinigameScene.Play("SAV", elements => game = PooledScenes.SAV(elements));
+            SAV_GameController game;
+            var minigame = Play("SAV", PooledScenes.SAV, out game);
             var elephant = game.elephant;
             Input.SetTouches(Finger(new Vector2(Screen.width / 2, Screen.height / 2), TouchPhase.Began));
             Host.Frame();
@@ -211,6 +217,33 @@ namespace Game.Tests
             int steps = Time.frameCount - start;
             var summary = MinigameScene.RunToSummary();
             Assert.Equal(steps + 1, summary.score); // a point each 0.02 s step of the run, up to the one after the fall
+            Assert.Empty(Host.Errors);
+        }
+            /// <summary>The press (the scene's pointer-down and pointer-up on the screen call the bridge's
+        /// MouseIsDown and MouseIsUp) that grows the bridge, 43 units a segment, as far as the span.</summary>
+        static void BuildBridge(SH_GameController game, float span)
+        {
+            var bridge = game.bridgeController;
+            bridge.MouseIsDown();
+            Assert.True(Host.RunUntil(() => 43 * (bridge.bridge.Count - 1) >= span - 21.5f, 200));
+            bridge.MouseIsUp();
+        }
+
+        [Fact]
+        public void SH_ABridgeLandingInThePlatformsMiddleIsPerfectAndOneFallingShortEndsTheGame()
+        {
+            SH_GameController game;
+            var minigame = Play("SH", PooledScenes.SH, out game);
+            var target = game.platforms.currentPlatforms[1];
+            BuildBridge(game, target.transform.position.x - game.bridgeController.bridgeObject.transform.position.x); // to its middle
+            Assert.True(Host.RunUntil(() => minigame.GetScore() > 0, 50));
+            Assert.Equal(75 + 45, minigame.GetScore()); // safe, and perfect
+            Assert.True(Host.RunUntil(() => game.platforms.currentPlatforms[0] == target && !game.platformsMoving, 300)); // walked over, and the platforms moved on
+            Assert.Equal(-255f, game.transform.position.x, 1);
+
+            BuildBridge(game, 43); // into the gap
+            var summary = MinigameScene.RunToSummary(500);
+            Assert.Equal(120, summary.score);
             Assert.Empty(Host.Errors);
         }
     }

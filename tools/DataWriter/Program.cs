@@ -39,7 +39,7 @@ namespace DataWriter
             Write(folder, "MessagesManager", WriteMessages);
             Write(folder, "NotificationsManager", s => { });
             Write(folder, "PlayerManager", s => { Field(s, "baseMaxLifes", 5); Field(s, "lifeRegenerationTime", 1200f); Field(s, "dailyAwardsBaseGold", 20); Field(s, "firstZeroLifesReward", 1); });
-            Write(folder, "ShopManager", WriteGameProducts);
+            Write(folder, "ShopManager", WriteProducts);
             Write(folder, "SocialManager", s => { Field(s, "fbConnectReward", 50); Field(s, "inviteReward", 10); });
             Write(folder, "TranslationManager", s => Strings(s, "avaibleLanguages", "english", "polish"));
 
@@ -153,20 +153,34 @@ namespace DataWriter
             s.WriteEndField();
         }
 
-        /// <summary>The products sold for gold: going on after a loss, and lives.</summary>
-        static void WriteGameProducts(Serializer s)
+        /// <summary>The store's products: the gold packs sold for money (the store knows them by
+        /// sku), and the products sold for gold: going on after a loss, all lives back, and one more
+        /// life for good.</summary>
+        static void WriteProducts(Serializer s)
         {
+            var packs = new CacheDictionary<string, ShopManager.SystemProduct>();
+            foreach (var pack in new[] { GoldPack("gold_small", 100, 0.99f), GoldPack("gold_big", 600, 4.99f) })
+                packs.data[pack.id] = pack;
+            s.WriteStartField("systemProducts");
+            ManagersHelper.Write(s, packs);
+            s.WriteEndField();
+
             var products = new CacheDictionary<string, ShopManager.GameProduct>();
-            foreach (var product in new[] { GameProduct("continue", 50), GameProduct("regen", 100) })
+            foreach (var product in new[] { GameProduct("continue", 50, true), GameProduct("regen", 100, true), GameProduct("maxLifes", 200, false) })
                 products.data[product.id] = product;
             s.WriteStartField("gameProducts");
             ManagersHelper.Write(s, products);
             s.WriteEndField();
         }
 
-        static ShopManager.GameProduct GameProduct(string item, int price)
+        static ShopManager.SystemProduct GoldPack(string sku, int gold, float price)
         {
-            return new ShopManager.GameProduct { id = item, item = item, quantity = 1, price = price, consumable = true, icon = "", shadows = "" };
+            return new ShopManager.SystemProduct { id = sku, sku = sku, item = "gold", quantity = gold, price = price, consumable = true, icon = "", shadows = "" };
+        }
+
+        static ShopManager.GameProduct GameProduct(string item, int price, bool consumable)
+        {
+            return new ShopManager.GameProduct { id = item, item = item, quantity = 1, price = price, consumable = consumable, icon = "", shadows = "" };
         }
 
         static void WriteIslands(Serializer s)

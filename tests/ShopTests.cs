@@ -1,0 +1,97 @@
+// The shop, the map's and a minigame's, with the server's stand-in (stubs/GameServer) on a free
+// loopback port and the billing stand-in: gold packs paid for through the store and verified by the
+// server, lives bought with gold, promo codes and promotions.
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ShopTests : IDisposable
+    {
+        readonly string serverAddress = ServerSDK.SDK.ServerAddress;
+        readonly GameServer.Server server = new GameServer.Server();
+
+        public ShopTests()
+        {
+            GameHost.FreshInstall();
+            ServerSDK.SDK.ServerAddress = server.Address;
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            ServerSDK.SDK.ServerAddress = serverAddress;
+            GameHost.Restart();
+        }
+
+        static MainUI UI { get { return UnityEngine.Object.FindObjectOfType<MainUI>(); } }
+
+        /// <summary>Runs frames until the condition holds, giving the server's answers real time to come.</summary>
+        static bool Await(Func<bool> condition)
+        {
+            return Host.RunUntil(() => { Thread.Sleep(5); return condition(); }, 1000);
+        }
+
+        /// <summary>Wakes the game and opens the map, the first start's welcome dismissed.</summary>
+        static MainMap OpenMap()
+        {
+            MinigameScene.Wake();
+            MinigameScene.Reach(IslandsManager.Instance.firstIsland);
+            MinigameScene.OpenMap();
+            UI.systemMessagesPopup.gameObject.SetActive(false);
+            return UI.mainMap;
+        }
+
+        /// <summary>The shop's entries once its tab has filled.</summary>
+        static Shop2Entry[] Entries(Shop2 shop)
+        {
+            Assert.True(Await(() => !shop.loading.activeSelf));
+            Host.Frame(); // the entries of an earlier fill go at the end of the frame
+            return shop.entriesContainer.GetComponentsInChildren<Shop2Entry>();
+        }
+
+        /// <summary>Presses an entry's buy button and waits for the message box that answers.</summary>
+        static string Buy(Shop2Entry entry, MessageBox box)
+        {
+            MinigameScene.Click(entry.buy);
+            Assert.True(Await(() => box.gameObject.activeSelf));
+            return box.text.text;
+        }
+
+        static void Press(MessageBox box, string button)
+        {
+            MinigameScene.Click(MinigameScene.ButtonOf(box, button));
+            Host.Frames(2);
+        }
+
+        [Fact]
+        public void AGoldPackGivesItsGoldOnceOnlyWhenTheStorePaidAndTheServerVerified()
+        {
+            var map = OpenMap();
+            var player = PlayerManager.Instance;
+            int gold = player.GetGold();
+            map.BuyGold();
+            var pack = Entries(map.shop).Single(e => e.description.parameters[1] == "100");
+            Assert.Equal("100 gold for 0.99$", pack.description.GetComponent<UnityEngine.UI.Text>().text);
+
+            Assert.Equal("The purchase did not go through.", Buy(pack, map.shop.messageBox)); // the store answers unpaid
+            Press(map.shop.messageBox, "ok");
+            Assert.Equal(gold, player.GetGold());
+
+            UnityPurchasing.TestApprovePurchase("gold_small");
+            Assert.Equal("Thank you for your purchase!", Buy(pack, map.shop.messageBox));
+            Press(map.shop.messageBox, "ok");
+            Assert.Equal(gold + 100, player.GetGold());
+            Assert.Equal((gold + 100).ToString(), map.shop.goldText.text);
+
+            Assert.Equal("The purchase did not go through.", Buy(pack, map.shop.messageBox));
+            Press(map.shop.messageBox, "ok");
+            Assert.Equal(gold + 100, player.GetGold());
+            Assert.Empty(Host.Errors);
+        }
+    }
+}

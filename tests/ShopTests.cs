@@ -93,5 +93,67 @@ namespace Game.Tests
             Assert.Equal(gold + 100, player.GetGold());
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void LivesAreBoughtWithGoldAndTooLittleGoldOpensTheGoldOffer()
+        {
+            var game = MinigameScene.Play("BLO", null);
+            var player = PlayerManager.Instance;
+            player.firstZeroLifesAwarded = true; // the gift for the first time without lives came long ago
+            while (player.GetLifes() > 0) player.LoseLife();
+            Assert.True(player.BuyForGold(player.GetGold() - 60));
+            MinigameScene.Click(MinigameScene.RunToSummary().playButton);
+            Host.Frames(2);
+            var shop = game.shop;
+            Assert.True(shop.gameObject.activeSelf && shop.noMoreLifeHeader.activeSelf);
+            Assert.Equal((int)Shop2.ShopTab.Lifes, shop.ActiveTab);
+            var entries = Entries(shop);
+            Assert.Equal(new[] { "All lives back", "+1 life for good" }, entries.Select(e => e.description.GetComponent<UnityEngine.UI.Text>().text));
+
+            Assert.Equal("Buy it for gold?", Buy(entries[0], shop.messageBox));
+            Press(shop.messageBox, "yes");
+            Assert.True(Host.RunUntil(() => shop.ActiveTab == (int)Shop2.ShopTab.Gold, 5));
+            Assert.Equal(60, player.GetGold());
+            Assert.Equal(0, player.GetLifes());
+
+            player.AddGold(100); // as a gold pack gives
+            MinigameScene.Click(shop.tabs[(int)Shop2.ShopTab.Lifes].button);
+            Host.Frames(2);
+            Assert.Equal("Buy it for gold?", Buy(Entries(shop)[0], shop.messageBox));
+            Press(shop.messageBox, "yes");
+            Assert.Equal(60, player.GetGold());
+            Assert.Equal(5, player.GetLifes());
+            Assert.Equal("Bought!", shop.messageBox.text.text);
+            Press(shop.messageBox, "ok");
+            Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 10));
+            Assert.True(Host.RunUntil(() => game.isRunning, 300)); // the game plays again
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void ALifeForGoodIsBoughtOnceAndKept()
+        {
+            var map = OpenMap();
+            var player = PlayerManager.Instance;
+            player.AddGold(200);
+            int gold = player.GetGold();
+            map.BuyLifes();
+            var entry = Entries(map.shop).Single(); // with lives left, only the life for good
+            Buy(entry, map.shop.messageBox);
+            Press(map.shop.messageBox, "yes");
+            Assert.Equal("Bought!", map.shop.messageBox.text.text);
+            Press(map.shop.messageBox, "ok");
+            Assert.Equal(gold - 200, player.GetGold());
+            Assert.Equal(6, player.GetLifes());
+            Assert.Empty(Entries(map.shop));
+            MinigameScene.Click(MinigameScene.ButtonOf(map.shop, "close"));
+            Host.Frames(2);
+            Assert.Equal("6", map.lifesText.text);
+            Assert.Empty(Host.Errors);
+
+            GameHost.Restart();
+            GameHost.Wake();
+            Assert.Equal(6, PlayerManager.Instance.MaxLifes);
+        }
     }
 }

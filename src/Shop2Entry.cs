@@ -9,6 +9,7 @@ public class Shop2Entry : MonoBehaviour {
     public ParametrizedTranslateText description;
     public Text price;
     public Button buy;
+    public ShopPromotionTag promotionTag;
 
     public void Initialize(ShopManager.GameProduct product, Sprite[] icons) {
         // Game product text takes the quantity as its only parameter; the price goes in its own
@@ -17,6 +18,7 @@ public class Shop2Entry : MonoBehaviour {
         SetDescription(product.item);
         SetIcon(product.icon, icons);
         price.text = product.price.ToString();
+        if (promotionTag != null) promotionTag.Initialize(product);
     }
 
     public void Initialize(ShopManager.SystemProduct product, Sprite[] icons) {
@@ -32,6 +34,7 @@ public class Shop2Entry : MonoBehaviour {
         description.parameters = new [] { priceString, product.quantity.ToString() };
         SetDescription(product.item);
         SetIcon(product.icon, icons);
+        if (promotionTag != null) promotionTag.Initialize(product);
     }
 
     public void Initialize() {

@@ -303,7 +303,8 @@ namespace Start
         }
 
         /// <summary>The shop (the map's and a minigame's): its gold and lives tabs with the entries'
-        /// prefabs, the headers, the reward popup and the gold display.</summary>
+        /// prefabs (each with its promotion tag), the gold tab's promo code, the headers, the reward
+        /// popup and the gold display.</summary>
         public static Shop2 Shop(GameObject parent)
         {
             var go = Child(parent, "shop");
@@ -326,8 +327,20 @@ namespace Start
             gold.AddComponent<Animator>();
             shop.goldText = Label(gold, "text");
             shop.icons = Sprites(2);
+            PromoCode(shop.tabs[0].content[0]);
             Close(go, shop.Close);
             return shop;
+        }
+
+        /// <summary>The gold tab's promo code: its input, its redeem button and the message.</summary>
+        static void PromoCode(GameObject parent)
+        {
+            var go = Child(parent, "promoCode");
+            var promo = go.AddComponent<PromoCodeInput>();
+            promo.input = Child(go, "input", typeof(Image)).AddComponent<InputField>();
+            promo.submitButton = Button(go, "redeem", promo.RedeemCode);
+            promo.redeemOverlay = Inactive(go, "overlay");
+            promo.messagePlace = Label(go, "message");
         }
 
         static GameObject ShopEntry(GameObject parent, string name)
@@ -338,6 +351,12 @@ namespace Start
             entry.description = Text<ParametrizedTranslateText>(go, "description", "shop", name);
             entry.price = Label(go, "price");
             entry.buy = Button(go, "buy");
+            var tag = Inactive(go, "promotion");
+            entry.promotionTag = tag.AddComponent<ShopPromotionTag>();
+            entry.promotionTag.normalPriceObject = entry.price.gameObject;
+            entry.promotionTag.discountText = Text<ParametrizedTranslateText>(tag, "discount", "shop", "system_discount");
+            entry.promotionTag.oldPrice = Label(tag, "oldPrice");
+            entry.promotionTag.newPrice = Label(tag, "newPrice");
             return go;
         }
 

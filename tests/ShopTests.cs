@@ -68,6 +68,15 @@ namespace Game.Tests
             Host.Frames(2);
         }
 
+        /// <summary>Types a code into the promo code's input and redeems it: the message it shows.</summary>
+        static string Redeem(PromoCodeInput promo, string code)
+        {
+            promo.input.text = code;
+            MinigameScene.Click(promo.submitButton);
+            Assert.True(Await(() => !promo.redeemOverlay.activeSelf && promo.messagePlace.text != ""));
+            return promo.messagePlace.text;
+        }
+
         [Fact]
         public void AGoldPackGivesItsGoldOnceOnlyWhenTheStorePaidAndTheServerVerified()
         {
@@ -154,6 +163,27 @@ namespace Game.Tests
             GameHost.Restart();
             GameHost.Wake();
             Assert.Equal(6, PlayerManager.Instance.MaxLifes);
+        }
+
+        [Fact]
+        public void APromoCodeGivesItsGoldOnceAndAnUnknownOneIsRefused()
+        {
+            var map = OpenMap();
+            var player = PlayerManager.Instance;
+            int gold = player.GetGold();
+            map.BuyGold();
+            Entries(map.shop);
+            var promo = map.shop.GetComponentInChildren<PromoCodeInput>();
+            promo.input.text = "WELCOME";
+            Assert.False(promo.submitButton.interactable); // a code has at least eight characters
+
+            Assert.Equal("You got 100 gold!", Redeem(promo, "WELCOME-GIFT"));
+            Assert.Equal(gold + 100, player.GetGold());
+            Assert.Equal("", promo.input.text);
+            Assert.Equal("Invalid code", Redeem(promo, "WELCOME-GIFT"));
+            Assert.Equal("Invalid code", Redeem(promo, "WELCOME-GOLD"));
+            Assert.Equal(gold + 100, player.GetGold());
+            Assert.Empty(Host.Errors);
         }
     }
 }

@@ -353,6 +353,7 @@ public class ShopManager : CloudManager, IStoreListener {
                             systemProducts.Add(product.id, product);
                         }
                         SystemProducts = systemProducts;
+                        OnAfterDeserializeSystemProducts();
                         SaveData();
                     } else Debug.LogErrorFormat("Downloading system purchases failed with error {0}", response.ErrorCode);
                 });
@@ -391,6 +392,7 @@ public class ShopManager : CloudManager, IStoreListener {
                             gameProducts.Add(product.id, product);
                         }
                         GameProducts = gameProducts;
+                        OnAfterDeserializeGameProducts();
                         SaveData();
                     } else Debug.LogErrorFormat("Downloading game purchases failed with error {0}", response.ErrorCode);
                 });

@@ -185,5 +185,18 @@ namespace Game.Tests
             Assert.Equal(gold + 100, player.GetGold());
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void AnOfferThatShadowsAnotherAsAPromotionTakesItsPlaceAndShowsItsTag()
+        {
+            var map = OpenMap();
+            map.BuyGold();
+            var entries = Entries(map.shop);
+            Assert.Equal(new[] { "100", "720" }, entries.Select(e => e.description.parameters[1]));
+            Assert.False(entries[0].promotionTag.gameObject.activeSelf);
+            Assert.True(entries[1].promotionTag.gameObject.activeSelf);
+            Assert.Equal("+20% gold", entries[1].promotionTag.discountText.GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -198,5 +198,20 @@ namespace Game.Tests
             Assert.Equal("+20% gold", entries[1].promotionTag.discountText.GetComponent<UnityEngine.UI.Text>().text);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void WithTheServerDownTheShopListsItsOwnGoldPacksAndSellsNone()
+        {
+            server.Dispose();
+            var map = OpenMap();
+            var player = PlayerManager.Instance;
+            int gold = player.GetGold();
+            map.BuyGold();
+            var entries = Entries(map.shop);
+            Assert.Equal(new[] { "100", "600" }, entries.Select(e => e.description.parameters[1]));
+            Assert.Equal("The server cannot be reached now. Please try again later.", Buy(entries[0], map.shop.messageBox));
+            Assert.Equal(gold, player.GetGold());
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -1,0 +1,51 @@
+using System;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.BuiltMinigamesScenes;
+
+namespace Game.Tests
+{
+    /// <summary>The minigames that built before anyone played them, each played from the map's
+    /// pre-game popup to its summary.</summary>
+    public class BuiltMinigamesTests : IDisposable
+    {
+        public BuiltMinigamesTests() { GameHost.FreshInstall(); }
+
+        public void Dispose() { GameHost.Restart(); }
+
+        static Minigame Game { get { return MinigameScene.Current; } }
+
+        /// <summary>The mouse over a world point, as the main camera shows it.</summary>
+        static void MouseAt(Vector3 world) { Input.mousePosition = Camera.main.WorldToScreenPoint(world); }
+
+        [Fact]
+        public void BouEachTapOnTheBallScoresByItsSpeedAndHeightTillItHitsTheGround()
+        {
+            BOU_Ball ball = null;
+            MinigameScene.Play("BOU", elements => ball = Bou(elements));
+            Host.Frames(5);
+            Assert.False(Game.isGameStarted);
+
+            MinigameScene.Tap();
+            Assert.True(Game.isRunning);
+
+            // A tap below the resting ball pushes it up: 10 points.
+            MouseAt(ball.transform.position + Vector3.down * 50);
+            ball.SendMessage("OnMouseDown");
+            Assert.Equal(10, Game.GetScore());
+            Host.Frames(2);
+            Assert.Equal(1000f, ball.GetComponent<Rigidbody2D>().velocity.y, 1);
+
+            // Rising at 1000 at a height of 300, hard (1.5): 1500 * 1000 / 10 / 300 / 1.5 = 333, to 330, + 10.
+            ball.SendMessage("OnMouseDown");
+            Assert.Equal(350, Game.GetScore());
+            Host.Frames(5);
+            Assert.True(Game.GetStars() >= 1 && ball.game.secondBall.gameObject.activeSelf);
+
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(GameObject.Find("ground_collider").GetComponent<Collider2D>()));
+            Assert.False(Game.isRunning);
+            Assert.Equal(350, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
+    }
+}

@@ -44,5 +44,47 @@ namespace Game.Tests
             Child(ball.gameObject, "ballCanvas", typeof(RectTransform), typeof(Canvas));
             return ball;
         }
+    
+        /// <summary>CF: the colour buttons (red, green, blue, black, each with its collider and label)
+        /// that hold the game's variables and input, the fish with its parts, the shark and skeleton
+        /// that the game copies (kept far off), and a wave.</summary>
+        public static CF_Variables Cf(GameObject elements)
+        {
+            MainCamera(null, 540, new Vector3(0, 0, -10));
+            var buttons = Child(elements, "buttons", typeof(AudioSource));
+            var variables = buttons.AddComponent<CF_Variables>();
+            variables.sharks = new System.Collections.Generic.List<GameObject>();
+            buttons.AddComponent<CF_InputController>();
+            string[] colours = { "red", "green", "blue", "black" };
+            for (int i = 0; i < colours.Length; i++)
+            {
+                var button = Child(buttons, colours[i], typeof(Image), typeof(BoxCollider2D));
+                button.transform.position = new Vector3(-450 + 300 * i, -400);
+                button.GetComponent<BoxCollider2D>().size = new Vector2(150, 150);
+                Child(button, "text", typeof(Text));
+            }
+            Child(buttons, "krzyz", typeof(Image));
+
+            var fish = Child(elements, "fish", typeof(SpriteRenderer), typeof(Animator), typeof(AudioSource), typeof(BoxCollider2D), typeof(CF_Shoot));
+            fish.transform.position = new Vector3(-600, -75);
+            foreach (var part in new[] { "shot", "szczeka", "droplet", "oczy1", "oczy2", "powieki1", "powieki2", "ogon", "pletwa1", "pletwa2", "pletwa3" })
+                Child(fish, part, typeof(SpriteRenderer));
+            fish.transform.Find("shot").localScale = Vector3.zero;
+            Child(fish.transform.Find("szczeka").gameObject, "szczeka_srodek", typeof(SpriteRenderer));
+            Child(fish, "bubbles", typeof(ParticleSystem));
+            fish.AddComponent<CF_SetColor>();
+
+            var shark = Child(elements, "shark", typeof(BoxCollider2D));
+            shark.transform.position = new Vector3(5000, 5000);
+            shark.GetComponent<BoxCollider2D>().size = new Vector2(200, 100);
+            var body = Child(shark, "body", typeof(SpriteRenderer));
+            foreach (var part in new[] { "oko", "zeby_gora", "ogon" }) Child(body, part, typeof(SpriteRenderer));
+            Child(Child(shark, "szczeka", typeof(SpriteRenderer)), "zeby_dol", typeof(SpriteRenderer));
+            var skeleton = Child(elements, "sharkDead", typeof(AudioSource), typeof(CF_Skeleton));
+            skeleton.transform.position = new Vector3(-5000, 5000);
+            Child(skeleton, "bone", typeof(SpriteRenderer), typeof(CF_SharkDestruction));
+            Child(elements, "wave", typeof(CF_Wave));
+            return variables;
+        }
     }
 }

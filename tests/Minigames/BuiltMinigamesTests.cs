@@ -47,5 +47,37 @@ namespace Game.Tests
             Assert.Equal(350, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+    
+        [Fact]
+        public void CfTheFishTakesTheColourOfTheButtonAndEatsTheSharksOfThatColourTillOneEatsIt()
+        {
+            CF_Variables cf = null;
+            MinigameScene.Play("CF", elements => cf = Cf(elements));
+            Assert.True(Game.isRunning); // the game's variables start it
+            Host.Frames(2);
+
+            // The first shark, full red, green or blue under half a star: its colour's button, pressed
+            // and let go, colours the fish and fires: 20 for a full colour.
+            var shark = Assert.Single(cf.sharks);
+            var jaw = shark.transform.Find("szczeka").GetComponent<SpriteRenderer>().color;
+            var button = jaw == Color.red ? "red" : jaw == Color.green ? "green" : "blue";
+            var at = (Vector2)Camera.main.WorldToScreenPoint(GameObject.Find(button).transform.position);
+            PooledScenesII.Touch(TouchPhase.Began, at, 3);
+            PooledScenesII.Touch(TouchPhase.Ended, at);
+            Assert.Equal(jaw, GameObject.Find("fish").GetComponent<SpriteRenderer>().color);
+            Assert.Equal(20, Game.GetScore());
+            Assert.DoesNotContain(shark, cf.sharks);
+            Host.Frames(30);
+            Assert.Equal(-1f, cf.color); // the shot is over: no colour chosen
+
+            // A shark that reaches the fish eats it.
+            var fish = GameObject.Find("fish");
+            GameObject eater = null;
+            Assert.True(Host.RunUntil(() => (eater = cf.sharks.Find(s => s != null && s.transform.position.x < fish.transform.position.x + 150)) != null, 1000));
+            eater.SendMessage("OnTriggerEnter2D", fish.GetComponent<Collider2D>());
+            Assert.True(Host.RunUntil(() => !fish.GetComponent<SpriteRenderer>().enabled, 300));
+            Assert.Equal(20, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

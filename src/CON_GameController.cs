@@ -1159,8 +1159,8 @@ public class CON_GameController : MonoBehaviour
                 // Runs once, on the first frame where the countdown has reached 0 or below.
                 IslandsManager.Instance.currentGameObject.ChangeScore(200);
 
-                // Higher star ratings take less time off. For example, stars = 1.2 falls in [1,
-                // 1.5) and costs 6, and 3 or more costs 1.
+                // A negative change adds time: higher star ratings give less back. For example,
+                // stars = 1.2 falls in [1, 1.5) and adds 6, and 3 or more adds 1.
                 if (stars < 0.5f)
                 {
                     IslandsManager.Instance.currentGameObject.ChangeRemainingTime(-9, true, 1);

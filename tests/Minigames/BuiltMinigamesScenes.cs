@@ -86,5 +86,56 @@ namespace Game.Tests
             Child(elements, "wave", typeof(CF_Wave));
             return variables;
         }
+    
+        /// <summary>CON: the controller with its tile prefab (line, empty mark and rings, a collider
+        /// a tile), its board parent, the twelve animals in pairs, the input with its line pieces,
+        /// and the water background with its waves.</summary>
+        public static CON_GameController Con(GameObject elements)
+        {
+            MainCamera(null, 960, new Vector3(0, 0, -10));
+            var game = Add<CON_GameController>(elements, "game", typeof(AudioSource));
+            game.gameSound = game.GetComponent<AudioSource>();
+            game.winSound = Add<AudioSource>(game.gameObject, "win");
+            var tile = Prefab("tile", typeof(BoxCollider2D));
+            tile.GetComponent<BoxCollider2D>().size = new Vector2(185, 185);
+            foreach (var part in new[] { "line", "empty", "up_ring", "down_ring" })
+                Child(tile, part, typeof(SpriteRenderer)).SetActive(false);
+            game.tile = tile.AddComponent<CON_Tile>();
+            game.boardTransform = Child(elements, "board").transform;
+            game.crabPath = new System.Collections.Generic.List<CON_Tile>();
+            game.fishPath = new System.Collections.Generic.List<CON_Tile>();
+            game.octopusPath = new System.Collections.Generic.List<CON_Tile>();
+            game.snailPath = new System.Collections.Generic.List<CON_Tile>();
+            game.toadPath = new System.Collections.Generic.List<CON_Tile>();
+            game.turtlePath = new System.Collections.Generic.List<CON_Tile>();
+            var animals = new CON_Animal[12];
+            string[] names = { "crab", "fish", "octopus", "snail", "toad", "turtle" };
+            for (int i = 0; i < 12; i++)
+            {
+                animals[i] = Add<CON_Animal>(elements, names[i / 2] + (i % 2 + 1), typeof(SpriteRenderer));
+                animals[i].animalName = names[i / 2];
+            }
+            for (int i = 0; i < 12; i++) animals[i].toPair = animals[i ^ 1];
+            game.crab1 = animals[0]; game.crab2 = animals[1]; game.fish1 = animals[2]; game.fish2 = animals[3];
+            game.octopus1 = animals[4]; game.octopus2 = animals[5]; game.snail1 = animals[6]; game.snail2 = animals[7];
+            game.toad1 = animals[8]; game.toad2 = animals[9]; game.turtle1 = animals[10]; game.turtle2 = animals[11];
+
+            var input = game.input = Add<CON_Input>(elements, "input");
+            input.game = game;
+            input.particles1 = Add<ParticleSystem>(elements, "particles1");
+            input.particles2 = Add<ParticleSystem>(elements, "particles2");
+            input.horizontalLine = Sprite();
+            input.verticalLine = Sprite();
+            input.crossedLine = Sprite();
+            input.circleLine = Sprite();
+
+            var bg = game.bg = Add<CON_Background>(elements, "bg");
+            bg.lightFlash = Add<SpriteRenderer>(elements, "light");
+            bg.waterSurface = Add<SpriteRenderer>(elements, "surface");
+            bg.wave1 = Add<CON_BgWave>(elements, "wave1");
+            bg.wave2 = Add<CON_BgWave>(elements, "wave2");
+            bg.wave3 = Add<CON_BgWave>(elements, "wave3");
+            return game;
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.BuiltMinigamesScenes;
@@ -77,6 +78,43 @@ namespace Game.Tests
             eater.SendMessage("OnTriggerEnter2D", fish.GetComponent<Collider2D>());
             Assert.True(Host.RunUntil(() => !fish.GetComponent<SpriteRenderer>().enabled, 300));
             Assert.Equal(20, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
+    
+        [Fact]
+        public void ConDrawingEachPairsPathOverTheWholeBoardScores200AndDealsTheNextBoard()
+        {
+            CON_GameController con = null;
+            MinigameScene.Play("CON", elements => con = Con(elements));
+            Host.Frames(2);
+            var first = con.board[con.crab1.x, con.crab1.y];
+            Assert.Equal("crab", first.currentObject);
+
+            // Each pair joined along the path that the board was dealt from: a finger held on each tile
+            // in turn, from one animal to its partner. The first press starts the game.
+            foreach (var animal in new[] { con.crab1, con.fish1, con.octopus1, con.snail1, con.toad1, con.turtle1 })
+            {
+                var tiles = new System.Collections.Generic.List<CON_Tile> { con.board[animal.x, animal.y] };
+                tiles.AddRange(animal.path);
+                tiles.Add(con.board[animal.toPair.x, animal.toPair.y]);
+                MouseAt(tiles[0].transform.position);
+                Input.SetMouseButton(0, true);
+                foreach (var tile in tiles) { MouseAt(tile.transform.position); Host.Frames(2); }
+                Input.SetMouseButton(0, false);
+                Host.Frame();
+            }
+            Assert.True(Game.isGameStarted);
+            Assert.True(con.crabConnected && con.fishConnected && con.octopusConnected && con.snailConnected && con.toadConnected && con.turtleConnected);
+            Assert.All(con.board.Cast<CON_Tile>(), tile => Assert.True(tile.line.activeSelf));
+
+            // A second later the board scores 200 and gives 9 seconds back (under half a star), and a new one is dealt.
+            float left = Game.RemainingTime;
+            Host.Frames(55);
+            Assert.Equal(200, Game.GetScore());
+            Assert.InRange(Game.RemainingTime, left + 8.8f, left + 9f); // the clock stood still for the second
+            Assert.All(con.board.Cast<CON_Tile>(), tile => Assert.False(tile.line.activeSelf));
+            Assert.False(con.crabConnected);
+            Assert.Equal(200, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
     }

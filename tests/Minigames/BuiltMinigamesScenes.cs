@@ -137,5 +137,60 @@ namespace Game.Tests
             bg.wave3 = Add<CON_BgWave>(elements, "wave3");
             return game;
         }
+    
+        /// <summary>DU: the orbit with its two balls, the background loop (two tiles of 1920, their
+        /// additions, bubbles) moving up 15 a step as its inspector sets it, the blocks (fifteen deadly
+        /// prefabs), and the input colliders on the screen's two sides.</summary>
+        public static DU_BgLoop Du(GameObject elements)
+        {
+            MainCamera(null, 960, new Vector3(0, 0, -10));
+            var orbit = Child(elements, "orbit");
+            foreach (var name in new[] { "kula_1", "kula_2" })
+            {
+                var ball = Add<DU_BallController>(orbit, name, typeof(SpriteRenderer), typeof(CircleCollider2D));
+                ball.transform.localPosition = new Vector3(name == "kula_1" ? -150 : 150, 0);
+                ball.blockHitSound = Add<AudioSource>(ball.gameObject, "hit");
+            }
+            var loop = Add<DU_BgLoop>(elements, "bg");
+            loop.movementVelocity = new Vector3(0, 15);
+            loop.orbit = orbit;
+            loop.tile = Prefab("tile");
+            loop.tile.AddComponent<SpriteRenderer>().sprite = PooledScenes.Sprite(1080, 1920);
+            loop.currentTiles = new System.Collections.Generic.List<GameObject>();
+            for (int i = 0; i < 2; i++)
+            {
+                var tile = Child(loop.gameObject, "tile" + i);
+                tile.AddComponent<SpriteRenderer>().sprite = loop.tile.GetComponent<SpriteRenderer>().sprite;
+                tile.transform.localPosition = new Vector3(0, 1920 * i);
+                loop.currentTiles.Add(tile);
+            }
+            loop.bgAdds = new System.Collections.Generic.List<GameObject> { Prefab("add") };
+            loop.bubble = Prefab("bubble");
+
+            var blocks = loop.blocks = Add<DU_BlocksController>(elements, "blocks");
+            blocks.controller = loop;
+            blocks.orbit = orbit;
+            blocks.bubble = loop.bubble;
+            blocks.currentBlocks = new System.Collections.Generic.List<GameObject>();
+            blocks.availableBlocks = new System.Collections.Generic.List<GameObject>();
+            for (int i = 0; i < 15; i++)
+            {
+                var block = Prefab("block" + i, typeof(BoxCollider2D));
+                block.tag = "Deadly";
+                blocks.availableBlocks.Add(block);
+            }
+
+            loop.inputs = new System.Collections.Generic.List<DU_InputController>();
+            foreach (var side in new[] { "leftSideCollider", "rightSideCollider" })
+            {
+                var input = Add<DU_InputController>(elements, side, typeof(BoxCollider2D));
+                input.controller = loop;
+                input.orbit = orbit;
+                input.rotateSound = Add<AudioSource>(input.gameObject, "rotate");
+                input.endRotateSound = Add<AudioSource>(input.gameObject, "endRotate");
+                loop.inputs.Add(input);
+            }
+            return loop;
+        }
     }
 }

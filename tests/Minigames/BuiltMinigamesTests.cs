@@ -117,5 +117,40 @@ namespace Game.Tests
             Assert.Equal(200, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+    
+        [Fact]
+        public void DuTheOrbitScoresAPointAStepTillABlockHitsABall()
+        {
+            DU_BgLoop du = null;
+            MinigameScene.Play("DU", elements => du = Du(elements));
+            Host.Frames(5);
+            Assert.True(Game.isRunning);
+            Assert.False(du.moving);
+            var orbit = du.orbit.transform;
+            var right = du.inputs[1];
+            float startY = orbit.localPosition.y;
+
+            // The first drag sets the orbit moving up; the next ones, over the right side, turn it right.
+            right.SendMessage("OnMouseEnter");
+            right.SendMessage("OnMouseDrag");
+            Assert.True(du.moving);
+            Host.Frames(50);
+            Assert.Equal(50, Game.GetScore());
+            Assert.Equal(startY + 750, orbit.localPosition.y, 1); // 15 a step
+            right.SendMessage("OnMouseDrag");
+            Host.Frames(10);
+            right.SendMessage("OnMouseUp");
+            Assert.Equal(310f, orbit.localEulerAngles.z, 1); // 5 degrees a step
+
+            // The orbit reaches the first block, which hits a ball: the game ends.
+            var block = du.blocks.currentBlocks[0];
+            Assert.True(Host.RunUntil(() => block.transform.localPosition.y < orbit.localPosition.y, 300));
+            int score = Game.GetScore();
+            orbit.Find("kula_1").SendMessage("OnTriggerEnter2D", block.GetComponent<Collider2D>());
+            Host.Frame();
+            Assert.False(du.moving);
+            Assert.Equal(score, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

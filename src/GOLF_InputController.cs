@@ -24,6 +24,8 @@ public class GOLF_InputController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        // The minigame is made at run time by the scene's loader, so no inspector can point at it.
+        minigame = IslandsManager.Instance.currentGameObject;
         shootDirection = Vector2.right;
         power = 0;
         angle = 0;

@@ -192,5 +192,71 @@ namespace Game.Tests
             }
             return loop;
         }
+    
+        /// <summary>GOLF: eight holes (each with its map bounds, hole and camera follower), the ball
+        /// with its shadow, the putter, the aiming arrow, the stroke label, the input area with its
+        /// touch panel, the camera's move button and the background's bubbles and drops.</summary>
+        public static GOLF_GameControll Golf(GameObject elements)
+        {
+            var camera = MainCamera(null, 540, new Vector3(0, 0, -10));
+            var game = Add<GOLF_GameControll>(elements, "game");
+            game.ballSound = Add<AudioSource>(elements, "ballSound");
+            game.shootSound = Add<AudioSource>(elements, "shootSound");
+            game.crowdSound = Add<AudioSource>(elements, "crowdSound");
+            game.strokeText = Add<Text>(elements, "strokes");
+            game.putter = Child(elements, "putter", typeof(SpriteRenderer), typeof(BoxCollider2D));
+            game.arrow = Child(elements, "arrow", typeof(SpriteRenderer));
+            Child(game.arrow, "end").transform.localPosition = new Vector3(100, 0);
+            game.arrowHead = Child(elements, "arrowHead", typeof(SpriteRenderer));
+
+            var ball = game.ball = Add<GOLF_BallController>(elements, "ball", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(CircleCollider2D));
+            ball.game = game;
+            ball.putter = game.putter;
+            ball.lavaBubble = Prefab("lavaBubble");
+            ball.sandParticles = Add<ParticleSystem>(elements, "sand");
+            Child(ball.gameObject, "onBallShadow", typeof(SpriteRenderer));
+            var shadow = Add<GOLF_ShadowController>(ball.gameObject, "shadowCaster");
+            shadow.ball = ball;
+            shadow.shadow = Child(elements, "shadow", typeof(SpriteRenderer));
+
+            var input = game.controll = Add<GOLF_InputController>(elements, "input", typeof(BoxCollider2D));
+            input.ball = ball;
+            input.touchPanel = Child(input.gameObject, "touchPanel", typeof(RectTransform));
+            Child(input.touchPanel, "image", typeof(Image));
+            input.touchPanel.SetActive(false);
+            var move = input.move = Add<GOLF_CameraMove>(elements, "move", typeof(RectTransform), typeof(CanvasRenderer));
+            move.ball = ball;
+            move.controller = input;
+            move.game = game;
+
+            game.levels = new System.Collections.Generic.List<GameObject>();
+            game.cams = move.cams = new System.Collections.Generic.List<GOLF_CameraFollow>();
+            for (int i = 1; i <= 8; i++)
+            {
+                var level = Child(elements, "level" + i);
+                level.SetActive(false);
+                var bounds = Child(level, "bounds", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+                bounds.isTrigger = true;
+                bounds.size = new Vector2(4000, 3000);
+                var hole = Child(level, "hole", typeof(BoxCollider2D));
+                hole.transform.position = new Vector3(600, 0);
+                var follow = Add<GOLF_CameraFollow>(level, "follow");
+                follow.targetBall = ball.transform;
+                follow.targetHole = hole.transform;
+                follow.mapBounds = bounds;
+                follow.cam = camera;
+                follow.controller = input;
+                follow.game = game;
+                follow.move = move;
+                follow.Backgrounds = new CompressedSprite[0];
+                game.levels.Add(level);
+                game.cams.Add(follow);
+            }
+            var bg = Add<GOLF_BgAnimations>(elements, "bg");
+            bg.game = game;
+            bg.bubble = Prefab("bubble");
+            bg.drops = new[] { Prefab("drop"), Prefab("drop2") };
+            return game;
+        }
     }
 }

@@ -152,5 +152,49 @@ namespace Game.Tests
             Assert.Equal(score, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+    
+        [Fact]
+        public void GolfAHoleInOneScores650AndOpensTheNextHole()
+        {
+            GOLF_GameControll golf = null;
+            MinigameScene.Play("GOLF", elements => golf = Golf(elements));
+            var input = golf.controll;
+            var ball = golf.ball;
+            Assert.Equal(new Vector2(-650, -5), ball.startPos);
+            // The camera shows the hole, then pans to the ball: then the player may aim.
+            Assert.True(Host.RunUntil(() => !input.levelStart, 300));
+
+            // Pressed over the course and pulled 120 left and 160 down: 200 pixels, power 200 / 25 - 1.4.
+            var at = new Vector3(640, 400);
+            Input.mousePosition = at;
+            input.SendMessage("OnMouseDown");
+            Assert.True(input.touchPanel.activeSelf);
+            var panel = input.touchPanel.transform.position;
+            Input.mousePosition = panel + new Vector3(-120, -160);
+            input.SendMessage("OnMouseDrag");
+            Assert.Equal(6.6f, input.power, 3);
+            Host.Frame();
+            Assert.Equal(53.13f, golf.arrow.transform.eulerAngles.z, 1);
+            input.SendMessage("OnMouseUp");
+            Host.Frames(5);
+
+            // The swinging putter meets the ball (sent as physics would): an impulse of 65 times the power along the aim.
+            ball.SendMessage("OnTriggerEnter2D", golf.putter.GetComponent<Collider2D>());
+            Host.Frame();
+            Assert.Equal(new Vector2(0.6f, 0.8f) * 65 * 6.6f, ball.GetComponent<Rigidbody2D>().velocity);
+            Assert.True(ball.hitted);
+
+            // It flies into the hole: a second later 500 and 150 for the hole in one, and the second hole.
+            var hole = golf.levels[0].transform.Find("hole");
+            ball.transform.position = hole.position;
+            ball.SendMessage("OnTriggerEnter2D", hole.GetComponent<Collider2D>());
+            Host.Frames(55);
+            Assert.Equal(650, Game.GetScore());
+            Assert.Equal(2, golf.currentLevel);
+            Assert.True(golf.levels[1].activeSelf && !golf.levels[0].activeSelf);
+            Assert.Equal(new Vector2(440, -240), ball.startPos);
+            Assert.Equal(650, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -258,5 +258,52 @@ namespace Game.Tests
             bg.drops = new[] { Prefab("drop"), Prefab("drop2") };
             return game;
         }
+    
+        /// <summary>HY: the table (its markers, centre line and side colliders, a wall with its ice
+        /// particles), the disc, the player's mallet and the computer's, the two goals with their
+        /// lights, the score labels, and the canvas where the player picks red or blue.</summary>
+        public static HY_MovePlayer Hy(GameObject elements, out Button red)
+        {
+            MainCamera(null, 960, new Vector3(0, 0, -10));
+            Child(elements, "game", typeof(AudioSource));
+            Child(elements, "playground");
+            var marks = new[] { "startRed", "startRedDisc", "startBlueDisc", "startBlue" };
+            for (int i = 0; i < 4; i++) Child(elements, marks[i]).transform.position = new Vector3(400 - 200 * i, 0);
+            foreach (var side in new[] { "center", "right", "left" }) Child(elements, side, typeof(BoxCollider2D));
+            foreach (var ice in new[] { "iceDisc", "iceBlue", "iceRed" }) Child(elements, ice, typeof(ParticleSystem), typeof(HY_Ice));
+            Child(elements, "wall", typeof(BoxCollider2D), typeof(HY_WallCollision)).transform.position = new Vector3(0, 900);
+            foreach (var label in new[] { "score1", "score2", "roundId", "roundText", "points" }) Child(elements, label, typeof(Text));
+
+            var disc = Child(elements, "disc", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(TrailRenderer), typeof(AudioSource), typeof(CircleCollider2D));
+            disc.GetComponent<Collider2D>().sharedMaterial = new PhysicsMaterial2D();
+            Child(disc, "cien", typeof(SpriteRenderer), typeof(AudioSource));
+            var player = Mallet(elements, "player1").AddComponent<HY_MovePlayer>();
+            var ai = Mallet(elements, "player2").AddComponent<HY_PlayerAI>();
+            player.player1 = player.gameObject;
+            player.player2 = ai.gameObject;
+            player.canvas = Child(elements, "chooseCanvas", typeof(RectTransform), typeof(Canvas));
+            player.bgStart = Child(player.canvas, "bg", typeof(Image));
+            player.chooseObject = Add<Text>(player.canvas, "choose");
+            red = Add<Button>(player.canvas, "red", typeof(Image));
+            red.onClick.AddListener(() => player.ChoosePlayer(0));
+
+            for (int i = 1; i <= 2; i++)
+            {
+                var goal = Add<HY_Goal>(elements, "bramka" + i, typeof(AudioSource), typeof(BoxCollider2D));
+                goal.transform.position = new Vector3(i == 1 ? -700 : 700, 0);
+                goal.GetComponent<Collider2D>().isTrigger = true;
+                goal.player1Script = player;
+                foreach (var off in new[] { "off1", "off2" })
+                    Child(Child(goal.gameObject, off, typeof(SpriteRenderer)), "light", typeof(SpriteRenderer));
+            }
+            return player;
+        }
+
+        static GameObject Mallet(GameObject parent, string name)
+        {
+            var mallet = Child(parent, name, typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(TrailRenderer), typeof(AudioSource), typeof(CircleCollider2D));
+            Child(mallet, "cien", typeof(SpriteRenderer), typeof(AudioSource));
+            return mallet;
+        }
     }
 }

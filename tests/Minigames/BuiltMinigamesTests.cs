@@ -196,5 +196,44 @@ namespace Game.Tests
             Assert.Equal(650, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+    
+        [Fact]
+        public void HyAGoalWithinFiveSecondsOfTheFirstHitScores820()
+        {
+            HY_MovePlayer player = null;
+            UnityEngine.UI.Button red = null;
+            MinigameScene.Play("HY", elements => player = Hy(elements, out red));
+            Host.Frames(5);
+            Assert.False(Game.isGameStarted);
+
+            // Picking red starts the game: the player's mallet on the right, the disc before it.
+            MinigameScene.Click(red);
+            Assert.True(Game.isRunning);
+            var disc = GameObject.Find("disc");
+            Assert.Equal(new Vector3(200, 0), disc.transform.position);
+
+            // The mallet follows the finger a fifth of the way each step, and strikes the disc.
+            MouseAt(new Vector3(200, 0));
+            Input.SetMouseButton(0, true);
+            Host.Frame();
+            Assert.Equal(new Vector3(360, 0), player.transform.position);
+            Input.SetMouseButton(0, false);
+            player.SendMessage("OnCollisionEnter2D", new Collision2D(disc.GetComponent<Collider2D>()));
+            Assert.Equal(0f, player.timeToGoal); // the rally's clock starts
+
+            // Two seconds later the disc slides into the computer's goal: 820 for a goal under five seconds.
+            Host.Frames(100);
+            var goal = GameObject.Find("bramka1");
+            disc.transform.position = goal.transform.position;
+            goal.SendMessage("OnTriggerEnter2D", disc.GetComponent<Collider2D>());
+            Assert.Equal(820, Game.GetScore());
+            Assert.Equal("1", GameObject.Find("score1").GetComponent<UnityEngine.UI.Text>().text);
+
+            // The disc goes back to the computer's side for the next round.
+            Assert.True(Host.RunUntil(() => Mathf.Abs(disc.transform.position.x + 200) <= 4, 500));
+            Assert.Equal("2", GameObject.Find("roundId").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal(820, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

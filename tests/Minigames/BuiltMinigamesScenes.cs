@@ -305,5 +305,33 @@ namespace Game.Tests
             Child(mallet, "cien", typeof(SpriteRenderer), typeof(AudioSource));
             return mallet;
         }
+    
+        /// <summary>LJ: the game with its four totem looks, the first totem and the centre, the eskimo
+        /// (its parts, its jump clip) below the game, the stars, the warmth bar, the snow, and the
+        /// snow, amulets and icicle that the game copies.</summary>
+        public static LJ_GameMechanism Lj(GameObject elements)
+        {
+            MainCamera(null, 960, new Vector3(0, 0, -10));
+            var game = Add<LJ_GameMechanism>(elements, "game", typeof(AudioSource));
+            game.totem1 = PooledScenes.Sprite(200, 100);
+            game.totem2 = PooledScenes.Sprite(200, 100);
+            game.totem3 = PooledScenes.Sprite(200, 100);
+            game.totem4 = PooledScenes.Sprite(200, 100);
+            game.totemStart = Child(elements, "totemStart");
+            game.totemStart.AddComponent<SpriteRenderer>().sprite = game.totem1;
+            game.totemStart.transform.position = new Vector3(0, -200);
+            game.center = Child(elements, "center");
+            var eskimo = Add<LJ_Eskimo>(game.gameObject, "eskimos", typeof(AudioSource), typeof(Animation));
+            eskimo.GetComponent<Animation>().clip = new AnimationClip { length = 0.2f };
+            for (int i = 1; i <= 5; i++) Child(eskimo.gameObject, "eskimos" + i, typeof(SpriteRenderer), typeof(AudioSource));
+            Child(Child(elements, "gwiazdy", typeof(Animation)), "star", typeof(SpriteRenderer));
+            Child(elements, "state", typeof(Image));
+            Child(elements, "snow", typeof(ParticleSystem));
+            Child(elements, "snowTotem", typeof(ParticleSystem)).transform.position = new Vector3(3000, 0);
+            Child(elements, "bonusR", typeof(SpriteRenderer)).transform.position = new Vector3(3000, 0);
+            Child(elements, "bonusL", typeof(SpriteRenderer)).transform.position = new Vector3(3000, 0);
+            Child(elements, "icicleStart", typeof(Rigidbody2D)).transform.position = new Vector3(3000, 900);
+            return game;
+        }
     }
 }

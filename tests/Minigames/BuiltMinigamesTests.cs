@@ -235,5 +235,37 @@ namespace Game.Tests
             Assert.Equal(820, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+    
+        [Fact]
+        public void LjEachSafeJumpPastTheTotemScores15TillTheEskimoFreezes()
+        {
+            LJ_GameMechanism lj = null;
+            MinigameScene.Play("LJ", elements => lj = Lj(elements));
+            Host.Frames(5);
+            var eskimo = lj.transform.Find("eskimos");
+            var state = GameObject.Find("state").GetComponent<UnityEngine.UI.Image>();
+            Assert.Equal(0.75f, state.fillAmount);
+
+            // Three taps, each on the side where neither of the two lowest totems has snow (totem3
+            // on the left, totem4 on the right): each one knocks the lowest totem out for 15.
+            for (int i = 1; i <= 3; i++)
+            {
+                var lowest = UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.name == "totem")
+                    .OrderBy(r => r.transform.position.y).Take(2).Select(r => r.sprite).ToList();
+                bool left = !lowest.Contains(lj.totem3);
+                Input.mousePosition = new Vector3(Screen.width * (left ? 0.25f : 0.75f), 200);
+                MinigameScene.Tap();
+                Assert.Equal(left ? -1 : 1, Math.Sign(eskimo.position.x));
+                Assert.Equal(15 * i, Game.GetScore());
+                Host.Frames(15);
+            }
+            Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Count(r => r.name == "totem"));
+
+            // With no more jumps the warmth bar runs out: the eskimo freezes and the game ends.
+            Assert.Equal(45, MinigameScene.RunToSummary().score);
+            Assert.True(state.fillAmount <= 0);
+            Assert.True(GameObject.Find("eskimos5").GetComponent<SpriteRenderer>().enabled);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

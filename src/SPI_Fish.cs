@@ -43,7 +43,7 @@ public class SPI_Fish : MonoBehaviour
     Animator _animator;
 
     // Use this for initialization
-    void Start() 
+    void Awake() 
     {
         _rigidbody = GetComponent<Rigidbody2D>();
 

@@ -333,5 +333,50 @@ namespace Game.Tests
             Child(elements, "icicleStart", typeof(Rigidbody2D)).transform.position = new Vector3(3000, 900);
             return game;
         }
+    
+        /// <summary>SPI: the two safe walls with twelve spikes each (right 0-11, left 12-23), the fish
+        /// with its bubbles and points labels, the candy, the sounds, the background's fish and
+        /// lights, and the input.</summary>
+        public static SPI_GameController Spi(GameObject elements)
+        {
+            MainCamera(null, 960, new Vector3(0, 0, -10));
+            var game = Add<SPI_GameController>(elements, "game");
+            game.spikesSound = Add<AudioSource>(elements, "spikesSound");
+            game.fishSound = Add<AudioSource>(elements, "fishSound");
+            game.bumpSound = Add<AudioSource>(elements, "bumpSound");
+            game.spikes = new System.Collections.Generic.List<SPI_Spike>();
+            foreach (int x in new[] { 500, -500 })
+            {
+                var wall = Child(elements, x > 0 ? "rightWall" : "leftWall", typeof(BoxCollider2D));
+                wall.tag = "Safe";
+                wall.transform.position = new Vector3(x, 0);
+                for (int i = 0; i < 12; i++)
+                {
+                    var spike = Add<SPI_Spike>(elements, "spike", typeof(PolygonCollider2D));
+                    spike.tag = "Deadly";
+                    spike.transform.position = new Vector3(x, -660 + 120 * i);
+                    game.spikes.Add(spike);
+                }
+            }
+            game.candy = Child(elements, "candy", typeof(CircleCollider2D));
+            game.candy.tag = "PointsObject";
+            game.candy.SetActive(false);
+
+            var fish = game.fish = Add<SPI_Fish>(elements, "fish", typeof(Rigidbody2D), typeof(Animator), typeof(CircleCollider2D));
+            fish.game = game;
+            fish.bubbles = Add<ParticleSystem>(elements, "bubbles");
+            fish.deathBubbles = Add<ParticleSystem>(elements, "deathBubbles");
+            fish.collectPointsText = Add<Text>(elements, "collectPoints");
+            fish.wallPointsText = Add<Text>(elements, "wallPoints");
+            var bg = fish.background = Add<SPI_Background>(elements, "bg");
+            bg.bgFish1 = Child(elements, "bgFish1", typeof(SpriteRenderer));
+            bg.bgFish2 = Child(elements, "bgFish2", typeof(SpriteRenderer));
+            bg.lights1 = Add<SpriteRenderer>(elements, "lights1");
+            bg.lights2 = Add<SpriteRenderer>(elements, "lights2");
+            var input = Add<SPI_Input>(elements, "input");
+            input.fish = fish;
+            input.game = game;
+            return game;
+        }
     }
 }

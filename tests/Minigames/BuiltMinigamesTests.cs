@@ -267,5 +267,42 @@ namespace Game.Tests
             Assert.True(GameObject.Find("eskimos5").GetComponent<SpriteRenderer>().enabled);
             Assert.Empty(Host.Errors);
         }
+    
+        [Fact]
+        public void SpiTheFishScoresEachWallAndCandyTillItHitsASpike()
+        {
+            SPI_GameController spi = null;
+            MinigameScene.Play("SPI", elements => spi = Spi(elements));
+            Host.Frames(5);
+            var fish = spi.fish;
+            Assert.False(Game.isGameStarted);
+            Assert.All(spi.spikes, spike => Assert.False(spike.visible));
+
+            // The first touch starts the game and bumps the fish up; it swims right.
+            var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            PooledScenesII.Touch(TouchPhase.Began, centre);
+            Assert.True(Game.isRunning && fish.moving);
+            Assert.Equal(500f, fish.Rigid.velocity.y);
+
+            // It reaches the right wall: 75, it turns, and the left wall's spikes come out.
+            Assert.True(Host.RunUntil(() => fish.transform.position.x >= 100, 100));
+            var wall = GameObject.Find("rightWall").GetComponent<Collider2D>();
+            fish.SendMessage("OnCollisionEnter2D", new Collision2D(wall));
+            Assert.Equal(75, Game.GetScore());
+            Assert.Equal(-1f, fish.transform.localScale.x);
+            Assert.Contains(spi.spikes.GetRange(12, 12), spike => spike.visible);
+
+            // It eats the candy (100), is bumped again, and swims onto a spike of the left wall.
+            fish.SendMessage("OnTriggerEnter2D", spi.candy.GetComponent<Collider2D>());
+            Assert.Equal(175, Game.GetScore());
+            Assert.False(spi.candy.activeSelf);
+            PooledScenesII.Touch(TouchPhase.Began, centre);
+            Assert.Equal(500f, fish.Rigid.velocity.y);
+            var spike = spi.spikes.GetRange(12, 12).Find(s => s.visible);
+            fish.SendMessage("OnCollisionEnter2D", new Collision2D(spike.GetComponent<Collider2D>()));
+            Assert.True(fish.dead);
+            Assert.Equal(175, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -378,5 +378,24 @@ namespace Game.Tests
             input.game = game;
             return game;
         }
+    
+        /// <summary>WTC: the table with its cup and coin prefabs, the get-ready label and the sounds,
+        /// and the background's lava drops.</summary>
+        public static WTC_GameMechanic Wtc(GameObject elements)
+        {
+            MainCamera(null, 960, new Vector3(0, 0, -10));
+            var table = Add<WTC_GameMechanic>(elements, "table");
+            table.cup = Prefab("cup", typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<WTC_Cup>();
+            table.cube = Prefab("coin", typeof(SpriteRenderer));
+            table.getReadyText = Add<Text>(elements, "getReady");
+            table.shuffleSound = Add<AudioSource>(elements, "shuffleSound");
+            table.cupSound = Add<AudioSource>(elements, "cupSound");
+            table.putDownSound = Add<AudioSource>(elements, "putDownSound");
+            table.crowdSound = Add<AudioSource>(elements, "crowdSound");
+            var bg = Add<WTC_bgAnimations>(elements, "bg");
+            bg.lavaSound = Add<AudioSource>(elements, "lavaSound");
+            bg.drops = new[] { Prefab("drop"), Prefab("drop2") };
+            return table;
+        }
     }
 }

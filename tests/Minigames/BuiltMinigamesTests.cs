@@ -304,5 +304,28 @@ namespace Game.Tests
             Assert.Equal(175, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+    
+        [Fact]
+        public void WtcTheCupOverTheCoinFoundAfterTheShuffleScores750AndWinsTheGame()
+        {
+            WTC_GameMechanic table = null;
+            MinigameScene.Play("WTC", elements => table = Wtc(elements));
+            var cups = table.GetComponentsInChildren<WTC_Cup>();
+            Assert.Equal(3, cups.Length);
+            var coin = Assert.Single(cups, c => c.isCube);
+
+            // The cups go down, are shuffled five times, and can then be lifted.
+            Assert.True(Host.RunUntil(() => coin.clickable, 600));
+            Assert.All(cups, c => Assert.True(c.isDown));
+            coin.SendMessage("OnMouseDown");
+            Assert.True(Host.RunUntil(() => Game.GetScore() > 0, 100));
+            Assert.True(coin.isUp);
+            Assert.Equal(750, Game.GetScore());
+
+            // 750 is three stars: the game is won and ends.
+            Assert.Equal(750, MinigameScene.RunToSummary(300).score);
+            Assert.Equal(3, Game.summaryObject.starsCount);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -5,6 +5,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using static Game.Tests.PooledScenesII;
+using TB2 = Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts;
 
 namespace Game.Tests
 {
@@ -396,6 +397,55 @@ namespace Game.Tests
             bg.lavaSound = Add<AudioSource>(elements, "lavaSound");
             bg.drops = new[] { Prefab("drop"), Prefab("drop2") };
             return table;
+        }
+    
+        /// <summary>TowerBuilder2: the controller on the tapped area, its scrolling root (the cleaner,
+        /// with the bounds and the spawn point kept apart from what it cleans), the floor prefab of
+        /// ten 100-wide piles with its ornaments and bonus sign, the clouds and the sounds.</summary>
+        public static TB2.TowerBuilderController Tower2(GameObject elements)
+        {
+            MainCamera(null, 540, new Vector3(0, 0, -10));
+            var go = Child(elements, "tower", typeof(BoxCollider2D));
+            go.SetActive(false);
+            var tower = go.AddComponent<TB2.TowerBuilderController>();
+            var root = Child(go, "root");
+            tower.ScrollableRoot = root.transform;
+            var cleaner = root.AddComponent<TB2.Cleaner>();
+            cleaner.IndestructibleObjects = Child(root, "fixed").transform;
+            cleaner.PositionLimit = Child(elements, "limit").transform;
+            cleaner.PositionLimit.position = new Vector3(0, -5000);
+            tower.LeftBound = Child(cleaner.IndestructibleObjects.gameObject, "left").transform;
+            tower.LeftBound.position = new Vector3(-450, -400);
+            tower.RightBound = Child(cleaner.IndestructibleObjects.gameObject, "right").transform;
+            tower.RightBound.position = new Vector3(450, -400);
+            var spawn = Child(cleaner.IndestructibleObjects.gameObject, "spawn").transform;
+            spawn.position = new Vector3(650, -300);
+            tower.SpawnPoints = new[] { spawn };
+            tower.SkyObjectsSpawnPoints = new[] { spawn };
+
+            var floor = tower.FloorPrefab = Prefab("floor").AddComponent<TB2.BuildingLayer>();
+            floor.Piles = new[] { new TB2.PileSet { Piles = new[] { PooledScenes.Sprite(100, 100) } } };
+            floor.PilesOffset = 100;
+            floor.WindowsOrnaments = floor.OtherOrnaments = floor.SideOrnaments = new[] { new TB2.Ornament { OrnamentPrefab = Prefab("ornament").AddComponent<SpriteRenderer>() } };
+            var sign = Prefab("sign");
+            Child(sign, "text", typeof(TextMesh));
+            floor.BonusScoreSign = new TB2.Ornament { OrnamentPrefab = sign.AddComponent<SpriteRenderer>() };
+            tower.InitialFloorSize = 10;
+            tower.FloorsOffset = 100;
+            tower.FloorInitSpeed = 300;
+            tower.FloorOnClickSpeedIncrease = 10;
+            tower.ScrollSpeedMin = 50;
+            tower.SkyTargetColorHeight = 10000;
+            tower.SkyObjectsSpawnInterval = new Vector2(1, 2);
+            tower.SkyObjectsMovementTime = new Vector2(5, 10);
+            var cloud = Prefab("cloud").AddComponent<SpriteRenderer>();
+            cloud.sprite = PooledScenes.Sprite(300, 100);
+            tower.SkyObjectsPrefabs = new[] { cloud };
+            tower.TapToBeginText = Add<Text>(elements, "tapToBegin");
+            tower.StopSound = Add<AudioSource>(elements, "stopSound");
+            tower.DropPileSound = Add<AudioSource>(elements, "dropSound");
+            go.SetActive(true);
+            return tower;
         }
     }
 }

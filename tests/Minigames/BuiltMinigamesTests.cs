@@ -327,5 +327,42 @@ namespace Game.Tests
             Assert.Equal(3, Game.summaryObject.starsCount);
             Assert.Empty(Host.Errors);
         }
+    
+        [Fact]
+        public void TowerBuilder2EachFloorStoppedOnTheTowerScores100AndTheThirdPerfectInARow50More()
+        {
+            Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts.TowerBuilderController tower = null;
+            MinigameScene.Play("TowerBuilder2", elements => tower = Tower2(elements));
+            Host.Frames(5);
+            Assert.False(Game.isGameStarted);
+
+            // The first tap starts the game and sends the first floor in from the right.
+            tower.SendMessage("OnMouseDown");
+            Assert.True(Game.isRunning);
+            Transform Floor() { return tower.ScrollableRoot.GetComponentsInChildren<Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts.BuildingLayer>().Last().transform; }
+            // Each floor stopped where its left pile meets the left bound: a perfect stop, 100.
+            int[] scores = { 100, 200, 350 };
+            foreach (int score in scores)
+            {
+                var floor = Floor();
+                Assert.True(Host.RunUntil(() => Mathf.Abs(floor.Find("Pile_0").position.x - tower.LeftBound.position.x) < 10, 300));
+                tower.SendMessage("OnMouseDown");
+                Assert.Equal(score, Game.GetScore());
+            }
+            Assert.Equal(3, tower.PerfectStopCounter);
+
+            // The fourth, stopped 300 off, loses its three overhanging piles: 100 and no bonus.
+            var fourth = Floor();
+            Assert.True(Host.RunUntil(() => fourth.Find("Pile_0").position.x - tower.LeftBound.position.x < 300, 300));
+            tower.SendMessage("OnMouseDown");
+            Assert.Equal(450, Game.GetScore());
+            Assert.Equal(0, tower.PerfectStopCounter);
+            Assert.Equal(7, Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts.BuildingLayer.CurrentSize);
+
+            // Untouched, the tower scrolls down out of sight and the game ends.
+            Assert.Equal(450, MinigameScene.RunToSummary().score);
+            Assert.True(Game.RemainingTime > 30); // long before the clock
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -447,5 +447,62 @@ namespace Game.Tests
             go.SetActive(true);
             return tower;
         }
+    
+        /// <summary>BF: the game's logic (two spawn points, three kinds of enemy, the slow and shield
+        /// bars, the ufo and its bolt), the combo counter, two path nodes, the hero's sound, and the
+        /// player with its balloons and shields.</summary>
+        public static BFGameLogic Bf(GameObject elements)
+        {
+            MainCamera(null, 960, new Vector3(0, 480, -10));
+            var game = Add<BFGameLogic>(elements, "game", typeof(AudioSource));
+            game.backgroundSound = Add<AudioSource>(elements, "background");
+            game.extraAudioSource = Add<AudioSource>(elements, "extra");
+            game.spawnPoints = new[] { Child(elements, "spawnLeft").transform, Child(elements, "spawnRight").transform };
+            game.spawnPoints[0].position = new Vector3(-300, 0);
+            game.spawnPoints[1].position = new Vector3(300, 0);
+            game.enemyPool = new[] { BfEnemy<BFAiNeutral>(), BfEnemy<BFAiChase>(), BfEnemy<BFAiDiver>() };
+            game.slowDisplay = Add<Image>(Child(elements, "slow"), "fill");
+            game.shieldDisplay = Add<Image>(Child(elements, "shield"), "fill");
+            var ufo = game.ufo = Add<BFUfo>(elements, "ufo", typeof(AudioSource));
+            ufo.transform.position = new Vector3(-2000, 1200);
+            ufo.cannon = Child(ufo.gameObject, "cannon", typeof(AudioSource)).transform;
+            ufo.bolt = Prefab("bolt", typeof(CircleCollider2D)).AddComponent<BFUfoBolt>();
+            game.ufoSpawnPoints = new[] { Child(elements, "ufoLeft").transform, Child(elements, "ufoRight").transform };
+
+            var combo = Add<BFComboLogic>(elements, "combo");
+            combo.comboDisplay = Add<Image>(Child(elements, "comboBar"), "fill");
+            combo.multiplierDisplay = Add<Text>(elements, "multiplier");
+            var paths = Add<BFPathfinding>(elements, "paths");
+            var a = Add<BFPathNode>(paths.gameObject, "nodeA", typeof(SpriteRenderer));
+            var b = Add<BFPathNode>(paths.gameObject, "nodeB", typeof(SpriteRenderer));
+            a.transform.position = new Vector3(-400, 600);
+            b.transform.position = new Vector3(400, 600);
+            a.neighbours = new[] { b };
+            b.neighbours = new[] { a };
+            Child(elements, "audioHero", typeof(AudioSource));
+
+            var player = Child(elements, "BF_player", typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D));
+            player.transform.position = new Vector3(0, 400);
+            player.AddComponent<BFCharacter>().isEnemy = false;
+            player.AddComponent<BFPlayerController>();
+            var balloons = Child(player, "balloons", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Animator), typeof(BFPlayerBalloon));
+            var hero = player.AddComponent<BFPlayer>();
+            hero.balloonsDisplay = balloons.GetComponent<SpriteRenderer>();
+            hero.shieldDisplay = Add<SpriteRenderer>(player, "shield");
+            hero.shield2Display = Add<SpriteRenderer>(player, "shield2");
+            return game;
+        }
+
+        /// <summary>A BF enemy prefab with the AI of that kind: its body, its balloon and its goo.</summary>
+        static GameObject BfEnemy<TAi>() where TAi : BFAiBase
+        {
+            var enemy = Prefab("BF_enemy", typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(TAi), typeof(BFCharacter));
+            var balloon = Child(enemy, "balloon", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(Animator), typeof(BFEnemyBalloon));
+            var logic = enemy.AddComponent<BFEnemy>();
+            logic.balloonsDisplay = balloon.GetComponent<SpriteRenderer>();
+            logic.goo = Add<SpriteRenderer>(enemy, "goo");
+            logic.pointValue = 50;
+            return enemy;
+        }
     }
 }

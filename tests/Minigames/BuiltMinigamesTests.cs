@@ -364,5 +364,51 @@ namespace Game.Tests
             Assert.True(Game.RemainingTime > 30); // long before the clock
             Assert.Empty(Host.Errors);
         }
+    
+        [Fact]
+        public void BfABalloonPopScores20AndAStompOnTheLandedEnemyItsPointsAtTheComboTillThePlayerFalls()
+        {
+            BFGameLogic bf = null;
+            MinigameScene.Play("BF", elements => bf = Bf(elements));
+            Host.Frames(5);
+            var player = BFPlayer.Player;
+            Assert.False(Game.isGameStarted);
+
+            // The first tap starts the game; held to the right of the player, it flies that way.
+            MouseAt(player.transform.position + new Vector3(300, 0));
+            Input.SetMouseButton(0, true);
+            Host.Frames(5);
+            Assert.True(Game.isRunning);
+            Assert.True(player.GetComponent<Rigidbody2D>().velocity.x > 0);
+            Input.SetMouseButton(0, false);
+
+            // Four seconds in, an enemy rises from a spawn point; after its two-second entry it can be hit.
+            Assert.True(Host.RunUntil(() => bf.CurrentEnemeis.Count > 0, 250));
+            var enemy = bf.CurrentEnemeis[0].GetComponent<BFEnemy>();
+            Host.Frame();
+            Assert.False(enemy.GetComponent<Collider2D>().enabled);
+            Assert.True(Host.RunUntil(() => enemy.GetComponent<Collider2D>().enabled, 150));
+
+            // The player bumps its balloon: 20, and the combo starts.
+            var body = player.GetComponent<Collider2D>();
+            enemy.balloonsDisplay.SendMessage("OnCollisionEnter2D", new Collision2D(body));
+            Assert.Equal(20, Game.GetScore());
+
+            // It floats down on its parachute and lands (the host's physics stops it); a second
+            // later the player stomps it: 50 at the combo's x2.
+            enemy.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            Host.Frames(60);
+            Assert.True(enemy.landed);
+            enemy.SendMessage("OnCollisionEnter2D", new Collision2D(body));
+            Assert.Equal(120, Game.GetScore());
+            Assert.False(enemy.GetComponent<Collider2D>().enabled); // killed, it falls
+
+            // The player drops into the water: the game is over.
+            player.transform.position = new Vector3(0, bf.killHeight - 10);
+            Host.Frame();
+            Assert.True(Game.summaryObject.gameObject.activeSelf);
+            Assert.Equal(120, MinigameScene.RunToSummary().score);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

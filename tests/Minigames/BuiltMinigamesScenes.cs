@@ -45,7 +45,7 @@ namespace Game.Tests
             Child(ball.gameObject, "ballCanvas", typeof(RectTransform), typeof(Canvas));
             return ball;
         }
-    
+
         /// <summary>CF: the colour buttons (red, green, blue, black, each with its collider and label)
         /// that hold the game's variables and input, the fish with its parts, the shark and skeleton
         /// that the game copies (kept far off), and a wave.</summary>
@@ -87,7 +87,7 @@ namespace Game.Tests
             Child(elements, "wave", typeof(CF_Wave));
             return variables;
         }
-    
+
         /// <summary>CON: the controller with its tile prefab (line, empty mark and rings, a collider
         /// a tile), its board parent, the twelve animals in pairs, the input with its line pieces,
         /// and the water background with its waves.</summary>
@@ -138,7 +138,7 @@ namespace Game.Tests
             bg.wave3 = Add<CON_BgWave>(elements, "wave3");
             return game;
         }
-    
+
         /// <summary>DU: the orbit with its two balls, the background loop (two tiles of 1920, their
         /// additions, bubbles) moving up 15 a step as its inspector sets it, the blocks (fifteen deadly
         /// prefabs), and the input colliders on the screen's two sides.</summary>
@@ -193,7 +193,7 @@ namespace Game.Tests
             }
             return loop;
         }
-    
+
         /// <summary>GOLF: eight holes (each with its map bounds, hole and camera follower), the ball
         /// with its shadow, the putter, the aiming arrow, the stroke label, the input area with its
         /// touch panel, the camera's move button and the background's bubbles and drops.</summary>
@@ -259,7 +259,7 @@ namespace Game.Tests
             bg.drops = new[] { Prefab("drop"), Prefab("drop2") };
             return game;
         }
-    
+
         /// <summary>HY: the table (its markers, centre line and side colliders, a wall with its ice
         /// particles), the disc, the player's mallet and the computer's, the two goals with their
         /// lights, the score labels, and the canvas where the player picks red or blue.</summary>
@@ -306,7 +306,7 @@ namespace Game.Tests
             Child(mallet, "cien", typeof(SpriteRenderer), typeof(AudioSource));
             return mallet;
         }
-    
+
         /// <summary>LJ: the game with its four totem looks, the first totem and the centre, the eskimo
         /// (its parts, its jump clip) below the game, the stars, the warmth bar, the snow, and the
         /// snow, amulets and icicle that the game copies.</summary>
@@ -334,7 +334,7 @@ namespace Game.Tests
             Child(elements, "icicleStart", typeof(Rigidbody2D)).transform.position = new Vector3(3000, 900);
             return game;
         }
-    
+
         /// <summary>SPI: the two safe walls with twelve spikes each (right 0-11, left 12-23), the fish
         /// with its bubbles and points labels, the candy, the sounds, the background's fish and
         /// lights, and the input.</summary>
@@ -379,7 +379,7 @@ namespace Game.Tests
             input.game = game;
             return game;
         }
-    
+
         /// <summary>WTC: the table with its cup and coin prefabs, the get-ready label and the sounds,
         /// and the background's lava drops.</summary>
         public static WTC_GameMechanic Wtc(GameObject elements)
@@ -398,7 +398,7 @@ namespace Game.Tests
             bg.drops = new[] { Prefab("drop"), Prefab("drop2") };
             return table;
         }
-    
+
         /// <summary>TowerBuilder2: the controller on the tapped area, its scrolling root (the cleaner,
         /// with the bounds and the spawn point kept apart from what it cleans), the floor prefab of
         /// ten 100-wide piles with its ornaments and bonus sign, the clouds and the sounds.</summary>
@@ -447,7 +447,7 @@ namespace Game.Tests
             go.SetActive(true);
             return tower;
         }
-    
+
         /// <summary>BF: the game's logic (two spawn points, three kinds of enemy, the slow and shield
         /// bars, the ufo and its bolt), the combo counter, two path nodes, the hero's sound, and the
         /// player with its balloons and shields.</summary>

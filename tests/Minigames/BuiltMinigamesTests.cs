@@ -48,7 +48,7 @@ namespace Game.Tests
             Assert.Equal(350, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
-    
+
         [Fact]
         public void CfTheFishTakesTheColourOfTheButtonAndEatsTheSharksOfThatColourTillOneEatsIt()
         {
@@ -80,7 +80,7 @@ namespace Game.Tests
             Assert.Equal(20, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
-    
+
         [Fact]
         public void ConDrawingEachPairsPathOverTheWholeBoardScores200AndDealsTheNextBoard()
         {
@@ -117,7 +117,7 @@ namespace Game.Tests
             Assert.Equal(200, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
-    
+
         [Fact]
         public void DuTheOrbitScoresAPointAStepTillABlockHitsABall()
         {
@@ -152,7 +152,7 @@ namespace Game.Tests
             Assert.Equal(score, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
-    
+
         [Fact]
         public void GolfAHoleInOneScores650AndOpensTheNextHole()
         {
@@ -196,7 +196,7 @@ namespace Game.Tests
             Assert.Equal(650, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
-    
+
         [Fact]
         public void HyAGoalWithinFiveSecondsOfTheFirstHitScores820()
         {
@@ -235,7 +235,7 @@ namespace Game.Tests
             Assert.Equal(820, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
-    
+
         [Fact]
         public void LjEachSafeJumpPastTheTotemScores15TillTheEskimoFreezes()
         {
@@ -267,7 +267,7 @@ namespace Game.Tests
             Assert.True(GameObject.Find("eskimos5").GetComponent<SpriteRenderer>().enabled);
             Assert.Empty(Host.Errors);
         }
-    
+
         [Fact]
         public void SpiTheFishScoresEachWallAndCandyTillItHitsASpike()
         {
@@ -304,7 +304,7 @@ namespace Game.Tests
             Assert.Equal(175, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
-    
+
         [Fact]
         public void WtcTheCupOverTheCoinFoundAfterTheShuffleScores750AndWinsTheGame()
         {
@@ -327,7 +327,7 @@ namespace Game.Tests
             Assert.Equal(3, Game.summaryObject.starsCount);
             Assert.Empty(Host.Errors);
         }
-    
+
         [Fact]
         public void TowerBuilder2EachFloorStoppedOnTheTowerScores100AndTheThirdPerfectInARow50More()
         {
@@ -364,7 +364,7 @@ namespace Game.Tests
             Assert.True(Game.RemainingTime > 30); // long before the clock
             Assert.Empty(Host.Errors);
         }
-    
+
         [Fact]
         public void BfABalloonPopScores20AndAStompOnTheLandedEnemyItsPointsAtTheComboTillThePlayerFalls()
         {

@@ -29,12 +29,18 @@ namespace Game.Tests
             Application.dataFolder = DataFolder;
             Resources.folder = Path.Combine(AppContext.BaseDirectory, "Resources");
             Host.Reset();
+            UnityEngine.Random.InitState(0); // the same draws in every run, whatever ran before
             var types = typeof(UberManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
                 .Concat(new[] { typeof(SimpleManager<SceneManager>), typeof(SimpleManager<DownloadManager>) });
             foreach (var type in types)
                 foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                     if (!field.IsInitOnly && !field.IsLiteral && (field.FieldType == type || field.FieldType.IsAssignableFrom(type) && field.Name == "instance"))
                         field.SetValue(null, null);
+            // The server SDK's connection and sign-in state, which a new process starts without.
+            foreach (var type in new[] { typeof(ServerSDK.SDK), typeof(ServerSDK.User) })
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                    if (!field.IsInitOnly && !field.IsLiteral)
+                        field.SetValue(null, field.FieldType.IsValueType || field.FieldType.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(field.FieldType) : null);
         }
 
         /// <summary>A first start: no save on the device.</summary>

@@ -15,7 +15,7 @@ namespace Game.Tests
         /// the second ball that shows from one star on, the game's controller and the background's bubbles.</summary>
         public static BOU_Ball Bou(GameObject elements)
         {
-            MainCamera(null, 960, new Vector3(0, 0, -10));
+            MainCamera(960, new Vector3(0, 0, -10));
             var game = Add<BOU_GameController>(elements, "game");
             var points = Prefab("points", typeof(RectTransform), typeof(Text));
             var first = BouBall(elements, "ball1", game, points, false);
@@ -51,7 +51,7 @@ namespace Game.Tests
         /// that the game copies (kept far off), and a wave.</summary>
         public static CF_Variables Cf(GameObject elements)
         {
-            MainCamera(null, 540, new Vector3(0, 0, -10));
+            MainCamera(540, new Vector3(0, 0, -10));
             var buttons = Child(elements, "buttons", typeof(AudioSource));
             var variables = buttons.AddComponent<CF_Variables>();
             variables.sharks = new System.Collections.Generic.List<GameObject>();
@@ -93,7 +93,7 @@ namespace Game.Tests
         /// and the water background with its waves.</summary>
         public static CON_GameController Con(GameObject elements)
         {
-            MainCamera(null, 960, new Vector3(0, 0, -10));
+            MainCamera(960, new Vector3(0, 0, -10));
             var game = Add<CON_GameController>(elements, "game", typeof(AudioSource));
             game.gameSound = game.GetComponent<AudioSource>();
             game.winSound = Add<AudioSource>(game.gameObject, "win");
@@ -144,7 +144,7 @@ namespace Game.Tests
         /// prefabs), and the input colliders on the screen's two sides.</summary>
         public static DU_BgLoop Du(GameObject elements)
         {
-            MainCamera(null, 960, new Vector3(0, 0, -10));
+            MainCamera(960, new Vector3(0, 0, -10));
             var orbit = Child(elements, "orbit");
             foreach (var name in new[] { "kula_1", "kula_2" })
             {
@@ -199,7 +199,7 @@ namespace Game.Tests
         /// touch panel, the camera's move button and the background's bubbles and drops.</summary>
         public static GOLF_GameControll Golf(GameObject elements)
         {
-            var camera = MainCamera(null, 540, new Vector3(0, 0, -10));
+            var camera = MainCamera(540, new Vector3(0, 0, -10));
             var game = Add<GOLF_GameControll>(elements, "game");
             game.ballSound = Add<AudioSource>(elements, "ballSound");
             game.shootSound = Add<AudioSource>(elements, "shootSound");
@@ -265,7 +265,7 @@ namespace Game.Tests
         /// lights, the score labels, and the canvas where the player picks red or blue.</summary>
         public static HY_MovePlayer Hy(GameObject elements, out Button red)
         {
-            MainCamera(null, 960, new Vector3(0, 0, -10));
+            MainCamera(960, new Vector3(0, 0, -10));
             Child(elements, "game", typeof(AudioSource));
             Child(elements, "playground");
             var marks = new[] { "startRed", "startRedDisc", "startBlueDisc", "startBlue" };
@@ -312,7 +312,7 @@ namespace Game.Tests
         /// snow, amulets and icicle that the game copies.</summary>
         public static LJ_GameMechanism Lj(GameObject elements)
         {
-            MainCamera(null, 960, new Vector3(0, 0, -10));
+            MainCamera(960, new Vector3(0, 0, -10));
             var game = Add<LJ_GameMechanism>(elements, "game", typeof(AudioSource));
             game.totem1 = PooledScenes.Sprite(200, 100);
             game.totem2 = PooledScenes.Sprite(200, 100);
@@ -340,7 +340,7 @@ namespace Game.Tests
         /// lights, and the input.</summary>
         public static SPI_GameController Spi(GameObject elements)
         {
-            MainCamera(null, 960, new Vector3(0, 0, -10));
+            MainCamera(960, new Vector3(0, 0, -10));
             var game = Add<SPI_GameController>(elements, "game");
             game.spikesSound = Add<AudioSource>(elements, "spikesSound");
             game.fishSound = Add<AudioSource>(elements, "fishSound");
@@ -384,7 +384,7 @@ namespace Game.Tests
         /// and the background's lava drops.</summary>
         public static WTC_GameMechanic Wtc(GameObject elements)
         {
-            MainCamera(null, 960, new Vector3(0, 0, -10));
+            MainCamera(960, new Vector3(0, 0, -10));
             var table = Add<WTC_GameMechanic>(elements, "table");
             table.cup = Prefab("cup", typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<WTC_Cup>();
             table.cube = Prefab("coin", typeof(SpriteRenderer));
@@ -404,7 +404,7 @@ namespace Game.Tests
         /// ten 100-wide piles with its ornaments and bonus sign, the clouds and the sounds.</summary>
         public static TB2.TowerBuilderController Tower2(GameObject elements)
         {
-            MainCamera(null, 540, new Vector3(0, 0, -10));
+            MainCamera(540, new Vector3(0, 0, -10));
             var go = Child(elements, "tower", typeof(BoxCollider2D));
             go.SetActive(false);
             var tower = go.AddComponent<TB2.TowerBuilderController>();
@@ -453,7 +453,7 @@ namespace Game.Tests
         /// player with its balloons and shields.</summary>
         public static BFGameLogic Bf(GameObject elements)
         {
-            MainCamera(null, 960, new Vector3(0, 480, -10));
+            MainCamera(960, new Vector3(0, 480, -10));
             var game = Add<BFGameLogic>(elements, "game", typeof(AudioSource));
             game.backgroundSound = Add<AudioSource>(elements, "background");
             game.extraAudioSource = Add<AudioSource>(elements, "extra");

@@ -316,12 +316,13 @@ namespace Start
             var prefabs = Inactive(go, "prefabs");
             shop.goldEntryPrefab = ShopEntry(prefabs, "goldEntry");
             shop.lifeEntryPrefab = ShopEntry(prefabs, "lifeEntry");
-            shop.rewardedPrefab = Child(go, "rewarded");
+            shop.rewardedPrefab = Button(go, "rewarded", shop.ShowRewardVideo).gameObject;
             Text<ParametrizedTranslateText>(shop.rewardedPrefab, "text", "shop", "watch");
             shop.loading = Child(go, "loading");
             shop.lockObject = Child(go, "lock");
             shop.rewardPopup = Inactive(go, "rewardPopup");
             shop.rewardText = Text<ParametrizedTranslateText>(shop.rewardPopup, "text", "shop", "reward");
+            Button(shop.rewardPopup, "ok", () => shop.rewardPopup.SetActive(false));
             var gold = Child(go, "gold");
             gold.AddComponent<Animator>();
             shop.goldText = Label(gold, "text");

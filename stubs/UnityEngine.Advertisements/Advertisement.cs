@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): initialization is recorded, no ad is ever ready, and Show reports Failed at once as the SDK does when no ad is ready.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): the engine initializes the SDK as the player starts (Unity's built-in Ads service: no script calls Initialize), and from then on an ad is ready; Show plays it for a few seconds of the stand-in's clock (Time.unscaledTime, which the frame loop advances) and then answers Finished. A test can make it answer Skipped or Failed (TestResult) or have none ready (TestReady).
 using System;
 
 namespace UnityEngine.Advertisements
@@ -18,7 +18,20 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        public static bool isInitialized { get; private set; }
+        /// <summary>Seconds of the stand-in's clock that an ad plays.</summary>
+        public const float AdLength = 3f;
+
+        /// <summary>Not Unity's: whether the network has an ad to show (a test sets it).</summary>
+        public static bool TestReady { get; set; } = true;
+
+        /// <summary>Not Unity's: how a shown ad ends (a test sets it).</summary>
+        public static ShowResult TestResult { get; set; } = ShowResult.Finished;
+
+        public static bool isInitialized { get; private set; } = true;
+
+        public static bool isShowing { get { return player != null && player.callback != null; } }
+
+        static AdPlayer player;
 
         public static void Initialize(string gameId)
         {
@@ -30,15 +43,14 @@ namespace UnityEngine.Advertisements
             isInitialized = true;
         }
 
-        /// <summary>No ad is ever loaded.</summary>
         public static bool IsReady()
         {
-            return false;
+            return IsReady(null);
         }
 
         public static bool IsReady(string placementId)
         {
-            return false;
+            return isInitialized && TestReady && !isShowing;
         }
 
         public static void Show()
@@ -56,12 +68,40 @@ namespace UnityEngine.Advertisements
             Show(null, showOptions);
         }
 
-        /// <summary>Nothing is shown: the callback hears Failed, as when the placement is not ready.</summary>
+        /// <summary>Plays the ad for AdLength seconds, then tells the callback how it ended; a placement
+        /// that is not ready answers Failed at once, as the SDK does.</summary>
         public static void Show(string placementId, ShowOptions showOptions)
         {
-            Debug.LogWarning(string.Format("Advertisement: placement '{0}' is not ready", placementId ?? "default"));
-            if (showOptions != null && showOptions.resultCallback != null)
-                showOptions.resultCallback(ShowResult.Failed);
+            Action<ShowResult> callback = showOptions != null && showOptions.resultCallback != null ? showOptions.resultCallback : r => { };
+            if (!IsReady(placementId))
+            {
+                Debug.LogWarning(string.Format("Advertisement: placement '{0}' is not ready", placementId ?? "default"));
+                callback(ShowResult.Failed);
+                return;
+            }
+            if (player == null)
+            {
+                var go = new GameObject("[Advertisement]");
+                Object.DontDestroyOnLoad(go);
+                player = go.AddComponent<AdPlayer>();
+            }
+            player.endsAt = Time.unscaledTime + AdLength;
+            player.callback = callback;
+        }
+
+        /// <summary>The ad on the screen: ends it once its time is up.</summary>
+        internal sealed class AdPlayer : MonoBehaviour
+        {
+            internal float endsAt;
+            internal Action<ShowResult> callback;
+
+            void Update()
+            {
+                if (callback == null || Time.unscaledTime < endsAt) return;
+                var done = callback;
+                callback = null;
+                done(TestResult);
+            }
         }
     }
 }

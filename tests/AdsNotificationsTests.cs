@@ -37,6 +37,81 @@ namespace Game.Tests
             return UI.mainMap;
         }
 
+        /// <summary>The additional island's game, its free plays used up to the given count.</summary>
+        static IslandsManagerTypes.AdditionalGameData Hina(uint timesPlayed)
+        {
+            var hina = (IslandsManagerTypes.AdditionalGameData)MinigameScene.GameData("HinaMatsuri");
+            hina.timesPlayed = timesPlayed;
+            return hina;
+        }
+
+        [Fact]
+        public void AfterItsFreePlaysTheGameOfTheDayBadgeAsksForAnAdThatThePlayButtonShowsFirst()
+        {
+            OpenMap();
+            var hina = Hina(3);
+            var popup = MinigameScene.PreGame;
+            var badge = popup.gameOfTheDayBadge;
+            Advertisement.TestReady = false;
+            popup.ShowPopup("HinaMatsuri", hina);
+            Host.Frames(20);
+            Assert.True(badge.noAdsImage.enabled);
+            Assert.False(badge.counter.enabled);
+            Assert.False(popup.playButton.interactable);
+
+            Advertisement.TestReady = true;
+            popup.ShowPopup("HinaMatsuri", hina);
+            Host.Frames(20);
+            Assert.True(badge.adsImage.enabled);
+            Assert.True(popup.playButton.interactable);
+            Advertisement.TestResult = ShowResult.Skipped;
+            MinigameScene.Click(popup.playButton);
+            WatchAd();
+            Assert.Equal("main", ActiveScene);
+            Assert.True(popup.gameObject.activeSelf);
+
+            Advertisement.TestResult = ShowResult.Finished;
+            MinigameScene.Click(popup.playButton);
+            Host.Frames(20);
+            Assert.Equal("main", ActiveScene);
+            Assert.True(Host.RunUntil(() => ActiveScene == "HinaMatsuri" && MinigameScene.Current != null, 300));
+            Assert.Same(hina, IslandsManager.Instance.currentGame);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void PlayingAgainFromTheSummaryAfterTheFreePlaysTakesAWatchedAd()
+        {
+            OpenMap();
+            var hina = Hina(2);
+            var popup = MinigameScene.PreGame;
+            popup.ShowPopup("HinaMatsuri", hina);
+            Host.Frames(20);
+            Assert.Equal("1", popup.gameOfTheDayBadge.counter.text);
+            if (popup.tutorialToggle.Selected) MinigameScene.Click(popup.tutorialToggle);
+            MinigameScene.Click(popup.playButton);
+            Assert.True(Host.RunUntil(() => ActiveScene == "HinaMatsuri" && MinigameScene.Current != null, 300));
+            var game = MinigameScene.Current;
+            var summary = MinigameScene.RunToSummary();
+            Assert.Equal(3u, hina.timesPlayed);
+            Assert.True(summary.gameOfTheDayBadge.HasToWatchAd);
+            Assert.True(summary.playButton.interactable);
+
+            Advertisement.TestResult = ShowResult.Failed;
+            MinigameScene.Click(summary.playButton);
+            WatchAd();
+            Assert.True(summary.gameObject.activeSelf);
+            Assert.False(game.isRunning);
+
+            Advertisement.TestResult = ShowResult.Finished;
+            MinigameScene.Click(summary.playButton);
+            Host.Frames(5);
+            Assert.False(game.isRunning);
+            WatchAd();
+            Assert.True(Host.RunUntil(() => MinigameScene.Current != null && MinigameScene.Current.isRunning, 300));
+            Assert.Empty(Host.Errors);
+        }
+
         [Fact]
         public void TheShopsVideoPaysItsGoldOnlyWhenWatchedToTheEnd()
         {

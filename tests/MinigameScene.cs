@@ -46,7 +46,8 @@ namespace Game.Tests
         {
             foreach (var island in IslandsManager.Instance.islands.Values)
                 if (island.games.ContainsKey(game)) return island.games[game];
-            return null;
+            IslandsManagerTypes.AdditionalGameData additional;
+            return IslandsManager.Instance.additionalIsland.TryGetGameData(game, out additional) ? additional : null;
         }
 
         /// <summary>The game's own objects in its scene, built by the game's test: under the loader's

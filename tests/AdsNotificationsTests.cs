@@ -10,6 +10,9 @@ namespace Game.Tests
 {
     public class AdsNotificationsTests : IDisposable
     {
+        readonly string serverAddress = ServerSDK.SDK.ServerAddress, timeServerUrl = InternetTimeDownloader.timeServerUrl;
+        GameServer.Server server;
+
         public AdsNotificationsTests()
         {
             GameHost.FreshInstall();
@@ -17,6 +20,9 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            if (server != null) server.Dispose();
+            ServerSDK.SDK.ServerAddress = serverAddress;
+            InternetTimeDownloader.timeServerUrl = timeServerUrl;
             Advertisement.TestReady = true;
             Advertisement.TestResult = ShowResult.Finished;
             GameHost.Restart();
@@ -109,6 +115,55 @@ namespace Game.Tests
             Assert.False(game.isRunning);
             WatchAd();
             Assert.True(Host.RunUntil(() => MinigameScene.Current != null && MinigameScene.Current.isRunning, 300));
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>Wakes the game with the server on this machine (the internet time in its answers'
+        /// Date header) and runs frames until the game knows the time.</summary>
+        void WakeOnline()
+        {
+            server = new GameServer.Server();
+            ServerSDK.SDK.ServerAddress = InternetTimeDownloader.timeServerUrl = server.Address;
+            MinigameScene.Wake();
+            for (int i = 0; i < 500 && !PlayerManager.Instance.HasInternetTime; i++)
+            {
+                Host.Frame();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(PlayerManager.Instance.HasInternetTime);
+        }
+
+        [Fact]
+        public void TheDailyAwardMachineSpinsAgainForAWatchedAdInsteadOfItsAward()
+        {
+            WakeOnline();
+            var machine = MinigameScene.DailyAwards();
+            Host.Frames(5);
+            LoadDailyAward.instance.ShowDailyAward();
+            Assert.True(Host.RunUntil(() => machine.state == Machine.State.Landed, 300));
+            machine.goButton.Click();
+            Assert.True(Host.RunUntil(() => machine.acceptButton.gameObject.activeSelf && machine.acceptButton.Interactable, 1000));
+            Assert.True(machine.rejectButton.Interactable);
+            var draw = PlayerManager.Instance.dailyAwardReward.Reward;
+
+            Advertisement.TestResult = ShowResult.Skipped;
+            machine.rejectButton.Click();
+            Assert.False(machine.acceptButton.Interactable);
+            WatchAd();
+            Assert.True(machine.acceptButton.Interactable && machine.rejectButton.Interactable && machine.closeButton.Interactable);
+            Assert.Same(draw, PlayerManager.Instance.dailyAwardReward.Reward);
+
+            Advertisement.TestResult = ShowResult.Finished;
+            machine.rejectButton.Click();
+            WatchAd();
+            Assert.False(machine.acceptButton.Interactable);
+            Assert.False(machine.goButton.gameObject.activeSelf);
+            Advertisement.TestReady = false;
+            Assert.True(Host.RunUntil(() => machine.acceptButton.Interactable, 1000));
+            Assert.NotSame(draw, PlayerManager.Instance.dailyAwardReward.Reward);
+            Assert.False(machine.rejectButton.Interactable);
+            machine.acceptButton.Click();
+            Assert.False(PlayerManager.Instance.IsDailyRewardAvailable);
             Assert.Empty(Host.Errors);
         }
 

@@ -367,7 +367,7 @@ namespace Start
         }
 
         /// <summary>The options popup (hidden): the options tab with the music, sounds and hd switches and
-        /// the language, and the notifications tab.</summary>
+        /// the language, and the notifications tab (from an entry prefab with its label and switch).</summary>
         public static OptionsPopup Options()
         {
             var go = new GameObject("OptionsPopup");
@@ -378,7 +378,10 @@ namespace Start
             options.tabs = new[] { Tab(go, "options"), Tab(go, "notifications") };
             options.tabs[0].content = new[] { fixedOptions };
             options.contentObject = content;
-            options.notificationEntryPrefab = Inactive(go, "notificationEntry");
+            var entry = Child(Inactive(go, "prefabs"), "notificationEntry");
+            Text<TranslateText>(entry, "label", "common", "DailyAwards");
+            Child(entry, "toggle").AddComponent<Toggle>();
+            options.notificationEntryPrefab = entry;
             options.languageName = Label(fixedOptions, "language");
             Switch(fixedOptions, "music", options.OnMusicChanged);
             Switch(fixedOptions, "sounds", options.OnSoundsChanged);

@@ -16,6 +16,7 @@ namespace Game.Tests
         public AdsNotificationsTests()
         {
             GameHost.FreshInstall();
+            Obvodor.NotificationServices.TestReset();
         }
 
         public void Dispose()
@@ -118,13 +119,17 @@ namespace Game.Tests
             Assert.Empty(Host.Errors);
         }
 
-        /// <summary>Wakes the game with the server on this machine (the internet time in its answers'
-        /// Date header) and runs frames until the game knows the time.</summary>
-        void WakeOnline()
+        /// <summary>The server on this machine, the settings pointing at it: the internet time comes
+        /// in its answers' Date header.</summary>
+        void StartServer()
         {
             server = new GameServer.Server();
             ServerSDK.SDK.ServerAddress = InternetTimeDownloader.timeServerUrl = server.Address;
-            MinigameScene.Wake();
+        }
+
+        /// <summary>Runs frames until the game knows the internet time.</summary>
+        static void AwaitInternetTime()
+        {
             for (int i = 0; i < 500 && !PlayerManager.Instance.HasInternetTime; i++)
             {
                 Host.Frame();
@@ -136,7 +141,9 @@ namespace Game.Tests
         [Fact]
         public void TheDailyAwardMachineSpinsAgainForAWatchedAdInsteadOfItsAward()
         {
-            WakeOnline();
+            StartServer();
+            MinigameScene.Wake();
+            AwaitInternetTime();
             var machine = MinigameScene.DailyAwards();
             Host.Frames(5);
             LoadDailyAward.instance.ShowDailyAward();
@@ -165,6 +172,107 @@ namespace Game.Tests
             machine.acceptButton.Click();
             Assert.False(PlayerManager.Instance.IsDailyRewardAvailable);
             Assert.Empty(Host.Errors);
+        }
+
+        static Obvodor.LocalNotification[] Scheduled { get { return Obvodor.NotificationServices.scheduledLocalNotifications; } }
+
+        static string[] Types(Obvodor.LocalNotification[] notifications) { return notifications.Select(n => (string)n.userInfo["type"]).ToArray(); }
+
+        [Fact]
+        public void TheGamesRemindersAreDeliveredAtTheirTimeAndReadWhenItResumes()
+        {
+            MinigameScene.Wake();
+            var player = PlayerManager.Instance;
+            for (int i = 0; i < 5; i++) player.LoseLife();
+            player.SetDailyRewardUsed();
+            Host.ApplicationPause(true); // the player leaves the game
+            Assert.Equal(new[] { "DailyAwards", "DailyAwards", "DailyAwards", "GameOfTheDay", "GameOfTheDay", "LifesRegenerated" }, Types(Scheduled));
+
+            int hits = GoogleAnalyticsV4.SentHits.Count;
+            Obvodor.NotificationServices.MoveClock(TimeSpan.FromMinutes(99)); // five lives come back in 100 minutes
+            Assert.Empty(Obvodor.NotificationServices.localNotifications);
+            Obvodor.NotificationServices.MoveClock(TimeSpan.FromMinutes(2));
+            var delivered = Obvodor.NotificationServices.localNotifications;
+            Assert.Equal(new[] { "LifesRegenerated" }, Types(delivered));
+            Assert.Equal("Your lives are full again. Come and play!", delivered[0].alertBody);
+            Obvodor.NotificationServices.MoveClock(TimeSpan.FromDays(1));
+            delivered = Obvodor.NotificationServices.localNotifications;
+            Assert.Equal(new[] { "LifesRegenerated", "DailyAwards", "GameOfTheDay" }, Types(delivered));
+            Assert.Equal("Your daily award is waiting for you!", delivered[1].alertBody);
+            var tomorrows = ((string)delivered[2].userInfo["d.1"]).Split('.'); // drawn ahead: island.game
+            Assert.Equal("Today's game of the day is " + IslandsManager.Instance.GetGameData(tomorrows[0], tomorrows[1]).TranslatedName + "!", delivered[2].alertBody);
+            Assert.Equal(3, Scheduled.Length); // the daily award's on days 2 and 3 (then weekly), the game of the day's on day 2
+
+            Host.ApplicationPause(false);
+            var notifications = NotificationsManager.Instance;
+            Assert.True(notifications.SkipSplashScreen && notifications.ShowDailyAward);
+            Assert.Empty(Obvodor.NotificationServices.localNotifications);
+            var taps = GoogleAnalyticsV4.SentHits.Skip(hits).OfType<EventHitBuilder>().Where(e => e.GetEventCategory() == "Notifications");
+            Assert.Equal(new[] { "LifesRegenerated", "DailyAwards", "GameOfTheDay" }, taps.Select(e => e.GetEventLabel()));
+            Assert.Equal(new[] { "DailyAwards", "DailyAwards" }, Types(Scheduled)); // back in the game, the others go
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void TappingTheDailyAwardReminderOpensTheMapPastTheSplashScreenWithTheAwardShown()
+        {
+            MinigameScene.Wake();
+            PlayerManager.Instance.ScheduleDailyAwardsNotifications(); // as yesterday's award did
+            GameHost.Restart(); // the player closes the game
+            Obvodor.NotificationServices.MoveClock(TimeSpan.FromDays(1.01));
+
+            StartServer();
+            Host.BuildScene = scene =>
+            {
+                MinigameScene.Build(scene);
+                if (scene == "main") MinigameScene.DailyAwards(); // the map's daily award
+            };
+            Start.Scenes.BuildFirstScene();
+            Host.Frames(200);
+            var notifications = NotificationsManager.Instance;
+            Assert.True(notifications.SkipSplashScreen && notifications.ShowDailyAward);
+            Assert.Equal(SceneManager.MapSceneType.Main, notifications.TargetMapScene);
+            Assert.Equal("", ActiveScene); // the install check fails here: the preloader goes no further
+            Host.Errors.Clear(); // the preloader's own: the list of its expansion files is not on this device
+
+            // Behind the check, the map that the preloader would open.
+            AwaitInternetTime();
+            SceneManager.Instance.GoToMap(notifications.TargetMapScene);
+            Assert.True(Host.RunUntil(() => ActiveScene == "main", 300));
+            Assert.True(Host.RunUntil(() => Machine.instance != null && Machine.instance.state == Machine.State.Landed, 300));
+            Assert.False(notifications.ShowDailyAward);
+            Assert.False(notifications.SkipSplashScreen);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void RemindersSwitchedOffInTheOptionsAreNeitherKeptNorScheduled()
+        {
+            var map = OpenMap();
+            var player = PlayerManager.Instance;
+            player.SetDailyRewardUsed();
+            Assert.Equal(3, Scheduled.Length);
+            map.ShowOptions();
+            Host.Frames(2);
+            var options = map.optionsPopup;
+            MinigameScene.Click(options.tabs[1].button);
+            Host.Frames(2);
+            var entries = options.contentObject.GetComponentsInChildren<TranslateText>().Where(t => t.name == "label");
+            Assert.Equal(new[] { "Full lives", "Daily awards", "Game of the day" }, entries.Select(t => t.GetComponent<UnityEngine.UI.Text>().text));
+            var switches = options.contentObject.GetComponentsInChildren<UnityEngine.UI.Toggle>();
+            Assert.True(switches.All(t => t.isOn));
+            foreach (var toggle in switches) MinigameScene.Click(toggle);
+            Assert.Empty(Scheduled);
+
+            for (int i = 0; i < 5; i++) player.LoseLife();
+            player.SetDailyRewardUsed();
+            Host.ApplicationPause(true);
+            Assert.Empty(Scheduled);
+            Assert.Empty(Host.Errors);
+
+            GameHost.Restart();
+            MinigameScene.Wake();
+            Assert.False(NotificationsManager.Instance.IsNotificationEnabled(NotificationsManager.NotificationDataType.GameOfTheDay));
         }
 
         [Fact]

@@ -85,6 +85,13 @@ namespace UnityEngine
             return condition();
         }
 
+        /// <summary>The player leaves the app (paused) or comes back to it: every active behaviour hears
+        /// OnApplicationPause, as in Unity.</summary>
+        public static void ApplicationPause(bool paused)
+        {
+            foreach (var mb in Behaviours()) if (Alive(mb)) Call(mb, "OnApplicationPause", paused);
+        }
+
         /// <summary>Destroys every object and starts the clock anew, as a fresh start of the player.</summary>
         public static void Reset()
         {

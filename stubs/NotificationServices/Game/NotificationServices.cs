@@ -1,21 +1,79 @@
-// Stand-in for the device's local-notification plugin (Obvodor.NotificationServices), built with the game because it needs src/Obvodor's LocalNotification: it keeps the scheduled notifications in a list; nothing reaches a device.
+// Stand-in for the device's local notifications (Obvodor.NotificationServices, the plugin over them), built with the game because it needs src/Obvodor's LocalNotification: the device keeps what the game schedules and, once a notification's time has come on the device's clock (which a test moves with MoveClock), delivers it as the player's tap on it would: it is then in localNotifications, which the game reads when it resumes or starts (NotificationsManager). A repeating one is kept for its next time.
+using System;
 using System.Collections.Generic;
 
 namespace Obvodor
 {
     /// <summary>
-    /// The game's side of local notifications, shaped like Unity's iOS NotificationServices. This
-    /// build has no device to hand them to, so the scheduled notifications are kept here until they
-    /// are cancelled; localNotifications lists the ones the player opened the game from, of which
-    /// there are none without a device.
+    /// The game's side of local notifications, shaped like Unity's iOS NotificationServices: the
+    /// scheduled notifications wait for their fireDate (local time) on the device's clock; the
+    /// delivered ones, which the player tapped, are in localNotifications until the game clears them.
     /// </summary>
     public static class NotificationServices
     {
         private static readonly List<LocalNotification> scheduled = new List<LocalNotification>();
         private static readonly List<LocalNotification> received = new List<LocalNotification>();
         private static int lastId = 0;
+        private static TimeSpan clockMoved = TimeSpan.Zero;
 
         public static NotificationType enabledNotificationTypes { get; private set; }
+
+        /// <summary>Not the plugin's: the device's clock (local time), ahead of this machine's by what tests moved it.</summary>
+        public static DateTime Now
+        {
+            get { return DateTime.Now + clockMoved; }
+        }
+
+        /// <summary>
+        /// Not the plugin's: the device's clock moves on by the given time, and each notification
+        /// whose time has come is delivered and tapped.
+        /// </summary>
+        public static void MoveClock(TimeSpan by)
+        {
+            clockMoved += by;
+            foreach (var notification in scheduled.ToArray())
+            {
+                if (notification.fireDate > Now)
+                {
+                    continue;
+                }
+                received.Add(notification);
+                if (notification.repeatInterval == 0)
+                {
+                    scheduled.Remove(notification);
+                }
+                else
+                {
+                    while (notification.fireDate <= Now)
+                    {
+                        notification.fireDate = Next(notification.fireDate, notification.repeatInterval);
+                    }
+                }
+            }
+        }
+
+        /// <summary>Not the plugin's: the device as a test begins: nothing scheduled or delivered, its clock right.</summary>
+        public static void TestReset()
+        {
+            scheduled.Clear();
+            received.Clear();
+            clockMoved = TimeSpan.Zero;
+        }
+
+        private static DateTime Next(DateTime time, CalendarUnit unit)
+        {
+            switch (unit)
+            {
+                case CalendarUnit.Year: return time.AddYears(1);
+                case CalendarUnit.Month: return time.AddMonths(1);
+                case CalendarUnit.Quarter: return time.AddMonths(3);
+                case CalendarUnit.Week: return time.AddDays(7);
+                case CalendarUnit.Day: return time.AddDays(1);
+                case CalendarUnit.Hour: return time.AddHours(1);
+                case CalendarUnit.Minute: return time.AddMinutes(1);
+                default: return time.AddSeconds(1);
+            }
+        }
 
         public static void RegisterForNotifications(NotificationType notificationTypes, bool registerForRemote)
         {

@@ -275,6 +275,82 @@ namespace Game.Tests
             Assert.False(NotificationsManager.Instance.IsNotificationEnabled(NotificationsManager.NotificationDataType.GameOfTheDay));
         }
 
+        static string TextOf(Component owner) { return owner.GetComponent<UnityEngine.UI.Text>().text; }
+
+        static EventHitBuilder[] Events(int since, string category)
+        {
+            return GoogleAnalyticsV4.SentHits.Skip(since).OfType<EventHitBuilder>().Where(e => e.GetEventCategory() == category).ToArray();
+        }
+
+        [Fact]
+        public void TheSummarysRateButtonOpensTheRateScreenAndTheGameStaysRated()
+        {
+            MinigameScene.Play("BLO", null);
+            var summary = MinigameScene.RunToSummary();
+            Assert.True(summary.rateButtonObject.activeSelf);
+            MinigameScene.Click(summary.rateButtonObject.GetComponent<UnityEngine.UI.Button>());
+            Host.Frame();
+            var screen = summary.rateScreen;
+            Assert.True(screen.gameObject.activeSelf);
+            Assert.False(screen.rateButton.activeSelf);
+
+            screen.funScrollbar.value = 1f; // the player drags the sliders
+            screen.difficultyScrollbar.value = 0.25f;
+            Assert.Equal("Awesome", TextOf(screen.translationsFun));
+            Assert.Equal("Easy", TextOf(screen.translationsChallenge));
+            Assert.True(screen.rateButton.activeSelf);
+            int hits = GoogleAnalyticsV4.SentHits.Count;
+            MinigameScene.Click(screen.rateButton.GetComponent<UnityEngine.UI.Button>());
+            Host.Frames(2);
+            Assert.False(screen.gameObject.activeSelf);
+            Assert.False(summary.rateButtonObject.activeSelf);
+            Assert.Equal(10, Events(hits, "Fun Rating").Single().GetEventValue());
+            Assert.Equal(2, Events(hits, "Challenge Rating").Single().GetEventValue());
+            Assert.Empty(Host.Errors);
+
+            GameHost.Restart();
+            MinigameScene.Wake();
+            Assert.True(IslandsManager.Instance.GetGameData("island1", "BLO").rated);
+        }
+
+        /// <summary>The player's progress: the second island open, and minutes of play behind.</summary>
+        static void Played(int minutes)
+        {
+            foreach (var game in IslandsManager.Instance.firstIsland.games.Values.Take(4)) game.totalStars = 3;
+            typeof(PlayerManager).GetField("totalGameTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(PlayerManager.Instance, TimeSpan.FromMinutes(minutes));
+        }
+
+        [Fact]
+        public void TheMapAsksForARatingAfterTwentyMinutesOfPlayAndOpensTheStorePageOnYes()
+        {
+            OpenMap();
+            UI.systemMessagesPopup.Action(); // the welcome, at the first start
+            Played(19);
+            MinigameScene.OpenMap();
+            Host.Frames(5);
+            Assert.False(UI.messageBox.gameObject.activeSelf);
+
+            Played(21);
+            MinigameScene.OpenMap();
+            Host.Frames(5);
+            var box = UI.messageBox;
+            Assert.True(box.gameObject.activeSelf);
+            Assert.Equal("Do you enjoy the islands? Rate the game in the store!", box.text.text);
+            Assert.Equal("Later", TextOf(MinigameScene.ButtonOf(box, "no").GetComponentInChildren<TranslateText>()));
+            Assert.Equal("Rate", TextOf(MinigameScene.ButtonOf(box, "yes").GetComponentInChildren<TranslateText>()));
+            MinigameScene.Click(MinigameScene.ButtonOf(box, "yes"));
+            Host.Frames(2);
+            Assert.False(box.gameObject.activeSelf);
+            Assert.Equal("market://details?id=" + Application.bundleIdentifier, Application.lastOpenedURL);
+            Assert.Empty(Host.Errors);
+
+            GameHost.Restart();
+            MinigameScene.Wake();
+            Played(21);
+            Assert.False(MessagesManager.Instance.ShouldDisplayRateUs());
+        }
+
         [Fact]
         public void TheShopsVideoPaysItsGoldOnlyWhenWatchedToTheEnd()
         {

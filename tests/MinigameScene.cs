@@ -187,6 +187,12 @@ namespace Game.Tests
             On(continuePopup.transform, "cancel", continuePopup.Cancel);
             On(summary.transform, "play", () => game.TryRestartGame());
             On(summary.transform, "close", () => game.QuitGame(true));
+            On(summary.transform, "rate", summary.RateGame);
+            var rate = summary.rateScreen;
+            On(rate.transform, "rate", rate.Rate);
+            On(rate.transform, "close", rate.Close);
+            rate.difficultyScrollbar.onValueChanged.AddListener(v => { rate.RatingCheckerHandle(0); rate.RatingChanged(); });
+            rate.funScrollbar.onValueChanged.AddListener(v => { rate.RatingCheckerHandle(1); rate.RatingChanged(); });
             On(game.shop.transform, "close", game.shop.Close);
             On(game.messagebox.transform, "close", game.messagebox.Dissmiss);
         }
@@ -317,10 +323,33 @@ namespace Game.Tests
             summary.playButton = Button(go, "play");
             summary.CloseButton = Button(go, "close");
             summary.starsFill = Array.ConvertAll(Children(Child(go, "stars"), "fill", 3), s => s.transform);
-            summary.rateButtonObject = Child(go, "rate");
+            summary.rateButtonObject = Button(go, "rate").gameObject;
+            summary.rateScreen = RateScreen(parent);
             summary.rankProgress = Rank(go);
             summary.gameOfTheDayBadge = Badge(go);
             return summary;
+        }
+
+        /// <summary>The rate screen (hidden): the challenge and fun sliders (five steps) with their
+        /// labels, the shade over the rate button until a slider moves, and the close button.</summary>
+        static RateScreen RateScreen(GameObject parent)
+        {
+            var go = Inactive(parent, "rateScreen");
+            var screen = go.AddComponent<RateScreen>();
+            screen.audioName = "clickDefault";
+            screen.difficultyScrollbar = Child(go, "challenge").AddComponent<Scrollbar>();
+            screen.funScrollbar = Child(go, "fun").AddComponent<Scrollbar>();
+            foreach (var bar in new[] { screen.difficultyScrollbar, screen.funScrollbar })
+            {
+                bar.numberOfSteps = 5;
+                bar.value = 0.5f;
+            }
+            screen.translationsChallenge = Start.Scenes.Text<TranslateText>(go, "challengeText", "rateUs", "difficulty2");
+            screen.translationsFun = Start.Scenes.Text<TranslateText>(go, "funText", "rateUs", "fun2");
+            screen.disabledObject = Child(go, "disabled");
+            screen.rateButton = Button(go, "rate").gameObject;
+            Button(go, "close");
+            return screen;
         }
 
         /// <summary>The options popup (hidden), as the map holds it.</summary>

@@ -454,7 +454,8 @@ public class FriendsScores : MonoBehaviour {
 			} else {
 				bool sharedFB = SocialManager.Instance.ClaimedFBConnectReward;
 				facebookObject.SetActive(!sharedFB);
-				ParametrizedTranslateText text = facebookObject.GetComponentInChildren<ParametrizedTranslateText>();
+				// Found even while hidden (once the reward is claimed), so the text is ready if it shows again.
+				ParametrizedTranslateText text = facebookObject.GetComponentInChildren<ParametrizedTranslateText>(true);
 				text.parameters = new string[] {SocialManager.Instance.FBConnectReward.ToString()};
 				text.TranslationChanged();
 				tipsObject.SetActive(sharedFB);

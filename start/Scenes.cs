@@ -472,6 +472,21 @@ namespace Start
             return badge;
         }
 
+        /// <summary>The scores board's tips (shown instead of scores): a tip from the translations'
+        /// "tips" group with its icon; a tap shows another.</summary>
+        static GameObject Tips(GameObject parent)
+        {
+            var go = Child(parent, "tips");
+            var tips = go.AddComponent<TipsRotator>();
+            tips.tipsGroup = "tips";
+            tips.icons = Array.ConvertAll(new[] { "lives", "stars", "gold" }, name => { var icon = Sprite(); icon.name = name; return icon; });
+            tips.targetIcon = Child(go, "icon").AddComponent<Image>();
+            tips.targetText = Text<TranslateText>(go, "text", "tips", "");
+            tips.allowUserChange = true;
+            tips.animationOffset = new Vector3(0, -200, 0);
+            return go;
+        }
+
         public static RankProgress Rank(GameObject parent)
         {
             var go = Child(parent, "rank");
@@ -500,7 +515,7 @@ namespace Start
             scores.loading = Child(go, "loading");
             scores.facebookObject = Child(go, "facebook");
             Text<ParametrizedTranslateText>(scores.facebookObject, "reward", "social", "fb_connect");
-            scores.tipsObject = Child(go, "tips");
+            scores.tipsObject = Tips(go);
             scores.firstObject = Child(go, "first");
             scores.avatars = Sprites(2);
             scores.facebookInvite = Child(go, "invite");

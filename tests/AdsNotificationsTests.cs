@@ -26,6 +26,7 @@ namespace Game.Tests
             InternetTimeDownloader.timeServerUrl = timeServerUrl;
             Advertisement.TestReady = true;
             Advertisement.TestResult = ShowResult.Finished;
+            Application.platform = RuntimePlatform.Android;
             GameHost.Restart();
         }
 
@@ -349,6 +350,33 @@ namespace Game.Tests
             MinigameScene.Wake();
             Played(21);
             Assert.False(MessagesManager.Instance.ShouldDisplayRateUs());
+        }
+
+        [Fact]
+        public void TheScoresBoardsTipsForThePlatformComeFromTheTranslationsAndATapShowsAnother()
+        {
+            Application.platform = RuntimePlatform.WindowsPlayer; // the shop's video tip is for phones
+            OpenMap();
+            typeof(SocialManager).GetField("claimedFBConnectedReward", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(SocialManager.Instance, true); // connected once, signed out now: tips instead of scores
+            MinigameScene.Click(MinigameScene.ButtonOfGame("BLO"));
+            Host.Frames(20);
+            var tips = MinigameScene.PreGame.scores.tipsObject.GetComponent<TipsRotator>();
+            Assert.True(tips.gameObject.activeInHierarchy);
+
+            var lives = TranslationManager.Instance.GetTranslation("tips", "tip_lives");
+            var stars = TranslationManager.Instance.GetTranslation("tips", "tip_stars");
+            var shown = TextOf(tips.targetText);
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Contains(shown, new[] { lives, stars });
+                Assert.Equal(shown == lives ? "lives" : "stars", tips.targetIcon.sprite.name);
+                MinigameScene.Click(tips);
+                Host.Frames(60); // out, the next tip, and back
+                Assert.Equal(shown == lives ? stars : lives, TextOf(tips.targetText));
+                shown = TextOf(tips.targetText);
+            }
+            Assert.Empty(Host.Errors);
         }
 
         [Fact]

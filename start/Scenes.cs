@@ -472,11 +472,11 @@ namespace Start
             return badge;
         }
 
-        /// <summary>The scores board's tips (shown instead of scores): a tip from the translations'
-        /// "tips" group with its icon; a tap shows another.</summary>
+        /// <summary>The scores board's tips (hidden until the board shows them instead of scores): a tip
+        /// from the translations' "tips" group with its icon; a tap shows another.</summary>
         static GameObject Tips(GameObject parent)
         {
-            var go = Child(parent, "tips");
+            var go = Inactive(parent, "tips");
             var tips = go.AddComponent<TipsRotator>();
             tips.tipsGroup = "tips";
             tips.icons = Array.ConvertAll(new[] { "lives", "stars", "gold" }, name => { var icon = Sprite(); icon.name = name; return icon; });

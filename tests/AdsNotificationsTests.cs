@@ -128,16 +128,18 @@ namespace Game.Tests
             ServerSDK.SDK.ServerAddress = InternetTimeDownloader.timeServerUrl = server.Address;
         }
 
-        /// <summary>Runs frames until the game knows the internet time.</summary>
-        static void AwaitInternetTime()
+        /// <summary>Runs frames until the condition holds, giving answers over the network real time to come.</summary>
+        static bool Await(Func<bool> condition)
         {
-            for (int i = 0; i < 500 && !PlayerManager.Instance.HasInternetTime; i++)
+            for (int i = 0; i < 500 && !condition(); i++)
             {
                 Host.Frame();
                 System.Threading.Thread.Sleep(10);
             }
-            Assert.True(PlayerManager.Instance.HasInternetTime);
+            return condition();
         }
+
+        static void AwaitInternetTime() { Assert.True(Await(() => PlayerManager.Instance.HasInternetTime)); }
 
         [Fact]
         public void TheDailyAwardMachineSpinsAgainForAWatchedAdInsteadOfItsAward()
@@ -386,8 +388,8 @@ namespace Game.Tests
             var player = PlayerManager.Instance;
             int gold = player.GetGold();
             map.BuyGold();
-            Host.Frames(10);
             var shop = map.shop;
+            Assert.True(Await(() => shop.gameObject.activeSelf && !shop.loading.activeSelf)); // the products asked of the server
             Assert.True(shop.rewardedPrefab.activeSelf);
             Assert.Equal("Watch a video for 10 gold", shop.rewardedPrefab.GetComponentInChildren<UnityEngine.UI.Text>().text);
 
@@ -416,7 +418,7 @@ namespace Game.Tests
             MinigameScene.Click(MinigameScene.ButtonOf(shop, "close"));
             Host.Frames(5);
             map.BuyGold();
-            Host.Frames(10);
+            Assert.True(Await(() => shop.gameObject.activeSelf && !shop.loading.activeSelf));
             Assert.False(shop.rewardedPrefab.activeSelf);
             Assert.Empty(Host.Errors);
         }

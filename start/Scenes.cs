@@ -317,12 +317,13 @@ namespace Start
             var prefabs = Inactive(go, "prefabs");
             shop.goldEntryPrefab = ShopEntry(prefabs, "goldEntry");
             shop.lifeEntryPrefab = ShopEntry(prefabs, "lifeEntry");
-            shop.rewardedPrefab = Child(go, "rewarded");
+            shop.rewardedPrefab = Button(go, "rewarded", shop.ShowRewardVideo).gameObject;
             Text<ParametrizedTranslateText>(shop.rewardedPrefab, "text", "shop", "watch");
             shop.loading = Child(go, "loading");
             shop.lockObject = Child(go, "lock");
             shop.rewardPopup = Inactive(go, "rewardPopup");
             shop.rewardText = Text<ParametrizedTranslateText>(shop.rewardPopup, "text", "shop", "reward");
+            Button(shop.rewardPopup, "ok", () => shop.rewardPopup.SetActive(false));
             var gold = Child(go, "gold");
             gold.AddComponent<Animator>();
             shop.goldText = Label(gold, "text");
@@ -385,7 +386,7 @@ namespace Start
         }
 
         /// <summary>The options popup (hidden): the options tab with the music, sounds and hd switches and
-        /// the language, and the notifications tab.</summary>
+        /// the language, and the notifications tab (from an entry prefab with its label and switch).</summary>
         public static OptionsPopup Options()
         {
             var go = new GameObject("OptionsPopup");
@@ -396,7 +397,10 @@ namespace Start
             options.tabs = new[] { Tab(go, "options"), Tab(go, "notifications") };
             options.tabs[0].content = new[] { fixedOptions };
             options.contentObject = content;
-            options.notificationEntryPrefab = Inactive(go, "notificationEntry");
+            var entry = Child(Inactive(go, "prefabs"), "notificationEntry");
+            Text<TranslateText>(entry, "label", "common", "DailyAwards");
+            Child(entry, "toggle").AddComponent<Toggle>();
+            options.notificationEntryPrefab = entry;
             options.languageName = Label(fixedOptions, "language");
             Switch(fixedOptions, "music", options.OnMusicChanged);
             Switch(fixedOptions, "sounds", options.OnSoundsChanged);
@@ -487,6 +491,21 @@ namespace Start
             return badge;
         }
 
+        /// <summary>The scores board's tips (hidden until the board shows them instead of scores): a tip
+        /// from the translations' "tips" group with its icon; a tap shows another.</summary>
+        static GameObject Tips(GameObject parent)
+        {
+            var go = Inactive(parent, "tips");
+            var tips = go.AddComponent<TipsRotator>();
+            tips.tipsGroup = "tips";
+            tips.icons = Array.ConvertAll(new[] { "lives", "stars", "gold" }, name => { var icon = Sprite(); icon.name = name; return icon; });
+            tips.targetIcon = Child(go, "icon").AddComponent<Image>();
+            tips.targetText = Text<TranslateText>(go, "text", "tips", "");
+            tips.allowUserChange = true;
+            tips.animationOffset = new Vector3(0, -200, 0);
+            return go;
+        }
+
         public static RankProgress Rank(GameObject parent)
         {
             var go = Child(parent, "rank");
@@ -515,7 +534,7 @@ namespace Start
             scores.loading = Child(go, "loading");
             scores.facebookObject = Child(go, "facebook");
             Text<ParametrizedTranslateText>(scores.facebookObject, "reward", "social", "fb_connect");
-            scores.tipsObject = Child(go, "tips");
+            scores.tipsObject = Tips(go);
             scores.firstObject = Child(go, "first");
             scores.avatars = Sprites(2);
             scores.facebookInvite = Child(go, "invite");

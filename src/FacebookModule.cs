@@ -259,6 +259,26 @@ namespace ModuleSwitch
 		}
 
 		/// <summary>
+		/// Posts the picture to the player's photos, with the caption (and the metadata after it).
+		/// </summary>
+		public void SharePicture(string path, string caption, string metadata, SocialCallback callback)
+		{
+			if (!IsLoggedIn)
+			{
+				Report(callback, new SocialResult("Not logged in"));
+				return;
+			}
+
+			WWWForm form = new WWWForm();
+			form.AddBinaryData("image", System.IO.File.ReadAllBytes(path), System.IO.Path.GetFileName(path));
+			form.AddField("caption", string.IsNullOrEmpty(metadata) ? caption : caption + "\n" + metadata);
+			FB.API("/me/photos", HttpMethod.POST, (result) =>
+			{
+				Report(callback, new SocialResult(ErrorOf(result)));
+			}, form);
+		}
+
+		/// <summary>
 		/// The link the app was opened with; a start without one is a failure with data null.
 		/// </summary>
 		public void GetLink(SocialCallbackWithResultDelegate<LinkData> callback)

@@ -1267,6 +1267,16 @@ public class SocialManager : CloudManager
     }
 
     /// <summary>
+    /// Posts the picture at path with the translated caption of its type ("facebook", "share_" and
+    /// the type in lower case, with name as its parameter) and the metadata.
+    /// </summary>
+    public void SharePicture(ShareType type, string path, string metadata, string name, SocialCallback shareDelegate = null)
+    {
+        string caption = TranslationManager.Instance.GetTranslationFormat("facebook", "share_" + type.ToString().ToLower(), name);
+        socialModule.SharePicture(path, caption, metadata, shareDelegate);
+    }
+
+    /// <summary>
     /// If the player is not logged in, it logs in first and retries once. A login that succeeds
     /// without a session reports "Not logged in" instead of retrying forever.
     /// </summary>

@@ -40,6 +40,11 @@ public interface ISocialModule
 
 	void IniviteFriendsWithUI(string imageBaseURL, SocialCallback social);
 
+	/// <summary>
+	/// Posts the picture file at path with its caption; metadata, when not empty, follows the caption.
+	/// </summary>
+	void SharePicture(string path, string caption, string metadata, SocialCallback callback);
+
 	void GetLink(SocialCallbackWithResultDelegate<LinkData> callback);
 
 	string UserAccessToken { get; }

@@ -189,7 +189,22 @@ namespace Start
                 Children(stars, "star", 3);
             }
             if (data.GetNextIsland() == null) ComingSoon(go);
+            KingButton(go);
             go.SetActive(true);
+        }
+
+        /// <summary>The island's king button: the king's avatar (or the icons of no king and of a
+        /// signed-out player) with his score and crown.</summary>
+        static void KingButton(GameObject part)
+        {
+            var go = Button(part, "king").gameObject;
+            var king = go.AddComponent<ShowKingButton>();
+            king.LoggedOutIcon = Sprite();
+            king.NoKingIcon = Sprite();
+            king.DefaultAvatars = Sprites(3);
+            king.scoreText = Label(go, "score");
+            king.kingObject = Child(go, "crown");
+            king.loadingObject = Inactive(go, "loading");
         }
 
         /// <summary>The board that tells when the next island comes: the text of the days left, the
@@ -234,6 +249,7 @@ namespace Start
             Button(hud, "buyLifes", map.BuyLifes);
             Button(hud, "showMessages", map.ShowMessages);
             Button(hud, "showOptions", map.ShowOptions);
+            FacebookButton(hud, hud);
             var back = Button(hud, "back");
             back.onClick.AddListener(back.gameObject.AddComponent<ReturnToSplashScreenButton>().ReturnToSplashScreen);
             back.gameObject.AddComponent<BackButtonHandler>();
@@ -258,6 +274,19 @@ namespace Start
             ui.blocker.AddComponent<Image>();
             ui.gameOfTheDayBadge = Badge(Inactive(hud, "prefabs")).gameObject;
             hud.SetActive(true);
+        }
+
+        /// <summary>A Facebook sign-in button (its icons blank), which tells notifyObject when the
+        /// status changes.</summary>
+        public static FBButton FacebookButton(GameObject parent, GameObject notifyObject)
+        {
+            var button = Button(parent, "facebook");
+            var facebook = button.gameObject.AddComponent<FBButton>();
+            facebook.notifyObject = notifyObject;
+            facebook.LoginIco = Sprite();
+            facebook.LogoutIco = Sprite();
+            button.onClick.AddListener(facebook.Click);
+            return facebook;
         }
 
         /// <summary>A popup's close button, which also takes the back button while the popup shows
@@ -382,6 +411,8 @@ namespace Start
             Switch(fixedOptions, "music", options.OnMusicChanged);
             Switch(fixedOptions, "sounds", options.OnSoundsChanged);
             Switch(fixedOptions, "hd", options.OnHDChanged);
+            var stayInTouch = Button(fixedOptions, "stayInTouch").gameObject.AddComponent<FBStayInTouch>();
+            stayInTouch.GetComponent<Button>().onClick.AddListener(() => stayInTouch.OpenURL("https://www.facebook.com/"));
             Close(go, options.Close);
             return options;
         }
@@ -411,8 +442,8 @@ namespace Start
             messages.acceptButton = Button(Child(go, "accept"), "button", messages.AcceptItems);
             messages.entriesContainer = (RectTransform)Child(go, "entries", typeof(RectTransform)).transform;
             var prefabs = Inactive(go, "prefabs");
-            messages.begEntryPrefab = Child(prefabs, "begEntry");
-            messages.lifeEntryPrefab = Child(prefabs, "lifeEntry");
+            messages.begEntryPrefab = RequestEntry(prefabs, "begEntry", "beg_entry");
+            messages.lifeEntryPrefab = RequestEntry(prefabs, "lifeEntry", "life_entry");
             var entry = Child(prefabs, "message").AddComponent<SystemMessageEntry>();
             entry.icon = Child(entry.gameObject, "icon").AddComponent<Image>();
             entry.title = Label(entry.gameObject, "title");
@@ -426,8 +457,24 @@ namespace Start
             return messages;
         }
 
+        /// <summary>A friend's request in the messages window: the sender's avatar, the text naming
+        /// him and the toggle that selects it (on).</summary>
+        static GameObject RequestEntry(GameObject prefabs, string name, string entry)
+        {
+            var go = Child(prefabs, name);
+            var item = go.AddComponent<FBItemEntry>();
+            item.avatarImage = Child(go, "avatar").AddComponent<Image>();
+            item.text = Text<ParametrizedTranslateText>(go, "text", "messages", entry);
+            item.toggle = Child(go, "toggle").AddComponent<Toggle>();
+            item.toggle.isOn = true;
+            item.loading = Inactive(go, "loading");
+            return go;
+        }
+
         /// <summary>The king of the island popup: its content (the first child) with one part for
-        /// each state, and the friends' scores of the island.</summary>
+        /// each state (signed out, with the Facebook button; the player is king, with the reward;
+        /// another king; no king; downloading), the others hidden at first, and the friends' scores
+        /// of the island.</summary>
         static KingOfTheIsland King(GameObject parent)
         {
             var go = Inactive(parent, "kingOfTheIsland");
@@ -435,7 +482,44 @@ namespace Start
             var king = go.AddComponent<KingOfTheIsland>();
             var content = Child(go, "content");
             king.popupContents = Children(content, "state", 5);
+            for (int i = 1; i < 5; i++) king.popupContents[i].SetActive(false);
             king.notLoggedObjects = king.kingObjects = king.otherKingObjects = king.noKingObjects = king.downloadingKingObjets = new GameObject[0];
+            FacebookButton(king.popupContents[0], go);
+
+            var part = king.popupContents[1];
+            king.rewardText = Label(Child(part, "reward"), "text");
+            king.competitorsText = Text<ParametrizedTranslateText>(part, "competitors", "king", "competitors");
+            king.totalKingTime = Text<ParametrizedTranslateText>(part, "days", "king", "days");
+            king.kingRewardText = Text<TranslateText>(part, "rewardInfo", "king", "morefriends");
+            king.kingRewardButton = Button(part, "collect");
+            king.PlayerNameText = Label(part, "name");
+            king.PlayerAvatar = Child(part, "avatar").AddComponent<Image>();
+            king.CollectObject = Child(part, "collectPart");
+            king.SyncObject = Child(part, "syncPart");
+            king.SyncButtonKing = Button(king.SyncObject, "sync", king.Sync);
+            king.KingSyncIndicator = Child(king.SyncObject, "indicator").AddComponent<Animator>();
+
+            part = king.popupContents[2];
+            king.OtherKingNameText = Label(part, "king");
+            king.OtherKingAvatar = Child(part, "kingAvatar").AddComponent<Image>();
+            king.OtherKingPlayerAvatar = Child(part, "playerAvatar").AddComponent<Image>();
+            king.OtherKingRankText = Label(part, "rank");
+            king.otherKingPlayerRanked = Child(part, "ranked");
+            king.OtherKingPlayerNameText = Label(king.otherKingPlayerRanked, "name");
+            king.OtherKingScoreDiffText = Label(king.otherKingPlayerRanked, "diff");
+            king.otherKingPlayerNotRanked = Child(part, "notRanked");
+            king.OtherKingPlayerNotRankedText = Text<ParametrizedTranslateText>(king.otherKingPlayerNotRanked, "games", "king", "games_to_play");
+            king.OtherKingSyncContent = Child(king.otherKingPlayerNotRanked, "sync");
+            king.OtherKingSyncButton = Button(king.OtherKingSyncContent, "button", king.Sync);
+            king.OtherKingSyncIndicator = Child(king.OtherKingSyncContent, "indicator").AddComponent<Animator>();
+
+            part = king.popupContents[3];
+            king.NoKingProgressText = Text<ParametrizedTranslateText>(part, "games", "king", "games_to_play");
+            king.NoKingSyncContent = Child(part, "sync");
+            king.NoKingSyncButton = Button(king.NoKingSyncContent, "button", king.Sync);
+            king.NoKingSyncIdicator = Child(king.NoKingSyncContent, "indicator").AddComponent<Animator>();
+
+            king.defaultAvatars = Sprites(3);
             king.infoText = Child(content, "info");
             king.friendsScores = Scores(go, "scores");
             Close(content, king.ClosePopup);
@@ -486,8 +570,9 @@ namespace Start
             go.AddComponent<RectTransform>();
             go.AddComponent<ScrollRect>();
             var scores = go.AddComponent<FriendsScores>();
-            scores.entryPrefab = Inactive(go, "entry_vert");
-            scores.dividePrefab = Inactive(go, "divide");
+            var prefabs = Inactive(go, "prefabs");
+            scores.entryPrefab = FriendEntry(prefabs);
+            scores.dividePrefab = Child(prefabs, "divide");
             scores.entriesContainer = Child(go, "entries");
             scores.buttonsObject = Child(go, "buttons");
             scores.scoreButtonsObject = Child(go, "scoreButtons");
@@ -495,14 +580,75 @@ namespace Start
             Button(scores.scoreButtonsObject, "local");
             scores.loading = Child(go, "loading");
             scores.facebookObject = Child(go, "facebook");
-            Text<ParametrizedTranslateText>(scores.facebookObject, "reward", "social", "fb_connect");
+            Text<ParametrizedTranslateText>(scores.facebookObject, "reward", "facebook", "fb_connect");
+            FacebookButton(scores.facebookObject, go);
             scores.tipsObject = Child(go, "tips");
             scores.firstObject = Child(go, "first");
-            scores.avatars = Sprites(2);
+            scores.avatars = Sprites(3);
             scores.facebookInvite = Child(go, "invite");
             scores.facebookInvite.AddComponent<LayoutElement>();
-            Button(scores.facebookInvite, "button");
+            var invite = Button(scores.facebookInvite, "button");
+            invite.onClick.AddListener(invite.gameObject.AddComponent<FBInviteButton>().InviteFriends);
             return scores;
+        }
+
+        /// <summary>A minigame scene's share camera: the picture of a score that it renders (the game's
+        /// icon, which loads as the picture is taken, the rank, the score and the game's name over
+        /// its background), hidden but while it takes it.</summary>
+        public static ShareCamera ShareCamera()
+        {
+            var go = new GameObject("shareCamera", typeof(Camera));
+            go.GetComponent<Camera>().enabled = false;
+            var camera = go.AddComponent<ShareCamera>();
+            camera.screenshotWidth = 600;
+            camera.screenshotHeight = 315;
+            camera.targetObject = Inactive(go, "background").AddComponent<SpriteRenderer>();
+            ((SpriteRenderer)camera.targetObject).sprite = Sprite();
+            camera.icon = Inactive(go, "icon").AddComponent<ShareGameIcon>();
+            camera.icon.pixelsPerUnit = 100;
+            camera.rankIcon = Inactive(go, "rank").AddComponent<SpriteRenderer>();
+            camera.ranks = Sprites(11);
+            camera.score = Inactive(go, "score").AddComponent<TextMesh>();
+            var name = Inactive(go, "name");
+            name.AddComponent<TextMesh>();
+            camera.gameName = name.AddComponent<TranslateTextMesh>();
+            camera.gameName.group = "games_names";
+            camera.onTakeScreenshot = new Button.ButtonClickedEvent();
+            camera.onTakeScreenshot.AddListener(camera.icon.LoadImage);
+            return camera;
+        }
+
+        /// <summary>The summary's share button, on its new high score's badge: its share is the share
+        /// camera's picture of the game's score.</summary>
+        public static ShareButton ShareButton(Summary summary, ShareCamera camera)
+        {
+            var go = Inactive(summary.newHighscoreBadge.gameObject, "share");
+            go.AddComponent<Image>();
+            go.AddComponent<Button>();
+            var share = go.AddComponent<ShareButton>();
+            share.canShare = true;
+            share.buttonText = Text<TranslateText>(go, "label", "facebook", "share");
+            share.onShare = new Button.ButtonClickedEvent();
+            share.onShare.AddListener(() => camera.ShareScore(IslandsManager.Instance.currentGame, IslandsManager.Instance.currentGame.score));
+            go.SetActive(true);
+            return share;
+        }
+
+        /// <summary>A row of the friends' scores: the place and name, the score, the avatar, the king's
+        /// crown and the button that sends the friend a life (or the one that shows it was sent).</summary>
+        static GameObject FriendEntry(GameObject prefabs)
+        {
+            var go = Child(prefabs, "entry_vert");
+            var entry = go.AddComponent<FriendEntry>();
+            entry.nameText = Label(go, "name");
+            entry.scoreText = Label(go, "score");
+            entry.avatar = Child(go, "avatar").AddComponent<Image>();
+            entry.sendButton = Button(go, "send", entry.SendLife);
+            entry.disabledButton = Child(go, "sent");
+            entry.kingCrown = Child(go, "crown");
+            entry.loading = Inactive(go, "loading");
+            entry.avatarLoading = Inactive(go, "avatarLoading");
+            return go;
         }
 
         public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }

@@ -1,4 +1,6 @@
-// Stand-in for the Facebook SDK for Unity (Facebook.Unity results and AccessToken): the result interfaces the game reads, and the one empty result the stand-in answers with.
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity results and AccessToken): the result interfaces
+// the game reads, the result the stand-in answers with, and the session's token, which a login of the
+// stand-in's player (FB.cs) opens and a logout closes.
 using System.Collections.Generic;
 
 namespace Facebook.Unity
@@ -33,27 +35,32 @@ namespace Facebook.Unity
         string TargetUrl { get; }
     }
 
-    /// <summary>A result with the given error (or none) and nothing else in it.</summary>
+    /// <summary>A result with the given error (or none) and what the answer holds.</summary>
     internal class Result : ILoginResult, IGraphResult, IAppRequestResult, IAppInviteResult, IAppLinkResult
     {
-        public Result(string error) { Error = error; }
+        public Result(string error, IDictionary<string, object> answer = null)
+        {
+            Error = error;
+            ResultDictionary = answer;
+            Url = string.Empty;
+        }
 
         public string Error { get; private set; }
-        public IDictionary<string, object> ResultDictionary { get { return null; } }
-        public bool Cancelled { get { return false; } }
-        public IEnumerable<string> To { get { return null; } }
-        public string Url { get { return string.Empty; } }
+        public IDictionary<string, object> ResultDictionary { get; private set; }
+        public bool Cancelled { get; set; }
+        public IEnumerable<string> To { get; set; }
+        public string Url { get; set; }
         public string TargetUrl { get { return string.Empty; } }
     }
 
-    /// <summary>The session's token; CurrentAccessToken stays null, since no one logs in.</summary>
+    /// <summary>The session's token: null while no one is logged in.</summary>
     public class AccessToken
     {
-        AccessToken() { }
+        internal AccessToken() { }
 
-        public static AccessToken CurrentAccessToken { get { return null; } }
+        public static AccessToken CurrentAccessToken { get; internal set; }
 
-        public string TokenString { get; private set; }
-        public string UserId { get; private set; }
+        public string TokenString { get; internal set; }
+        public string UserId { get; internal set; }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Application: the data folders live in a folder under the
 // system's temp folder (Application.dataFolder may point elsewhere); platform, reachability,
-// language and the calls to the device (OpenURL, Quit) are plain settings and records.
+// language, the other apps installed and the calls to the device (OpenURL, Quit) are plain settings
+// and records.
 using System;
 using System.IO;
 
@@ -32,6 +33,9 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static string bundleIdentifier { get; set; } = "com.example.islands";
+
+        /// <summary>Not Unity's: the other apps installed on the device, by package name (none at first).</summary>
+        public static readonly System.Collections.Generic.HashSet<string> installedPackages = new System.Collections.Generic.HashSet<string>();
 
         /// <summary>Not Unity's: the last address that the game asked the device to open.</summary>
         public static string lastOpenedURL { get; private set; }

@@ -40,7 +40,12 @@ namespace DataWriter
             Write(folder, "NotificationsManager", s => { });
             Write(folder, "PlayerManager", s => { Field(s, "baseMaxLifes", 5); Field(s, "lifeRegenerationTime", 1200f); Field(s, "dailyAwardsBaseGold", 20); Field(s, "firstZeroLifesReward", 1); });
             Write(folder, "ShopManager", WriteGameProducts);
-            Write(folder, "SocialManager", s => { Field(s, "fbConnectReward", 50); Field(s, "inviteReward", 10); });
+            Write(folder, "SocialManager", s =>
+            {
+                Field(s, "fbNotificationsDownloadDelay", 60f); Field(s, "kingsScoreDownloadDelay", 3600f);
+                Field(s, "perFriendKingReward", 10f); Field(s, "perFriendKingReward2", 5f); Field(s, "perFriendKingRewardChange", 5); Field(s, "maxKingReward", 100);
+                Field(s, "fbConnectReward", 50); Field(s, "inviteReward", 10); Field(s, "inviteImageURL", LocalServer + "invite.png");
+            });
             Write(folder, "TranslationManager", s => Strings(s, "avaibleLanguages", "english", "polish"));
 
             // A new player's progress: each manager's own SerializeData after its bundled data. The

@@ -1,8 +1,9 @@
 // Stand-in for Unity's Android bridge (AndroidJavaObject, AndroidJavaClass, AndroidJNI, AndroidJNIHelper, jvalue).
 // The device's Java side holds only Unity's own player activity, com.unity3d.player.UnityPlayer.currentActivity,
 // with its private files folder (getFilesDir, a folder under Application.dataFolder) and its install
-// (getApplicationInfo().sourceDir, Application.dataPath). Any other class is not on this device, so looking
-// it up throws, as a missing class does.
+// (getApplicationInfo().sourceDir, Application.dataPath) and its package manager, which finds the apps
+// installed beside the game (Application.installedPackages). Any other class is not on this device, so
+// looking it up throws, as a missing class does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,6 +51,13 @@ namespace UnityEngine
                 return file;
             };
             activity.methods["getApplicationInfo"] = args => applicationInfo;
+            var packageManager = new AndroidJavaObject("android.content.pm.PackageManager");
+            packageManager.methods["getPackageInfo"] = args =>
+            {
+                if (!Application.installedPackages.Contains((string)args[0])) throw NotOnDevice("package " + args[0]);
+                return new AndroidJavaObject("android.content.pm.PackageInfo");
+            };
+            activity.methods["getPackageManager"] = args => packageManager;
             return activity;
         }
     }

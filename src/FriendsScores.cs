@@ -80,7 +80,7 @@ public class FriendsScores : MonoBehaviour {
 
 		// The invite object is detached so that clearing the container's children does not destroy
 		// it; it is attached again at the end.
-		facebookInvite.GetComponentInChildren<Button>().interactable = false;
+		facebookInvite.GetComponentInChildren<Button>(true).interactable = false;
 		facebookInvite.SetActive(false);
 		facebookInvite.transform.SetParent(null, false);
 		
@@ -248,7 +248,7 @@ public class FriendsScores : MonoBehaviour {
 			yield return new WaitForSeconds(0.5f - totalTime);
 		}
 		
-		facebookInvite.GetComponentInChildren<Button>().interactable = true;
+		facebookInvite.GetComponentInChildren<Button>(true).interactable = true;
 		entriesContainer.SetActive(true);
 		buttonsObject.SetActive(true);
 		yield return null;

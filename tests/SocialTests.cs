@@ -2,7 +2,9 @@
 // loopback port: sign-in from the map, invites, lives between friends, friends' scores, the king of
 // the island and sharing.
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Facebook.Unity;
 using UnityEngine;
@@ -19,8 +21,7 @@ namespace Game.Tests
 
         public SocialTests()
         {
-            GameHost.FreshInstall();
-            FB.Reset();
+            NewDevice();
             ServerSDK.SDK.ServerAddress = server.Address;
             InternetTimeDownloader.timeServerUrl = server.Address;
         }
@@ -33,6 +34,23 @@ namespace Game.Tests
             FB.Reset();
             Application.installedPackages.Clear();
             GameHost.Restart();
+            ForgetServerSignIn();
+        }
+
+        /// <summary>A first start on another device: no save, nobody signed in to Facebook or (the
+        /// server SDK's sign-in being kept by the process) to the server.</summary>
+        static void NewDevice()
+        {
+            GameHost.FreshInstall();
+            FB.Reset();
+            ForgetServerSignIn();
+        }
+
+        static void ForgetServerSignIn()
+        {
+            foreach (var field in typeof(ServerSDK.User).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                if (field.GetValue(null) is IList list) list.Clear();
+                else field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
         }
 
         static SocialManager Social { get { return SocialManager.Instance; } }
@@ -101,6 +119,39 @@ namespace Game.Tests
             Assert.Null(Social.CurrentUser);
             Assert.Equal(gold + Social.FBConnectReward, player.GetGold());
             Assert.Same(facebook.LoginIco, facebook.GetComponent<Image>().sprite);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void AnInviteFromTheScoresBoardIsSentAndTheInvitedPlayerGetsTheInviteRewardOnce()
+        {
+            FB.Friends.Add(friend);
+            var map = OpenMap();
+            ClickFacebook(map);
+            MinigameScene.Click(MinigameScene.ButtonOfGame("BLO"));
+            var invite = MinigameScene.PreGame.scores.facebookInvite.GetComponentInChildren<Button>(true);
+            Assert.True(Await(() => invite.gameObject.activeInHierarchy && invite.interactable));
+            MinigameScene.Click(invite);
+            var sent = Assert.Single(FB.Invites);
+            Assert.Equal("adventureplanet://invite", sent.appLinkUrl.OriginalString);
+            Assert.Equal("http://127.0.0.1:47080/invite.png", sent.previewImageUrl.ToString()); // the bundled invite image
+
+            // The friend's device, the game opened from the invite.
+            NewDevice();
+            FB.AppLink = sent.appLinkUrl.ToString();
+            map = OpenMap();
+            var welcome = UnityEngine.Object.FindObjectOfType<MainUI>().systemMessagesPopup;
+            Assert.True(Host.RunUntil(() => welcome.gameObject.activeSelf, 300));
+            Assert.True(Social.WasInvited);
+            int gold = PlayerManager.Instance.GetGold();
+            welcome.Action();
+            Host.Frames(2);
+            Assert.Equal(gold + Social.InviteReward, PlayerManager.Instance.GetGold());
+
+            MinigameScene.OpenMap(); // the welcome does not come back
+            Host.Frames(20);
+            Assert.False(UnityEngine.Object.FindObjectOfType<MainUI>().systemMessagesPopup.gameObject.activeSelf);
+            Assert.Equal(gold + Social.InviteReward, PlayerManager.Instance.GetGold());
             Assert.Empty(Host.Errors);
         }
     }

@@ -331,13 +331,15 @@ namespace Start
             return popup;
         }
 
-        /// <summary>The shop (the map's and a minigame's): its gold and lives tabs with the entries'
-        /// prefabs, the headers, the reward popup and the gold display.</summary>
+        /// <summary>The shop (the map's and a minigame's): its gold and lives tabs (the lives' with the
+        /// button that asks friends for lives) with the entries' prefabs, the headers, the reward popup
+        /// and the gold display.</summary>
         public static Shop2 Shop(GameObject parent)
         {
             var go = Child(parent, "shop");
             var shop = go.AddComponent<Shop2>();
             shop.tabs = new[] { Tab(go, "gold"), Tab(go, "lifes") };
+            Button(shop.tabs[1].content[0], "askFriends", shop.BegForLifes);
             shop.timerText = Label(go, "timer");
             shop.noMoreLifeHeader = Child(go, "noMoreLifesHeader");
             shop.normalHeader = Child(go, "header");

@@ -17,7 +17,7 @@ namespace Game.Tests
     {
         readonly string serverAddress = ServerSDK.SDK.ServerAddress, timeServerUrl = InternetTimeDownloader.timeServerUrl;
         readonly GameServer.Server server = new GameServer.Server();
-        readonly FB.User friend = new FB.User { id = "2000", name = "Friend", gender = "female" };
+        readonly FB.User player = new FB.User { id = "1000", name = "Player" }, friend = new FB.User { id = "2000", name = "Friend", gender = "female" };
 
         public SocialTests()
         {
@@ -44,6 +44,28 @@ namespace Game.Tests
             GameHost.FreshInstall();
             FB.Reset();
             ForgetServerSignIn();
+        }
+
+        /// <summary>A first start on a device of who, whose friend plays too: signed in from the map.</summary>
+        static MainMap SignIn(FB.User who, FB.User friend)
+        {
+            GameHost.FreshInstall();
+            ForgetServerSignIn();
+            FB.LogOut();
+            FB.Player = who;
+            FB.Friends = new System.Collections.Generic.List<FB.User> { friend };
+            var map = OpenMap();
+            ClickFacebook(map);
+            Assert.True(Online);
+            return map;
+        }
+
+        /// <summary>The friends' requests in the map's messages window, opened.</summary>
+        static FBItemEntry[] Requests(MainMap map)
+        {
+            map.ShowMessages();
+            Host.Frames(2);
+            return map.messagesWindow.entriesContainer.GetComponentsInChildren<FBItemEntry>();
         }
 
         static void ForgetServerSignIn()
@@ -152,6 +174,37 @@ namespace Game.Tests
             Host.Frames(20);
             Assert.False(UnityEngine.Object.FindObjectOfType<MainUI>().systemMessagesPopup.gameObject.activeSelf);
             Assert.Equal(gold + Social.InviteReward, PlayerManager.Instance.GetGold());
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void AFriendGivesTheLifeThePlayerBegsForOnceADayAndThePlayerTakesIt()
+        {
+            var map = SignIn(player, friend);
+            MinigameScene.Click(MinigameScene.ButtonOf(map, "buyLifes"));
+            Host.Frames(5);
+            MinigameScene.Click(MinigameScene.ButtonOf(map.shop, "askFriends"));
+            Host.Frames(2);
+            Assert.Equal(friend.id, Assert.Single(FB.Requests).to.id);
+
+            map = SignIn(friend, player);
+            Assert.Equal((MessagesManager.Instance.GetActiveMessagesCount() + 1).ToString(), map.messagesText.text);
+            var ask = Assert.Single(Requests(map));
+            Assert.Equal("Player asks you for a life", ask.text.GetComponent<Text>().text);
+            Assert.False(Social.LifeSent(player.id));
+            MinigameScene.Click(map.messagesWindow.acceptButton);
+            Assert.True(Social.LifeSent(player.id)); // until the day ends
+            Assert.False(Social.LifeSent(friend.id));
+            Assert.DoesNotContain(FB.Requests, r => r.to == friend);
+
+            map = SignIn(player, friend);
+            PlayerManager.Instance.LoseLife();
+            var life = Assert.Single(Requests(map));
+            Assert.Equal("Friend sent you a life", life.text.GetComponent<Text>().text);
+            MinigameScene.Click(map.messagesWindow.acceptButton);
+            Assert.Equal(PlayerManager.Instance.MaxLifes, PlayerManager.Instance.GetLifes());
+            Assert.Empty(FB.Requests);
+            Assert.False(life.gameObject.activeSelf);
             Assert.Empty(Host.Errors);
         }
     }

@@ -68,6 +68,21 @@ namespace Game.Tests
             return map.messagesWindow.entriesContainer.GetComponentsInChildren<FBItemEntry>();
         }
 
+        /// <summary>The rows of a friends' scores board: each one's place and name, and score.</summary>
+        static string[] Rows(FriendsScores board)
+        {
+            return board.entriesContainer.GetComponentsInChildren<FriendEntry>().Select(e => e.nameText.text + " " + e.scoreText.text).ToArray();
+        }
+
+        /// <summary>The game's high score, sent to the server as a game's end sends it.</summary>
+        static void SendHighScore(string game, int score)
+        {
+            MinigameScene.GameData(game).highScore = score;
+            bool sent = false;
+            Assert.True(Social.SendAllHighScores(response => sent = true));
+            Assert.True(Await(() => sent));
+        }
+
         static void ForgetServerSignIn()
         {
             foreach (var field in typeof(ServerSDK.User).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
@@ -205,6 +220,32 @@ namespace Game.Tests
             Assert.Equal(PlayerManager.Instance.MaxLifes, PlayerManager.Instance.GetLifes());
             Assert.Empty(FB.Requests);
             Assert.False(life.gameObject.activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void AfterAGameTheHighScoreGoesToTheServerAndTheBoardsListTheFriendsScores()
+        {
+            SignIn(friend, player);
+            SendHighScore("BLO", 300);
+
+            SignIn(player, friend);
+            MinigameScene.Click(MinigameScene.ButtonOfGame("BLO"));
+            var popup = MinigameScene.PreGame;
+            Assert.True(Await(() => popup.scores.buttonsObject.activeSelf)); // loaded
+            Assert.Equal(new[] { "1. Friend 300" }, Rows(popup.scores));
+            if (popup.tutorialToggle.Selected) MinigameScene.Click(popup.tutorialToggle);
+            MinigameScene.Click(popup.playButton);
+            Assert.True(Host.RunUntil(() => MinigameScene.Current != null && MinigameScene.Current.isRunning, 300));
+            MinigameScene.Current.ChangeScore(500);
+            var summary = MinigameScene.RunToSummary();
+            Assert.True(Await(() => summary.scores.buttonsObject.activeSelf));
+            Assert.Equal(new[] { "1. Player 500", "2. Friend 300" }, Rows(summary.scores));
+
+            SocialManager.GameScores scores = null;
+            Social.LoadFriendsScores("island1", "BLO", (loaded, error) => scores = loaded);
+            Assert.True(Await(() => scores != null));
+            Assert.Equal(new[] { "Player 500", "Friend 300" }, scores.scores.Select(score => score.user.name + " " + score.score));
             Assert.Empty(Host.Errors);
         }
     }

@@ -248,5 +248,44 @@ namespace Game.Tests
             Assert.Equal(new[] { "Player 500", "Friend 300" }, scores.scores.Select(score => score.user.name + " " + score.score));
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void TheKingOfAnIslandIsItsBestPlayerWhomTheMapsKingButtonShowsAndTheKingCollectsHisRewardOnceADay()
+        {
+            SignIn(friend, player);
+            SendHighScore("BLO", 300);
+
+            var map = SignIn(player, friend);
+            var button = UnityEngine.Object.FindObjectsOfType<ShowKingButton>().Single(b => b.GetComponentInParent<Island>().name == "island1");
+            Assert.True(Await(() => button.scoreText.text == "300" && button.kingObject.activeSelf));
+            MinigameScene.Click(button);
+            Host.Frames(2);
+            var king = map.kingOfTheIsland;
+            Assert.True(king.popupContents[(int)KingOfIslandState.OtherKing].activeSelf);
+            Assert.Equal("Friend\n300", king.OtherKingNameText.text);
+            Assert.Equal("Play 10 more games of this island to compete", king.OtherKingPlayerNotRankedText.GetComponent<Text>().text);
+
+            SendHighScore("BLO", 500);
+            king.Sync(); // the popup's sync
+            Assert.True(Await(() => king.popupContents[(int)KingOfIslandState.King].activeSelf));
+            Assert.False(king.popupContents[(int)KingOfIslandState.OtherKing].activeSelf);
+            Assert.Equal("Player", king.PlayerNameText.text);
+            Assert.Equal("Rivals: 1", king.competitorsText.GetComponent<Text>().text);
+            Assert.Equal("+10", king.rewardText.text); // 10 a friend beaten
+            Assert.True(Await(() => button.scoreText.text == "500"));
+            int gold = PlayerManager.Instance.GetGold();
+            MinigameScene.Click(king.kingRewardButton);
+            MinigameScene.Click(king.kingRewardButton);
+            Assert.Equal(gold + 10, PlayerManager.Instance.GetGold());
+            Assert.Equal("Come back tomorrow for more", king.kingRewardText.GetComponent<Text>().text);
+
+            king.ClosePopup();
+            Host.Frames(50);
+            MinigameScene.Click(button);
+            Host.Frames(2);
+            Assert.False(king.kingRewardButton.interactable); // collected today
+            Assert.Equal(gold + 10, PlayerManager.Instance.GetGold());
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -606,7 +606,9 @@ namespace Start
             camera.screenshotHeight = 315;
             camera.targetObject = Inactive(go, "background").AddComponent<SpriteRenderer>();
             ((SpriteRenderer)camera.targetObject).sprite = Sprite();
-            camera.icon = Inactive(go, "icon").AddComponent<ShareGameIcon>();
+            var icon = Inactive(go, "icon");
+            icon.AddComponent<SpriteRenderer>();
+            camera.icon = icon.AddComponent<ShareGameIcon>();
             camera.icon.pixelsPerUnit = 100;
             camera.rankIcon = Inactive(go, "rank").AddComponent<SpriteRenderer>();
             camera.ranks = Sprites(11);

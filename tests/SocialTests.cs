@@ -287,5 +287,38 @@ namespace Game.Tests
             Assert.Equal(gold + 10, PlayerManager.Instance.GetGold());
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void TheShareButtonAfterAHighScoreSharesTheShareCamerasPictureOfTheGamesIconAndScore()
+        {
+            Application.installedPackages.Add("com.facebook.katana");
+            SignIn(player, friend);
+            MinigameScene.Click(MinigameScene.ButtonOfGame("BLO"));
+            Host.Frames(20);
+            var popup = MinigameScene.PreGame;
+            if (popup.tutorialToggle.Selected) MinigameScene.Click(popup.tutorialToggle);
+            MinigameScene.Click(popup.playButton);
+            Assert.True(Host.RunUntil(() => MinigameScene.Current != null && MinigameScene.Current.isRunning, 300));
+            var camera = Start.Scenes.ShareCamera(); // the game's scene holds them
+            var share = Start.Scenes.ShareButton(MinigameScene.Current.summaryObject, camera);
+            MinigameScene.Current.ChangeScore(500);
+            MinigameScene.RunToSummary();
+            Assert.True(share.gameObject.activeInHierarchy); // a new high score
+            Assert.Equal("Share", share.buttonText.GetComponent<Text>().text);
+
+            MinigameScene.Click(share.GetComponent<Button>());
+            Assert.True(Host.RunUntil(() => FB.Photos.Count > 0, 10));
+            var photo = FB.Photos.Single();
+            Assert.Equal("New high score in " + MinigameScene.GameData("BLO").TranslatedName + "!", photo.caption);
+            var picture = new Texture2D(1, 1);
+            Assert.True(picture.LoadImage(photo.image));
+            Assert.Equal(new[] { camera.screenshotWidth, camera.screenshotHeight }, new[] { picture.width, picture.height });
+            Assert.Equal(new[] { "island1", "BLO" }, new[] { camera.icon.islandName, camera.icon.gameName });
+            Assert.NotNull(camera.icon.GetComponent<SpriteRenderer>().sprite); // the game's icon, loaded for the picture
+            Assert.Equal("500", camera.score.text);
+            Host.Frames(2);
+            Assert.Empty(System.IO.Directory.GetFiles(System.IO.Path.Combine(Application.temporaryCachePath, "Share")));
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -21,6 +21,8 @@ namespace Game.Tests
 
         public SocialTests()
         {
+            FB.Reset();
+            FB.Player = player;
             NewDevice();
             ServerSDK.SDK.ServerAddress = server.Address;
             InternetTimeDownloader.timeServerUrl = server.Address;
@@ -37,21 +39,19 @@ namespace Game.Tests
             ForgetServerSignIn();
         }
 
-        /// <summary>A first start on another device: no save, nobody signed in to Facebook or (the
-        /// server SDK's sign-in being kept by the process) to the server.</summary>
+        /// <summary>A first start on another device: no save, nobody signed in to Facebook or to the
+        /// server (whose sign-in the server SDK keeps in the process).</summary>
         static void NewDevice()
         {
             GameHost.FreshInstall();
-            FB.Reset();
             ForgetServerSignIn();
+            FB.LogOut();
         }
 
         /// <summary>A first start on a device of who, whose friend plays too: signed in from the map.</summary>
         static MainMap SignIn(FB.User who, FB.User friend)
         {
-            GameHost.FreshInstall();
-            ForgetServerSignIn();
-            FB.LogOut();
+            NewDevice();
             FB.Player = who;
             FB.Friends = new System.Collections.Generic.List<FB.User> { friend };
             var map = OpenMap();
@@ -127,16 +127,16 @@ namespace Game.Tests
         public void TheMapsFacebookButtonSignsInRewardsTheFirstSignInOnceAndSignsOut()
         {
             FB.Friends.Add(friend);
-            FB.Requests.Add(new FB.Request { id = "1_1000", from = friend, to = FB.Player, data = "Send:life" });
+            FB.Requests.Add(new FB.Request { id = "1_1000", from = friend, to = player, data = "Send:life" });
             var map = OpenMap();
             var facebook = map.GetComponentInChildren<FBButton>();
-            var player = PlayerManager.Instance;
-            int gold = player.GetGold(), messages = MessagesManager.Instance.GetActiveMessagesCount();
+            var playerManager = PlayerManager.Instance;
+            int gold = playerManager.GetGold(), messages = MessagesManager.Instance.GetActiveMessagesCount();
 
             ClickFacebook(map);
             Assert.True(Online);
             Assert.Equal("Player", Social.CurrentUser.name);
-            Assert.Equal(gold + Social.FBConnectReward, player.GetGold());
+            Assert.Equal(gold + Social.FBConnectReward, playerManager.GetGold());
             Assert.Same(facebook.LogoutIco, facebook.GetComponent<Image>().sprite);
             Assert.Equal((messages + 1).ToString(), map.messagesText.text); // the friend's life, as MainMap loads it
 
@@ -147,14 +147,14 @@ namespace Game.Tests
 
             ClickFacebook(map); // the server knows the player now: no second reward
             Assert.True(Online);
-            Assert.Equal(gold + Social.FBConnectReward, player.GetGold());
+            Assert.Equal(gold + Social.FBConnectReward, playerManager.GetGold());
             ClickFacebook(map);
 
             FB.CancelLogin = true;
             ClickFacebook(map);
             Assert.Equal(SocialManager.LoginStatus.NotLoggedIn, Social.CurrentLoginStatus);
             Assert.Null(Social.CurrentUser);
-            Assert.Equal(gold + Social.FBConnectReward, player.GetGold());
+            Assert.Equal(gold + Social.FBConnectReward, playerManager.GetGold());
             Assert.Same(facebook.LoginIco, facebook.GetComponent<Image>().sprite);
             Assert.Empty(Host.Errors);
         }

@@ -36,15 +36,13 @@ namespace Game.Tests
             FB.Reset();
             Application.installedPackages.Clear();
             GameHost.Restart();
-            ForgetServerSignIn();
         }
 
         /// <summary>A first start on another device: no save, nobody signed in to Facebook or to the
-        /// server (whose sign-in the server SDK keeps in the process).</summary>
+        /// server.</summary>
         static void NewDevice()
         {
             GameHost.FreshInstall();
-            ForgetServerSignIn();
             FB.LogOut();
         }
 
@@ -81,13 +79,6 @@ namespace Game.Tests
             bool sent = false;
             Assert.True(Social.SendAllHighScores(response => sent = true));
             Assert.True(Await(() => sent));
-        }
-
-        static void ForgetServerSignIn()
-        {
-            foreach (var field in typeof(ServerSDK.User).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-                if (field.GetValue(null) is IList list) list.Clear();
-                else field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
         }
 
         static SocialManager Social { get { return SocialManager.Instance; } }

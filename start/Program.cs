@@ -2,7 +2,8 @@
 // holds (Scenes.BuildFirstScene), builds each later scene's objects as the game opens it, and runs
 // the stand-in's frames until the main map or the splash screen is open, or the game quits, for at
 // most MaxFrames frames. It prints each scene change and the game's log. The game server's
-// stand-in (stubs/GameServer) listens at the settings' address from before the first scene.
+// stand-in (stubs/GameServer) listens at the settings' address from before the first scene. The
+// player reads the preloader's warning for a second and taps its button.
 using System;
 using UnityEngine;
 
@@ -24,6 +25,7 @@ namespace Start
 
             var preloader = Scenes.BuildFirstScene();
             string open = null;
+            int warningShown = -1;
             for (int i = 0; i < MaxFrames && open == null; i++)
             {
                 Host.Frame();
@@ -32,9 +34,17 @@ namespace Start
                 else if (Application.quitRequested) open = "quit";
                 else if (preloader != null && preloader.warningMessageObject.activeInHierarchy)
                 {
+                    if (warningShown < 0)
+                    {
+                        warningShown = Time.frameCount;
+                        Console.WriteLine("[frame {0}] warning shown: {1}", Time.frameCount, preloader.warningMessageText.GetComponent<UnityEngine.UI.Text>().text);
+                    }
                     // The player reads the preloader's warning and taps its only button.
-                    Console.WriteLine("[frame {0}] warning shown: {1}", Time.frameCount, preloader.warningMessageText.GetComponent<UnityEngine.UI.Text>().text);
-                    preloader.buttonText.GetComponentInParent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                    else if (Time.frameCount - warningShown >= 50)
+                    {
+                        warningShown = -1;
+                        preloader.buttonText.GetComponentInParent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                    }
                 }
             }
 
@@ -43,7 +53,7 @@ namespace Start
             else if (open != null)
                 Console.WriteLine("The game opened '{0}' after {1} frames.", open, Time.frameCount);
             else
-                Console.WriteLine("Nothing opened within {0} frames: the preloader waits for the install check, which fails on this device (the game's own Java activity is not on it), as it does on any device where it fails.", MaxFrames);
+                Console.WriteLine("Nothing opened within {0} frames.", MaxFrames);
             if (server != null) server.Dispose();
             return 0;
         }

@@ -41,5 +41,8 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL " + url); }
         public static void Quit() { quitRequested = true; }
+
+        /// <summary>A new start of the player: it has not quit or opened anything yet.</summary>
+        internal static void Reset() { quitRequested = false; lastOpenedURL = null; }
     }
 }

@@ -95,6 +95,8 @@ namespace UnityEngine
             SceneManager.Reset();
             Input.Reset();
             Layers.Reset();
+            Application.Reset();
+            AndroidDevice.Reset();
             BuildScene = null;
         }
 

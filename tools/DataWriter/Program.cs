@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.Json.Nodes;
 
 using IslandsManagerTypes;
 using Managers;
@@ -14,9 +15,10 @@ namespace DataWriter
     /// Writes the managers' bundled data (src/Resources/Managers/<Name>.bytes, read by Manager.Load,
     /// and <Name>Default.bytes, read by SerializableManager.RestoreDefaultData) in the managers' Bin
     /// format (EncryptionType.PrivateKey), signed with the project's private key, and with a second
-    /// folder the remote configurations that the game server's stand-in serves (configurations/):
+    /// folder the remote configurations that the game server's stand-in serves (configurations/), and
+    /// with a third the install's expansion files (WriteExpansionFiles):
     ///
-    ///     dotnet run --project tools/DataWriter -- src/Resources/Managers stubs/GameServer
+    ///     dotnet run --project tools/DataWriter -- src/Resources/Managers stubs/GameServer stubs/UnityEngine/Android/install
     /// </summary>
     public static class Program
     {
@@ -25,15 +27,15 @@ namespace DataWriter
 
         public static int Main(string[] args)
         {
-            if (args.Length != 1 && args.Length != 2)
+            if (args.Length < 1 || args.Length > 3)
             {
-                Console.Error.WriteLine("usage: DataWriter FOLDER [SERVER-FOLDER]");
+                Console.Error.WriteLine("usage: DataWriter FOLDER [SERVER-FOLDER [INSTALL-FOLDER]]");
                 return 2;
             }
 
             string folder = args[0];
             Write(folder, "AdManager", s => { Field(s, "rewardVideoReward", 10); Field(s, "rewardVideoPlacement", "rewardedVideo"); });
-            Write(folder, "AssetBundlesManager", s => { Field(s, "bundleUrl", LocalServer + "bundles/"); Field(s, "downloadRetryCount", 3); });
+            Write(folder, "AssetBundlesManager", s => { Field(s, "bundleUrl", LocalServer + "bundles"); Field(s, "downloadRetryCount", 3); });
             Write(folder, "CloudSaveManager", s => Field(s, "cloudSaveVersion", 1));
             Write(folder, "IslandsManager", WriteIslands);
             Write(folder, "MessagesManager", WriteMessages);
@@ -60,9 +62,45 @@ namespace DataWriter
             }
 
             // The server's remote configuration: one more life.
-            if (args.Length == 2)
+            if (args.Length >= 2)
                 Write(Path.Combine(args[1], "configurations"), "PlayerManager", s => Field(s, "baseMaxLifes", 6));
+            if (args.Length == 3)
+                WriteExpansionFiles(args[2], args[1]);
             return 0;
+        }
+
+        /// <summary>
+        /// The expansion files, blank placeholders of version 1: the base one beside the install
+        /// (obb/main.1.PACKAGE.obb), and a downloadable part for each island after the first, which the
+        /// server serves as bundles/1/islandN.obb. The game's own ObbData describes each in the
+        /// install's assets/obb.json; assets/dependecy.json gives each part no other part it needs.
+        /// </summary>
+        static void WriteExpansionFiles(string install, string server)
+        {
+            const int version = 1;
+            var files = new List<string> { Blank(Path.Combine(install, "obb", "main." + version + "." + UnityEngine.Application.bundleIdentifier + ".obb")) };
+            for (int i = 2; i <= IslandGames.Length; i++)
+                files.Add(Blank(Path.Combine(server, "bundles", version.ToString(), "island" + i + ".obb")));
+
+            var obb = new JsonObject();
+            var dependencies = new JsonObject();
+            foreach (var file in files)
+            {
+                var data = new ObbData(file, version);
+                obb[data.fileName] = new JsonObject { ["version"] = data.version, ["size"] = data.size, ["hash"] = Convert.ToBase64String(data.fileHash), ["downloadable"] = data.downloadable };
+                if (data.downloadable) dependencies[data.fileName] = new JsonArray();
+            }
+            Directory.CreateDirectory(Path.Combine(install, "assets"));
+            File.WriteAllText(Path.Combine(install, "assets", "obb.json"), obb.ToJsonString());
+            File.WriteAllText(Path.Combine(install, "assets", "dependecy.json"), dependencies.ToJsonString());
+            Console.WriteLine("wrote {0} expansion files and {1}", files.Count, Path.Combine(install, "assets"));
+        }
+
+        static string Blank(string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, new byte[1024]);
+            return path;
         }
 
         static void Write(string folder, string manager, Action<Serializer> fields)

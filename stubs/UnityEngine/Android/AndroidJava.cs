@@ -1,12 +1,19 @@
 // Stand-in for Unity's Android bridge (AndroidJavaObject, AndroidJavaClass, AndroidJNI, AndroidJNIHelper, jvalue).
-// The device's Java side holds only Unity's own player activity, com.unity3d.player.UnityPlayer.currentActivity,
-// with its private files folder (getFilesDir, a folder under Application.dataFolder) and its install
-// (getApplicationInfo().sourceDir, Application.dataPath). Any other class is not on this device, so looking
-// it up throws, as a missing class does.
+// The device's Java side holds Unity's player class, com.unity3d.player.UnityPlayer, whose currentActivity is
+// the game's own activity (also its class's sInstance, with the player, sUnityPlayer, whose nativeFile mounts a
+// file: recorded in AndroidDevice.mounted), and android.os.Environment (the external storage's state and folder,
+// AndroidDevice's). The activity answers with this install's facts: its private files folder (getFilesDir, under
+// Application.dataFolder), its install (getApplicationInfo().sourceDir, Application.dataPath, which holds the
+// install's assets/), its package (getPackageName, Application.bundleIdentifier) and its package manager, which
+// gives the install's one signing certificate, this machine's own (made here, as the build tools make a debug
+// certificate on each machine), and no installer (no store installed it). Any other class is not on this
+// device, so looking it up throws, as a missing class does.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 
 namespace UnityEngine
 {
@@ -35,22 +42,127 @@ namespace UnityEngine
             return (T)value;
         }
 
+        const string GameActivity = "com.obvodor.gamespack.GameActivity";
+        static AndroidJavaObject activity, player;
+        static byte[] certificate;
+
+        internal static AndroidJavaObject JavaFile(string path)
+        {
+            var file = new AndroidJavaObject("java.io.File");
+            file.methods["getPath"] = file.methods["getAbsolutePath"] = args => path;
+            return file;
+        }
+
+        /// <summary>The game's activity, the one the device runs.</summary>
         internal static AndroidJavaObject Activity()
         {
-            var files = new AndroidJavaObject("java.io.File");
+            if (activity != null) return activity;
             var applicationInfo = new AndroidJavaObject("android.content.pm.ApplicationInfo");
             applicationInfo.fields["sourceDir"] = Application.dataPath;
-            var activity = new AndroidJavaObject("com.unity3d.player.UnityPlayerActivity");
+            var packageManager = new AndroidJavaObject("android.content.pm.PackageManager");
+            // Flag 64 (GET_SIGNATURES) fills the signatures.
+            packageManager.methods["getPackageInfo"] = args =>
+            {
+                var info = new AndroidJavaObject("android.content.pm.PackageInfo");
+                var signature = new AndroidJavaObject("android.content.pm.Signature");
+                signature.methods["toByteArray"] = a => Certificate();
+                info.fields["signatures"] = ((int)args[1] & 64) != 0 ? new[] { signature } : null;
+                return info;
+            };
+            packageManager.methods["getInstallerPackageName"] = args => null;
+            activity = new AndroidJavaObject(GameActivity);
             activity.methods["getFilesDir"] = args =>
             {
                 var path = Path.Combine(Application.dataFolder, "files");
                 Directory.CreateDirectory(path);
-                var file = new AndroidJavaObject("java.io.File");
-                file.methods["getAbsolutePath"] = a => path;
-                return file;
+                return JavaFile(path);
             };
             activity.methods["getApplicationInfo"] = args => applicationInfo;
+            activity.methods["getPackageName"] = args => Application.bundleIdentifier;
+            activity.methods["getPackageManager"] = args => packageManager;
             return activity;
+        }
+
+        /// <summary>Unity's player in the activity: it mounts the files the game hands it.</summary>
+        internal static AndroidJavaObject Player()
+        {
+            if (player != null) return player;
+            player = new AndroidJavaObject("com.unity3d.player.UnityPlayer");
+            player.methods["nativeFile"] = args => { AndroidDevice.mounted.Add((string)args[0]); return null; };
+            return player;
+        }
+
+        /// <summary>This machine's own signing certificate (DER), made on first use.</summary>
+        static byte[] Certificate()
+        {
+            if (certificate == null)
+                using (var key = ECDsa.Create(ECCurve.NamedCurves.nistP256))
+                    certificate = new CertificateRequest("CN=Android Debug, O=Android, C=US", key, HashAlgorithmName.SHA256)
+                        .CreateSelfSigned(DateTimeOffset.UtcNow, DateTimeOffset.UtcNow.AddYears(30)).RawData;
+            return certificate;
+        }
+
+        internal static void Load(AndroidJavaObject javaClass)
+        {
+            switch (javaClass.javaClass)
+            {
+                case "com.unity3d.player.UnityPlayer":
+                    javaClass.fields["currentActivity"] = Activity();
+                    break;
+                case GameActivity:
+                    javaClass.fields["sInstance"] = Activity();
+                    javaClass.fields["sUnityPlayer"] = Player();
+                    break;
+                case "android.os.Environment":
+                    javaClass.methods["getExternalStorageState"] = args => AndroidDevice.externalStorageState;
+                    javaClass.methods["getExternalStorageDirectory"] = args => JavaFile(AndroidDevice.ExternalStorageDirectory);
+                    break;
+                default:
+                    throw NotOnDevice("class " + javaClass.javaClass);
+            }
+        }
+    }
+
+    /// <summary>Not Unity's: the device's facts that its Java side answers with, and what it records.</summary>
+    public static class AndroidDevice
+    {
+        /// <summary>The external storage's state, as android.os.Environment tells it: "mounted" when it can be used.</summary>
+        public static string externalStorageState = "mounted";
+
+        /// <summary>The files that Unity's player mounted (nativeFile), in order, since the player started.</summary>
+        public static readonly List<string> mounted = new List<string>();
+
+        /// <summary>The external storage's folder (under Application.dataFolder). A new device's holds
+        /// the install's expansion files in ExpansionFolder, where they were put with the install.</summary>
+        public static string ExternalStorageDirectory
+        {
+            get
+            {
+                var path = Path.Combine(Application.dataFolder, "sdcard");
+                var expansion = Path.Combine(path, "Android", "obb", Application.bundleIdentifier);
+                if (!Directory.Exists(expansion)) PlaceExpansionFiles(expansion);
+                return path;
+            }
+        }
+
+        /// <summary>The folder of the install's expansion files on the external storage.</summary>
+        public static string ExpansionFolder
+        {
+            get { return Path.Combine(ExternalStorageDirectory, "Android", "obb", Application.bundleIdentifier); }
+        }
+
+        /// <summary>Copies the install's expansion files (beside the install, in obb/) into the folder.</summary>
+        internal static void PlaceExpansionFiles(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            foreach (var file in Directory.GetFiles(Path.Combine(Application.dataPath, "obb")))
+                System.IO.File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
+        }
+
+        /// <summary>A new start of the player: nothing is mounted.</summary>
+        internal static void Reset()
+        {
+            mounted.Clear();
         }
     }
 
@@ -104,13 +216,12 @@ namespace UnityEngine
         public void Dispose() { }
     }
 
-    /// <summary>A Java class: only Unity's player class is on this device.</summary>
+    /// <summary>A Java class: Unity's player class, the game's activity class and android.os.Environment are on this device.</summary>
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) : base(className)
         {
-            if (className != "com.unity3d.player.UnityPlayer") throw AndroidBridge.NotOnDevice("class " + className);
-            fields["currentActivity"] = AndroidBridge.Activity();
+            AndroidBridge.Load(this);
         }
     }
 

@@ -83,5 +83,19 @@ namespace Game.Tests
             Assert.Equal("", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void ABrokenBaseFileIsFetchedAgainAndTheStartGoesOn()
+        {
+            File.WriteAllBytes(BaseFile, new byte[] { 1, 2, 3 });
+
+            StartDevice();
+            Assert.True(Host.RunUntil(() => AndroidDevice.mounted.Count > 0, 20));
+
+            Assert.Equal(BaseFile, AndroidDevice.mounted[0]);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Application.dataPath, "obb", Path.GetFileName(BaseFile))), File.ReadAllBytes(BaseFile));
+            Assert.Equal(Status.NotDownloaded, StatusOf(3));
+            Assert.Empty(Host.Errors);
+        }
     }
 }

@@ -217,7 +217,7 @@ namespace Start
 
         /// <summary>The MainUI object (MainUI and MainMap): gold, lives, the life timer and the
         /// messages badge; the buttons of the shop, messages, options and the way back; the
-        /// progress indicator; the popups (pre-game, shop, messages, options, king of the island,
+        /// progress and download indicators; the popups (pre-game, shop, messages, options, king of the island,
         /// system messages, message box) whose close buttons take the back button while they
         /// show, the blocker and the game-of-the-day badge that game buttons copy.</summary>
         static void BuildMainUI()
@@ -242,6 +242,7 @@ namespace Start
             map.progressIndicator = progress.AddComponent<IslandProgressIndicator>();
             map.progressIndicator.progressText = Label(progress, "text");
             map.progressIndicator.progressBar = Child(progress, "bar").AddComponent<Image>();
+            DownloadIndicator(hud);
 
             ui.preGamePopup = PreGamePopup(hud).gameObject;
             ui.messageBox = MessageBox(hud, "messageBox");
@@ -258,6 +259,22 @@ namespace Start
             ui.blocker.AddComponent<Image>();
             ui.gameOfTheDayBadge = Badge(Inactive(hud, "prefabs")).gameObject;
             hud.SetActive(true);
+        }
+
+        /// <summary>The background downloads' icon, a button that toggles its hint popup (the text
+        /// and the action button, which the hint's DoAction runs).</summary>
+        static void DownloadIndicator(GameObject parent)
+        {
+            var button = Button(parent, "download");
+            var indicator = button.gameObject.AddComponent<DownloadIndicator>();
+            button.onClick.AddListener(indicator.OnClicked);
+            indicator.workingImage = Sprite();
+            indicator.errorImage = Sprite();
+            indicator.workIndicator = Child(button.gameObject, "working");
+            var hint = indicator.hintPopup = Inactive(parent, "downloadHint").AddComponent<HintPopup>();
+            hint.message = Text<ParametrizedTranslateText>(hint.gameObject, "message", "common", "downloading");
+            hint.actionObject = Button(hint.gameObject, "action", hint.DoAction).gameObject;
+            hint.actionText = Text<TranslateText>(hint.actionObject, "label", "common", "ok");
         }
 
         /// <summary>A popup's close button, which also takes the back button while the popup shows

@@ -97,5 +97,75 @@ namespace Game.Tests
             Assert.Equal(Status.NotDownloaded, StatusOf(3));
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void OnWiFiThePartsThatTheCurrentAndNextIslandsNeedAreDownloadedVerifiedAndMounted()
+        {
+            StartDevice();
+            MinigameScene.Reach(IslandsManager.Instance.GetIslandData("island2"));
+
+            Assert.True(Await(() => AndroidDevice.mounted.Count == 3 && !AssetBundlesManager.Instance.IsDownloading));
+            Assert.Equal(new[] { Part(2), Part(3) }, AndroidDevice.mounted.Skip(1).OrderBy(p => p));
+            Assert.Equal(Status.Downloaded, StatusOf(2));
+            Assert.Equal(Status.Downloaded, StatusOf(3));
+            Assert.Equal(Status.NotDownloaded, StatusOf(4));
+
+            // Behind the check: the map's download indicator rests; the pre-game popup shows the part there.
+            MinigameScene.OpenMap();
+            Assert.False(UnityEngine.Object.FindObjectOfType<DownloadIndicator>().GetComponent<Image>().enabled);
+            MinigameScene.Click(MinigameScene.ButtonOfGame("CF"));
+            Host.Frames(20);
+            var display = MinigameScene.PreGame.bundleStatus;
+            Assert.Same(display.statusIcons[(int)Status.Downloaded], display.targetImage.sprite);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void OffWiFiNothingDownloadsABrokenDownloadIsRetriedOnWiFiAndStopsOffIt()
+        {
+            // The server's part of island2 is cut short.
+            string data = Path.Combine(GameHost.DataFolder, "server");
+            Directory.CreateDirectory(Path.Combine(data, "bundles", "1"));
+            foreach (var file in Directory.GetFiles(Path.Combine(serverData, "bundles", "1")))
+                File.Copy(file, Path.Combine(data, "bundles", "1", Path.GetFileName(file)), true);
+            string part2 = Path.Combine(data, "bundles", "1", "island2.obb");
+            File.WriteAllBytes(part2, new byte[512]);
+            GameServer.Server.DataFolder = data;
+
+            Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+            StartDevice();
+            MinigameScene.Reach(IslandsManager.Instance.GetIslandData("island2"));
+            Assert.True(Host.RunUntil(() => AndroidDevice.mounted.Count > 0, 20));
+            Assert.False(Await(() => Directory.EnumerateFiles(SplitFolder).Any(), 30));
+            Assert.Single(AndroidDevice.mounted);
+
+            // Behind the check, on the map, on Wi-Fi: the player buys the next island, whose parts
+            // and the ones around it download; island2's breaks again and again.
+            MinigameScene.OpenMap();
+            var ui = UnityEngine.Object.FindObjectOfType<MainUI>();
+            var indicator = UnityEngine.Object.FindObjectOfType<DownloadIndicator>();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            PlayerManager.Instance.AddGold(1000);
+            UnityEngine.Object.FindObjectsOfType<Island>().First(i => i.name == "island3").lockObject.GetComponentInChildren<IslandUnlock>().UnlockIsland();
+            Host.Frame();
+            MinigameScene.Click(MinigameScene.ButtonOf(ui.messageBox, "yes"));
+            Assert.True(Await(() => AndroidDevice.mounted.Count == 3 && indicator.workIndicator.activeSelf));
+            Assert.Equal(new[] { Part(3), Part(4) }, AndroidDevice.mounted.Skip(1).OrderBy(p => p));
+            Host.Frames(100);
+            Assert.True(AssetBundlesManager.Instance.IsDownloading);
+
+            // Off Wi-Fi the next break stops it; the indicator tells why, and the player allows mobile data.
+            Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+            Assert.True(Await(() => indicator.GetComponent<Image>().sprite == indicator.errorImage));
+            Assert.Equal(AssetBundlesManager.Error.NoGSMPermission, AssetBundlesManager.Instance.CurrentError);
+            MinigameScene.Click(indicator.GetComponent<Button>());
+            Assert.True(indicator.hintPopup.IsVisible);
+            File.Copy(Path.Combine(serverData, "bundles", "1", "island2.obb"), part2, true);
+            MinigameScene.Click(indicator.hintPopup.actionObject.GetComponent<Button>());
+            Assert.True(Await(() => AndroidDevice.mounted.Count == 4 && !indicator.GetComponent<Image>().enabled));
+            Assert.Equal(Part(2), AndroidDevice.mounted[3]);
+            Assert.Equal(Status.Downloaded, StatusOf(2));
+            Assert.Empty(Host.Errors);
+        }
     }
 }

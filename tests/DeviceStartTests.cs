@@ -167,5 +167,33 @@ namespace Game.Tests
             Assert.Equal(Status.Downloaded, StatusOf(2));
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void TheUnpackerWritesTheWholeUnpackedFileOrLeavesTheOldOne()
+        {
+            string folder = Path.Combine(GameHost.DataFolder, "unpack");
+            Directory.CreateDirectory(folder);
+            string input = Path.Combine(folder, "bundle.gz"), output = Path.Combine(folder, "bundle");
+            var content = Enumerable.Range(0, 20000).Select(i => (byte)(i * 7 % 251)).ToArray();
+            using (var gz = new System.IO.Compression.GZipStream(File.Create(input), System.IO.Compression.CompressionLevel.Optimal))
+                gz.Write(content, 0, content.Length);
+
+            var job = new AssetBundleFileUnpacker(input, output, content.Length);
+            job.Start();
+            while (!job.Update()) Thread.Sleep(1);
+            Assert.Null(job.Exception);
+            Assert.Equal(1f, job.Progress);
+            Assert.Equal(content, File.ReadAllBytes(output));
+
+            var broken = File.ReadAllBytes(input);
+            for (int i = 20; i < 60; i++) broken[i] ^= 0x5a;
+            File.WriteAllBytes(input, broken);
+            job = new AssetBundleFileUnpacker(input, output, content.Length);
+            job.Start();
+            while (!job.Update()) Thread.Sleep(1);
+            Assert.NotNull(job.Exception);
+            Assert.Equal(content, File.ReadAllBytes(output));
+            Assert.False(File.Exists(output + ".tmp"));
+        }
     }
 }

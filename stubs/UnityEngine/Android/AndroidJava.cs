@@ -156,7 +156,7 @@ namespace UnityEngine
         {
             Directory.CreateDirectory(folder);
             foreach (var file in Directory.GetFiles(Path.Combine(Application.dataPath, "obb")))
-                System.IO.File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
         }
 
         /// <summary>A new start of the player: nothing is mounted.</summary>

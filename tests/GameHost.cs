@@ -34,7 +34,7 @@ namespace Game.Tests
                 .Concat(new[] { typeof(SimpleManager<SceneManager>), typeof(SimpleManager<DownloadManager>) });
             foreach (var type in types)
                 foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                    if (!field.IsInitOnly && !field.IsLiteral && (field.FieldType == type || field.FieldType.IsAssignableFrom(type) && field.Name == "instance"))
+                    if (!field.IsInitOnly && !field.IsLiteral && (field.FieldType == type || (field.FieldType.IsAssignableFrom(type) || type.IsAssignableFrom(field.FieldType)) && field.Name == "instance"))
                         field.SetValue(null, null);
             // The server SDK's connection and sign-in state, which a new process starts without.
             foreach (var type in new[] { typeof(ServerSDK.SDK), typeof(ServerSDK.User) })

@@ -102,6 +102,8 @@ namespace UnityEngine
             SceneManager.Reset();
             Input.Reset();
             Layers.Reset();
+            Application.Reset();
+            AndroidDevice.Reset();
             BuildScene = null;
         }
 

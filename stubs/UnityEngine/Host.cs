@@ -103,6 +103,7 @@ namespace UnityEngine
             Input.Reset();
             Layers.Reset();
             Application.Reset();
+            Screen.Reset();
             AndroidDevice.Reset();
             BuildScene = null;
         }

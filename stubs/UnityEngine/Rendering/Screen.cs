@@ -35,5 +35,14 @@ namespace UnityEngine
             Screen.width = width;
             Screen.height = height;
         }
+
+        /// <summary>A fresh start of the player: the device's own screen again.</summary>
+        internal static void Reset()
+        {
+            width = 1280;
+            height = 720;
+            orientation = ScreenOrientation.LandscapeLeft;
+            sleepTimeout = SleepTimeout.SystemSetting;
+        }
     }
 }

@@ -93,14 +93,19 @@ namespace Start
             warning.SetActive(false);
         }
 
-        /// <summary>The splash screen: its camera, event system and the play button, which the
-        /// inspector wires to the way onto the main map.</summary>
+        /// <summary>The splash screen: its camera, event system, the play button, which the
+        /// inspector wires to the way onto the main map, and the debug button that lowers the
+        /// resolution.</summary>
         static void BuildSplashScreen()
         {
             new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             new GameObject("EventSystem", typeof(EventSystem));
             var canvas = new GameObject("SplashScreen", typeof(RectTransform), typeof(Canvas));
+            canvas.AddComponent<LogScreen>().screenTitle = "Splash Screen";
             Button(canvas, "play", () => SceneManager.Instance.GoToMap(SceneManager.MapSceneType.Main));
+            var debug = Button(canvas, "lowerResolution");
+            debug.onClick.AddListener(debug.gameObject.AddComponent<DebugQualityControl>().LowerResolution);
+            debug.gameObject.AddComponent<DisableIfDefined>();
         }
 
         /// <summary>The main map: the camera that MainMapCamera fits to the map's canvas, the event
@@ -129,6 +134,7 @@ namespace Start
             saver.loadingAnimation = Inactive(map, "loading");
             scroll.onValueChanged.AddListener(saver.SavePosition);
             map.AddComponent<MapAnimationManager>();
+            map.AddComponent<LogScreen>().screenTitle = "Main Map";
             map.AddComponent<GameMusic>().Music = new[] { new AudioClip { name = "map", length = 60 } };
             map.SetActive(true);
 
@@ -309,6 +315,7 @@ namespace Start
         {
             var go = Child(parent, "shop");
             var shop = go.AddComponent<Shop2>();
+            go.AddComponent<LogScreen>().screenTitle = "Shop";
             shop.tabs = new[] { Tab(go, "gold"), Tab(go, "lifes") };
             shop.timerText = Label(go, "timer");
             shop.noMoreLifeHeader = Child(go, "noMoreLifesHeader");
@@ -391,6 +398,7 @@ namespace Start
             var go = new GameObject("OptionsPopup");
             go.SetActive(false);
             var options = go.AddComponent<OptionsPopup>();
+            go.AddComponent<LogScreen>().screenTitle = "Options";
             var content = Child(go, "content");
             var fixedOptions = Child(content, "options");
             options.tabs = new[] { Tab(go, "options"), Tab(go, "notifications") };

@@ -204,13 +204,16 @@ namespace Game.Tests
         }
 
         /// <summary>The Minigame prefab: a canvas with the game's score, clock, star bar, pause button
-        /// and input field, and its tutorial, pause, continue and summary popups (hidden).</summary>
+        /// and input field, its tutorial, pause, continue and summary popups (hidden), and in its game
+        /// root the QueryPerformance that measures a play's frame rate.</summary>
         static GameObject MinigamePrefab(GameObject prefabs)
         {
             var go = Child(prefabs, "Minigame", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
             go.AddComponent<InputManager>().enabled = false;
             var minigame = go.AddComponent<Minigame>();
-            Child(go, "game_elementparent").tag = "GameRoot";
+            var root = Child(go, "game_elementparent");
+            root.tag = "GameRoot";
+            Child(root, "queryPerformance").AddComponent<QueryPerformance>();
             minigame.pointsText = Label(go, "points");
 
             var template = Inactive(go, "templateText");

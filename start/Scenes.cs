@@ -15,8 +15,8 @@ namespace Start
         public const float MapPartHeight = 1920;
 
         /// <summary>The first scene's managers: UberManager with its music source, back button and UI
-        /// sound source (its click sound a blank clip), and the analytics tracker and achievements
-        /// objects beside it.</summary>
+        /// sound source (its click sound a blank clip), and the analytics tracker, achievements and
+        /// main thread dispatcher objects beside it.</summary>
         public static UberManager BuildUberManager()
         {
             var go = new GameObject("UberManager");
@@ -28,6 +28,7 @@ namespace Start
             uber.uiSoundsMap.Add(new GameUISoundTuple { Type = "clickDefault", Clip = new AudioClip { name = "click", length = 0.2f } });
             new GameObject("GAv4").AddComponent<GoogleAnalyticsV4>();
             new GameObject("OnlineAchievements").AddComponent<OnlineAchievements>();
+            new GameObject("UnityMainThreadDispatcher").AddComponent<UnityMainThreadDispatcher>();
             return uber;
         }
 
@@ -102,7 +103,7 @@ namespace Start
             new GameObject("EventSystem", typeof(EventSystem));
             var canvas = new GameObject("SplashScreen", typeof(RectTransform), typeof(Canvas));
             canvas.AddComponent<LogScreen>().screenTitle = "Splash Screen";
-            Button(canvas, "play", () => SceneManager.Instance.GoToMap(SceneManager.MapSceneType.Main));
+            Button(canvas, "play", () => SceneManager.Instance.GoToMap(SceneManager.MapSceneType.Main)).gameObject.AddComponent<PerPlatformSpriteFields>();
             var debug = Button(canvas, "lowerResolution");
             debug.onClick.AddListener(debug.gameObject.AddComponent<DebugQualityControl>().LowerResolution);
             debug.gameObject.AddComponent<DisableIfDefined>();
@@ -172,7 +173,7 @@ namespace Start
             var sign = Child(island.lockObject, "unlock", typeof(SpriteRenderer));
             var unlock = sign.AddComponent<IslandUnlock>();
             unlock.punchObject = Child(sign, "icon", typeof(SpriteRenderer)).transform;
-            Child(sign, "price", typeof(TextMesh));
+            Child(sign, "price", typeof(TextMesh), typeof(SortingLayerExposed));
         }
 
         /// <summary>An island's own map part: its IslandPlaceholder with a GameButton (and MapButton)
@@ -199,12 +200,14 @@ namespace Start
         }
 
         /// <summary>The board that tells when the next island comes: the text of the days left, the
-        /// screenshots with their indicators, and what shows while no date is known.</summary>
+        /// screenshots with their indicators, and what shows while no date is known (shaking now
+        /// and then).</summary>
         static void ComingSoon(GameObject parent)
         {
             var go = Child(parent, "comingSoon");
             var board = go.AddComponent<ComingSoonBoard>();
-            board.unknownTimeGroup = Child(go, "unknownTime");
+            board.unknownTimeGroup = Child(go, "unknownTime", typeof(Animator));
+            board.unknownTimeGroup.AddComponent<AnimatorRandomPlayer>().States = new[] { "shake" };
             board.knownTimeGroup = Child(go, "knownTime");
             var text = Child(board.knownTimeGroup, "remaining");
             text.SetActive(false);
@@ -222,8 +225,8 @@ namespace Start
         }
 
         /// <summary>The MainUI object (MainUI and MainMap): gold, lives, the life timer and the
-        /// messages badge; the buttons of the shop, messages, options and the way back; the
-        /// progress indicator; the popups (pre-game, shop, messages, options, king of the island,
+        /// messages badge (fitted to its count); the buttons of the shop, messages, options and the
+        /// way back; the audio submenu; the progress indicator; the popups (pre-game, shop, messages, options, king of the island,
         /// system messages, message box) whose close buttons take the back button while they
         /// show, the blocker and the game-of-the-day badge that game buttons copy.</summary>
         static void BuildMainUI()
@@ -235,11 +238,17 @@ namespace Start
             map.goldText = Label(hud, "gold");
             map.lifesText = Label(hud, "lifes");
             map.timeText = Label(hud, "time");
-            map.messagesText = Label(Child(hud, "messagesBadge"), "messages");
+            var badge = Child(hud, "messagesBadge", typeof(RectTransform), typeof(Image));
+            map.messagesText = Label(badge, "messages");
+            var fit = badge.AddComponent<FitImageToText>();
+            fit.SourceText = map.messagesText;
+            fit.Padding = new RectOffset(24, 16, 10, 10);
+            fit.MinSize = new Vector2(60, 60);
             Button(hud, "buyGold", map.BuyGold);
             Button(hud, "buyLifes", map.BuyLifes);
             Button(hud, "showMessages", map.ShowMessages);
             Button(hud, "showOptions", map.ShowOptions);
+            AudioSubmenu(hud);
             var back = Button(hud, "back");
             back.onClick.AddListener(back.gameObject.AddComponent<ReturnToSplashScreenButton>().ReturnToSplashScreen);
             back.gameObject.AddComponent<BackButtonHandler>();
@@ -275,12 +284,37 @@ namespace Start
             return button;
         }
 
+        /// <summary>The HUD's audio submenu: its button shows or hides the background and the music and
+        /// sounds buttons, each switching its part of the audio on or off, its icon telling which.</summary>
+        static void AudioSubmenu(GameObject parent)
+        {
+            var go = Child(parent, "audioSubmenu");
+            var submenu = go.AddComponent<Submenu>();
+            submenu.Background = Child(go, "background", typeof(Image));
+            submenu.Buttons = new[] { AudioButton(go, "music", GameAudioSettings.Music), AudioButton(go, "sounds", GameAudioSettings.Sounds) };
+            submenu.Background.SetActive(false);
+            foreach (var button in submenu.Buttons) button.SetActive(false);
+            Button(go, "audio", () => submenu.SwitchState(true));
+        }
+
+        static GameObject AudioButton(GameObject parent, string name, GameAudioSettings settings)
+        {
+            var button = Button(parent, name);
+            var audio = button.gameObject.AddComponent<AudioButton>();
+            audio.SingleMode = true;
+            audio.Icon = button.GetComponent<Image>();
+            audio.Options = new[] { new AudioButtonElement { audioSettings = settings, audioIcon = Sprite() }, new AudioButtonElement { audioIcon = Sprite() } };
+            button.onClick.AddListener(audio.AudioSettingsOnOff);
+            return button.gameObject;
+        }
+
         /// <summary>The map's pre-game popup (MainUI's preGamePopup), hidden until a game button shows
         /// it. Its play button starts the game.</summary>
         static PreGamePopup PreGamePopup(GameObject parent)
         {
             var go = Inactive(parent, "PreGamePopup");
             go.AddComponent<Image>();
+            go.AddComponent<PopupBackground>();
             var popup = go.AddComponent<PreGamePopup>();
             var content = Child(go, "content");
             popup.HighScoreText = Label(content, "highscore");
@@ -459,6 +493,7 @@ namespace Start
         {
             var go = Inactive(parent, "kingOfTheIsland");
             go.AddComponent<Image>();
+            go.AddComponent<PopupBackground>();
             var king = go.AddComponent<KingOfTheIsland>();
             var content = Child(go, "content");
             king.popupContents = Children(content, "state", 5);

@@ -137,7 +137,8 @@ namespace Game.Tests
         public static PreGamePopup PreGame { get { return UnityEngine.Object.FindObjectOfType<MainUI>().preGamePopup.GetComponent<PreGamePopup>(); } }
 
         /// <summary>A minigame scene: its MinigameLoader with the prefabs it makes and, in its
-        /// game_elementparent, the game's tap-to-start object (GameStarterMain and its worker).</summary>
+        /// game_elementparent, the game's tap-to-start object (GameStarterMain and its worker, its
+        /// hint pulsing while the game runs).</summary>
         static void Minigame(string game)
         {
             var prefabs = new GameObject("prefabs");
@@ -160,6 +161,7 @@ namespace Game.Tests
             var worker = starter.AddComponent<GameStarterWorker>();
             worker.enabled = false;
             starter.AddComponent<GameStarterMain>().worker = worker;
+            Child(starter, "hint").AddComponent<WaveScale>().amplitude = new Vector3(0.1f, 0.1f, 0);
             if (gameObjects != null) gameObjects(elements);
             gameObjects = null;
             go.SetActive(true);
@@ -273,8 +275,8 @@ namespace Game.Tests
             var buttons = Child(go, "buttons");
             Button(buttons, "resume");
             pause.RetryButton = Button(buttons, "retry");
-            Child(buttons, "space1");
-            Child(buttons, "space2");
+            Child(buttons, "space1").AddComponent<VisibleInOrientation>().orientation = VisibleInOrientation.Orientation.Horizontal;
+            Child(buttons, "space2").AddComponent<VisibleInOrientation>().orientation = VisibleInOrientation.Orientation.Vertical;
             pause.BackToMapButton = Button(buttons, "map");
             var question = Child(buttons, "question");
             var layout = question.AddComponent<LayoutElement>();
@@ -314,7 +316,7 @@ namespace Game.Tests
             var goal = Child(go, "goal");
             summary.nextGoalText = Start.Scenes.Text<ParametrizedTranslateText>(goal, "text", "summary", "goal");
             summary.goalStars = Children(goal, "star", 3);
-            summary.lostObjects = new[] { Child(go, "lost") };
+            summary.lostObjects = new[] { LoseLife(go) };
             summary.wonObjects = new[] { Child(go, "won") };
             summary.playButton = Button(go, "play");
             summary.CloseButton = Button(go, "close");
@@ -323,6 +325,31 @@ namespace Game.Tests
             summary.rankProgress = Rank(go);
             summary.gameOfTheDayBadge = Badge(go);
             return summary;
+        }
+
+        /// <summary>The summary's lost life: the heart that splits in two parts, with its particles and
+        /// its sound, played each time it shows.</summary>
+        static GameObject LoseLife(GameObject parent)
+        {
+            var go = Child(parent, "lost");
+            var heart = go.AddComponent<LoseLifeAnimation>();
+            heart.leftPart = HeartPart(go, "left");
+            heart.rightPart = HeartPart(go, "right");
+            heart.leftPartMoveDistance = -100;
+            heart.rightPartMoveDistance = 100;
+            heart.rotationTime = heart.particlesEmissionTime = heart.particleLifeTime = 0.5f;
+            heart.system = Child(go, "particles").AddComponent<ParticleSystem>();
+            heart.particleObject = heart.system.gameObject;
+            heart.particleImage = Child(go, "particleImage", typeof(Image));
+            heart.soundToPlay = go.AddComponent<AudioSource>();
+            return go;
+        }
+
+        static GridBlendObject HeartPart(GameObject parent, string name)
+        {
+            var image = Child(parent, name, typeof(RectTransform)).AddComponent<Image>();
+            image.material = new Material();
+            return image.gameObject.AddComponent<GridBlendObject>();
         }
 
         /// <summary>The options popup (hidden), as the map holds it.</summary>

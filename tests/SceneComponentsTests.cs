@@ -13,8 +13,15 @@ namespace Game.Tests
     /// components of the map, the minigame frame and the popups, run in their scenes' frames.</summary>
     public class SceneComponentsTests : IDisposable
     {
+        readonly int width = Screen.width, height = Screen.height;
+
         public SceneComponentsTests() { GameHost.FreshInstall(); }
-        public void Dispose() { GameHost.Restart(); }
+
+        public void Dispose()
+        {
+            Screen.SetResolution(width, height, true); // the device's screen, which some tests change
+            GameHost.Restart();
+        }
 
         static string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
 
@@ -100,6 +107,164 @@ namespace Game.Tests
             Assert.Equal("ready", control.ValueText.text);
             status.Set("busy");
             Assert.Equal("busy", control.ValueText.text);
+        }
+
+        static UnityEngine.Sprite Block(int width, int height)
+        {
+            return UnityEngine.Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), 1);
+        }
+
+        static T Under<T>(GameObject parent, string name, params Type[] components) where T : UnityEngine.Component
+        {
+            return Child(parent, name, components).AddComponent<T>();
+        }
+
+        /// <summary>A scrolling view and a runner's camera in a minigame's scene: the touch-dragged
+        /// camera kept inside its world's bounds, and the camera that keeps a horizontal size, follows
+        /// the runner along x and comes back on a restart, with the strip of pictures that repeats
+        /// under it.</summary>
+        [Fact]
+        public void CamerasScrollInsideTheirBoundsAndFollowTheRunnerWithItsRepeatingStrip()
+        {
+            GameObject world = null, runner = null;
+            TigerRepeatElement strip = null;
+            var game = MinigameScene.Play("BLO", elements =>
+            {
+                world = Child(elements, "world");
+                world.AddComponent<HierarchyBounds>();
+                Under<SpriteRenderer>(world, "ground").sprite = Block(4000, 2000);
+                var limited = Under<LimitedCamera>(elements, "scrollCamera", typeof(Camera), typeof(TouchCamera));
+                limited.bounds = world.GetComponent<HierarchyBounds>();
+                limited.enforceCamera = LimitedCamera.EnforceCameraRatio.Vertical;
+
+                runner = Child(elements, "runner");
+                var follow = Under<CameraHorizontalFollow>(elements, "runnerCamera", typeof(Camera), typeof(CameraHorizontalSize));
+                follow.followObject = runner.transform;
+                strip = Under<TigerRepeatElement>(elements, "strip");
+                strip.camera = follow.GetComponent<Camera>();
+                for (int i = 0; i < 3; i++) Under<SpriteRenderer>(strip.gameObject, "part" + i).sprite = Block(1000, 100);
+            });
+            var scroll = UnityEngine.Object.FindObjectOfType<TouchCamera>().transform;
+            var camera = strip.camera;
+
+            // The scroll view's height is its world's; a drag far right stops at the world's edge.
+            Assert.Equal(1000, scroll.GetComponent<Camera>().orthographicSize);
+            float edge = 2000 - 1000f * Screen.width / Screen.height;
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began });
+            Host.Frame();
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Moved, deltaPosition = new Vector2(-5000, 300) });
+            Host.Frame();
+            Assert.Equal(new Vector2(edge, -1), (Vector2)scroll.position);
+            // A second finger scrolls nothing while the first one holds the view.
+            Input.SetTouches(new Touch { fingerId = 1, phase = TouchPhase.Began }, new Touch { fingerId = 0, phase = TouchPhase.Ended });
+            Host.Frame();
+            Input.SetTouches(new Touch { fingerId = 1, phase = TouchPhase.Moved, deltaPosition = new Vector2(500, 0) });
+            Host.Frame();
+            Assert.Equal(edge, scroll.position.x);
+            Input.SetTouches();
+
+            // The runner's camera shows 960 either side whatever the screen, and follows along x only.
+            Assert.Equal(960 * Screen.height / Screen.width, camera.orthographicSize);
+            Screen.SetResolution(Screen.height, Screen.width, true);
+            Host.Frame();
+            Assert.Equal(960 * Screen.height / Screen.width, camera.orthographicSize);
+            var start = camera.transform.position;
+            runner.transform.position = new Vector3(3000, 500, 0);
+            Host.Frames(3);
+            Assert.Equal(start + new Vector3(3000, 0, 0), camera.transform.position);
+            // The strip's parts that fell off the left are laid on after the last, one a frame.
+            var parts = strip.GetComponentsInChildren<SpriteRenderer>().Select(r => r.transform.position.x).OrderBy(x => x);
+            Assert.Equal(new[] { start.x + 40 + 1000, start.x + 40 + 2000, start.x + 40 + 3000 }, parts);
+
+            game.RestartGame(); // the camera goes back at once, before the runner's own restart
+            Assert.Equal(start, camera.transform.position);
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>The pause popup's spacers show in their orientation only; the map's messages badge
+        /// fits its count's text with its padding, at least its minimum size.</summary>
+        [Fact]
+        public void PartsShowInTheirOrientationAndTheBadgeFitsItsText()
+        {
+            var game = MinigameScene.Play("BLO", null); // an upright game
+            MinigameScene.Click(MinigameScene.ButtonOf(game, "pauseButton"));
+            Host.Frame();
+            var buttons = game.pausePopup.GetComponent<PopupPauseGame>().buttonContainer.transform;
+            Assert.False(buttons.Find("space1").gameObject.activeSelf);
+            Assert.True(buttons.Find("space2").gameObject.activeSelf);
+
+            GameHost.Restart();
+            MinigameScene.Wake();
+            MinigameScene.OpenMap();
+            var fit = UnityEngine.Object.FindObjectOfType<MainMap>().messagesText.transform.parent.GetComponent<FitImageToText>();
+            fit.gameObject.SetActive(true); // as the map shows it with messages
+            Host.Frame();
+            fit.SourceText.rectTransform.sizeDelta = new Vector2(100, 30); // the text's layout, fitted to "12"
+            Host.Frame();
+            var badge = fit.GetComponent<RectTransform>().rect.size;
+            Assert.Equal(new Vector2(140, 60), badge); // 100 + 24 + 16 wide; 30 + 20 is under the minimum 60
+            Assert.Equal(new Vector2(4, 0), (Vector2)fit.SourceText.transform.localPosition);
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>A caught fly's trail leaves the fly and goes once its last particle dies; an
+        /// explosion goes when its animator leaves the explosion's state.</summary>
+        [Fact]
+        public void ParticlesAndExplosionsDestroyThemselvesWhenTheyAreDone()
+        {
+            MinigameScene.Play("HC", MissingClassScenes.Hc);
+            HC_Enemy fly = null;
+            Assert.True(Host.RunUntil(() => (fly = UnityEngine.Object.FindObjectsOfType<HC_Enemy>().FirstOrDefault(e => e.gameObject.activeInHierarchy)) != null, 150));
+            var trail = fly.GetComponentInChildren<ParticleSystem>();
+            trail.Play(); // on awake, as the scene's system plays
+            Host.Frames(20);
+            Input.mousePosition = Camera.main.WorldToScreenPoint(fly.transform.position);
+            UnityEngine.Object.FindObjectOfType<HC_ClickArea>().SendMessage("OnMouseDown");
+            Assert.True(Host.RunUntil(() => trail.transform.parent == null, 200)); // caught by the tongue
+            Assert.True(trail.particleCount > 0 && trail.emissionRate == 0);
+            Assert.True(Host.RunUntil(() => trail == null, 51)); // its last particles live a second
+
+            var explosion = new GameObject("explosion", typeof(Animator));
+            var animator = explosion.GetComponent<Animator>();
+            animator.Play("explode");
+            new DestroyExplosionOnFinish().OnStateExit(animator, animator.GetCurrentAnimatorStateInfo(0), 0); // the clip's end
+            Host.Frame();
+            Assert.True(explosion == null);
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>The map's audio submenu shows its buttons and hides them again; each button switches
+        /// its own part of the audio and shows it by its icon.</summary>
+        [Fact]
+        public void TheAudioSubmenuShowsItsButtonsAndEachSwitchesItsPartOfTheAudio()
+        {
+            MinigameScene.Wake();
+            MinigameScene.OpenMap();
+            var submenu = UnityEngine.Object.FindObjectOfType<Submenu>();
+            var music = submenu.Buttons[0].GetComponent<AudioButton>();
+            var sounds = submenu.Buttons[1].GetComponent<AudioButton>();
+            Assert.False(submenu.Buttons[0].activeSelf);
+            MinigameScene.Click(MinigameScene.ButtonOf(submenu, "audio"));
+            Host.Frames(30);
+            Assert.True(submenu.Background.activeSelf && submenu.Buttons.All(b => b.activeSelf));
+            Assert.Equal(Vector3.one, submenu.Buttons[1].transform.localScale);
+            Assert.Equal(GameAudioSettings.SoundsAndMusic, PlayerManager.Instance.GetAudioSettings());
+            Assert.Same(music.Options[0].audioIcon, music.Icon.sprite);
+
+            MinigameScene.Click(submenu.Buttons[0].GetComponent<UnityEngine.UI.Button>());
+            Assert.Equal(GameAudioSettings.Sounds, PlayerManager.Instance.GetAudioSettings());
+            Assert.Same(music.Options[1].audioIcon, music.Icon.sprite);
+            Assert.Same(sounds.Options[0].audioIcon, sounds.Icon.sprite);
+            MinigameScene.Click(submenu.Buttons[1].GetComponent<UnityEngine.UI.Button>());
+            Assert.Equal(GameAudioSettings.NoAudio, PlayerManager.Instance.GetAudioSettings());
+            MinigameScene.Click(submenu.Buttons[0].GetComponent<UnityEngine.UI.Button>());
+            Assert.Equal(GameAudioSettings.Music, PlayerManager.Instance.GetAudioSettings());
+            Assert.Same(music.Options[0].audioIcon, music.Icon.sprite);
+
+            MinigameScene.Click(MinigameScene.ButtonOf(submenu, "audio"));
+            Host.Frames(30);
+            Assert.False(submenu.Background.activeSelf || submenu.Buttons.Any(b => b.activeSelf));
+            Assert.Empty(Host.Errors);
         }
     }
 }

@@ -257,6 +257,9 @@ namespace Game.Tests
             fly.layer = LayerMask.NameToLayer("Ignore Raycast");
             fly.AddComponent<Animator>();
             var enemy = fly.AddComponent<HC_Enemy>();
+            var trail = Child(fly, "trail").AddComponent<ParticleSystem>();
+            trail.startLifetime = 1;
+            trail.gameObject.AddComponent<ParticlesAutoDestructor>();
             enemy.ChanceToAttack = 0;
             enemy.TimePenatlyAfterAttack = 5;
             enemy.EnemySound = Clip("buzz");

@@ -450,6 +450,7 @@ namespace Game.Tests
             foreach (var field in typeof(JOT_GameController).GetFields())
                 if (field.FieldType == typeof(AudioSource)) field.SetValue(game, Add<AudioSource>(root, field.Name));
             game.gingerViking = Add<Animator>(root, "ginger");
+            Child(root, "torch", typeof(Light)).AddComponent<LightFlicker>();
             game.blondeViking = Add<Animator>(root, "blonde");
             foreach (var name in new[] { "hit", "hit2", "hit3" })
             {

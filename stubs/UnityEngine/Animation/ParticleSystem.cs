@@ -139,7 +139,7 @@ namespace UnityEngine
 
         void SetEmitting(bool value) { Advance(); emitting = value; Reopen(); }
 
-        void SetRate(float value) { Advance(); rate = value; Reopen(); }
+        void SetRate(float value) { Advance(); Close(); rate = value; Reopen(); }
 
         IEnumerable<float[]> AllSegments()
         {
@@ -149,11 +149,17 @@ namespace UnityEngine
 
         float EmitFrom { get { return playStart + startDelay; } }
 
-        // Closes the emission under way and opens a new one if the system now emits.
-        void Reopen()
+        // Closes the emission under way, at the rate it had.
+        void Close()
         {
             if (segmentStart != null) segments.Add(new[] { segmentStart.Value, clock, rate });
             segmentStart = null;
+        }
+
+        // Closes the emission under way and opens a new one if the system now emits.
+        void Reopen()
+        {
+            Close();
             bool inCycle = loop || clock < EmitFrom + duration;
             if (state == State.Playing && emitting && rate > 0 && inCycle) segmentStart = Math.Max(clock, EmitFrom);
         }

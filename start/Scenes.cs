@@ -226,9 +226,10 @@ namespace Start
 
         /// <summary>The MainUI object (MainUI and MainMap): gold, lives, the life timer and the
         /// messages badge (fitted to its count); the buttons of the shop, messages, options and the
-        /// way back; the audio submenu; the progress indicator; the popups (pre-game, shop, messages, options, king of the island,
-        /// system messages, message box) whose close buttons take the back button while they
-        /// show, the blocker and the game-of-the-day badge that game buttons copy.</summary>
+        /// way back; the audio submenu; the progress indicator; the popups (pre-game, shop,
+        /// messages, options, king of the island, system messages, message box) whose close buttons
+        /// take the back button while they show, the blocker and the game-of-the-day badge that game
+        /// buttons copy.</summary>
         static void BuildMainUI()
         {
             var hud = new GameObject("MainUI") { tag = "MainUI" };

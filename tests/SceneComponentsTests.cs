@@ -39,7 +39,7 @@ namespace Game.Tests
         public void APlayLongerThanTheQueryTimeSetsTheGraphicsQualityFromTheFrameRateAndTheResolutionFollows()
         {
             var player = PlayerManager.Instance;
-            player.graphicsQuality = GameGraphicsQuality.NotSet; // never measured
+            player.graphicsQuality = GameGraphicsQuality.NotSet; // a player whose quality was never measured
             Host.frameTime = 0.05f; // 20 frames a second on the 60 Hz screen: a third, under 0.8
             try
             {

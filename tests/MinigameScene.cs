@@ -138,7 +138,8 @@ namespace Game.Tests
         public static PreGamePopup PreGame { get { return UnityEngine.Object.FindObjectOfType<MainUI>().preGamePopup.GetComponent<PreGamePopup>(); } }
 
         /// <summary>A minigame scene: its MinigameLoader with the prefabs it makes and, in its
-        /// game_elementparent, the game's tap-to-start object (GameStarterMain and its worker).</summary>
+        /// game_elementparent, the game's tap-to-start object (GameStarterMain and its worker, its
+        /// hint pulsing while the game runs).</summary>
         static void Minigame(string game)
         {
             var prefabs = new GameObject("prefabs");
@@ -161,6 +162,7 @@ namespace Game.Tests
             var worker = starter.AddComponent<GameStarterWorker>();
             worker.enabled = false;
             starter.AddComponent<GameStarterMain>().worker = worker;
+            Child(starter, "hint").AddComponent<WaveScale>().amplitude = new Vector3(0.1f, 0.1f, 0);
             if (gameObjects != null) gameObjects(elements);
             gameObjects = null;
             go.SetActive(true);
@@ -211,13 +213,16 @@ namespace Game.Tests
         }
 
         /// <summary>The Minigame prefab: a canvas with the game's score, clock, star bar, pause button
-        /// and input field, and its tutorial, pause, continue and summary popups (hidden).</summary>
+        /// and input field, its tutorial, pause, continue and summary popups (hidden), and in its game
+        /// root the QueryPerformance that measures a play's frame rate.</summary>
         static GameObject MinigamePrefab(GameObject prefabs)
         {
             var go = Child(prefabs, "Minigame", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
             go.AddComponent<InputManager>().enabled = false;
             var minigame = go.AddComponent<Minigame>();
-            Child(go, "game_elementparent").tag = "GameRoot";
+            var root = Child(go, "game_elementparent");
+            root.tag = "GameRoot";
+            Child(root, "queryPerformance").AddComponent<QueryPerformance>();
             minigame.pointsText = Label(go, "points");
 
             var template = Inactive(go, "templateText");
@@ -277,8 +282,8 @@ namespace Game.Tests
             var buttons = Child(go, "buttons");
             Button(buttons, "resume");
             pause.RetryButton = Button(buttons, "retry");
-            Child(buttons, "space1");
-            Child(buttons, "space2");
+            Child(buttons, "space1").AddComponent<VisibleInOrientation>().orientation = VisibleInOrientation.Orientation.Horizontal;
+            Child(buttons, "space2").AddComponent<VisibleInOrientation>().orientation = VisibleInOrientation.Orientation.Vertical;
             pause.BackToMapButton = Button(buttons, "map");
             var question = Child(buttons, "question");
             var layout = question.AddComponent<LayoutElement>();
@@ -318,7 +323,7 @@ namespace Game.Tests
             var goal = Child(go, "goal");
             summary.nextGoalText = Start.Scenes.Text<ParametrizedTranslateText>(goal, "text", "summary", "goal");
             summary.goalStars = Children(goal, "star", 3);
-            summary.lostObjects = new[] { Child(go, "lost") };
+            summary.lostObjects = new[] { LoseLife(go) };
             summary.wonObjects = new[] { Child(go, "won") };
             summary.playButton = Button(go, "play");
             summary.CloseButton = Button(go, "close");
@@ -350,6 +355,31 @@ namespace Game.Tests
             screen.rateButton = Button(go, "rate").gameObject;
             Button(go, "close");
             return screen;
+        }
+
+        /// <summary>The summary's lost life: the heart that splits in two parts, with its particles and
+        /// its sound, played each time it shows.</summary>
+        static GameObject LoseLife(GameObject parent)
+        {
+            var go = Child(parent, "lost");
+            var heart = go.AddComponent<LoseLifeAnimation>();
+            heart.leftPart = HeartPart(go, "left");
+            heart.rightPart = HeartPart(go, "right");
+            heart.leftPartMoveDistance = -100;
+            heart.rightPartMoveDistance = 100;
+            heart.rotationTime = heart.particlesEmissionTime = heart.particleLifeTime = 0.5f;
+            heart.system = Child(go, "particles").AddComponent<ParticleSystem>();
+            heart.particleObject = heart.system.gameObject;
+            heart.particleImage = Child(go, "particleImage", typeof(Image));
+            heart.soundToPlay = go.AddComponent<AudioSource>();
+            return go;
+        }
+
+        static GridBlendObject HeartPart(GameObject parent, string name)
+        {
+            var image = Child(parent, name, typeof(RectTransform)).AddComponent<Image>();
+            image.material = new Material();
+            return image.gameObject.AddComponent<GridBlendObject>();
         }
 
         /// <summary>The options popup (hidden), as the map holds it.</summary>

@@ -49,7 +49,7 @@ public class AdditionalGameButton : MonoBehaviour, IPointerClickHandler
         }
     }
 
-    public void Start()
+    public void Awake()
     {
         // The game data is looked up by this object's name, so renaming the object changes which
         // game it shows.

@@ -227,7 +227,7 @@ public class AdditionalGamePopup : MonoBehaviour
             }
         }
         playObject.SetActive(!canPlay);
-        playObject.GetComponentInChildren<Button>().interactable = !cannotAccessInternetTime;
+        playObject.GetComponentInChildren<Button>(true).interactable = !cannotAccessInternetTime;
         demoPlayObject.SetActive(canPlay && !cannotAccessInternetTime);
         disabledPlay.SetActive(cannotAccessInternetTime);
 

@@ -67,6 +67,9 @@ namespace Start
                 case "main":
                     BuildMainMap();
                     break;
+                case "additional":
+                    BuildAdditionalMap();
+                    break;
                 case "splash_screen":
                     BuildSplashScreen();
                     break;
@@ -133,6 +136,86 @@ namespace Start
             map.SetActive(true);
 
             BuildMainUI();
+        }
+
+        /// <summary>The additional island's map: the camera, the event system, the island (a month
+        /// for each month of its games' special dates, in date order, with its games' buttons under
+        /// "games"), the selected game's popup, and the HUD with its popups as on the main map.</summary>
+        static void BuildAdditionalMap()
+        {
+            new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            new GameObject("EventSystem", typeof(EventSystem));
+            var go = new GameObject("AdditionalIsland", typeof(RectTransform), typeof(Canvas));
+            go.SetActive(false);
+            var island = go.AddComponent<AdditionalIsland>();
+            island.gameInfo = AdditionalPopup(go);
+            var games = new System.Collections.Generic.List<IslandsManagerTypes.AdditionalGameData>(IslandsManager.Instance.additionalIsland.games.Values);
+            games.Sort((a, b) => a.specialDate.CompareTo(b.specialDate));
+            GameObject month = null;
+            foreach (var game in games)
+            {
+                string name = game.specialDate.ToString("yyyy-MM");
+                if (month == null || month.transform.parent.name != name) month = Child(Child(go, name, typeof(AdditionalGameMonth)), "games");
+                AdditionalButton(month, game.name);
+            }
+            go.SetActive(true);
+            BuildMainUI();
+        }
+
+        /// <summary>A game's button on the additional island, named after its game: its selection
+        /// frame, icon, lock (with the time left till the game opens), free and new badges and its
+        /// row of three stars.</summary>
+        static void AdditionalButton(GameObject parent, string game)
+        {
+            var go = Child(parent, game, typeof(Image));
+            var button = go.AddComponent<AdditionalGameButton>();
+            button.sceneToLoad = game;
+            button.selectionImage = Inactive(go, "selection").AddComponent<Image>();
+            button.selectedSprite = Sprite();
+            button.selectedWithStarsSprite = Sprite();
+            button.iconObject = Child(go, "icon", typeof(Image));
+            button.lockedObject = Inactive(go, "locked");
+            Child(button.lockedObject, "timer", typeof(Text)).AddComponent<TextTimer>();
+            button.freeStatus = Inactive(go, "free");
+            Text<TranslateText>(button.freeStatus, "label", "additional", "free");
+            button.newStatus = Inactive(go, "new");
+            Text<TranslateText>(button.newStatus, "label", "additional", "new");
+            Children(Inactive(go, "stars"), "star", 3);
+        }
+
+        /// <summary>The selected game's popup: its title, description and icon; the buy part with the
+        /// price; the play, demo and disabled play buttons; the free time's timer; who played it, or
+        /// the sign-in, be-first and invite parts.</summary>
+        static AdditionalGamePopup AdditionalPopup(GameObject parent)
+        {
+            var go = Child(parent, "gameInfo");
+            var popup = go.AddComponent<AdditionalGamePopup>();
+            popup.gameTitle = Label(go, "title");
+            popup.gameDescription = Text<TranslateText>(go, "description", "additional", "");
+            popup.iconPlace = Child(go, "icon");
+            popup.buyObject = Child(go, "buy");
+            popup.priceText = Label(popup.buyObject, "price");
+            Text<TranslateText>(Button(popup.buyObject, "button", popup.Purchase).gameObject, "label", "additional", "buy");
+            popup.playObject = Child(go, "play");
+            Text<TranslateText>(Button(popup.playObject, "button", popup.Play).gameObject, "label", "additional", "play");
+            popup.demoPlayObject = Button(go, "demo", popup.PlayDemo).gameObject;
+            Text<TranslateText>(popup.demoPlayObject, "label", "additional", "demo");
+            popup.disabledPlay = Button(go, "disabledPlay").gameObject;
+            popup.disabledPlay.GetComponent<Button>().interactable = false;
+            var freeTime = Inactive(go, "freeTime");
+            Text<TranslateText>(freeTime, "label", "additional", "free_for");
+            popup.timer = Child(freeTime, "timer", typeof(Text)).AddComponent<TextTimer>();
+            popup.timer.onTimerEnd.AddListener(popup.TimerEnded);
+            popup.loginObject = Child(go, "login");
+            FacebookButton(popup.loginObject, go);
+            popup.beFirstObject = Child(go, "beFirst");
+            Text<TranslateText>(popup.beFirstObject, "label", "additional", "be_first");
+            popup.inviteObject = Child(go, "invite");
+            Text<TranslateText>(Button(popup.inviteObject, "button", popup.Invite).gameObject, "label", "facebook", "invite");
+            popup.playersListObject = Child(go, "players");
+            popup.playerPrefab = FriendEntry(Inactive(go, "prefabs"));
+            popup.defaultAvatars = Sprites(3);
+            return popup;
         }
 
         /// <summary>A part of the map's content: as wide as the map, parts high, its bottom edge at

@@ -159,8 +159,8 @@ namespace DataWriter
         }
 
         /// <summary>The store's products: the gold packs sold for money (the store knows them by
-        /// sku), and the products sold for gold: going on after a loss, all lives back, and one more
-        /// life for good.</summary>
+        /// sku), and the products sold for gold: going on after a loss, all lives back, one more
+        /// life for good, and the additional island's HinaMatsuri.</summary>
         static void WriteProducts(Serializer s)
         {
             var packs = new CacheDictionary<string, ShopManager.SystemProduct>();
@@ -171,7 +171,7 @@ namespace DataWriter
             s.WriteEndField();
 
             var products = new CacheDictionary<string, ShopManager.GameProduct>();
-            foreach (var product in new[] { GameProduct("continue", 50, true), GameProduct("regen", 100, true), GameProduct("maxLifes", 200, false) })
+            foreach (var product in new[] { GameProduct("continue", 50, true), GameProduct("regen", 100, true), GameProduct("maxLifes", 200, false), GameProduct("HinaMatsuri", 100, false) })
                 products.data[product.id] = product;
             s.WriteStartField("gameProducts");
             ManagersHelper.Write(s, products);
@@ -223,6 +223,10 @@ namespace DataWriter
             hina.timed = true;
             hina.timeLimit = 60f;
             hina.starsRequirements = new[] { 100, 250, 500 };
+            // The dolls' festival of 3 March, free for its week, then bought for gold or played for an ad.
+            hina.specialDate = hina.freeFrom = new DateTime(2026, 3, 3, 0, 0, 0, DateTimeKind.Utc);
+            hina.freeUntil = hina.freeFrom.AddDays(7);
+            hina.purchaseId = "HinaMatsuri";
             additional.games[hina.name] = hina;
             s.WriteStartField("additionalIsland");
             additional.GeneratedSerialize(s);

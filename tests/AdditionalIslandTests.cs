@@ -1,0 +1,154 @@
+// The additional island's map (start/Scenes.cs, "additional"), which no file of the game opens:
+// the tests open it as SceneManager.GoToMap(MapSceneType.Additional) does. Its buttons and popup
+// follow the internet time of the server's stand-in (stubs/GameServer, on a free loopback port);
+// its HinaMatsuri plays from the popup, and a game out of its free days asks for an ad or its
+// purchase (the ads' and billing's stand-ins).
+using System;
+using System.Linq;
+using System.Threading;
+using Assets.Minigames.Additional.HinaMatsuri.Scripts;
+using IslandsManagerTypes;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+using static Start.Scenes;
+
+namespace Game.Tests
+{
+    public class AdditionalIslandTests : IDisposable
+    {
+        readonly string serverAddress = ServerSDK.SDK.ServerAddress, timeServerUrl = InternetTimeDownloader.timeServerUrl;
+        GameServer.Server server;
+
+        public AdditionalIslandTests() { GameHost.FreshInstall(); }
+
+        public void Dispose()
+        {
+            if (server != null) server.Dispose();
+            ServerSDK.SDK.ServerAddress = serverAddress;
+            InternetTimeDownloader.timeServerUrl = timeServerUrl;
+            GameHost.Restart();
+        }
+
+        static string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+        static AdditionalGamePopup Popup { get { return UnityEngine.Object.FindObjectOfType<AdditionalGamePopup>(); } }
+
+        static AdditionalGameData Hina { get { return IslandsManager.Instance.GetAdditonalGameData("HinaMatsuri"); } }
+
+        static AdditionalGameButton ButtonOf(string game) { return UnityEngine.Object.FindObjectsOfType<AdditionalGameButton>().Single(b => b.name == game); }
+
+        /// <summary>The server on that port (a free one for 0), the settings pointing at it.</summary>
+        void StartServer(int port = 0)
+        {
+            server = new GameServer.Server(port);
+            ServerSDK.SDK.ServerAddress = InternetTimeDownloader.timeServerUrl = server.Address;
+        }
+
+        /// <summary>Runs frames until the condition holds, giving the server's answers real time to come.</summary>
+        static bool Await(Func<bool> condition)
+        {
+            return Host.RunUntil(() => { Thread.Sleep(5); return condition(); }, 1000);
+        }
+
+        /// <summary>Wakes the game with the server's internet time.</summary>
+        DateTime WakeOnline()
+        {
+            StartServer();
+            MinigameScene.Wake();
+            Assert.True(Await(() => PlayerManager.Instance.HasInternetTime));
+            return PlayerManager.Instance.UtcNow;
+        }
+
+        /// <summary>Opens the additional island's map through the loading scene, the first start's
+        /// welcome dismissed.</summary>
+        static void OpenIsland()
+        {
+            SceneManager.Instance.GoToMap(SceneManager.MapSceneType.Additional);
+            Assert.True(Host.RunUntil(() => ActiveScene == "additional", 300));
+            Host.Frames(3);
+            UnityEngine.Object.FindObjectOfType<MainUI>().systemMessagesPopup.gameObject.SetActive(false);
+        }
+
+        static void Press(MessageBox box, string button)
+        {
+            Assert.True(Await(() => box.gameObject.activeSelf));
+            MinigameScene.Click(MinigameScene.ButtonOf(box, button));
+            Host.Frames(2);
+        }
+
+        /// <summary>The pre-game popup's play, the tutorial off, after the additional popup's button.</summary>
+        static PreGamePopup ToPreGame(GameObject button)
+        {
+            MinigameScene.Click(button.GetComponentInChildren<Button>());
+            Host.Frames(20);
+            var preGame = MinigameScene.PreGame;
+            if (preGame.tutorialToggle.Selected) MinigameScene.Click(preGame.tutorialToggle);
+            return preGame;
+        }
+
+        static bool HinaOpen() { return ActiveScene == "HinaMatsuri" && MinigameScene.Current != null; }
+
+        [Fact]
+        public void TheIslandSelectsTheNewestActiveGameAndItsButtonsShowWhatTheInternetTimeMakesThem()
+        {
+            var now = WakeOnline();
+            var hina = Hina;
+            hina.freeFrom = now.AddDays(-1);
+            hina.freeUntil = now.AddMinutes(90.5);
+            // An earlier month's game, played for two stars, its free days over; and one still to come.
+            var games = IslandsManager.Instance.additionalIsland.games;
+            games.Add("Setsubun", new AdditionalGameData { name = "Setsubun", specialDate = hina.specialDate.AddMonths(-1), freeFrom = now.AddDays(-30), freeUntil = now.AddDays(-20), timesPlayed = 1, totalStars = 2 });
+            games.Add("Tanabata", new AdditionalGameData { name = "Tanabata", specialDate = hina.specialDate.AddMonths(4), freeFrom = now.AddDays(10), freeUntil = now.AddDays(20) });
+            OpenIsland();
+
+            var hinaButton = ButtonOf("HinaMatsuri");
+            var older = ButtonOf("Setsubun");
+            Assert.True(hinaButton.IsSelected && !older.IsSelected);
+            Assert.True(hinaButton.IsGameActive && hinaButton.freeStatus.activeSelf && !hinaButton.newStatus.activeSelf && !hinaButton.lockedObject.activeSelf);
+            Assert.False(hinaButton.transform.Find("stars").gameObject.activeSelf);
+            Assert.True(older.IsGameActive && !older.freeStatus.activeSelf && !older.newStatus.activeSelf);
+            Assert.Equal(new[] { false, true, true }, older.transform.Find("stars").GetComponentsInChildren<Image>().Select(i => i.enabled));
+            Assert.Null(GameObject.Find("Tanabata")); // the month of a game still to come hides
+
+            var popup = Popup;
+            Assert.EndsWith(" - Hina Matsuri", popup.gameTitle.text);
+            Assert.StartsWith("Hina Matsuri, the dolls' festival", popup.gameDescription.GetComponent<Text>().text);
+            Assert.True(popup.buyObject.activeSelf && popup.demoPlayObject.activeSelf && !popup.playObject.activeSelf);
+            Assert.Equal("100", popup.priceText.text);
+            Assert.Equal("1h 30m", popup.timer.GetComponent<Text>().text);
+            Assert.True(popup.loginObject.activeSelf);
+
+            MinigameScene.Click(older);
+            Assert.True(older.IsSelected && !hinaButton.IsSelected);
+            Assert.False(popup.timer.transform.parent.gameObject.activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void WithNoInternetTimeTheButtonsWaitForItAndRefreshWhenItComes()
+        {
+            StartServer();
+            int port = new Uri(server.Address).Port;
+            server.Dispose(); // nothing answers there yet
+            server = null;
+            MinigameScene.Wake();
+            OpenIsland();
+            var button = ButtonOf("HinaMatsuri");
+            Host.Frames(50);
+            Assert.False(PlayerManager.Instance.HasInternetTime);
+            Assert.True(button.lockedObject.activeSelf && !button.IsGameActive && !button.IsSelected);
+
+            StartServer(port);
+            Assert.True(Await(() => button.IsGameActive));
+            Assert.False(button.lockedObject.activeSelf);
+            Assert.Equal(AdditionalGameData.State.FreeEnded, Hina.LastState);
+            MinigameScene.Click(button);
+            Assert.True(button.IsSelected);
+            Assert.True(Popup.demoPlayObject.activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+    }
+}

@@ -150,5 +150,93 @@ namespace Game.Tests
             Assert.True(Popup.demoPlayObject.activeSelf);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void AFreeGamePlaysThroughItsRoundsToTheSummaryAndItsStarsShowOnItsButton()
+        {
+            var now = WakeOnline();
+            var hina = Hina;
+            hina.timesPlayed = 3; // its free plays are used up: its free days let it play without an ad
+            hina.freeFrom = now.AddDays(-1);
+            hina.freeUntil = now.AddDays(1);
+            Host.BuildScene = scene =>
+            {
+                MinigameScene.Build(scene);
+                if (scene == "HinaMatsuri") HinaMatsuri(MinigameScene.Current.transform.Find("game_elementparent").gameObject);
+            };
+            OpenIsland();
+            var preGame = ToPreGame(Popup.demoPlayObject);
+            Assert.False(preGame.gameOfTheDayBadge.HasToWatchAd);
+            MinigameScene.Click(preGame.playButton);
+            Assert.True(Host.RunUntil(HinaOpen, 300));
+            Assert.True(Host.RunUntil(() => MinigameScene.Current.isRunning, 300));
+
+            var controller = UnityEngine.Object.FindObjectOfType<MinigameController>();
+            int expected = 0;
+            foreach (int portraits in new[] { 2, 3 })
+                for (int i = 0; i < portraits; i++)
+                {
+                    Host.Frames(60); // the hint fades to the next portrait; a new round's portraits show
+                    var shown = UnityEngine.Object.FindObjectsOfType<PortraitsContainer>().Where(c => c.GetComponent<Collider2D>().enabled).ToArray();
+                    var target = shown.Single(c => c.ActivePortrait == controller.SelectedPortrait.sprite);
+                    if (portraits == 2 && i == 0)
+                    {
+                        float left = controller.TimeLeft;
+                        shown.First(c => c != target).SendMessage("OnMouseDown"); // a wrong portrait costs a second
+                        Assert.Equal(left - 1, controller.TimeLeft, 3);
+                    }
+                    if (i == portraits - 1) expected += Mathf.FloorToInt(controller.TimeLeft) * controller.BonusScorePerSecondsLeft;
+                    target.SendMessage("OnMouseDown");
+                    expected += controller.SingleClickScoreBonus;
+                }
+            Assert.Equal(expected, MinigameScene.Current.GetScore());
+
+            var summary = MinigameScene.RunToSummary(); // the third round's time runs out
+            Assert.Equal(expected, hina.highScore);
+            Assert.Equal(3, hina.totalStars);
+            MinigameScene.Click(MinigameScene.ButtonOf(summary, "close"));
+            Assert.True(Host.RunUntil(() => ActiveScene == "additional", 300));
+            Host.Frames(3);
+            Assert.True(ButtonOf("HinaMatsuri").transform.Find("stars").GetComponentsInChildren<Image>().All(i => i.enabled));
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>HinaMatsuri's objects: the controller with two rounds (two portraits in ten seconds,
+        /// then three), the hint's portrait, the time bar, the hint's particles, the score's text and
+        /// the sounds; two rows (LineShuffler) of three portraits, each with its own two pictures and
+        /// its good click's animation (half a second).</summary>
+        static void HinaMatsuri(GameObject parent)
+        {
+            var go = Inactive(parent, "hina");
+            var controller = go.AddComponent<MinigameController>();
+            controller.Rounds = new[] { new Round { PortraitsToClick = 2, RoundTime = 10 }, new Round { PortraitsToClick = 3, RoundTime = 10 } };
+            controller.SelectedPortrait = Child(go, "hint").AddComponent<Image>();
+            controller.ProgressBar = Child(go, "time").AddComponent<Image>();
+            var particles = Inactive(go, "particles").AddComponent<ParticleSystem>();
+            particles.duration = 0.4f;
+            controller.PortraitSwapParticles = new[] { particles };
+            controller.ScoreChangeText = Inactive(go, "scoreChange").AddComponent<Text>();
+            var sounds = Array.ConvertAll(new[] { "good", "bad", "timer", "round" }, name => Child(go, name).AddComponent<AudioSource>());
+            controller.GoodClickSound = sounds[0];
+            controller.BadClickSound = sounds[1];
+            controller.TimerSound = sounds[2];
+            controller.RoundFinishSound = sounds[3];
+            for (int row = 0; row < 2; row++)
+            {
+                var line = Child(go, "row" + row);
+                for (int i = 0; i < 3; i++)
+                {
+                    var portrait = Child(line, "portrait" + i, typeof(SpriteRenderer), typeof(BoxCollider2D));
+                    portrait.transform.localPosition = new Vector3(200 * i, 300 * row, 0);
+                    var container = portrait.AddComponent<PortraitsContainer>();
+                    container.PossibleSprites = Sprites(2);
+                    container.ClickAnimationColor = Color.red;
+                    var animator = Inactive(portrait, "goodClick").AddComponent<Animator>();
+                    animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "NewAnimation", length = 0.5f } } };
+                }
+                line.AddComponent<LineShuffler>();
+            }
+            go.SetActive(true);
+        }
     }
 }

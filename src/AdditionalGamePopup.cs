@@ -157,7 +157,7 @@ public class AdditionalGamePopup : MonoBehaviour
 
     IEnumerator ShowShop(ShopManager.GameProduct purchase)
     {
-        MainMap mainMap = GameObject.FindGameObjectWithTag("MainUI").GetComponent<MainMap>();
+        MainMap mainMap = GetMainUI().mainMap;
 
         IEnumerator shop = mainMap.shop.BuyGold();
         while (shop.MoveNext())

@@ -238,5 +238,63 @@ namespace Game.Tests
             }
             go.SetActive(true);
         }
+
+        [Fact]
+        public void AGameOutOfItsFreeDaysAsksForAnAdBeforeItPlays()
+        {
+            WakeOnline();
+            Hina.timesPlayed = 3;
+            OpenIsland();
+            Assert.False(Popup.timer.transform.parent.gameObject.activeSelf);
+            var preGame = ToPreGame(Popup.demoPlayObject);
+            Assert.True(preGame.gameOfTheDayBadge.adsImage.enabled);
+            MinigameScene.Click(preGame.playButton);
+            Host.Frames((int)(Advertisement.AdLength / Host.frameTime) - 10);
+            Assert.Equal("additional", ActiveScene); // the ad is still playing
+            Assert.True(Host.RunUntil(HinaOpen, 400));
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void AGameIsBoughtForGoldAndTooLittleGoldOpensTheGoldShopWhosePackTheStoreSellsWhenPaid()
+        {
+            WakeOnline();
+            Hina.timesPlayed = 3;
+            OpenIsland();
+            var ui = UnityEngine.Object.FindObjectOfType<MainUI>();
+            var popup = Popup;
+            var player = PlayerManager.Instance;
+            int gold = player.GetGold();
+            Assert.True(gold < 100);
+            MinigameScene.Click(popup.buyObject.GetComponentInChildren<Button>());
+            Host.Frames(2);
+            Assert.Equal("Buy this game for gold?", ui.messageBox.text.text);
+            Press(ui.messageBox, "yes");
+
+            var shop = ui.mainMap.shop; // 50 gold is not enough: the gold shop opens
+            Assert.True(Await(() => shop.gameObject.activeSelf && !shop.loading.activeSelf));
+            Host.Frame();
+            var pack = shop.entriesContainer.GetComponentsInChildren<Shop2Entry>().Single(e => e.description.parameters[1] == "100");
+            UnityPurchasing.TestApprovePurchase("gold_small");
+            MinigameScene.Click(pack.buy);
+            Press(shop.messageBox, "ok");
+            Assert.Equal(gold + 100, player.GetGold());
+            MinigameScene.Click(MinigameScene.ButtonOf(shop, "close"));
+            Host.Frames(30);
+
+            Assert.Equal("Buy this game for gold?", ui.messageBox.text.text); // asked again, now with the gold
+            Press(ui.messageBox, "yes");
+            Assert.Equal("Thank you for your purchase!", ui.messageBox.text.text);
+            Press(ui.messageBox, "ok");
+            Assert.Equal(gold, player.GetGold());
+            Assert.True(Hina.IsBought);
+            Assert.True(popup.playObject.activeSelf && !popup.buyObject.activeSelf && !popup.demoPlayObject.activeSelf);
+
+            var preGame = ToPreGame(popup.playObject);
+            Assert.False(preGame.gameOfTheDayBadge.HasToWatchAd);
+            MinigameScene.Click(preGame.playButton);
+            Assert.True(Host.RunUntil(HinaOpen, 300));
+            Assert.Empty(Host.Errors);
+        }
     }
 }

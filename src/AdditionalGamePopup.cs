@@ -157,7 +157,7 @@ public class AdditionalGamePopup : MonoBehaviour
 
     IEnumerator ShowShop(ShopManager.GameProduct purchase)
     {
-        MainMap mainMap = GameObject.FindGameObjectWithTag("MainUI").GetComponent<MainMap>();
+        MainMap mainMap = GetMainUI().mainMap;
 
         IEnumerator shop = mainMap.shop.BuyGold();
         while (shop.MoveNext())
@@ -227,7 +227,7 @@ public class AdditionalGamePopup : MonoBehaviour
             }
         }
         playObject.SetActive(!canPlay);
-        playObject.GetComponentInChildren<Button>().interactable = !cannotAccessInternetTime;
+        playObject.GetComponentInChildren<Button>(true).interactable = !cannotAccessInternetTime;
         demoPlayObject.SetActive(canPlay && !cannotAccessInternetTime);
         disabledPlay.SetActive(cannotAccessInternetTime);
 

@@ -219,7 +219,9 @@ namespace Start
         /// messages badge; the buttons of the shop, messages, options and the way back; the
         /// progress indicator; the popups (pre-game, shop, messages, options, king of the island,
         /// system messages, message box) whose close buttons take the back button while they
-        /// show, the blocker and the game-of-the-day badge that game buttons copy.</summary>
+        /// show, the blocker and the game-of-the-day badge that game buttons copy; the buttons of
+        /// the achievements and the cloud save, its status icon and its watcher, which asks through
+        /// the message box.</summary>
         static void BuildMainUI()
         {
             var hud = new GameObject("MainUI") { tag = "MainUI" };
@@ -257,7 +259,37 @@ namespace Start
             ui.blocker = Inactive(hud, "blocker");
             ui.blocker.AddComponent<Image>();
             ui.gameOfTheDayBadge = Badge(Inactive(hud, "prefabs")).gameObject;
+            Button(hud, "achievements", map.ShowAchievementsUI);
+            var cloud = Button(hud, "cloud");
+            cloud.onClick.AddListener(cloud.gameObject.AddComponent<CloudButton>().Synchronize);
+            CloudIndicator(hud);
+            hud.AddComponent<CloudWatcher>().msgBox = ui.messageBox;
             hud.SetActive(true);
+        }
+
+        /// <summary>The cloud save's status icon (the map's, and a minigame summary's prefab): a
+        /// button with a sprite for each state, the spinner shown while it works and the hint popup
+        /// (hidden) with its action button.</summary>
+        public static SyncStatusIndicator CloudIndicator(GameObject parent)
+        {
+            var go = Inactive(parent, "cloudSync");
+            go.AddComponent<RectTransform>();
+            go.AddComponent<Image>();
+            var indicator = go.AddComponent<SyncStatusIndicator>();
+            go.AddComponent<Button>().onClick.AddListener(indicator.OnClicked);
+            indicator.disconnectedStatus = Sprite();
+            indicator.workingStatus = Sprite();
+            indicator.errorStatus = Sprite();
+            indicator.warningStatus = Sprite();
+            indicator.okStatus = Sprite();
+            indicator.workIndicator = Child(go, "working");
+            var hint = Inactive(go, "hint").AddComponent<HintPopup>();
+            hint.message = Text<TranslateText>(hint.gameObject, "message", "cloud", "error_info");
+            hint.actionObject = Button(hint.gameObject, "action", hint.DoAction).gameObject;
+            hint.actionText = Text<TranslateText>(hint.actionObject, "label", "cloud", "retry_action");
+            indicator.hintPopup = hint;
+            go.SetActive(true);
+            return indicator;
         }
 
         /// <summary>A popup's close button, which also takes the back button while the popup shows

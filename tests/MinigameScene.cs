@@ -153,7 +153,7 @@ namespace Game.Tests
             loader.messageBoxPrefab = MessageBox(prefabs, "messageBox").gameObject;
             loader.scoresPrefab = Scores(prefabs, "scores").gameObject;
             loader.scoresPrefab.SetActive(true);
-            loader.cloudSyncPrefab = Child(prefabs, "cloudSync", typeof(RectTransform), typeof(Image));
+            loader.cloudSyncPrefab = CloudIndicator(prefabs).gameObject;
 
             var elements = Child(go, "game_elementparent");
             var starter = Child(elements, "starter");

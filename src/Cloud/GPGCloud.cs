@@ -128,14 +128,13 @@ namespace Cloud
 			ResetSession();
 		}
 
+		/// <summary>
+		/// Signs in the game's way (OnlineAchievements), which connects the cloud again through
+		/// CloudSaveManager.Reconnect once signed in.
+		/// </summary>
 		public void Login()
 		{
-			PlayGamesPlatform.Instance.Authenticate((bool success) =>
-			{
-				Debug.LogFormat("GPGCloud: sign-in {0}", success);
-				if (success)
-					Initialize(fileChanged, conflict);
-			}, false);
+			OnlineAchievements.Instance.ReInit();
 		}
 
 		public void Retry()

@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games (GooglePlayGames.BasicApi.PlayGamesClientConfiguration): the client settings and their builder; the stand-in keeps no setting, since it never connects.
+// Stand-in for Google Play Games (GooglePlayGames.BasicApi.PlayGamesClientConfiguration): the client settings and their builder; the stand-in keeps no setting: saved games are always on.
 namespace GooglePlayGames.BasicApi
 {
     public struct PlayGamesClientConfiguration

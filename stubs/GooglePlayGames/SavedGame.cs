@@ -1,5 +1,10 @@
-// Stand-in for Google Play Games saved games (GooglePlayGames.BasicApi.SavedGame): with no one signed in, every request completes with AuthenticationError.
+// Stand-in for Google Play Games saved games (GooglePlayGames.BasicApi.SavedGame): each saved game of
+// the signed-in player is a file in their account's folder (PlayGamesPlatform.Player), its time the
+// file's; a saved game that was never written opens empty, dated 1970. Each commit replaces the
+// file, so two copies never meet and no conflict is ever raised. Every request of a player who is
+// not signed in completes with AuthenticationError.
 using System;
+using System.IO;
 
 namespace GooglePlayGames.BasicApi
 {
@@ -31,7 +36,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
     public delegate void ConflictCallback(IConflictResolver resolver, ISavedGameMetadata original, byte[] originalData, ISavedGameMetadata unmerged, byte[] unmergedData);
 
-    /// <summary>What a commit changes in the metadata; the stand-in commits nothing, so it keeps nothing.</summary>
+    /// <summary>What a commit changes in the metadata; the stand-in keeps no description.</summary>
     public struct SavedGameMetadataUpdate
     {
         public struct Builder
@@ -49,22 +54,64 @@ namespace GooglePlayGames.BasicApi.SavedGame
         void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
     }
 
-    /// <summary>The saved-game client of a player who is not signed in.</summary>
+    /// <summary>A saved game as it was opened (open until committed) or committed.</summary>
+    internal class SavedGameMetadata : ISavedGameMetadata
+    {
+        internal readonly string file;
+
+        public SavedGameMetadata(string file, bool open)
+        {
+            this.file = file;
+            IsOpen = open;
+            LastModifiedTimestamp = File.Exists(file) ? File.GetLastWriteTimeUtc(file) : new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        }
+
+        public bool IsOpen { get; internal set; }
+        public TimeSpan TotalTimePlayed { get { return TimeSpan.Zero; } }
+        public DateTime LastModifiedTimestamp { get; private set; }
+    }
+
     internal class SavedGameClient : ISavedGameClient
     {
+        readonly PlayGamesPlatform platform;
+
+        public SavedGameClient(PlayGamesPlatform platform) { this.platform = platform; }
+
         public void OpenWithManualConflictResolution(string filename, DataSource source, bool prefetchDataOnConflict, ConflictCallback conflictCallback, Action<SavedGameRequestStatus, ISavedGameMetadata> completedCallback)
         {
-            if (completedCallback != null) completedCallback(SavedGameRequestStatus.AuthenticationError, null);
+            PlayGamesPlatform.Later(() =>
+            {
+                if (!platform.IsAuthenticated()) completedCallback(SavedGameRequestStatus.AuthenticationError, null);
+                else completedCallback(SavedGameRequestStatus.Success, new SavedGameMetadata(PlayGamesPlatform.player.File("saved-" + filename), true));
+            });
         }
 
         public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
         {
-            if (completedCallback != null) completedCallback(SavedGameRequestStatus.AuthenticationError, null);
+            var game = (SavedGameMetadata)metadata;
+            PlayGamesPlatform.Later(() =>
+            {
+                if (!platform.IsAuthenticated()) completedCallback(SavedGameRequestStatus.AuthenticationError, null);
+                else if (!game.IsOpen) completedCallback(SavedGameRequestStatus.BadInputError, null);
+                else completedCallback(SavedGameRequestStatus.Success, File.Exists(game.file) ? File.ReadAllBytes(game.file) : new byte[0]);
+            });
         }
 
+        /// <summary>Writes the data and closes the saved game.</summary>
         public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
-            if (callback != null) callback(SavedGameRequestStatus.AuthenticationError, null);
+            var game = (SavedGameMetadata)metadata;
+            PlayGamesPlatform.Later(() =>
+            {
+                if (!platform.IsAuthenticated()) callback(SavedGameRequestStatus.AuthenticationError, null);
+                else if (!game.IsOpen) callback(SavedGameRequestStatus.BadInputError, null);
+                else
+                {
+                    File.WriteAllBytes(game.file, updatedBinaryData);
+                    game.IsOpen = false;
+                    callback(SavedGameRequestStatus.Success, new SavedGameMetadata(game.file, false));
+                }
+            });
         }
     }
 }

@@ -85,7 +85,8 @@ namespace UnityEngine
             return condition();
         }
 
-        /// <summary>Destroys every object and starts the clock anew, as a fresh start of the player.</summary>
+        /// <summary>Destroys every object and starts the clock anew, as a fresh start of the player (with a
+        /// new Play Games player, PlayGamesPlatform.player).</summary>
         public static void Reset()
         {
             foreach (var go in roots.ToArray()) DestroyNow(go);
@@ -95,6 +96,7 @@ namespace UnityEngine
             SceneManager.Reset();
             Input.Reset();
             Layers.Reset();
+            GooglePlayGames.PlayGamesPlatform.Reset();
             BuildScene = null;
         }
 

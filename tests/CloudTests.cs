@@ -13,7 +13,11 @@ namespace Game.Tests
     public class CloudTests : IDisposable
     {
         public CloudTests() { GameHost.FreshInstall(); }
-        public void Dispose() { GameHost.Restart(); }
+        public void Dispose()
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            GameHost.Restart();
+        }
 
         static string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
 
@@ -45,7 +49,7 @@ namespace Game.Tests
         }
 
         /// <summary>BLO played from the map to its summary with that score, and back to the map.</summary>
-        static Summary PlayBlo(int score, Action<Summary> onSummary = null)
+        static void PlayBlo(int score, Action<Summary> onSummary = null)
         {
             MinigameScene.Play("BLO", null).ChangeScore(score);
             var summary = MinigameScene.RunToSummary();
@@ -53,8 +57,10 @@ namespace Game.Tests
             MinigameScene.Click(MinigameScene.ButtonOf(summary, "close"));
             Assert.True(Host.RunUntil(() => ActiveScene == "main" && UI != null, 300));
             Host.Frames(3);
-            return summary;
         }
+
+        /// <summary>The map's cloud button.</summary>
+        static void Synchronize() { MinigameScene.Click(UI.transform.Find("cloud").GetComponent<Button>()); }
 
         /// <summary>Answers the cloud watcher's question with yes, once it asks.</summary>
         static void TakeTheCloudSave()
@@ -70,8 +76,15 @@ namespace Game.Tests
         public void ProgressSavedToTheCloudComesBackOnAnotherDevice()
         {
             PlayBlo(260, summary => Assert.True(Shows(summary, i => i.okStatus))); // saved as the game ended
-            MinigameScene.Click(UI.transform.Find("cloud").GetComponent<Button>());
+            Application.internetReachability = NetworkReachability.NotReachable;
+            Synchronize();
             Assert.True(Host.RunUntil(() => Shows(UI, i => i.workingStatus), 3));
+            Assert.True(Host.RunUntil(() => Shows(UI, i => i.warningStatus), 30));
+            var icon = UI.GetComponentInChildren<SyncStatusIndicator>();
+            MinigameScene.Click(icon.GetComponent<Button>());
+            Assert.StartsWith("No internet connection", icon.hintPopup.message.GetComponent<Text>().text);
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Synchronize();
             Assert.True(Host.RunUntil(() => Shows(UI, i => i.okStatus), 30));
 
             AnotherDevice();
@@ -80,6 +93,84 @@ namespace Game.Tests
             TakeTheCloudSave();
             Assert.Equal(260, Blo.highScore);
             Assert.Equal(2, Blo.totalStars);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void NewerProgressOnTheDeviceWinsOverTheCloudSaveWhenThePlayerSignsIn()
+        {
+            PlayBlo(150); // one star, in the cloud
+            AnotherDevice(signInFails: true);
+            PlayBlo(260, summary => Assert.True(Shows(summary, i => i.disconnectedStatus))); // kept here only, and it says so
+
+            PlayGamesPlatform.player.signInFails = false;
+            MinigameScene.Click(UI.GetComponentInChildren<SyncStatusIndicator>().GetComponent<Button>()); // signs in
+            Assert.True(Host.RunUntil(() => Shows(UI, i => i.workingStatus), 20)); // the cloud's copy read
+            Host.Frames(50); // and weighed
+            Assert.True(Shows(UI, i => i.okStatus));
+            Assert.False(UI.messageBox.gameObject.activeSelf); // the cloud's copy is older: no question
+            Assert.Equal(260, Blo.highScore);
+            Synchronize(); // this device's progress to the cloud
+            Host.Frames(30);
+
+            AnotherDevice();
+            OpenMap();
+            TakeTheCloudSave();
+            Assert.Equal(260, Blo.highScore);
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>The ids of the achievements that the player's account holds.</summary>
+        static string[] Achievements()
+        {
+            UnityEngine.SocialPlatforms.IAchievement[] achievements = null;
+            Social.Active.LoadAchievements(a => achievements = a);
+            Assert.True(Host.RunUntil(() => achievements != null, 10));
+            return achievements.Where(a => a.completed).Select(a => a.id).ToArray();
+        }
+
+        static void ShowAchievements() { MinigameScene.Click(UI.transform.Find("achievements").GetComponent<Button>()); }
+
+        [Fact]
+        public void AnAchievementThatAGameGrantsIsKeptAndTheMapsButtonShowsTheList()
+        {
+            PlayBlo(1000); // three stars
+            Assert.Equal(new[] { "ACHIEVEMENT_ID_ONE_GAME_3_STARS" }, Achievements());
+            ShowAchievements();
+            Assert.Equal(1, PlayGamesPlatform.Instance.achievementsUIShown);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void AfterAFailedSignInAnUnlockTriesNoSignInTheAchievementsButtonSignsIn()
+        {
+            PlayGamesPlatform.player.signInFails = true;
+            OpenMap();
+            PlayGamesPlatform.player.signInFails = false;
+            OnlineAchievements.Instance.UnlockAchievement((int)OnlineAchievements.Achievement.DailyAward);
+            Host.Frames(20);
+            Assert.False(PlayGamesPlatform.Instance.IsAuthenticated());
+
+            ShowAchievements();
+            Host.Frames(20);
+            Assert.Equal(1, PlayGamesPlatform.Instance.achievementsUIShown);
+            Assert.Empty(Achievements()); // the unlock while signed out was dropped
+            OnlineAchievements.Instance.UnlockAchievement((int)OnlineAchievements.Achievement.DailyAward);
+            Host.Frames(20);
+            Assert.Equal(new[] { "ACHIEVEMENT_ID_DAILY_AWARD" }, Achievements());
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void ANewHighScoreIsReportedToItsGamesLeaderboard()
+        {
+            PlayBlo(260);
+            var board = OnlineAchievements.Instance.CreateLeaderboardForGame(Blo);
+            bool? loaded = null;
+            board.LoadScores(ok => loaded = ok);
+            Assert.True(Host.RunUntil(() => loaded == true, 10));
+            Assert.Equal("LEADERBOARD_ID_BLO", board.id);
+            Assert.Equal(260, board.localUserScore.value);
             Assert.Empty(Host.Errors);
         }
     }

@@ -1,8 +1,8 @@
 // Stand-in for Google Play Games saved games (GooglePlayGames.BasicApi.SavedGame): each saved game of
 // the signed-in player is a file in their account's folder (PlayGamesPlatform.Player), its time the
-// file's; a saved game that was never written opens empty, dated 1970. Each commit replaces the
-// file, so two copies never meet and no conflict is ever raised. Every request of a player who is
-// not signed in completes with AuthenticationError.
+// file's (the time of the commit); a saved game that was never written opens empty, dated 1970.
+// Each commit replaces the file, so two copies never meet and no conflict is ever raised. Every
+// request of a player who is not signed in completes with AuthenticationError.
 using System;
 using System.IO;
 
@@ -97,10 +97,11 @@ namespace GooglePlayGames.BasicApi.SavedGame
             });
         }
 
-        /// <summary>Writes the data and closes the saved game.</summary>
+        /// <summary>Writes the data and closes the saved game; its time is the time of the commit.</summary>
         public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
             var game = (SavedGameMetadata)metadata;
+            var committed = DateTime.UtcNow;
             PlayGamesPlatform.Later(() =>
             {
                 if (!platform.IsAuthenticated()) callback(SavedGameRequestStatus.AuthenticationError, null);
@@ -108,6 +109,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 else
                 {
                     File.WriteAllBytes(game.file, updatedBinaryData);
+                    File.SetLastWriteTimeUtc(game.file, committed);
                     game.IsOpen = false;
                     callback(SavedGameRequestStatus.Success, new SavedGameMetadata(game.file, false));
                 }

@@ -189,7 +189,22 @@ namespace Start
                 Children(stars, "star", 3);
             }
             if (data.GetNextIsland() == null) ComingSoon(go);
+            KingButton(go);
             go.SetActive(true);
+        }
+
+        /// <summary>The island's king button: the king's avatar (or the icons of no king and of a
+        /// signed-out player) with his score and crown.</summary>
+        static void KingButton(GameObject part)
+        {
+            var go = Button(part, "king").gameObject;
+            var king = go.AddComponent<ShowKingButton>();
+            king.LoggedOutIcon = Sprite();
+            king.NoKingIcon = Sprite();
+            king.DefaultAvatars = Sprites(3);
+            king.scoreText = Label(go, "score");
+            king.kingObject = Child(go, "crown");
+            king.loadingObject = Inactive(go, "loading");
         }
 
         /// <summary>The board that tells when the next island comes: the text of the days left, the
@@ -217,7 +232,7 @@ namespace Start
 
         /// <summary>The MainUI object (MainUI and MainMap): gold, lives, the life timer and the
         /// messages badge; the buttons of the shop, messages, options and the way back; the
-        /// progress indicator; the popups (pre-game, shop, messages, options, king of the island,
+        /// progress and download indicators; the popups (pre-game, shop, messages, options, king of the island,
         /// system messages, message box) whose close buttons take the back button while they
         /// show, the blocker and the game-of-the-day badge that game buttons copy; the buttons of
         /// the achievements and the cloud save, its status icon and its watcher, which asks through
@@ -236,6 +251,7 @@ namespace Start
             Button(hud, "buyLifes", map.BuyLifes);
             Button(hud, "showMessages", map.ShowMessages);
             Button(hud, "showOptions", map.ShowOptions);
+            FacebookButton(hud, hud);
             var back = Button(hud, "back");
             back.onClick.AddListener(back.gameObject.AddComponent<ReturnToSplashScreenButton>().ReturnToSplashScreen);
             back.gameObject.AddComponent<BackButtonHandler>();
@@ -244,6 +260,7 @@ namespace Start
             map.progressIndicator = progress.AddComponent<IslandProgressIndicator>();
             map.progressIndicator.progressText = Label(progress, "text");
             map.progressIndicator.progressBar = Child(progress, "bar").AddComponent<Image>();
+            DownloadIndicator(hud);
 
             ui.preGamePopup = PreGamePopup(hud).gameObject;
             ui.messageBox = MessageBox(hud, "messageBox");
@@ -292,6 +309,35 @@ namespace Start
             return indicator;
         }
 
+        /// <summary>A Facebook sign-in button (its icons blank), which tells notifyObject when the
+        /// status changes.</summary>
+        public static FBButton FacebookButton(GameObject parent, GameObject notifyObject)
+        {
+            var button = Button(parent, "facebook");
+            var facebook = button.gameObject.AddComponent<FBButton>();
+            facebook.notifyObject = notifyObject;
+            facebook.LoginIco = Sprite();
+            facebook.LogoutIco = Sprite();
+            button.onClick.AddListener(facebook.Click);
+            return facebook;
+        }
+
+        /// <summary>The background downloads' icon, a button that toggles its hint popup (the text
+        /// and the action button, which the hint's DoAction runs).</summary>
+        static void DownloadIndicator(GameObject parent)
+        {
+            var button = Button(parent, "download");
+            var indicator = button.gameObject.AddComponent<DownloadIndicator>();
+            button.onClick.AddListener(indicator.OnClicked);
+            indicator.workingImage = Sprite();
+            indicator.errorImage = Sprite();
+            indicator.workIndicator = Child(button.gameObject, "working");
+            var hint = indicator.hintPopup = Inactive(parent, "downloadHint").AddComponent<HintPopup>();
+            hint.message = Text<ParametrizedTranslateText>(hint.gameObject, "message", "common", "downloading");
+            hint.actionObject = Button(hint.gameObject, "action", hint.DoAction).gameObject;
+            hint.actionText = Text<TranslateText>(hint.actionObject, "label", "common", "ok");
+        }
+
         /// <summary>A popup's close button, which also takes the back button while the popup shows
         /// (before the map's own; a message box before the popup that it shows over).</summary>
         static Button Close(GameObject popup, Action close, int priority = 1)
@@ -334,14 +380,15 @@ namespace Start
             return popup;
         }
 
-        /// <summary>The shop (the map's and a minigame's): its gold and lives tabs with the entries'
-        /// prefabs (each with its promotion tag), the gold tab's promo code, the headers, the reward
-        /// popup and the gold display.</summary>
+        /// <summary>The shop (the map's and a minigame's): its gold and lives tabs (the lives' with the
+        /// button that asks friends for lives) with the entries' prefabs (each with its promotion tag),
+        /// the gold tab's promo code, the headers, the reward popup and the gold display.</summary>
         public static Shop2 Shop(GameObject parent)
         {
             var go = Child(parent, "shop");
             var shop = go.AddComponent<Shop2>();
             shop.tabs = new[] { Tab(go, "gold"), Tab(go, "lifes") };
+            Button(shop.tabs[1].content[0], "askFriends", shop.BegForLifes);
             shop.timerText = Label(go, "timer");
             shop.noMoreLifeHeader = Child(go, "noMoreLifesHeader");
             shop.normalHeader = Child(go, "header");
@@ -349,12 +396,13 @@ namespace Start
             var prefabs = Inactive(go, "prefabs");
             shop.goldEntryPrefab = ShopEntry(prefabs, "goldEntry");
             shop.lifeEntryPrefab = ShopEntry(prefabs, "lifeEntry");
-            shop.rewardedPrefab = Child(go, "rewarded");
+            shop.rewardedPrefab = Button(go, "rewarded", shop.ShowRewardVideo).gameObject;
             Text<ParametrizedTranslateText>(shop.rewardedPrefab, "text", "shop", "watch");
             shop.loading = Child(go, "loading");
             shop.lockObject = Child(go, "lock");
             shop.rewardPopup = Inactive(go, "rewardPopup");
             shop.rewardText = Text<ParametrizedTranslateText>(shop.rewardPopup, "text", "shop", "reward");
+            Button(shop.rewardPopup, "ok", () => shop.rewardPopup.SetActive(false));
             var gold = Child(go, "gold");
             gold.AddComponent<Animator>();
             shop.goldText = Label(gold, "text");
@@ -417,7 +465,7 @@ namespace Start
         }
 
         /// <summary>The options popup (hidden): the options tab with the music, sounds and hd switches and
-        /// the language, and the notifications tab.</summary>
+        /// the language, and the notifications tab (from an entry prefab with its label and switch).</summary>
         public static OptionsPopup Options()
         {
             var go = new GameObject("OptionsPopup");
@@ -428,11 +476,16 @@ namespace Start
             options.tabs = new[] { Tab(go, "options"), Tab(go, "notifications") };
             options.tabs[0].content = new[] { fixedOptions };
             options.contentObject = content;
-            options.notificationEntryPrefab = Inactive(go, "notificationEntry");
+            var entry = Child(Inactive(go, "prefabs"), "notificationEntry");
+            Text<TranslateText>(entry, "label", "common", "DailyAwards");
+            Child(entry, "toggle").AddComponent<Toggle>();
+            options.notificationEntryPrefab = entry;
             options.languageName = Label(fixedOptions, "language");
             Switch(fixedOptions, "music", options.OnMusicChanged);
             Switch(fixedOptions, "sounds", options.OnSoundsChanged);
             Switch(fixedOptions, "hd", options.OnHDChanged);
+            var stayInTouch = Button(fixedOptions, "stayInTouch").gameObject.AddComponent<FBStayInTouch>();
+            stayInTouch.GetComponent<Button>().onClick.AddListener(() => stayInTouch.OpenURL("https://www.facebook.com/"));
             Close(go, options.Close);
             return options;
         }
@@ -462,8 +515,8 @@ namespace Start
             messages.acceptButton = Button(Child(go, "accept"), "button", messages.AcceptItems);
             messages.entriesContainer = (RectTransform)Child(go, "entries", typeof(RectTransform)).transform;
             var prefabs = Inactive(go, "prefabs");
-            messages.begEntryPrefab = Child(prefabs, "begEntry");
-            messages.lifeEntryPrefab = Child(prefabs, "lifeEntry");
+            messages.begEntryPrefab = RequestEntry(prefabs, "begEntry", "beg_entry");
+            messages.lifeEntryPrefab = RequestEntry(prefabs, "lifeEntry", "life_entry");
             var entry = Child(prefabs, "message").AddComponent<SystemMessageEntry>();
             entry.icon = Child(entry.gameObject, "icon").AddComponent<Image>();
             entry.title = Label(entry.gameObject, "title");
@@ -477,8 +530,24 @@ namespace Start
             return messages;
         }
 
+        /// <summary>A friend's request in the messages window: the sender's avatar, the text naming
+        /// him and the toggle that selects it (on).</summary>
+        static GameObject RequestEntry(GameObject prefabs, string name, string entry)
+        {
+            var go = Child(prefabs, name);
+            var item = go.AddComponent<FBItemEntry>();
+            item.avatarImage = Child(go, "avatar").AddComponent<Image>();
+            item.text = Text<ParametrizedTranslateText>(go, "text", "messages", entry);
+            item.toggle = Child(go, "toggle").AddComponent<Toggle>();
+            item.toggle.isOn = true;
+            item.loading = Inactive(go, "loading");
+            return go;
+        }
+
         /// <summary>The king of the island popup: its content (the first child) with one part for
-        /// each state, and the friends' scores of the island.</summary>
+        /// each state (signed out, with the Facebook button; the player is king, with the reward;
+        /// another king; no king; downloading), the others hidden at first, and the friends' scores
+        /// of the island.</summary>
         static KingOfTheIsland King(GameObject parent)
         {
             var go = Inactive(parent, "kingOfTheIsland");
@@ -486,7 +555,44 @@ namespace Start
             var king = go.AddComponent<KingOfTheIsland>();
             var content = Child(go, "content");
             king.popupContents = Children(content, "state", 5);
+            for (int i = 1; i < 5; i++) king.popupContents[i].SetActive(false);
             king.notLoggedObjects = king.kingObjects = king.otherKingObjects = king.noKingObjects = king.downloadingKingObjets = new GameObject[0];
+            FacebookButton(king.popupContents[0], go);
+
+            var part = king.popupContents[1];
+            king.rewardText = Label(Child(part, "reward"), "text");
+            king.competitorsText = Text<ParametrizedTranslateText>(part, "competitors", "king", "competitors");
+            king.totalKingTime = Text<ParametrizedTranslateText>(part, "days", "king", "days");
+            king.kingRewardText = Text<TranslateText>(part, "rewardInfo", "king", "morefriends");
+            king.kingRewardButton = Button(part, "collect");
+            king.PlayerNameText = Label(part, "name");
+            king.PlayerAvatar = Child(part, "avatar").AddComponent<Image>();
+            king.CollectObject = Child(part, "collectPart");
+            king.SyncObject = Child(part, "syncPart");
+            king.SyncButtonKing = Button(king.SyncObject, "sync", king.Sync);
+            king.KingSyncIndicator = Child(king.SyncObject, "indicator").AddComponent<Animator>();
+
+            part = king.popupContents[2];
+            king.OtherKingNameText = Label(part, "king");
+            king.OtherKingAvatar = Child(part, "kingAvatar").AddComponent<Image>();
+            king.OtherKingPlayerAvatar = Child(part, "playerAvatar").AddComponent<Image>();
+            king.OtherKingRankText = Label(part, "rank");
+            king.otherKingPlayerRanked = Child(part, "ranked");
+            king.OtherKingPlayerNameText = Label(king.otherKingPlayerRanked, "name");
+            king.OtherKingScoreDiffText = Label(king.otherKingPlayerRanked, "diff");
+            king.otherKingPlayerNotRanked = Child(part, "notRanked");
+            king.OtherKingPlayerNotRankedText = Text<ParametrizedTranslateText>(king.otherKingPlayerNotRanked, "games", "king", "games_to_play");
+            king.OtherKingSyncContent = Child(king.otherKingPlayerNotRanked, "sync");
+            king.OtherKingSyncButton = Button(king.OtherKingSyncContent, "button", king.Sync);
+            king.OtherKingSyncIndicator = Child(king.OtherKingSyncContent, "indicator").AddComponent<Animator>();
+
+            part = king.popupContents[3];
+            king.NoKingProgressText = Text<ParametrizedTranslateText>(part, "games", "king", "games_to_play");
+            king.NoKingSyncContent = Child(part, "sync");
+            king.NoKingSyncButton = Button(king.NoKingSyncContent, "button", king.Sync);
+            king.NoKingSyncIdicator = Child(king.NoKingSyncContent, "indicator").AddComponent<Animator>();
+
+            king.defaultAvatars = Sprites(3);
             king.infoText = Child(content, "info");
             king.friendsScores = Scores(go, "scores");
             Close(content, king.ClosePopup);
@@ -519,6 +625,21 @@ namespace Start
             return badge;
         }
 
+        /// <summary>The scores board's tips (hidden until the board shows them instead of scores): a tip
+        /// from the translations' "tips" group with its icon; a tap shows another.</summary>
+        static GameObject Tips(GameObject parent)
+        {
+            var go = Inactive(parent, "tips");
+            var tips = go.AddComponent<TipsRotator>();
+            tips.tipsGroup = "tips";
+            tips.icons = Array.ConvertAll(new[] { "lives", "stars", "gold" }, name => { var icon = Sprite(); icon.name = name; return icon; });
+            tips.targetIcon = Child(go, "icon").AddComponent<Image>();
+            tips.targetText = Text<TranslateText>(go, "text", "tips", "");
+            tips.allowUserChange = true;
+            tips.animationOffset = new Vector3(0, -200, 0);
+            return go;
+        }
+
         public static RankProgress Rank(GameObject parent)
         {
             var go = Child(parent, "rank");
@@ -537,8 +658,9 @@ namespace Start
             go.AddComponent<RectTransform>();
             go.AddComponent<ScrollRect>();
             var scores = go.AddComponent<FriendsScores>();
-            scores.entryPrefab = Inactive(go, "entry_vert");
-            scores.dividePrefab = Inactive(go, "divide");
+            var prefabs = Inactive(go, "prefabs");
+            scores.entryPrefab = FriendEntry(prefabs);
+            scores.dividePrefab = Child(prefabs, "divide");
             scores.entriesContainer = Child(go, "entries");
             scores.buttonsObject = Child(go, "buttons");
             scores.scoreButtonsObject = Child(go, "scoreButtons");
@@ -546,14 +668,77 @@ namespace Start
             Button(scores.scoreButtonsObject, "local");
             scores.loading = Child(go, "loading");
             scores.facebookObject = Child(go, "facebook");
-            Text<ParametrizedTranslateText>(scores.facebookObject, "reward", "social", "fb_connect");
-            scores.tipsObject = Child(go, "tips");
+            Text<ParametrizedTranslateText>(scores.facebookObject, "reward", "facebook", "fb_connect");
+            FacebookButton(scores.facebookObject, go);
+            scores.tipsObject = Tips(go);
             scores.firstObject = Child(go, "first");
-            scores.avatars = Sprites(2);
+            scores.avatars = Sprites(3);
             scores.facebookInvite = Child(go, "invite");
             scores.facebookInvite.AddComponent<LayoutElement>();
-            Button(scores.facebookInvite, "button");
+            var invite = Button(scores.facebookInvite, "button");
+            invite.onClick.AddListener(invite.gameObject.AddComponent<FBInviteButton>().InviteFriends);
             return scores;
+        }
+
+        /// <summary>A minigame scene's share camera: the picture of a score that it renders (the game's
+        /// icon, which loads as the picture is taken, the rank, the score and the game's name over
+        /// its background), hidden but while it takes it.</summary>
+        public static ShareCamera ShareCamera()
+        {
+            var go = new GameObject("shareCamera", typeof(Camera));
+            go.GetComponent<Camera>().enabled = false;
+            var camera = go.AddComponent<ShareCamera>();
+            camera.screenshotWidth = 600;
+            camera.screenshotHeight = 315;
+            camera.targetObject = Inactive(go, "background").AddComponent<SpriteRenderer>();
+            ((SpriteRenderer)camera.targetObject).sprite = Sprite();
+            var icon = Inactive(go, "icon");
+            icon.AddComponent<SpriteRenderer>();
+            camera.icon = icon.AddComponent<ShareGameIcon>();
+            camera.icon.pixelsPerUnit = 100;
+            camera.rankIcon = Inactive(go, "rank").AddComponent<SpriteRenderer>();
+            camera.ranks = Sprites(11);
+            camera.score = Inactive(go, "score").AddComponent<TextMesh>();
+            var name = Inactive(go, "name");
+            name.AddComponent<TextMesh>();
+            camera.gameName = name.AddComponent<TranslateTextMesh>();
+            camera.gameName.group = "games_names";
+            camera.onTakeScreenshot = new Button.ButtonClickedEvent();
+            camera.onTakeScreenshot.AddListener(camera.icon.LoadImage);
+            return camera;
+        }
+
+        /// <summary>The summary's share button, on its new high score's badge: its share is the share
+        /// camera's picture of the game's score.</summary>
+        public static ShareButton ShareButton(Summary summary, ShareCamera camera)
+        {
+            var go = Inactive(summary.newHighscoreBadge.gameObject, "share");
+            go.AddComponent<Image>();
+            go.AddComponent<Button>();
+            var share = go.AddComponent<ShareButton>();
+            share.canShare = true;
+            share.buttonText = Text<TranslateText>(go, "label", "facebook", "share");
+            share.onShare = new Button.ButtonClickedEvent();
+            share.onShare.AddListener(() => camera.ShareScore(IslandsManager.Instance.currentGame, IslandsManager.Instance.currentGame.score));
+            go.SetActive(true);
+            return share;
+        }
+
+        /// <summary>A row of the friends' scores: the place and name, the score, the avatar, the king's
+        /// crown and the button that sends the friend a life (or the one that shows it was sent).</summary>
+        static GameObject FriendEntry(GameObject prefabs)
+        {
+            var go = Child(prefabs, "entry_vert");
+            var entry = go.AddComponent<FriendEntry>();
+            entry.nameText = Label(go, "name");
+            entry.scoreText = Label(go, "score");
+            entry.avatar = Child(go, "avatar").AddComponent<Image>();
+            entry.sendButton = Button(go, "send", entry.SendLife);
+            entry.disabledButton = Child(go, "sent");
+            entry.kingCrown = Child(go, "crown");
+            entry.loading = Inactive(go, "loading");
+            entry.avatarLoading = Inactive(go, "avatarLoading");
+            return go;
         }
 
         public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }

@@ -92,7 +92,8 @@ namespace UnityEngine
             foreach (var mb in Behaviours()) if (Alive(mb)) Call(mb, "OnApplicationPause", paused);
         }
 
-        /// <summary>Destroys every object and starts the clock anew, as a fresh start of the player.</summary>
+        /// <summary>Destroys every object and starts the clock anew, as a fresh start of the player (with a
+        /// new Play Games player, PlayGamesPlatform.player).</summary>
         public static void Reset()
         {
             foreach (var go in roots.ToArray()) DestroyNow(go);
@@ -105,6 +106,7 @@ namespace UnityEngine
             Application.Reset();
             Screen.Reset();
             AndroidDevice.Reset();
+            GooglePlayGames.PlayGamesPlatform.Reset();
             BuildScene = null;
         }
 

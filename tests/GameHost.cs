@@ -30,17 +30,24 @@ namespace Game.Tests
             Resources.folder = Path.Combine(AppContext.BaseDirectory, "Resources");
             Host.Reset();
             UnityEngine.Random.InitState(0); // the same draws in every run, whatever ran before
-            var types = typeof(UberManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
-                .Concat(new[] { typeof(SimpleManager<SceneManager>), typeof(SimpleManager<DownloadManager>) });
+            // Each type of the game, and the generic bases it closes (SimpleManager<SceneManager>, …):
+            // a static field that holds one of its own kind goes.
+            var types = typeof(UberManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters);
+            types = types.Concat(types.SelectMany(t => BaseTypes(t).Where(b => b.IsConstructedGenericType))).Distinct();
             foreach (var type in types)
-                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                    if (!field.IsInitOnly && !field.IsLiteral && (field.FieldType == type || (field.FieldType.IsAssignableFrom(type) || type.IsAssignableFrom(field.FieldType)) && field.Name == "instance"))
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                    if (!field.IsInitOnly && !field.IsLiteral && (type.IsAssignableFrom(field.FieldType) || field.FieldType.IsAssignableFrom(type) && field.Name == "instance"))
                         field.SetValue(null, null);
             // The server SDK's connection and sign-in state, which a new process starts without.
             foreach (var type in new[] { typeof(ServerSDK.SDK), typeof(ServerSDK.User) })
                 foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                     if (!field.IsInitOnly && !field.IsLiteral)
                         field.SetValue(null, field.FieldType.IsValueType || field.FieldType.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(field.FieldType) : null);
+        }
+
+        static System.Collections.Generic.IEnumerable<Type> BaseTypes(Type type)
+        {
+            for (var b = type.BaseType; b != null; b = b.BaseType) yield return b;
         }
 
         /// <summary>A first start: no save on the device.</summary>

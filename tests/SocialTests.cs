@@ -2,9 +2,7 @@
 // loopback port: sign-in from the map, invites, lives between friends, friends' scores, the king of
 // the island and sharing.
 using System;
-using System.Collections;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Facebook.Unity;
 using UnityEngine;

@@ -21,9 +21,6 @@ public class TimeUpdate : MonoBehaviour
 	private void SetTime()
 	{
         var data = IslandsManager.Instance.currentGame;
-        // Each frame's delta is taken off the current game's remaining time here, clamped at zero,
-        // so this display is what counts the time down.
-        data.remainingTime = Mathf.Max(0, data.remainingTime - Time.deltaTime);
 
 		var time = data.remainingTime;	
 		int m = (int)(time / 60);

@@ -116,6 +116,7 @@ namespace Game.Tests
             float paused = game.RemainingTime;
             Host.Frames(100);
             Assert.Equal(paused, game.RemainingTime);
+            Assert.Equal("0:" + (int)paused, game.pausePopup.transform.Find("time").GetComponent<UnityEngine.UI.Text>().text);
 
             Press(game.pausePopup.transform, "resume");
             Host.Frames(50);

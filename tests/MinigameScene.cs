@@ -285,6 +285,7 @@ namespace Game.Tests
             Child(buttons, "space1").AddComponent<VisibleInOrientation>().orientation = VisibleInOrientation.Orientation.Horizontal;
             Child(buttons, "space2").AddComponent<VisibleInOrientation>().orientation = VisibleInOrientation.Orientation.Vertical;
             pause.BackToMapButton = Button(buttons, "map");
+            Start.Scenes.Label(go, "time").gameObject.AddComponent<TimeUpdate>();
             var question = Child(buttons, "question");
             var layout = question.AddComponent<LayoutElement>();
             layout.minWidth = 400;

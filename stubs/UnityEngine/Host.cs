@@ -67,6 +67,7 @@ namespace UnityEngine
             Time.deltaTime = frameDelta;
 
             Send("Update");
+            Animator.UpdateExits();
             RunInvokes();
             RunCoroutines(c => Ready(c));
             Send("LateUpdate");
@@ -159,6 +160,7 @@ namespace UnityEngine
 
         static void Activate(Component c)
         {
+            (c as Animator)?.WatchExits();
             var mb = c as MonoBehaviour;
             if (mb == null || mb.destroyed) return;
             if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake", null); }

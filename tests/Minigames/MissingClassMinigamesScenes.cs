@@ -581,6 +581,12 @@ namespace Game.Tests
             game.fish1 = Child(root, "fish1");
             game.fish2 = Child(root, "fish2");
             game.collectAnim = Child(root, "collect", typeof(SpriteRenderer)).AddComponent<Animator>();
+            game.collectAnim.runtimeAnimatorController = new RuntimeAnimatorController
+            {
+                animationClips = new[] { new AnimationClip { name = "collect", length = 0.5f } },
+                exits = { { "collect", "collected" } },
+                behaviours = { { "collected", new StateMachineBehaviour[] { new DisableSpriteOnStateEnter() } } },
+            };
             game.audioOcto = root.AddComponent<AudioSource>();
             game.clipShield = Clip("shield"); game.clipWall = Clip("wall"); game.clipGold = Clip("gold");
             game.clipSuperJump = Clip("superJump"); game.clipEnd = Clip("end");

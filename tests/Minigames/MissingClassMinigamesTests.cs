@@ -402,6 +402,10 @@ namespace Game.Tests
             Assert.Equal(100, game.GetScore());
             Assert.False(coin.activeSelf);
             Assert.DoesNotContain(coin, bc.gold);
+            var sparkle = bc.collectAnim.GetComponent<SpriteRenderer>();
+            Assert.True(sparkle.enabled);
+            Host.Frames(30); // the collect clip's half second
+            Assert.False(sparkle.enabled);
 
             octopus.SendMessage("OnCollisionEnter2D", new Collision2D(bc.barriersLeft[0].GetComponent<Collider2D>()));
             Assert.True(game.isRunning); // the death clip plays for 1.5 s first

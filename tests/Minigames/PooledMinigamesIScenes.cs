@@ -371,6 +371,12 @@ namespace Game.Tests
             Box(dropped, 20, 20);
             game.droppedGoldPool = Pool(root, "droppedGolds", dropped);
             game.explosion = Child<Animator>(elements, "explosion");
+            game.explosion.runtimeAnimatorController = new RuntimeAnimatorController
+            {
+                animationClips = new[] { new AnimationClip { name = "explosion", length = 0.5f } },
+                exits = { { "explosion", "exploded" } },
+                behaviours = { { "exploded", new StateMachineBehaviour[] { new DisableGameObjectOnStateEnter() } } },
+            };
             game.points = Child<Text>(elements, "points");
             game.pointsParticle = Particles(elements, "pointsParticle");
             foreach (var sound in new[] { "sparks", "trolley", "volcano", "tracks" })
@@ -602,6 +608,10 @@ namespace Game.Tests
                 belt.trashCans[i] = trash;
             }
             var item = Prefab(prefabs, "item", typeof(Animator), typeof(CircleCollider2D));
+            item.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController
+            {
+                behaviours = { { "idle", new StateMachineBehaviour[] { new ClearFlagsBehaviour { flagsToClear = new[] { "splash" } } } } },
+            };
             ((CircleCollider2D)item.GetComponent<Collider2D>()).radius = 50;
             var beltItem = item.AddComponent<LW_BeltItem>();
             beltItem.iconRenderer = Child<SpriteRenderer>(item, "icon");

@@ -1,7 +1,9 @@
 // Stand-in for Unity's UnityEngine.Animator: holds its parameters (bools, floats, integers), the
 // state each layer last played (by Play; the first layer starts in the state of the controller's
 // first clip) with its normalized time, which runs with game time (Time.time) times speed over the
-// state's clip length, and the layer weights. It applies no animation and runs no transitions.
+// state's clip length, and the layer weights. It applies no animation; of the transitions it runs only
+// the controller's exits (a state's clip played through), in the host's frames, and on entering and
+// leaving a state it calls the state machine behaviours of the controller's states.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,9 +27,13 @@ namespace UnityEngine
         [NonSerialized] readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         [NonSerialized] readonly List<Layer> layerStates = new List<Layer>();
         [NonSerialized] float lastTime;
+        // The animators whose state has an exit, moved on by the host each frame.
+        static readonly List<Animator> exiting = new List<Animator>();
         float speedValue = 1f;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        RuntimeAnimatorController controller;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get { return controller; } set { controller = value; WatchExits(); } }
 
         public float speed { get { return speedValue; } set { Advance(); speedValue = value; } }
 
@@ -56,9 +62,53 @@ namespace UnityEngine
             Advance();
             bool same = l.hash == hash && (l.state != null || l.hash != 0);
             if (float.IsNegativeInfinity(normalizedTime)) { if (same) return; normalizedTime = 0; }
+            Switch(l, state, hash, normalizedTime);
+        }
+
+        // Leaves the layer's state and enters another, with the behaviours of both states.
+        void Switch(Layer l, string state, int hash, float normalizedTime)
+        {
+            int index = layerStates.IndexOf(l);
+            if (l.state != null || l.hash != 0)
+                foreach (var b in BehavioursOf(l)) b.OnStateExit(this, GetCurrentAnimatorStateInfo(index), index);
             l.state = state;
             l.hash = hash;
             l.normalizedTime = normalizedTime;
+            foreach (var b in BehavioursOf(l)) b.OnStateEnter(this, GetCurrentAnimatorStateInfo(index), index);
+        }
+
+        IEnumerable<StateMachineBehaviour> BehavioursOf(Layer l)
+        {
+            var all = runtimeAnimatorController != null ? runtimeAnimatorController.behaviours : null;
+            if (all == null) return new StateMachineBehaviour[0];
+            return all.Where(e => l.state != null ? e.Key == l.state : Hash(e.Key) == l.hash).SelectMany(e => e.Value).ToArray();
+        }
+
+        string ExitOf(Layer l)
+        {
+            var exits = runtimeAnimatorController != null ? runtimeAnimatorController.exits : null;
+            if (exits == null) return null;
+            foreach (var e in exits) if (l.state != null ? e.Key == l.state : Hash(e.Key) == l.hash) return e.Value;
+            return null;
+        }
+
+        /// <summary>An animator whose controller has exits is moved on by the host each frame from now on
+        /// (the host tells it so when it is activated, an instantiated copy included).</summary>
+        internal void WatchExits()
+        {
+            if (controller != null && controller.exits.Count > 0 && !exiting.Contains(this)) exiting.Add(this);
+        }
+
+        /// <summary>Moves on each animator whose controller has exits, and passes each state whose clip has
+        /// played through on to its exit, as Unity's animation update does after Update.</summary>
+        internal static void UpdateExits()
+        {
+            foreach (var a in exiting.ToArray())
+            {
+                if (a.destroyed) { exiting.Remove(a); continue; }
+                a.LayerAt(0);
+                a.Advance();
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -100,6 +150,9 @@ namespace UnityEngine
             lastTime = Time.time;
             if (passed <= 0 || !isActiveAndEnabled) return;
             foreach (var l in layerStates) if (l.state != null || l.hash != 0) l.normalizedTime += passed * speedValue / StateLength(l);
+            foreach (var l in layerStates.ToArray())
+                for (string exit; l.normalizedTime >= 1 && (exit = ExitOf(l)) != null; )
+                    Switch(l, exit, Hash(exit), (l.normalizedTime - 1) * StateLength(l) / StateLength(new Layer { state = exit }));
         }
 
         string[] LayerNames()

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.StateMachineBehaviour: a script on an animator state, whose
-// OnStateEnter/OnStateUpdate/OnStateExit Unity calls as the state machine runs. The stand-in runs no
-// state machine: the host (a test) calls them, as Unity would.
+// OnStateEnter/OnStateUpdate/OnStateExit Unity calls as the state machine runs. The stand-in's Animator
+// calls OnStateEnter and OnStateExit as its layers enter and leave the states that hold them
+// (RuntimeAnimatorController.behaviours); OnStateUpdate it never calls.
 namespace UnityEngine
 {
     public abstract class StateMachineBehaviour : ScriptableObject

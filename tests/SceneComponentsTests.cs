@@ -225,11 +225,15 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => trail == null, 51)); // its last particles live a second
 
             var explosion = new GameObject("explosion", typeof(Animator));
-            var animator = explosion.GetComponent<Animator>();
-            animator.Play("explode");
-            new DestroyExplosionOnFinish().OnStateExit(animator, animator.GetCurrentAnimatorStateInfo(0), 0); // the clip's end
-            Host.Frame();
-            Assert.True(explosion == null);
+            explosion.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController
+            {
+                animationClips = new[] { new AnimationClip { name = "explode", length = 0.5f } },
+                exits = { { "explode", "done" } },
+                behaviours = { { "explode", new StateMachineBehaviour[] { new DestroyExplosionOnFinish() } } },
+            };
+            Host.Frames(20);
+            Assert.True(explosion != null);
+            Assert.True(Host.RunUntil(() => explosion == null, 6)); // the clip's end
             Assert.Empty(Host.Errors);
         }
 

@@ -96,7 +96,9 @@ namespace UnityEngine
         /// (the host tells it so when it is activated, an instantiated copy included).</summary>
         internal void WatchExits()
         {
-            if (controller != null && controller.exits.Count > 0 && !exiting.Contains(this)) exiting.Add(this);
+            if (controller == null || controller.exits.Count == 0 || exiting.Contains(this)) return;
+            exiting.Add(this);
+            lastTime = Time.time;
         }
 
         /// <summary>Moves on each animator whose controller has exits, and passes each state whose clip has

@@ -876,10 +876,13 @@ namespace Start
             return sprites;
         }
 
+        /// <summary>A child of parent (or a top object when parent is null) with those components, woken
+        /// where they stand.</summary>
         public static GameObject Child(GameObject parent, string name, params Type[] components)
         {
-            var child = new GameObject(name, components);
-            child.transform.SetParent(parent.transform, false);
+            var child = new GameObject(name);
+            if (parent != null) child.transform.SetParent(parent.transform, false);
+            foreach (var component in components) child.AddComponent(component);
             return child;
         }
 

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using static Game.Tests.PooledScenesII;
 using TB2 = Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts;
+using static Start.Scenes;
 
 namespace Game.Tests
 {
@@ -156,7 +157,7 @@ namespace Game.Tests
             loop.movementVelocity = new Vector3(0, 15);
             loop.orbit = orbit;
             loop.tile = Prefab("tile");
-            loop.tile.AddComponent<SpriteRenderer>().sprite = PooledScenes.Sprite(1080, 1920);
+            loop.tile.AddComponent<SpriteRenderer>().sprite = PooledScenes.SizedSprite(1080, 1920);
             loop.currentTiles = new System.Collections.Generic.List<GameObject>();
             for (int i = 0; i < 2; i++)
             {
@@ -314,10 +315,10 @@ namespace Game.Tests
         {
             MainCamera(960, new Vector3(0, 0, -10));
             var game = Add<LJ_GameMechanism>(elements, "game", typeof(AudioSource));
-            game.totem1 = PooledScenes.Sprite(200, 100);
-            game.totem2 = PooledScenes.Sprite(200, 100);
-            game.totem3 = PooledScenes.Sprite(200, 100);
-            game.totem4 = PooledScenes.Sprite(200, 100);
+            game.totem1 = PooledScenes.SizedSprite(200, 100);
+            game.totem2 = PooledScenes.SizedSprite(200, 100);
+            game.totem3 = PooledScenes.SizedSprite(200, 100);
+            game.totem4 = PooledScenes.SizedSprite(200, 100);
             game.totemStart = Child(elements, "totemStart");
             game.totemStart.AddComponent<SpriteRenderer>().sprite = game.totem1;
             game.totemStart.transform.position = new Vector3(0, -200);
@@ -424,7 +425,7 @@ namespace Game.Tests
             tower.SkyObjectsSpawnPoints = new[] { spawn };
 
             var floor = tower.FloorPrefab = Prefab("floor").AddComponent<TB2.BuildingLayer>();
-            floor.Piles = new[] { new TB2.PileSet { Piles = new[] { PooledScenes.Sprite(100, 100) } } };
+            floor.Piles = new[] { new TB2.PileSet { Piles = new[] { PooledScenes.SizedSprite(100, 100) } } };
             floor.PilesOffset = 100;
             floor.WindowsOrnaments = floor.OtherOrnaments = floor.SideOrnaments = new[] { new TB2.Ornament { OrnamentPrefab = Prefab("ornament").AddComponent<SpriteRenderer>() } };
             var sign = Prefab("sign");
@@ -439,7 +440,7 @@ namespace Game.Tests
             tower.SkyObjectsSpawnInterval = new Vector2(1, 2);
             tower.SkyObjectsMovementTime = new Vector2(5, 10);
             var cloud = Prefab("cloud").AddComponent<SpriteRenderer>();
-            cloud.sprite = PooledScenes.Sprite(300, 100);
+            cloud.sprite = PooledScenes.SizedSprite(300, 100);
             tower.SkyObjectsPrefabs = new[] { cloud };
             tower.TapToBeginText = Add<Text>(elements, "tapToBegin");
             tower.StopSound = Add<AudioSource>(elements, "stopSound");

@@ -4,6 +4,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using static Start.Scenes;
 
 namespace Game.Tests
 {
@@ -12,14 +13,6 @@ namespace Game.Tests
         public static Sprite Sprite(int size = 4)
         {
             return UnityEngine.Sprite.Create(new Texture2D(size, size), new Rect(0, 0, size, size), new Vector2(0.5f, 0.5f), 1);
-        }
-
-        public static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            var child = new GameObject(name);
-            if (parent != null) child.transform.SetParent(parent.transform, false);
-            foreach (var type in components) child.AddComponent(type);
-            return child;
         }
 
         /// <summary>The scene's top: its camera, tagged MainCamera, and its event system.</summary>

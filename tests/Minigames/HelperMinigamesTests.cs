@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.HelperMinigamesScenes;
+using static Start.Scenes;
 
 namespace Game.Tests
 {

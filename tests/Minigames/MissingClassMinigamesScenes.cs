@@ -4,19 +4,13 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static Start.Scenes;
 
 namespace Game.Tests
 {
     static class MissingClassScenes
     {
-        public static Sprite Blank() { return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100); }
-
-        public static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            var child = new GameObject(name, components);
-            if (parent != null) child.transform.SetParent(parent.transform, false);
-            return child;
-        }
+        public static Sprite Blank() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100); }
 
         public static T Add<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
 
@@ -246,7 +240,7 @@ namespace Game.Tests
             chameleon.DamageSound = chameleon.gameObject.AddComponent<AudioSource>();
             Child(chameleon.gameObject, "chameleon_body", typeof(Animator));
             // The tongue's picture is 400 long: a catch 600 away stretches it to 1.5.
-            Child(chameleon.gameObject, "chameleon_tongue").AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(400, 20), new Rect(0, 0, 400, 20), new Vector2(0, 0.5f), 1);
+            Child(chameleon.gameObject, "chameleon_tongue").AddComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(new Texture2D(400, 20), new Rect(0, 0, 400, 20), new Vector2(0, 0.5f), 1);
             var manager = Child(root, "enemies").AddComponent<HC_EnemyManager>();
             chameleon.EnemyManager = manager;
             manager.Target = chameleon;
@@ -527,7 +521,7 @@ namespace Game.Tests
         static GameObject Picture(GameObject parent, string name, int width, int height)
         {
             var go = Child(parent, name);
-            go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), 1);
+            go.AddComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), 1);
             return go;
         }
 

@@ -5,18 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using static Start.Scenes;
 
 namespace Game.Tests
 {
     static class PooledScenesIII
     {
-        public static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            var child = new GameObject(name, components);
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
         static GameObject prefabs;
 
         /// <summary>A prefab, which the game only copies: an active object in a hidden holder, so

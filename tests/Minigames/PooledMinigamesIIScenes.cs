@@ -6,26 +6,17 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static Game.Tests.PooledScenesII;
+using static Start.Scenes;
 
 namespace Game.Tests
 {
     static class PooledScenesII
     {
-        /// <summary>A child of parent (or a top object when parent is null) with those components.</summary>
-        public static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            var child = new GameObject(name, components);
-            if (parent != null) child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
         /// <summary>The component T on a new child of that name.</summary>
         public static T Add<T>(GameObject parent, string name, params Type[] components) where T : Component
         {
             return Child(parent, name, components).AddComponent<T>();
         }
-
-        public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
 
         /// <summary>A prefab: an object kept under an inactive holder, as an asset that nothing runs.</summary>
         public static GameObject Prefab(string name, params Type[] components)

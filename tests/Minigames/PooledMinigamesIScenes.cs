@@ -4,20 +4,13 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using static Start.Scenes;
 
 namespace Game.Tests
 {
     static class PooledScenes
     {
-        public static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            foreach (var component in components) child.AddComponent(component); // woken where they stand
-            return child;
-        }
-
-        public static T Child<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
+        public static T Add<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
 
         /// <summary>A prefab: an object under the scene's inactive prefabs holder, which the game copies.</summary>
         public static GameObject Prefab(GameObject prefabs, string name, params Type[] components) { return Child(prefabs, name, components); }
@@ -33,18 +26,16 @@ namespace Game.Tests
         /// <summary>An ObjectsPool of copies of the prefab (made when the scene wakes).</summary>
         public static ObjectsPool Pool(GameObject parent, string name, GameObject prefab, int size = 10)
         {
-            var pool = Child<ObjectsPool>(parent, name);
+            var pool = Add<ObjectsPool>(parent, name);
             pool.sourceObject = prefab;
             pool.singlePoolSize = size;
             return pool;
         }
 
-        public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 100); }
-
         /// <summary>A blank sprite of that size in world units, centred on its object.</summary>
-        public static Sprite Sprite(float width, float height) { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), 1); }
+        public static Sprite SizedSprite(float width, float height) { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), 1); }
 
-        public static AudioSource Audio(GameObject parent, string name) { return Child<AudioSource>(parent, name); }
+        public static AudioSource Audio(GameObject parent, string name) { return Add<AudioSource>(parent, name); }
 
         public static AudioClip Clip(string name) { return new AudioClip { name = name, length = 1 }; }
 
@@ -97,12 +88,12 @@ namespace Game.Tests
             game.leftPlatform = game.rightPlatform = game.centerPlatform = Sprite();
             game.zeppelin = Child(elements, "zeppelin", typeof(SpriteRenderer));
             game.myCanvas = Child(elements, "canvas", typeof(RectTransform), typeof(Canvas));
-            game.snowballsLimitText = Child<Text>(game.myCanvas, "limit");
-            game.endLevelPoints = Child<Text>(game.myCanvas, "endLevelPoints");
-            game.currentLevelPointsText = Child<Text>(game.myCanvas, "levelPoints");
-            game.progressBar = Child<Image>(game.myCanvas, "progress");
-            game.woodParticles = Child<ParticleSystem>(elements, "woodParticles");
-            game.iceParticles = Child<ParticleSystem>(elements, "iceParticles");
+            game.snowballsLimitText = Add<Text>(game.myCanvas, "limit");
+            game.endLevelPoints = Add<Text>(game.myCanvas, "endLevelPoints");
+            game.currentLevelPointsText = Add<Text>(game.myCanvas, "levelPoints");
+            game.progressBar = Add<Image>(game.myCanvas, "progress");
+            game.woodParticles = Add<ParticleSystem>(elements, "woodParticles");
+            game.iceParticles = Add<ParticleSystem>(elements, "iceParticles");
             game.explosionSound = Audio(root, "explosionSound");
             game.iceBlocksSound = Audio(root, "iceSound");
             game.woodBlocksSound = Audio(root, "woodSound");
@@ -114,7 +105,7 @@ namespace Game.Tests
             var input = inputObject.AddComponent<BLO_Input>();
             game.input = input;
             input.game = game;
-            input.currentSnowballlCost = Child<Text>(game.myCanvas, "cost");
+            input.currentSnowballlCost = Add<Text>(game.myCanvas, "cost");
             input.arrow = Child(elements, "arrow", typeof(SpriteRenderer));
             Child(input.arrow, "end").transform.localPosition = new Vector3(200, 0);
             input.arrowHead = Child(elements, "arrowHead", typeof(SpriteRenderer));
@@ -150,7 +141,7 @@ namespace Game.Tests
 
         static SpriteRenderer Renderer(GameObject parent, string name)
         {
-            var renderer = Child<SpriteRenderer>(parent, name);
+            var renderer = Add<SpriteRenderer>(parent, name);
             renderer.sprite = Sprite();
             return renderer;
         }
@@ -192,8 +183,8 @@ namespace Game.Tests
             game.boatSpawner = Pool(go, "boats", boat, 6);
             game.dinosSpawner = new System.Collections.Generic.List<ObjectsPool> { Pool(go, "dinos", Dino(prefabs), 4) };
 
-            game.bar = Child<Image>(elements, "bar");
-            game.waterParticles = Child<ParticleSystem>(elements, "water");
+            game.bar = Add<Image>(elements, "bar");
+            game.waterParticles = Add<ParticleSystem>(elements, "water");
             game.leafRiver = Child(elements, "leaf", typeof(SpriteRenderer), typeof(Animator));
             game.shell = Child(elements, "shell", typeof(SpriteRenderer));
             game.waves = Child(elements, "waves", typeof(SpriteRenderer), typeof(SpriteScroller));
@@ -209,7 +200,7 @@ namespace Game.Tests
             for (int i = 0; i < 3; i++)
             {
                 var shelf = Renderer(game.shelfs, "polka" + (i + 1));
-                shelf.sprite = Sprite(150, 100);
+                shelf.sprite = SizedSprite(150, 100);
                 shelf.transform.localPosition = new Vector3(100 + 200 * i, -100);
                 var icon = Prefab(prefabs, icons[i]);
                 Box(icon, 100, 100);
@@ -273,7 +264,7 @@ namespace Game.Tests
             game.boatScript = boat;
             boat.gameManager = game;
             boat.boatStates = new System.Collections.Generic.List<Sprite>();
-            for (int i = 0; i < 8; i++) boat.boatStates.Add(Sprite(100, 200));
+            for (int i = 0; i < 8; i++) boat.boatStates.Add(SizedSprite(100, 200));
             boat.hitClips = new System.Collections.Generic.List<AudioClip> { Clip("hit") };
             boat.boatClips = new System.Collections.Generic.List<AudioClip> { Clip("row") };
             boat.explosionAudioClip = Clip("explosion");
@@ -283,13 +274,13 @@ namespace Game.Tests
             boat.cameraObject = camera.gameObject;
             boat.textPoints = Child(elements, "points", typeof(MeshRenderer), typeof(TextMesh));
             boat.cieslaIcon = Child(elements, "ciesla", typeof(SpriteRenderer));
-            boat.wood = Child<ParticleSystem>(elements, "wood");
+            boat.wood = Add<ParticleSystem>(elements, "wood");
             var collider = Child(go, "collider");
             Box(collider, 80, 180);
             boat.boatCollider = collider.transform;
             boat.waves = Child(go, "waves").transform;
             boat.trail = go.AddComponent<TrailRenderer>();
-            boat.lifeBar = Child<Image>(go, "life");
+            boat.lifeBar = Add<Image>(go, "life");
             boat.camera2DFollowScript = camera.gameObject.AddComponent<UnityStandardAssets._2D.Camera2DFollow>();
             boat.camera2DFollowScript.target = go.transform;
             boat.camera2DFollowScript.verticalonly = true;
@@ -301,7 +292,7 @@ namespace Game.Tests
         {
             var go = Prefab(prefabs, name, typeof(SpriteRenderer), typeof(AudioSource));
             go.layer = layer;
-            go.GetComponent<SpriteRenderer>().sprite = Sprite(width, height);
+            go.GetComponent<SpriteRenderer>().sprite = SizedSprite(width, height);
             Box(go, width, height).isTrigger = layer != 11;
             var stuff = go.AddComponent<BRN_Stuff>();
             stuff.getBoatLife = life;
@@ -328,8 +319,8 @@ namespace Game.Tests
             Child(plus, "plusPoints", typeof(RectTransform), typeof(Text));
             game.plusPointsPool = Pool(root, "plusPoints", plus);
             game.minigameCanvas = Child(elements, "canvas", typeof(RectTransform), typeof(Canvas));
-            game.movesText = Child<Text>(game.minigameCanvas, "moves");
-            game.comboText = Child<Text>(game.minigameCanvas, "combo");
+            game.movesText = Add<Text>(game.minigameCanvas, "moves");
+            game.comboText = Add<Text>(game.minigameCanvas, "combo");
             game.oil = Child(elements, "oil", typeof(SpriteRenderer), typeof(Animator));
             foreach (var sound in new[] { "slingshot", "hitWall", "hitBall", "destroy", "points", "slideDown" })
                 typeof(BUB_GameController).GetField(sound + "Sound").SetValue(game, Audio(root, sound));
@@ -349,7 +340,7 @@ namespace Game.Tests
         /// <summary>A particle system with its renderer (Unity's ParticleSystemRenderer, a Renderer).</summary>
         static ParticleSystem Particles(GameObject parent, string name)
         {
-            var particles = Child<ParticleSystem>(parent, name);
+            var particles = Add<ParticleSystem>(parent, name);
             particles.gameObject.AddComponent<Renderer>();
             return particles;
         }
@@ -370,14 +361,14 @@ namespace Game.Tests
             var dropped = Prefab(prefabs, "droppedGold", typeof(SpriteRenderer), typeof(Animator), typeof(CAR_DroppedGold));
             Box(dropped, 20, 20);
             game.droppedGoldPool = Pool(root, "droppedGolds", dropped);
-            game.explosion = Child<Animator>(elements, "explosion");
+            game.explosion = Add<Animator>(elements, "explosion");
             game.explosion.runtimeAnimatorController = new RuntimeAnimatorController
             {
                 animationClips = new[] { new AnimationClip { name = "explosion", length = 0.5f } },
                 exits = { { "explosion", "exploded" } },
                 behaviours = { { "exploded", new StateMachineBehaviour[] { new DisableGameObjectOnStateEnter() } } },
             };
-            game.points = Child<Text>(elements, "points");
+            game.points = Add<Text>(elements, "points");
             game.pointsParticle = Particles(elements, "pointsParticle");
             foreach (var sound in new[] { "sparks", "trolley", "volcano", "tracks" })
                 typeof(CAR_GameController).GetField(sound + "Sound").SetValue(game, Audio(root, sound));
@@ -429,9 +420,9 @@ namespace Game.Tests
             game.forks = Pickup(elements, "forks", 1);
             game.forks.GetComponent<Collider2D>().isTrigger = false;
             game.stopSymbol = Child(elements, "stopSymbol");
-            game.stopFront = Child<Image>(game.stopSymbol, "stopFront");
+            game.stopFront = Add<Image>(game.stopSymbol, "stopFront");
             game.stopIcons = new System.Collections.Generic.List<Image>();
-            for (int i = 0; i < 3; i++) game.stopIcons.Add(Child<Image>(game.stopSymbol, "icon" + i));
+            for (int i = 0; i < 3; i++) game.stopIcons.Add(Add<Image>(game.stopSymbol, "icon" + i));
             game.textPoints = Child(elements, "points", typeof(MeshRenderer), typeof(TextMesh));
             game.platforms = new System.Collections.Generic.List<GameObject>();
             game.poofs = new System.Collections.Generic.List<GameObject>();
@@ -449,11 +440,11 @@ namespace Game.Tests
             game.cowScrpit = cow;
             cow.gameManager = game;
             cow.colCow = Box(hero, 100, 100);
-            cow.animCow = Child<Animator>(hero, "cow_anim");
+            cow.animCow = Add<Animator>(hero, "cow_anim");
             Child(Child(cow.animCow.gameObject, "body"), "head_0");
-            cow.poofNose1 = Child<ParticleSystem>(hero, "poofNose1");
-            cow.poofNose2 = Child<ParticleSystem>(hero, "poofNose2");
-            cow.poofStuff = Child<ParticleSystem>(elements, "poofStuff");
+            cow.poofNose1 = Add<ParticleSystem>(hero, "poofNose1");
+            cow.poofNose2 = Add<ParticleSystem>(hero, "poofNose2");
+            cow.poofStuff = Add<ParticleSystem>(elements, "poofStuff");
             cow.audioPlatform = new System.Collections.Generic.List<AudioClip> { Clip("platform") };
             cow.cowPoints = Clip("points");
             cow.cowDie = Clip("die");
@@ -463,8 +454,8 @@ namespace Game.Tests
             cow.audioPlayCow2 = Audio(hero, "cow2");
             cow.audioPlayPlatform = Audio(hero, "platform");
             cow.shieldCow = Child(hero, "shield");
-            cow.buttonLeft = Child<Image>(elements, "left");
-            cow.buttonRight = Child<Image>(elements, "right");
+            cow.buttonLeft = Add<Image>(elements, "left");
+            cow.buttonRight = Add<Image>(elements, "right");
         }
 
         /// <summary>A CS_Stuff of that kind (0 platform, 1 forks, 3 ankh, 4 ghost) with its sprites and a
@@ -603,7 +594,7 @@ namespace Game.Tests
                 foreach (var type in new[] { typeof(SpriteRenderer), typeof(Animator), typeof(AudioSource) }) can.AddComponent(type);
                 Box(can, 200, 300);
                 var trash = can.AddComponent<LW_Trash>();
-                trash.statusText = Child<TextMesh>(can, "status");
+                trash.statusText = Add<TextMesh>(can, "status");
                 trash.audioSource = belt.audioSource;
                 belt.trashCans[i] = trash;
             }
@@ -614,8 +605,8 @@ namespace Game.Tests
             };
             ((CircleCollider2D)item.GetComponent<Collider2D>()).radius = 50;
             var beltItem = item.AddComponent<LW_BeltItem>();
-            beltItem.iconRenderer = Child<SpriteRenderer>(item, "icon");
-            beltItem.splashRenderer = Child<SpriteRenderer>(item, "splash");
+            beltItem.iconRenderer = Add<SpriteRenderer>(item, "icon");
+            beltItem.splashRenderer = Add<SpriteRenderer>(item, "splash");
             beltItem.invalidObject = Child(item, "invalid");
             belt.pool = Pool(go, "items", item);
         }
@@ -664,9 +655,9 @@ namespace Game.Tests
             var go = Child(elements, "board");
             var game = go.AddComponent<MEM_GameController>();
             foreach (var text in new[] { "movesText", "comboText", "bonusText", "toShuffleText", "nextRoundText" })
-                typeof(MEM_GameController).GetField(text).SetValue(game, Child<Text>(elements, text));
-            game.errors = Child<Image>(elements, "errors");
-            game.shuffle = Child<Image>(elements, "shuffle");
+                typeof(MEM_GameController).GetField(text).SetValue(game, Add<Text>(elements, text));
+            game.errors = Add<Image>(elements, "errors");
+            game.shuffle = Add<Image>(elements, "shuffle");
             foreach (var sound in new[] { "turnOver", "shuffle", "fadeOut", "lose" })
                 typeof(MEM_GameController).GetField(sound + "Sound").SetValue(game, Audio(go, sound));
             var card = Prefab(prefabs, "card", typeof(MEM_CardController));

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static Start.Scenes;
 
 namespace Game.Tests
 {
@@ -12,19 +13,12 @@ namespace Game.Tests
         /// <summary>A blank sprite that many world units wide (and high).</summary>
         public static Sprite Sprite(float size = 0.04f) { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero, 4 / size); }
 
-        public static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            var child = new GameObject(name, components);
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
         public static T Part<T>(GameObject parent, string name, params Type[] components) where T : Component
         {
             return Child(parent, name, components).AddComponent<T>();
         }
 
-        public static GameObject Child(GameObject parent, string name, Vector3 position, params Type[] components)
+        public static GameObject ChildAt(GameObject parent, string name, Vector3 position, params Type[] components)
         {
             var child = Child(parent, name, components);
             child.transform.position = position;
@@ -99,8 +93,8 @@ namespace Game.Tests
             var manager = Scene<EC_GameManager>(elements, "game", 5, out prefabs);
             var game = manager.gameObject;
 
-            Child(game, "waves", new Vector3(0, 1, 0), typeof(SpriteRenderer), typeof(AudioSource));
-            Child(game, "boat", new Vector3(0, 2, 0), typeof(SpriteRenderer), typeof(AudioSource), typeof(BoxCollider2D));
+            ChildAt(game, "waves", new Vector3(0, 1, 0), typeof(SpriteRenderer), typeof(AudioSource));
+            ChildAt(game, "boat", new Vector3(0, 2, 0), typeof(SpriteRenderer), typeof(AudioSource), typeof(BoxCollider2D));
             for (int i = 1; i <= 5; i++) Child(game, "weed0" + i, typeof(SpriteRenderer), typeof(AudioSource));
             Child(game, "boat_wave", typeof(SpriteRenderer));
             for (int i = 1; i <= 4; i++)
@@ -110,28 +104,28 @@ namespace Game.Tests
             }
             for (int i = 1; i <= 3; i++) Child(game, "fishnet0" + i, typeof(SpriteRenderer));
             Child(game, "cloudsBig", typeof(SpriteRenderer));
-            Child(game, "cloudsMedium", new Vector3(0, 4, 0), typeof(SpriteRenderer));
-            Child(game, "cloudsSmall", new Vector3(3, 4, 0), typeof(SpriteRenderer));
+            ChildAt(game, "cloudsMedium", new Vector3(0, 4, 0), typeof(SpriteRenderer));
+            ChildAt(game, "cloudsSmall", new Vector3(3, 4, 0), typeof(SpriteRenderer));
             var points = Child(game, "objPoints");
-            for (int i = 1; i <= 8; i++) Child(points, "p" + i, new Vector3(-6 + 1.5f * i, -1 - i % 3, 0));
+            for (int i = 1; i <= 8; i++) ChildAt(points, "p" + i, new Vector3(-6 + 1.5f * i, -1 - i % 3, 0));
             // Seven points, as the game reads them: from the water up into the boat (the fish's
             // path), then over the side to the left end, 08 (the junk's, from 01).
             var waypoints = Child(game, "waypoints");
             var path = new[] { new Vector3(0, 0), new Vector3(0, 1.5f), new Vector3(0.3f, 2.5f), new Vector3(0.3f, 2), new Vector3(-1, 2), new Vector3(-2, 1.5f), new Vector3(-3, 0) };
             var names = new[] { "01", "02", "03", "04", "05", "06", "08" };
-            for (int i = 0; i < path.Length; i++) Child(waypoints, names[i], path[i]);
-            Child(game, "startPoint", new Vector3(8, 2, 0), typeof(AudioSource));
-            Child(game, "endPoint", new Vector3(0, 2, 0));
-            Child(game, "startLeft", new Vector3(-9, 0, 0));
-            Child(game, "startRight", new Vector3(9, 0, 0));
-            Child(game, "escimoHead", new Vector3(0, 2.5f, 0));
+            for (int i = 0; i < path.Length; i++) ChildAt(waypoints, names[i], path[i]);
+            ChildAt(game, "startPoint", new Vector3(8, 2, 0), typeof(AudioSource));
+            ChildAt(game, "endPoint", new Vector3(0, 2, 0));
+            ChildAt(game, "startLeft", new Vector3(-9, 0, 0));
+            ChildAt(game, "startRight", new Vector3(9, 0, 0));
+            ChildAt(game, "escimoHead", new Vector3(0, 2.5f, 0));
             Child(game, "eskimo_hand", typeof(Animator));
             Child(game, "waterUp", typeof(Animation));
             Child(game, "bubbles", typeof(ParticleSystem), typeof(AudioSource));
-            Child(game, "pointForText", new Vector3(0, 3, 0));
+            ChildAt(game, "pointForText", new Vector3(0, 3, 0));
             Child(game, "ropeSprite", typeof(SpriteRenderer), typeof(EC_RopeSprite));
 
-            var rope = Child(game, "rope", new Vector3(0, 2, 0), typeof(SpriteRenderer));
+            var rope = ChildAt(game, "rope", new Vector3(0, 2, 0), typeof(SpriteRenderer));
             var hook = Child(rope, "hook", typeof(AudioSource));
             Child(hook, "hook_left", typeof(SpriteRenderer), typeof(EC_Hook));
             Child(hook, "hook_right", typeof(SpriteRenderer));
@@ -179,10 +173,10 @@ namespace Game.Tests
             game.mummySound = Part<AudioSource>(go, "mummySound");
             game.otherSound = Part<AudioSource>(go, "otherSound");
             game.walkSound = Part<AudioSource>(go, "walkSound");
-            game.tape_top = Tagged(Child(go, "tape_top", new Vector3(0, 450, 0), typeof(Animator), typeof(BoxCollider2D)), "Safe").GetComponent<Animator>();
-            game.tape_bottom = Tagged(Child(go, "tape_bottom", new Vector3(0, -700, 0), typeof(Animator), typeof(BoxCollider2D)), "Safe").GetComponent<Animator>();
-            game.coin_top = Tagged(Child(go, "coin_top", new Vector3(0, 300, 0), typeof(Animator), typeof(BoxCollider2D)), "PointsObject");
-            game.coin_bottom = Tagged(Child(go, "coin_bottom", new Vector3(0, -550, 0), typeof(Animator), typeof(BoxCollider2D)), "PointsObject");
+            game.tape_top = Tagged(ChildAt(go, "tape_top", new Vector3(0, 450, 0), typeof(Animator), typeof(BoxCollider2D)), "Safe").GetComponent<Animator>();
+            game.tape_bottom = Tagged(ChildAt(go, "tape_bottom", new Vector3(0, -700, 0), typeof(Animator), typeof(BoxCollider2D)), "Safe").GetComponent<Animator>();
+            game.coin_top = Tagged(ChildAt(go, "coin_top", new Vector3(0, 300, 0), typeof(Animator), typeof(BoxCollider2D)), "PointsObject");
+            game.coin_bottom = Tagged(ChildAt(go, "coin_bottom", new Vector3(0, -550, 0), typeof(Animator), typeof(BoxCollider2D)), "PointsObject");
             game.coin_bottom.SetActive(false);
             game.boost = Tagged(Child(go, "boost", typeof(SpriteRenderer), typeof(BoxCollider2D)), "Interactive");
             game.boost.SetActive(false);
@@ -247,7 +241,7 @@ namespace Game.Tests
             game.collectSound = Part<AudioSource>(root, "collectSound");
             game.runSound = Part<AudioSource>(root, "runSound");
 
-            var spider = Child(root, "spider", new Vector3(-300, -340, 0), typeof(Rigidbody2D), typeof(BoxCollider2D)).AddComponent<SRU_Spider>();
+            var spider = ChildAt(root, "spider", new Vector3(-300, -340, 0), typeof(Rigidbody2D), typeof(BoxCollider2D)).AddComponent<SRU_Spider>();
             var shadow = Child(spider.gameObject, "shadow", typeof(SpriteRenderer));
             shadow.GetComponent<SpriteRenderer>().sprite = Sprite();
             Child(spider.gameObject, "body", typeof(Animator), typeof(SpriteRenderer));
@@ -314,12 +308,12 @@ namespace Game.Tests
             launcher.hitWaterSound = Part<AudioSource>(go, "hitWaterSound");
             launcher.sinkSound = Part<AudioSource>(go, "sinkSound");
             launcher.barrellSound = Part<AudioSource>(go, "barrellSound");
-            launcher.barrell = Child(go, "barrell", new Vector3(-700, -400, 0), typeof(SpriteRenderer));
+            launcher.barrell = ChildAt(go, "barrell", new Vector3(-700, -400, 0), typeof(SpriteRenderer));
             launcher.spring = Child(go, "spring", typeof(Animator));
             launcher.handle = Child(go, "handle", typeof(SpriteRenderer));
             launcher.jumpsPanel = Child(go, "jumpsPanel");
 
-            var disk = Child(go, "disk", new Vector3(-600, -400, 0), typeof(SpriteRenderer), typeof(CircleCollider2D)).AddComponent<SS_DiskController>();
+            var disk = ChildAt(go, "disk", new Vector3(-600, -400, 0), typeof(SpriteRenderer), typeof(CircleCollider2D)).AddComponent<SS_DiskController>();
             disk.gameObject.AddComponent<Rigidbody2D>().mass = 200;
             Child(disk.gameObject, "rotation", typeof(SpriteRenderer));
             Child(disk.gameObject, "speed", typeof(SpriteRenderer));
@@ -373,9 +367,9 @@ namespace Game.Tests
             game.blocksSound = Part<AudioSource>(go, "blocksSound");
             game.seafishSound = Part<AudioSource>(go, "seafishSound");
             game.bubbles = Part<ParticleSystem>(go, "bubbles");
-            game.seaFishBlue = Child(go, "seaFishBlue", new Vector3(0, -300, 0), typeof(BoxCollider2D));
+            game.seaFishBlue = ChildAt(go, "seaFishBlue", new Vector3(0, -300, 0), typeof(BoxCollider2D));
             Child(game.seaFishBlue, "seafish_blue", typeof(SpriteRenderer));
-            game.seaFishPurple = Child(go, "seaFishPurple", new Vector3(0, -100, 0), typeof(BoxCollider2D));
+            game.seaFishPurple = ChildAt(go, "seaFishPurple", new Vector3(0, -100, 0), typeof(BoxCollider2D));
             Child(game.seaFishPurple, "seafish_fiolet", typeof(SpriteRenderer));
             game.seaFishBlue.GetComponent<BoxCollider2D>().size = game.seaFishPurple.GetComponent<BoxCollider2D>().size = new Vector2(60, 60);
             Pools(game, (field, i) =>
@@ -418,8 +412,8 @@ namespace Game.Tests
             game.stuffLines = new List<GameObject>();
             var places = new[] { "startPointFore", "startPointBack", "startPointTorch", "startPointSpider", "startPointFly", "startLine", "startFloorPos", "startPointBug", "startPos", "startPivot" };
             var at = new[] { new Vector3(0, -500), new Vector3(0, 0), new Vector3(0, 150), new Vector3(300, 300), new Vector3(400, 200), new Vector3(0, -520), new Vector3(0, -450), new Vector3(0, -380), new Vector3(0, -400), new Vector3(0, -250) };
-            for (int i = 0; i < places.Length; i++) Child(go, places[i], at[i]);
-            Child(go, "startCam", new Vector3(0, 0, -10));
+            for (int i = 0; i < places.Length; i++) ChildAt(go, places[i], at[i]);
+            ChildAt(go, "startCam", new Vector3(0, 0, -10));
 
             var hero = Child(go, "hero", typeof(Rigidbody2D));
             Child(hero, "heroFront");
@@ -452,7 +446,7 @@ namespace Game.Tests
                 {
                     Part<SpriteRenderer>(piece, "fly").sprite = Sprite(50);
                     stuff.positions = new Transform[6];
-                    for (int p = 0; p < 6; p++) stuff.positions[p] = Child(piece, "path" + p, new Vector3(40 * p, 20 * (p % 2), 0)).transform;
+                    for (int p = 0; p < 6; p++) stuff.positions[p] = ChildAt(piece, "path" + p, new Vector3(40 * p, 20 * (p % 2), 0)).transform;
                 }
                 return piece;
             }, 6, "foreSpawner", "backSpawner", "torchSpawner", "bugSpawner", "spiderSpawner", "floorSpawner", "flySpawner", "lineSpawner");
@@ -470,14 +464,14 @@ namespace Game.Tests
         {
             GameObject prefabs;
             var scene = Scene<Transform>(elements, "kf", 540, out prefabs).gameObject;
-            var rocket = Child(prefabs, "rocket", new Vector3(0, -700, 0), typeof(SpriteRenderer));
+            var rocket = ChildAt(prefabs, "rocket", new Vector3(0, -700, 0), typeof(SpriteRenderer));
             rocket.layer = MoonLayer;
             rocket.AddComponent<BoxCollider2D>().size = new Vector2(60, 120);
             var flight = rocket.AddComponent<kf_rocket>();
             flight.rocket_fire = Part<ParticleSystem>(rocket, "fire");
             flight.rocket_smoke = Part<ParticleSystem>(rocket, "smoke");
 
-            var go = Child(scene, "moon", new Vector3(0, 200, 0), typeof(SpriteRenderer));
+            var go = ChildAt(scene, "moon", new Vector3(0, 200, 0), typeof(SpriteRenderer));
             go.SetActive(false);
             go.layer = MoonLayer;
             go.AddComponent<CircleCollider2D>().radius = 300;

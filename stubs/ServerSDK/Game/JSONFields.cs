@@ -55,12 +55,15 @@ namespace ServerSDK
 			return null;
 		}
 
-		public static List<object> GetList( Dictionary<string, object> dict, string key )
+		/// <summary>The objects of the list under key; none when it is missing.</summary>
+		public static IEnumerable<Dictionary<string, object>> GetObjects( Dictionary<string, object> dict, string key )
 		{
 			object value;
-			if ( dict != null && dict.TryGetValue( key, out value ) )
-				return value as List<object>;
-			return null;
+			if ( dict == null || !dict.TryGetValue( key, out value ) || !( value is List<object> ) )
+				yield break;
+			foreach ( object entry in (List<object>)value )
+				if ( entry is Dictionary<string, object> )
+					yield return (Dictionary<string, object>)entry;
 		}
 	}
 }

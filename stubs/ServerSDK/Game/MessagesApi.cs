@@ -13,14 +13,8 @@ namespace ServerSDK.Messages
 
 		public override void LoadResponse()
 		{
-			List<object> list = JSONFields.GetList( DecodedJSON, "messages" );
-			if ( list == null )
-				return;
-			foreach ( object entry in list )
+			foreach ( Dictionary<string, object> dict in JSONFields.GetObjects( DecodedJSON, "messages" ) )
 			{
-				Dictionary<string, object> dict = entry as Dictionary<string, object>;
-				if ( dict == null )
-					continue;
 				Message<MessageDialog> message = new Message<MessageDialog>();
 				message.messageId = JSONFields.GetString( dict, "messageId" );
 				message.title = JSONFields.GetString( dict, "title" );

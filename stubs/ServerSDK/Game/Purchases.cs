@@ -178,14 +178,8 @@ namespace ServerSDK
 
 			public override void LoadResponse()
 			{
-				List<object> list = JSONFields.GetList( DecodedJSON, "purchases" );
-				if ( list == null )
-					return;
-				foreach ( object entry in list )
+				foreach ( Dictionary<string, object> dict in JSONFields.GetObjects( DecodedJSON, "purchases" ) )
 				{
-					Dictionary<string, object> dict = entry as Dictionary<string, object>;
-					if ( dict == null )
-						continue;
 					T purchase = new T();
 					purchase.LoadFrom( dict );
 					if ( !string.IsNullOrEmpty( purchase.id ) )

@@ -88,7 +88,6 @@ namespace GooglePlayGames
         }
 
         /// <summary>The player signs out (in the game or in Play Games' own screens).</summary>
-        public void SignOut() { authenticated = false; }
 
         public ISavedGameClient SavedGame { get { return savedGames; } }
 

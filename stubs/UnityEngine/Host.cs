@@ -130,7 +130,6 @@ namespace UnityEngine
         internal static void AddRoot(GameObject go) { if (!roots.Contains(go)) roots.Add(go); }
         internal static void RemoveRoot(GameObject go) { roots.Remove(go); }
         internal static List<Transform> RootTransforms() { return roots.Select(r => r.transform).ToList(); }
-        internal static IEnumerable<GameObject> Roots() { return roots; }
 
         internal static IEnumerable<GameObject> AllGameObjects()
         {

@@ -53,8 +53,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return buttonsSeen.Contains(button) && !buttonsBefore.Contains(button); }
         public static bool GetMouseButtonUp(int button) { return !buttonsSeen.Contains(button) && buttonsBefore.Contains(button); }
 
-        public static bool GetKey(KeyCode key) { return keysSeen.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return keysSeen.Contains(key) && !keysBefore.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !keysSeen.Contains(key) && keysBefore.Contains(key); }
 
         public static int touchCount { get { return touchList.Length; } }

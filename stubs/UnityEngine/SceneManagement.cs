@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement
         readonly string sceneName;
         internal Scene(string name) { sceneName = name; }
         public string name { get { return sceneName; } }
-        public bool isLoaded { get { return sceneName != null; } }
         public bool IsValid() { return sceneName != null; }
     }
 

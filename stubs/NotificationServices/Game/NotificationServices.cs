@@ -115,11 +115,6 @@ namespace Obvodor
             scheduled.RemoveAll(n => n == notification || n.id == notification.id);
         }
 
-        public static void CancelAllLocalNotifications()
-        {
-            scheduled.Clear();
-        }
-
         public static void ClearLocalNotifications()
         {
             received.Clear();

@@ -17,13 +17,8 @@ namespace UnityEngine
 
     public sealed class CanvasRenderer : Component
     {
-        float alpha = 1f;
-
-        /// <summary>The alpha that the rendered graphic is multiplied by.</summary>
-        public void SetAlpha(float alpha) { this.alpha = alpha; }
-
-        /// <summary>Not called by the game: what a test reads to see that SetAlpha was called.</summary>
-        public float GetAlpha() { return alpha; }
+        /// <summary>The alpha that the rendered graphic is multiplied by; the stand-in renders nothing.</summary>
+        public void SetAlpha(float alpha) { }
     }
 }
 

@@ -87,8 +87,6 @@ namespace GooglePlayGames
             });
         }
 
-        /// <summary>The player signs out (in the game or in Play Games' own screens).</summary>
-
         public ISavedGameClient SavedGame { get { return savedGames; } }
 
         public void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback)

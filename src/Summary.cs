@@ -33,6 +33,7 @@ public class Summary : MonoBehaviour
     public float oldRankProgress = 0f;
     public bool lifeLost = false;
     public Button CloseButton;
+    public ShareCamera shareCamera;
     #endregion
 
     #region private members
@@ -115,6 +116,12 @@ public class Summary : MonoBehaviour
     public void RateGame()
     {
         StartCoroutine(ShowRating());
+    }
+
+    /// <summary>The share button's call: the share camera's picture of this game's score.</summary>
+    public void ShareScore()
+    {
+        shareCamera.ShareScore(scores.gameData, score);
     }
 
     private IEnumerator ShowRating()

@@ -3,8 +3,10 @@
 // what the scene's inspector wires to them.
 using System;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static UnityEditor.Events.UnityEventTools;
 
 namespace Start
 {
@@ -33,7 +35,7 @@ namespace Start
         }
 
         /// <summary>The first scene: the managers, and AssetBundlesPreloader's screen (progress,
-        /// status and the warning dialog).</summary>
+        /// status and the warning dialog, whose button is the preloader's).</summary>
         public static AssetBundlesPreloader BuildFirstScene()
         {
             BuildUberManager();
@@ -46,7 +48,7 @@ namespace Start
             preloader.warningMessageObject = warning;
             preloader.warningMessageText = Text<ParametrizedTranslateText>(warning, "message", "common", "warning");
             var button = Child(warning, "button");
-            button.AddComponent<Button>();
+            AddPersistentListener(button.AddComponent<Button>().onClick, preloader.ButtonClicked);
             preloader.buttonText = Text<TranslateText>(button, "label", "common", "ok");
             warning.SetActive(false);
             return preloader;
@@ -106,9 +108,12 @@ namespace Start
             new GameObject("EventSystem", typeof(EventSystem));
             var canvas = new GameObject("SplashScreen", typeof(RectTransform), typeof(Canvas));
             canvas.AddComponent<LogScreen>().screenTitle = "Splash Screen";
-            Button(canvas, "play", () => SceneManager.Instance.GoToMap(SceneManager.MapSceneType.Main)).gameObject.AddComponent<PerPlatformSpriteFields>();
+            // No class of the splash screen offers the way onto the map: the host's own listener.
+            var play = Button(canvas, "play");
+            play.onClick.AddListener(() => SceneManager.Instance.GoToMap(SceneManager.MapSceneType.Main));
+            play.gameObject.AddComponent<PerPlatformSpriteFields>();
             var debug = Button(canvas, "lowerResolution");
-            debug.onClick.AddListener(debug.gameObject.AddComponent<DebugQualityControl>().LowerResolution);
+            AddPersistentListener(debug.onClick, debug.gameObject.AddComponent<DebugQualityControl>().LowerResolution);
             debug.gameObject.AddComponent<DisableIfDefined>();
         }
 
@@ -136,7 +141,7 @@ namespace Start
             saver.partRectSize = MapPartHeight;
             saver.SkipPartsLoading = 0;
             saver.loadingAnimation = Inactive(map, "loading");
-            scroll.onValueChanged.AddListener(saver.SavePosition);
+            AddPersistentListener(scroll.onValueChanged, saver.SavePosition);
             map.AddComponent<MapAnimationManager>();
             map.AddComponent<LogScreen>().screenTitle = "Main Map";
             map.AddComponent<GameMusic>().Music = new[] { new AudioClip { name = "map", length = 60 } };
@@ -212,7 +217,7 @@ namespace Start
             var freeTime = Inactive(go, "freeTime");
             Text<TranslateText>(freeTime, "label", "additional", "free_for");
             popup.timer = Child(freeTime, "timer", typeof(Text)).AddComponent<TextTimer>();
-            popup.timer.onTimerEnd.AddListener(popup.TimerEnded);
+            AddPersistentListener(popup.timer.onTimerEnd, popup.TimerEnded);
             popup.loginObject = Child(go, "login");
             FacebookButton(popup.loginObject, go);
             popup.beFirstObject = Child(go, "beFirst");
@@ -351,7 +356,7 @@ namespace Start
             FacebookButton(hud, hud);
             AudioSubmenu(hud);
             var back = Button(hud, "back");
-            back.onClick.AddListener(back.gameObject.AddComponent<ReturnToSplashScreenButton>().ReturnToSplashScreen);
+            AddPersistentListener(back.onClick, back.gameObject.AddComponent<ReturnToSplashScreenButton>().ReturnToSplashScreen);
             back.gameObject.AddComponent<BackButtonHandler>();
 
             var progress = Child(hud, "progress");
@@ -376,7 +381,7 @@ namespace Start
             ui.gameOfTheDayBadge = Badge(Inactive(hud, "prefabs")).gameObject;
             Button(hud, "achievements", map.ShowAchievementsUI);
             var cloud = Button(hud, "cloud");
-            cloud.onClick.AddListener(cloud.gameObject.AddComponent<CloudButton>().Synchronize);
+            AddPersistentListener(cloud.onClick, cloud.gameObject.AddComponent<CloudButton>().Synchronize);
             CloudIndicator(hud);
             hud.AddComponent<CloudWatcher>().msgBox = ui.messageBox;
             hud.SetActive(true);
@@ -391,7 +396,7 @@ namespace Start
             go.AddComponent<RectTransform>();
             go.AddComponent<Image>();
             var indicator = go.AddComponent<SyncStatusIndicator>();
-            go.AddComponent<Button>().onClick.AddListener(indicator.OnClicked);
+            AddPersistentListener(go.AddComponent<Button>().onClick, indicator.OnClicked);
             indicator.disconnectedStatus = Sprite();
             indicator.workingStatus = Sprite();
             indicator.errorStatus = Sprite();
@@ -416,7 +421,7 @@ namespace Start
             facebook.notifyObject = notifyObject;
             facebook.LoginIco = Sprite();
             facebook.LogoutIco = Sprite();
-            button.onClick.AddListener(facebook.Click);
+            AddPersistentListener(button.onClick, facebook.Click);
             return facebook;
         }
 
@@ -426,7 +431,7 @@ namespace Start
         {
             var button = Button(parent, "download");
             var indicator = button.gameObject.AddComponent<DownloadIndicator>();
-            button.onClick.AddListener(indicator.OnClicked);
+            AddPersistentListener(button.onClick, indicator.OnClicked);
             indicator.workingImage = Sprite();
             indicator.errorImage = Sprite();
             indicator.workIndicator = Child(button.gameObject, "working");
@@ -438,7 +443,7 @@ namespace Start
 
         /// <summary>A popup's close button, which also takes the back button while the popup shows
         /// (before the map's own; a message box before the popup that it shows over).</summary>
-        static Button Close(GameObject popup, Action close, int priority = 1)
+        static Button Close(GameObject popup, UnityAction close, int priority = 1)
         {
             var button = Button(popup, "close", close);
             button.gameObject.AddComponent<BackButtonHandler>().Priority = priority;
@@ -455,7 +460,7 @@ namespace Start
             submenu.Buttons = new[] { AudioButton(go, "music", GameAudioSettings.Music), AudioButton(go, "sounds", GameAudioSettings.Sounds) };
             submenu.Background.SetActive(false);
             foreach (var button in submenu.Buttons) button.SetActive(false);
-            Button(go, "audio", () => submenu.SwitchState(true));
+            AddBoolPersistentListener(Button(go, "audio").onClick, submenu.SwitchState, true);
         }
 
         static GameObject AudioButton(GameObject parent, string name, GameAudioSettings settings)
@@ -465,7 +470,7 @@ namespace Start
             audio.SingleMode = true;
             audio.Icon = button.GetComponent<Image>();
             audio.Options = new[] { new AudioButtonElement { audioSettings = settings, audioIcon = Sprite() }, new AudioButtonElement { audioIcon = Sprite() } };
-            button.onClick.AddListener(audio.AudioSettingsOnOff);
+            AddPersistentListener(button.onClick, audio.AudioSettingsOnOff);
             return button.gameObject;
         }
 
@@ -481,7 +486,7 @@ namespace Start
             popup.HighScoreText = Label(content, "highscore");
             popup.GameName = BestFit(content, "name");
             popup.Stars = Array.ConvertAll(Children(Child(content, "stars"), "star", 3), s => s.GetComponent<Image>());
-            popup.playButton = Button(content, "play", () => popup.StartGame());
+            popup.playButton = Button(content, "play", popup.StartGame);
             Close(content, popup.ClosePopup);
             var particles = Child(content, "particles");
             popup.StarsParticles = particles.AddComponent<ParticleSystem>();
@@ -526,7 +531,7 @@ namespace Start
             shop.lockObject = Child(go, "lock");
             shop.rewardPopup = Inactive(go, "rewardPopup");
             shop.rewardText = Text<ParametrizedTranslateText>(shop.rewardPopup, "text", "shop", "reward");
-            Button(shop.rewardPopup, "ok", () => shop.rewardPopup.SetActive(false));
+            AddBoolPersistentListener(Button(shop.rewardPopup, "ok").onClick, shop.rewardPopup.SetActive, false);
             var gold = Child(go, "gold");
             gold.AddComponent<Animator>();
             shop.goldText = Label(gold, "text");
@@ -589,7 +594,7 @@ namespace Start
         }
 
         /// <summary>The options popup (hidden): the options tab with the music, sounds and hd switches and
-        /// the language, and the notifications tab (from an entry prefab with its label and switch).</summary>
+        /// the language with its arrows, and the notifications tab (from an entry prefab with its label and switch).</summary>
         public static OptionsPopup Options()
         {
             var go = new GameObject("OptionsPopup");
@@ -606,16 +611,18 @@ namespace Start
             Child(entry, "toggle").AddComponent<Toggle>();
             options.notificationEntryPrefab = entry;
             options.languageName = Label(fixedOptions, "language");
+            AddIntPersistentListener(Button(fixedOptions, "previousLanguage").onClick, options.OnLanguageChange, -1);
+            AddIntPersistentListener(Button(fixedOptions, "nextLanguage").onClick, options.OnLanguageChange, 1);
             Switch(fixedOptions, "music", options.OnMusicChanged);
             Switch(fixedOptions, "sounds", options.OnSoundsChanged);
             Switch(fixedOptions, "hd", options.OnHDChanged);
             var stayInTouch = Button(fixedOptions, "stayInTouch").gameObject.AddComponent<FBStayInTouch>();
-            stayInTouch.GetComponent<Button>().onClick.AddListener(() => stayInTouch.OpenURL("https://www.facebook.com/"));
+            AddStringPersistentListener(stayInTouch.GetComponent<Button>().onClick, stayInTouch.OpenURL, "https://www.facebook.com/");
             Close(go, options.Close);
             return options;
         }
 
-        static void Switch(GameObject parent, string name, UnityEngine.Events.UnityAction<bool> onChange)
+        static void Switch(GameObject parent, string name, UnityAction<bool> onChange)
         {
             var go = Child(Child(parent, name), "switch");
             go.SetActive(false);
@@ -625,7 +632,7 @@ namespace Start
             button.offBackground = Sprite();
             button.handle = (RectTransform)Child(go, "handle", typeof(RectTransform)).transform;
             button.onValueChanged = new SwitchButton.SwitchEvent();
-            button.onValueChanged.AddListener(onChange);
+            AddPersistentListener(button.onValueChanged, onChange);
             go.SetActive(true);
         }
 
@@ -648,7 +655,7 @@ namespace Start
             entry.description = Label(entry.gameObject, "description");
             entry.timerObject = Child(entry.gameObject, "timer");
             entry.timerText = Label(entry.timerObject, "text");
-            entry.actionButton = Button(entry.gameObject, "action");
+            entry.actionButton = Button(entry.gameObject, "action", entry.Action);
             entry.actionText = Text<TranslateText>(entry.actionButton.gameObject, "label", "messages", "action_info");
             messages.messagePrefab = entry.gameObject;
             Close(go, messages.Close);
@@ -790,8 +797,8 @@ namespace Start
             scores.entriesContainer = Child(go, "entries");
             scores.buttonsObject = Child(go, "buttons");
             scores.scoreButtonsObject = Child(go, "scoreButtons");
-            Button(scores.scoreButtonsObject, "global");
-            Button(scores.scoreButtonsObject, "local");
+            Button(scores.scoreButtonsObject, "global", scores.ShowGlobalScores);
+            Button(scores.scoreButtonsObject, "local", scores.ShowLocalScores);
             scores.loading = Child(go, "loading");
             scores.facebookObject = Child(go, "facebook");
             Text<ParametrizedTranslateText>(scores.facebookObject, "reward", "facebook", "fb_connect");
@@ -802,7 +809,7 @@ namespace Start
             scores.facebookInvite = Child(go, "invite");
             scores.facebookInvite.AddComponent<LayoutElement>();
             var invite = Button(scores.facebookInvite, "button");
-            invite.onClick.AddListener(invite.gameObject.AddComponent<FBInviteButton>().InviteFriends);
+            AddPersistentListener(invite.onClick, invite.gameObject.AddComponent<FBInviteButton>().InviteFriends);
             return scores;
         }
 
@@ -830,12 +837,12 @@ namespace Start
             camera.gameName = name.AddComponent<TranslateTextMesh>();
             camera.gameName.group = "games_names";
             camera.onTakeScreenshot = new Button.ButtonClickedEvent();
-            camera.onTakeScreenshot.AddListener(camera.icon.LoadImage);
+            AddPersistentListener(camera.onTakeScreenshot, camera.icon.LoadImage);
             return camera;
         }
 
-        /// <summary>The summary's share button, on its new high score's badge: its share is the share
-        /// camera's picture of the game's score.</summary>
+        /// <summary>The summary's share button, on its new high score's badge: its share is the summary's,
+        /// the share camera's picture of the game's score.</summary>
         public static ShareButton ShareButton(Summary summary, ShareCamera camera)
         {
             var go = Inactive(summary.newHighscoreBadge.gameObject, "share");
@@ -845,7 +852,8 @@ namespace Start
             share.canShare = true;
             share.buttonText = Text<TranslateText>(go, "label", "facebook", "share");
             share.onShare = new Button.ButtonClickedEvent();
-            share.onShare.AddListener(() => camera.ShareScore(IslandsManager.Instance.currentGame, IslandsManager.Instance.currentGame.score));
+            AddPersistentListener(share.onShare, summary.ShareScore);
+            summary.shareCamera = camera;
             go.SetActive(true);
             return share;
         }
@@ -895,10 +903,11 @@ namespace Start
 
         public static Text Label(GameObject parent, string name) { return Child(parent, name).AddComponent<Text>(); }
 
-        public static Button Button(GameObject parent, string name, Action onClick = null)
+        /// <summary>A button, with the call that the inspector wires to it (if any).</summary>
+        public static Button Button(GameObject parent, string name, UnityAction onClick = null)
         {
             var button = Child(parent, name, typeof(Image)).AddComponent<Button>();
-            if (onClick != null) button.onClick.AddListener(() => onClick());
+            if (onClick != null) AddPersistentListener(button.onClick, onClick);
             return button;
         }
 

@@ -3,13 +3,14 @@
 // the cloud indicator) and the daily award machine hold, with the inspector fields and the children
 // that their classes read and look up, beside the start example's scenes (start/Scenes.cs: the map
 // with its game buttons and pre-game popup, the shop, the message box, the options popup). Buttons
-// call what the scene's inspector wires to them. Art is left blank.
+// call what the scene's inspector wires to them (persistent calls, which Instantiate copies). Art is left blank.
 using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Start.Scenes;
+using static UnityEditor.Events.UnityEventTools;
 
 namespace Game.Tests
 {
@@ -166,42 +167,6 @@ namespace Game.Tests
             if (gameObjects != null) gameObjects(elements);
             gameObjects = null;
             go.SetActive(true);
-            Wire(Current);
-        }
-
-        /// <summary>The calls that the prefabs' buttons hold in the inspector, added on the copies that
-        /// the loader made: the stand-in has no inspector calls, and its Instantiate, like Unity's,
-        /// copies no listener added at run time.</summary>
-        static void Wire(Minigame game)
-        {
-            var pause = game.pausePopup.GetComponent<PopupPauseGame>();
-            var tutorial = game.tutorialObject;
-            var continuePopup = game.continuePopup;
-            var summary = game.summaryObject;
-            On(game.transform, "pauseButton", () => { game.PauseGame(); game.pausePopup.SetActive(true); });
-            On(tutorial.transform, "close", game.EndTutorial);
-            On(pause.buttonContainer.transform, "resume", pause.ResumeGame);
-            On(pause.buttonContainer.transform, "retry", pause.RestartGame);
-            On(pause.buttonContainer.transform, "map", pause.ExitToMap);
-            On(pause.questionBox.transform.GetChild(0), "yes", pause.QuestionBoxYes);
-            On(pause.questionBox.transform.GetChild(0), "no", pause.QuestionBoxNo);
-            On(continuePopup.transform, "continue", continuePopup.Continue);
-            On(continuePopup.transform, "cancel", continuePopup.Cancel);
-            On(summary.transform, "play", () => game.TryRestartGame());
-            On(summary.transform, "close", () => game.QuitGame(true));
-            On(summary.transform, "rate", summary.RateGame);
-            var rate = summary.rateScreen;
-            On(rate.transform, "rate", rate.Rate);
-            On(rate.transform, "close", rate.Close);
-            rate.difficultyScrollbar.onValueChanged.AddListener(v => { rate.RatingCheckerHandle(0); rate.RatingChanged(); });
-            rate.funScrollbar.onValueChanged.AddListener(v => { rate.RatingCheckerHandle(1); rate.RatingChanged(); });
-            On(game.shop.transform, "close", game.shop.Close);
-            On(game.messagebox.transform, "close", game.messagebox.Dissmiss);
-        }
-
-        static void On(Transform parent, string button, UnityEngine.Events.UnityAction call)
-        {
-            parent.Find(button).GetComponent<Button>().onClick.AddListener(call);
         }
 
         /// <summary>The button of that name below owner, shown or hidden.</summary>
@@ -253,25 +218,26 @@ namespace Game.Tests
                 minigame.starsObjects[i] = toggle;
             }
 
-            Button(go, "pauseButton");
+            var pauseButton = Button(go, "pauseButton", minigame.PauseGame);
             minigame.pauseInputField = Child(go, "pauseInput").AddComponent<BoxCollider2D>();
-            minigame.tutorialObject = Tutorial(go);
+            minigame.tutorialObject = Tutorial(go, minigame);
             minigame.pausePopup = Pause(go);
+            AddBoolPersistentListener(pauseButton.onClick, minigame.pausePopup.SetActive, true);
             minigame.continuePopup = Continue(go);
-            minigame.summaryObject = Summary(go);
+            minigame.summaryObject = Summary(go, minigame);
             return go;
         }
 
         /// <summary>The tutorial: its message, scroll bar and close button; the HideTutorial clip's event
         /// calls AnimationEnd.</summary>
-        static MGTutorial Tutorial(GameObject parent)
+        static MGTutorial Tutorial(GameObject parent, Minigame minigame)
         {
             var go = Inactive(parent, "tutorial");
             go.AddComponent<Animator>();
             var tutorial = go.AddComponent<MGTutorial>();
             tutorial.Text = Start.Scenes.Text<ParametrizedTranslateText>(go, "message", "tutorial", "game");
             Child(go, "scroll").AddComponent<Scrollbar>();
-            Button(go, "close");
+            Button(go, "close", minigame.EndTutorial);
             return tutorial;
         }
 
@@ -280,19 +246,19 @@ namespace Game.Tests
             var go = Inactive(parent, "pause");
             var pause = go.AddComponent<PopupPauseGame>();
             var buttons = Child(go, "buttons");
-            Button(buttons, "resume");
-            pause.RetryButton = Button(buttons, "retry");
+            Button(buttons, "resume", pause.ResumeGame);
+            pause.RetryButton = Button(buttons, "retry", pause.RestartGame);
             Child(buttons, "space1").AddComponent<VisibleInOrientation>().orientation = VisibleInOrientation.Orientation.Horizontal;
             Child(buttons, "space2").AddComponent<VisibleInOrientation>().orientation = VisibleInOrientation.Orientation.Vertical;
-            pause.BackToMapButton = Button(buttons, "map");
+            pause.BackToMapButton = Button(buttons, "map", pause.ExitToMap);
             Start.Scenes.Label(go, "time").gameObject.AddComponent<TimeUpdate>();
             var question = Child(buttons, "question");
             var layout = question.AddComponent<LayoutElement>();
             layout.minWidth = 400;
             layout.minHeight = 200;
             var box = Child(question, "box");
-            pause.questionBoxYesImage = Button(box, "yes").GetComponent<Image>();
-            Button(box, "no");
+            pause.questionBoxYesImage = Button(box, "yes", pause.QuestionBoxYes).GetComponent<Image>();
+            Button(box, "no", pause.QuestionBoxNo);
             pause.buttonContainer = buttons;
             pause.questionBox = question;
             pause.YesIcon = Sprites(2);
@@ -305,12 +271,12 @@ namespace Game.Tests
             var popup = go.AddComponent<PopupContinue>();
             popup.countdownDisplay = Label(go, "countdown");
             popup.priceDisplay = Label(go, "price");
-            popup.continueButton = Button(go, "continue");
-            Button(go, "cancel");
+            popup.continueButton = Button(go, "continue", popup.Continue);
+            Button(go, "cancel", popup.Cancel);
             return popup;
         }
 
-        static Summary Summary(GameObject parent)
+        static Summary Summary(GameObject parent, Minigame minigame)
         {
             var go = Inactive(parent, "summary");
             go.AddComponent<Animator>();
@@ -327,9 +293,11 @@ namespace Game.Tests
             summary.lostObjects = new[] { LoseLife(go) };
             summary.wonObjects = new[] { Child(go, "won") };
             summary.playButton = Button(go, "play");
+            AddBoolPersistentListener(summary.playButton.onClick, minigame.TryRestartGame, false);
             summary.CloseButton = Button(go, "close");
+            AddBoolPersistentListener(summary.CloseButton.onClick, minigame.QuitGame, true);
             summary.starsFill = Array.ConvertAll(Children(Child(go, "stars"), "fill", 3), s => s.transform);
-            summary.rateButtonObject = Button(go, "rate").gameObject;
+            summary.rateButtonObject = Button(go, "rate", summary.RateGame).gameObject;
             summary.rateScreen = RateScreen(parent);
             summary.rankProgress = Rank(go);
             summary.gameOfTheDayBadge = Badge(go);
@@ -345,16 +313,19 @@ namespace Game.Tests
             screen.audioName = "clickDefault";
             screen.difficultyScrollbar = Child(go, "challenge").AddComponent<Scrollbar>();
             screen.funScrollbar = Child(go, "fun").AddComponent<Scrollbar>();
-            foreach (var bar in new[] { screen.difficultyScrollbar, screen.funScrollbar })
+            for (int i = 0; i < 2; i++)
             {
+                var bar = i == 0 ? screen.difficultyScrollbar : screen.funScrollbar;
                 bar.numberOfSteps = 5;
                 bar.value = 0.5f;
+                AddIntPersistentListener(bar.onValueChanged, screen.RatingCheckerHandle, i);
+                AddVoidPersistentListener(bar.onValueChanged, screen.RatingChanged);
             }
             screen.translationsChallenge = Start.Scenes.Text<TranslateText>(go, "challengeText", "rateUs", "difficulty2");
             screen.translationsFun = Start.Scenes.Text<TranslateText>(go, "funText", "rateUs", "fun2");
             screen.disabledObject = Child(go, "disabled");
-            screen.rateButton = Button(go, "rate").gameObject;
-            Button(go, "close");
+            screen.rateButton = Button(go, "rate", screen.Rate).gameObject;
+            Button(go, "close", screen.Close);
             return screen;
         }
 
@@ -459,7 +430,7 @@ namespace Game.Tests
             var go = Child(parent, name, typeof(BoxCollider2D), typeof(SpriteRenderer));
             var button = go.AddComponent<ButtonDailyAwards>();
             button.onClick = new Button.ButtonClickedEvent();
-            button.onClick.AddListener(onClick);
+            AddPersistentListener(button.onClick, onClick);
             return button;
         }
     }

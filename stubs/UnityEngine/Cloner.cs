@@ -125,7 +125,7 @@ namespace UnityEngine
             var obj = value as Object;
             if (obj != null) { Object mapped; return map.TryGetValue(obj, out mapped) ? mapped : obj; }
             var type = value.GetType();
-            if (type.IsPrimitive || type.IsEnum || value is string || value is Delegate) return value;
+            if (type.IsPrimitive || type.IsEnum || value is string || value is Delegate || value is MemberInfo) return value;
             if (type.IsArray)
             {
                 var source = (Array)value;

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using static Game.Tests.PooledScenesII;
 using TB2 = Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts;
 using static Start.Scenes;
+using static UnityEditor.Events.UnityEventTools;
 
 namespace Game.Tests
 {
@@ -287,7 +288,7 @@ namespace Game.Tests
             player.bgStart = Child(player.canvas, "bg", typeof(Image));
             player.chooseObject = Add<Text>(player.canvas, "choose");
             red = Add<Button>(player.canvas, "red", typeof(Image));
-            red.onClick.AddListener(() => player.ChoosePlayer(0));
+            AddIntPersistentListener(red.onClick, player.ChoosePlayer, 0);
 
             for (int i = 1; i <= 2; i++)
             {

@@ -5,6 +5,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using static Start.Scenes;
+using static UnityEditor.Events.UnityEventTools;
 
 namespace Game.Tests
 {
@@ -61,9 +62,9 @@ namespace Game.Tests
             jumper.LongJumpSound = go.AddComponent<AudioSource>();
             jumper.SplashSound = go.AddComponent<AudioSource>();
             jumpOne = Child(elements, "jumpOne", typeof(Image)).AddComponent<Button>();
-            jumpOne.onClick.AddListener(() => jumper.Jump("JumpOne"));
+            AddStringPersistentListener(jumpOne.onClick, jumper.Jump, "JumpOne");
             jumpTwo = Child(elements, "jumpTwo", typeof(Image)).AddComponent<Button>();
-            jumpTwo.onClick.AddListener(() => jumper.Jump("JumpTwo"));
+            AddStringPersistentListener(jumpTwo.onClick, jumper.Jump, "JumpTwo");
             return jumper;
         }
 

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using static Game.Tests.PooledScenesII;
 using static Start.Scenes;
+using static UnityEditor.Events.UnityEventTools;
 
 namespace Game.Tests
 {
@@ -534,7 +535,7 @@ namespace Game.Tests
             foreach (var i in new[] { 0, 1, 2 })
             {
                 buttons[i] = Add<Button>(canvas, new[] { "left", "center", "right" }[i], typeof(Image), typeof(AudioSource));
-                buttons[i].onClick.AddListener(() => game.OnButtonClik(i));
+                AddIntPersistentListener(buttons[i].onClick, game.OnButtonClik, i);
             }
             game.centerButton = buttons[1].gameObject;
             return game;

@@ -328,7 +328,7 @@ namespace Game.Tests
         public void TheMapAsksForARatingAfterTwentyMinutesOfPlayAndOpensTheStorePageOnYes()
         {
             OpenMap();
-            UI.systemMessagesPopup.Action(); // the welcome, at the first start
+            MinigameScene.Click(MinigameScene.ButtonOf(UI.systemMessagesPopup, "close")); // the welcome, at the first start
             Played(19);
             MinigameScene.OpenMap();
             Host.Frames(5);

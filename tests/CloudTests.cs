@@ -162,9 +162,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ANewHighScoreIsReportedToItsGamesLeaderboard()
+        public void ANewHighScoreIsReportedToItsGamesLeaderboardThatTheSummarysGlobalListShows()
         {
-            PlayBlo(260);
+            PlayBlo(260, summary =>
+            {
+                MinigameScene.Click(MinigameScene.ButtonOf(summary.scores, "global"));
+                Assert.True(Host.RunUntil(() => summary.scores.buttonsObject.activeSelf, 100));
+                var row = Assert.Single(summary.scores.entriesContainer.GetComponentsInChildren<FriendEntry>());
+                Assert.Equal(new[] { "1. Player", "260" }, new[] { row.nameText.text, row.scoreText.text });
+            });
             var board = OnlineAchievements.Instance.CreateLeaderboardForGame(Blo);
             bool? loaded = null;
             board.LoadScores(ok => loaded = ok);

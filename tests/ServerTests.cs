@@ -57,22 +57,22 @@ namespace Game.Tests
             // The first start's own dialog comes first.
             Assert.True(Host.RunUntil(() => ui.systemMessagesPopup.gameObject.activeSelf, 3000));
             Assert.Equal("Welcome to the islands!", ui.systemMessagesPopup.title.text);
-            ui.systemMessagesPopup.Action();
+            MinigameScene.Click(MinigameScene.ButtonOf(ui.systemMessagesPopup, "close"));
             Host.Frames(2);
             Assert.Equal("2", map.messagesText.text); // the contest that ended does not count
 
-            map.ShowMessages();
+            MinigameScene.Click(MinigameScene.ButtonOf(map, "showMessages"));
             Host.Frames(2);
             var entries = ui.messages.entriesContainer.GetComponentsInChildren<SystemMessageEntry>();
             Assert.Equal(new[] { "New islands", "Thank you for playing" }, entries.Select(e => e.title.text));
             Assert.Equal(new[] { "Read", "OK" }, entries.Select(e => e.actionText.GetComponent<Text>().text));
 
-            entries[1].Action(); // hides the message for good
+            MinigameScene.Click(entries[1].actionButton); // hides the message for good
             Assert.False(entries[1].gameObject.activeSelf);
-            entries[0].Action(); // shows its dialog
+            MinigameScene.Click(entries[0].actionButton); // shows its dialog
             Host.Frames(2);
             Assert.Equal("New islands are coming", ui.systemMessagesPopup.title.text);
-            ui.systemMessagesPopup.Action();
+            MinigameScene.Click(MinigameScene.ButtonOf(ui.systemMessagesPopup, "close"));
             Host.Frames(3);
             Assert.False(ui.messages.gameObject.activeSelf);
             Assert.Equal("1", map.messagesText.text);

@@ -170,7 +170,7 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => welcome.gameObject.activeSelf, 300));
             Assert.True(Social.WasInvited);
             int gold = PlayerManager.Instance.GetGold();
-            welcome.Action();
+            MinigameScene.Click(MinigameScene.ButtonOf(welcome, "close"));
             Host.Frames(2);
             Assert.Equal(gold + Social.InviteReward, PlayerManager.Instance.GetGold());
 
@@ -230,6 +230,12 @@ namespace Game.Tests
             var summary = MinigameScene.RunToSummary();
             Assert.True(Await(() => summary.scores.buttonsObject.activeSelf));
             Assert.Equal(new[] { "1. Player 500", "2. Friend 300" }, Rows(summary.scores));
+            var friendsRow = summary.scores.entriesContainer.GetComponentsInChildren<FriendEntry>()[1];
+            MinigameScene.Click(friendsRow.sendButton);
+            Assert.True(Await(() => friendsRow.disabledButton.activeSelf)); // sent
+            Assert.Equal(friend.id, Assert.Single(FB.Requests).to.id);
+            MinigameScene.Click(summary.scores.facebookInvite.GetComponentInChildren<Button>());
+            Assert.Single(FB.Invites);
 
             SocialManager.GameScores scores = null;
             Social.LoadFriendsScores("island1", "BLO", (loaded, error) => scores = loaded);

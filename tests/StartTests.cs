@@ -71,15 +71,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALanguageSwitchChangesTheTextsAndOutlivesARestart()
+        public void TheOptionsLanguageArrowsChangeTheTextsAndTheLanguageOutlivesARestart()
         {
             GameHost.Wake();
+            OpenMainMap();
+            var options = Object.FindObjectOfType<MainMap>().optionsPopup;
+            MinigameScene.Click(MinigameScene.ButtonOf(Object.FindObjectOfType<MainMap>(), "showOptions"));
+            Host.Frames(2);
             var text = LoadingText();
             Assert.Equal("Loading...", text.GetComponent<UnityEngine.UI.Text>().text);
 
-            Assert.True(TranslationManager.Instance.ChangeLanguage("polish", true));
-            text.TranslationChanged();
+            MinigameScene.Click(MinigameScene.ButtonOf(options, "nextLanguage"));
+            Assert.Equal("Polish", options.languageName.text);
             Assert.Equal("Ładowanie...", text.GetComponent<UnityEngine.UI.Text>().text);
+            MinigameScene.Click(MinigameScene.ButtonOf(options, "previousLanguage"));
+            Assert.Equal("English", options.languageName.text);
+            MinigameScene.Click(MinigameScene.ButtonOf(options, "previousLanguage")); // round to the last
+            Assert.Equal("Polish", options.languageName.text);
 
             GameHost.Restart();
             GameHost.Wake();

@@ -95,7 +95,7 @@ namespace Start
             var warning = Child(loading.gameObject, "warning");
             loading.WarningMessageObject = warning;
             loading.WarningMessage = Text<ParametrizedTranslateText>(warning, "message", "common", "warning");
-            loading.AcceptButtonText = Text<TranslateText>(Child(warning, "button"), "label", "common", "ok");
+            loading.AcceptButtonText = Text<TranslateText>(Button(warning, "button", loading.AcceptButtonPressed).gameObject, "label", "common", "ok");
             warning.SetActive(false);
         }
 
@@ -187,7 +187,7 @@ namespace Start
             button.selectedWithStarsSprite = Sprite();
             button.iconObject = Child(go, "icon", typeof(Image));
             button.lockedObject = Inactive(go, "locked");
-            Child(button.lockedObject, "timer", typeof(Text)).AddComponent<TextTimer>();
+            AddPersistentListener(Child(button.lockedObject, "timer", typeof(Text)).AddComponent<TextTimer>().onTimerEnd, button.RefreshState);
             button.freeStatus = Inactive(go, "free");
             Text<TranslateText>(button.freeStatus, "label", "additional", "free");
             button.newStatus = Inactive(go, "new");
@@ -615,14 +615,14 @@ namespace Start
             AddIntPersistentListener(Button(fixedOptions, "nextLanguage").onClick, options.OnLanguageChange, 1);
             Switch(fixedOptions, "music", options.OnMusicChanged);
             Switch(fixedOptions, "sounds", options.OnSoundsChanged);
-            Switch(fixedOptions, "hd", options.OnHDChanged);
+            Switch(fixedOptions, "hd"); // OnStart wires OnHDChanged itself, after it shows the saved quality
             var stayInTouch = Button(fixedOptions, "stayInTouch").gameObject.AddComponent<FBStayInTouch>();
             AddStringPersistentListener(stayInTouch.GetComponent<Button>().onClick, stayInTouch.OpenURL, "https://www.facebook.com/");
             Close(go, options.Close);
             return options;
         }
 
-        static void Switch(GameObject parent, string name, UnityAction<bool> onChange)
+        static void Switch(GameObject parent, string name, UnityAction<bool> onChange = null)
         {
             var go = Child(Child(parent, name), "switch");
             go.SetActive(false);
@@ -632,7 +632,7 @@ namespace Start
             button.offBackground = Sprite();
             button.handle = (RectTransform)Child(go, "handle", typeof(RectTransform)).transform;
             button.onValueChanged = new SwitchButton.SwitchEvent();
-            AddPersistentListener(button.onValueChanged, onChange);
+            if (onChange != null) AddPersistentListener(button.onValueChanged, onChange);
             go.SetActive(true);
         }
 

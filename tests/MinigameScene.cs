@@ -395,6 +395,8 @@ namespace Game.Tests
             machine.closeButton = AwardButton(machineObject, "close", machine.DismissMachine);
             var back = machine.closeButton.gameObject.AddComponent<BackButtonHandlerEx>();
             back.CallResult = BackButtonHandler.BackButtonHandlerResult.Custom;
+            back.Handler = new UnityEngine.Events.UnityEvent();
+            AddPersistentListener(back.Handler, machine.closeButton.Click);
             machine.acceptButton = AwardButton(machineObject, "accept", machine.DismissMachine);
             machine.rejectButton = AwardButton(machineObject, "reject", machine.RejectReward);
             machine.displayTommorrow = Child(machineObject, "tomorrow");

@@ -289,6 +289,7 @@ namespace Game.Tests
             player.chooseObject = Add<Text>(player.canvas, "choose");
             red = Add<Button>(player.canvas, "red", typeof(Image));
             AddIntPersistentListener(red.onClick, player.ChoosePlayer, 0);
+            AddIntPersistentListener(Add<Button>(player.canvas, "blue", typeof(Image)).onClick, player.ChoosePlayer, 1);
 
             for (int i = 1; i <= 2; i++)
             {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using static Start.Scenes;
+using static UnityEditor.Events.UnityEventTools;
 
 namespace Game.Tests
 {
@@ -354,6 +355,7 @@ namespace Game.Tests
 
             Enemy(elements).name = "enemy";
             var game = Child(elements, "game", typeof(AudioSource)).AddComponent<PM_GameManager>();
+            AddPersistentListener(button.AddComponent<UnityEngine.UI.Button>().onClick, game.UseComet);
             game.comButtonStart = Sprite(); game.comButtonStartBg = Sprite();
             game.gas = Clip("gas"); game.startGas = Clip("startGas");
             game.enemyToSpawn = Pool(game.gameObject, "enemies", Enemy(Prefab("enemies")), 5);

@@ -109,8 +109,8 @@ namespace Game.Tests
             input.arrow = Child(elements, "arrow", typeof(SpriteRenderer));
             Child(input.arrow, "end").transform.localPosition = new Vector3(200, 0);
             input.arrowHead = Child(elements, "arrowHead", typeof(SpriteRenderer));
-            input.snowballBtn = Child(game.myCanvas, "snowballButton", typeof(Image)).AddComponent<Button>();
-            input.desintegrationBtn = Child(game.myCanvas, "desintegrationButton", typeof(Image)).AddComponent<Button>();
+            input.snowballBtn = Button(game.myCanvas, "snowballButton", input.SetSnowball);
+            input.desintegrationBtn = Button(game.myCanvas, "desintegrationButton", input.SetDesintegrationBall);
         }
 
         static GameObject Block(GameObject prefabs, string name, string tag, float mass)

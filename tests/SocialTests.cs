@@ -252,7 +252,7 @@ namespace Game.Tests
             var king = map.kingOfTheIsland;
             Assert.True(king.popupContents[(int)KingOfIslandState.OtherKing].activeSelf);
             Assert.Equal("Friend\n300", king.OtherKingNameText.text);
-            Assert.Equal("Play 10 more games of this island to compete", king.OtherKingPlayerNotRankedText.GetComponent<Text>().text);
+            Assert.Equal("Play 9 more games of this island to compete", king.OtherKingPlayerNotRankedText.GetComponent<Text>().text);
 
             SendHighScore("BLO", 500);
             king.Sync(); // the popup's sync

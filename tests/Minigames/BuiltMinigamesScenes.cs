@@ -1,4 +1,4 @@
-// The host's part for the minigames that built before anyone played them (BF, BOU, BTB, CF, CON, DU,
+// The host's part for the minigames that built before anyone played them (BF, BOU, CF, CON, DU,
 // GOLF, HY, LJ, SPI, WTC, TowerBuilder2): the objects that each game's scene holds, with the
 // inspector fields, children and prefabs that its classes read. Art is left blank.
 using System;

@@ -1,4 +1,4 @@
-// The host's part for the pooled minigames EC, SJ, SPL, SRU, SS, WAT, WM and kf: the objects that
+// The host's part for the pooled minigames EC, SPL, SRU, SS, WAT, WM and kf: the objects that
 // each game's scene holds, with the inspector fields, children and pool prefabs that its classes
 // read and find. Art is left blank.
 using System;
@@ -143,21 +143,6 @@ namespace Game.Tests
                 item.massFromWater = 1;
                 return prefab;
             }, 2, "sunkenShoes", "sunkenBarrel", "sunkenTire", "sunkenChest", "sunkenTimer", "sunkenFish1", "sunkenFish2", "sunkenFish3");
-            return manager;
-        }
-
-        // ---- SJ: its manager with the pools of rats and lines, and the player ----
-
-        public static SJ_GameManager SJ(GameObject elements)
-        {
-            GameObject prefabs;
-            var manager = Scene<SJ_GameManager>(elements, "game", 5, out prefabs);
-            var game = manager.gameObject;
-            Child(game, "player", typeof(SpriteRenderer), typeof(SJ_Player));
-            var rat = Child(prefabs, "rat", typeof(SpriteRenderer), typeof(BoxCollider2D));
-            var line = Child(prefabs, "line", typeof(SpriteRenderer), typeof(BoxCollider2D));
-            manager.ratsSpawner = new[] { Pool(game, "rats", rat) };
-            manager.linesSpawner = new[] { Pool(game, "lines", line) };
             return manager;
         }
 

@@ -6,14 +6,14 @@ using static Game.Tests.PooledMinigamesIVScenes;
 
 namespace Game.Tests
 {
-    /// <summary>The pooled minigames EC, SJ, SPL, SRU, SS, WAT, WM and kf, each played from the map's
+    /// <summary>The pooled minigames EC, SPL, SRU, SS, WAT, WM and kf, each played from the map's
     /// pre-game popup to its summary.</summary>
     public class PooledMinigamesIVTests : IDisposable
     {
         public PooledMinigamesIVTests()
         {
             GameHost.FreshInstall();
-            UnityEngine.Random.InitState(14);
+            UnityEngine.Random.InitState(15);
         }
 
         public void Dispose() { GameHost.Restart(); }
@@ -42,19 +42,6 @@ namespace Game.Tests
 
             var summary = MinigameScene.RunToSummary();
             Assert.Equal(300, summary.score);
-            Assert.Empty(Host.Errors);
-        }
-
-        /// <summary>SJ's scripts hold no rules yet: its manager only holds its pools, its player does
-        /// nothing, so a session runs out its clock with nothing scored.</summary>
-        [Fact]
-        public void SJRunsOutItsClockWithNothingScored()
-        {
-            MinigameScene.Play("SJ", elements => SJ(elements));
-            Assert.True(Game.isRunning);
-            var summary = MinigameScene.RunToSummary();
-            Assert.Equal(0f, Game.RemainingTime);
-            Assert.Equal(0, summary.score);
             Assert.Empty(Host.Errors);
         }
 

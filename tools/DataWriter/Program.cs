@@ -141,18 +141,18 @@ namespace DataWriter
 
         /// <summary>
         /// The map: seven islands in a chain, each opening once its parent has enough stars, with one
-        /// game for each minigame whose scripts stand in src/ (its scene has the game's name), and the
-        /// additional island with the HinaMatsuri game.
+        /// game for each minigame whose scripts in src/ hold a game (its scene has the game's name), and
+        /// the additional island with the HinaMatsuri game.
         /// </summary>
         static readonly string[][] IslandGames =
         {
-            new[] { "BLO", "BOU", "BR", "BRN", "BTB", "BUB", "BUB2", "CAR", "CAT", "CD" },
+            new[] { "BLO", "BOU", "BR", "BRN", "BUB", "BUB2", "CAR", "CAT", "CD" },
             new[] { "CF", "CON", "CS", "DODO", "DP", "DU", "EAS", "EC", "EGG", "FIST" },
             new[] { "FLA", "FPD", "GOLF", "HC", "HH", "HY", "ICY", "INV", "JOT" },
             new[] { "JP", "LJ", "LW", "M3", "MEM", "MMM", "MT", "PEN", "PM" },
-            new[] { "RS", "RUN", "SAV", "SH", "SJ", "SPI", "SPL", "SRU", "SS" },
-            new[] { "TTH", "UMAN", "WAT", "WM", "WTC", "ZA", "kf", "ARK", "BC" },
-            new[] { "BF", "Cell", "CellGame", "FruitSnake", "Zuma", "TPuzzle", "TowerBuilder", "TowerBuilder2", "SpaceJourney", "FollowDreams" },
+            new[] { "RS", "RUN", "SAV", "SH", "SPI", "SPL", "SRU", "SS" },
+            new[] { "TTH", "UMAN", "WAT", "WM", "WTC", "kf", "ARK", "BC" },
+            new[] { "BF", "Cell", "FruitSnake", "Zuma", "TPuzzle", "TowerBuilder", "TowerBuilder2", "SpaceJourney" },
         };
 
         /// <summary>The games whose own scripts start them on the player's tap (they call StartGame).</summary>

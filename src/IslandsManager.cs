@@ -699,6 +699,10 @@ public class IslandsManager : CloudManager
     {
         // Hands the restored map type to SceneManager so the game returns to the last visited map.
         SceneManager.Instance.ReturnMapType = lastMap;
+        // Stars are never taken away, so an island that the save holds as open and that its stars
+        // no longer open was bought: it is unlocked again, parents before children.
+        for (var island = firstIsland; island != null; island = island.GetNextIsland())
+            if (island.wasUnlocked && !island.IsUnlocked()) island.Unlock();
     }
 
     public bool TryGetGameData(string island, string game, out GameData data)

@@ -147,6 +147,13 @@ namespace Game.Tests
             Assert.True(MinigameScene.ButtonOfGame("CF").GetComponent<Button>().interactable);
             Assert.True(Host.RunUntil(() => !island2.lockObject.activeSelf, 400));
             Assert.Empty(Host.Errors);
+
+            GameHost.Restart(); // the island stays bought
+            OpenMap();
+            Assert.Equal(gold - 25, PlayerManager.Instance.GetGold());
+            Assert.True(MinigameScene.ButtonOfGame("CF").GetComponent<Button>().interactable);
+            Assert.False(IslandOnMap("island2").lockObject.activeSelf);
+            Assert.Empty(Host.Errors);
         }
 
         [Fact]

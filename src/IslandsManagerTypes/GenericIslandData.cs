@@ -91,8 +91,8 @@ namespace IslandsManagerTypes
         /// <summary>
         /// Opens the island without the stars it asks for (the player paid for it): the star
         /// requirement drops to zero, so IsUnlocked then depends only on the parent being
-        /// unlocked. The requirement comes from the bundled data, so it returns with the next
-        /// Load.
+        /// unlocked. The requirement comes from the bundled data and returns with the next Load;
+        /// IslandsManager unlocks the island again when the save holds it as open (wasUnlocked).
         /// </summary>
         public void Unlock()
         {

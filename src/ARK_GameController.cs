@@ -1,10 +1,12 @@
 using UnityEngine;
+using UnityEngine.UI;
 using System.Collections.Generic;
 
 /// <summary>
 /// Runs one game: the wall of blocks, the balls and the paddle that the two cavemen carry, the
 /// lifes, and a new wall when the last block breaks. A block gives points by its start colour
-/// (magneta 1x, orange 2x, red 5x), a fireball blows up the blocks around the one it hits.
+/// (magneta 1x, orange 2x, red 5x), a fireball blows up the blocks around the one it hits. A broken
+/// block sometimes drops a power-up; the paddle catches it and it runs till its timer ends it.
 /// </summary>
 public class ARK_GameController : MonoBehaviour {
 
@@ -38,6 +40,14 @@ public class ARK_GameController : MonoBehaviour {
 	public Material superTrail;
 	public Material fireTrail;
 
+	public ObjectsPool boostsPool;
+	public ObjectsPool timersPool;
+	/// <summary>
+	/// A power-up's picture, falling and on its timer, in the order of ARK_Timer.BoostType.
+	/// </summary>
+	public Sprite[] boostSprites;
+	public float boostChance = 0.2f;
+	public float boostSpeed = 300f;
 	public Vector2 firstTimerPos;
 	public float timerOffset = 90f;
 
@@ -75,6 +85,12 @@ public class ARK_GameController : MonoBehaviour {
 
 	void Update () {
 		if (IslandsManager.Instance.currentGameObject.isRunning) {
+			// A block broken since the last frame drops a power-up at boostChance.
+			foreach (ARK_Block block in currentBlocks) {
+				if (block.lifes <= 0 && Random.value < boostChance) {
+					DropBoost (block.transform.position);
+				}
+			}
 			// A broken block leaves the wall at once; its object goes when its clip ends.
 			currentBlocks.RemoveAll (block => block.lifes <= 0);
 			if (currentBlocks.Count == 0) {
@@ -88,6 +104,7 @@ public class ARK_GameController : MonoBehaviour {
 			if (balls.Count == 0 && lifes >= 0) {
 				PutBallOnPlatform (firstBall);
 			}
+			MoveBoosts ();
 		}
 	}
 
@@ -165,6 +182,132 @@ public class ARK_GameController : MonoBehaviour {
 		} else if (block.startColor == "red") {
 			IslandsManager.Instance.currentGameObject.ChangeScore (points * 5);
 		}
+	}
+
+	/// <summary>
+	/// A power-up of a random kind, named after it, falls from there.
+	/// </summary>
+	void DropBoost (Vector3 position) {
+		ARK_Timer.BoostType type = (ARK_Timer.BoostType) Random.Range (0, boostSprites.Length);
+		GameObject boost = boostsPool.Spawn ();
+		boost.name = type.ToString ();
+		boost.GetComponent<SpriteRenderer> ().sprite = boostSprites [(int) type];
+		boost.transform.position = position;
+		currentBoosts.Add (boost);
+	}
+
+	/// <summary>
+	/// The power-ups fall; the paddle catches one in the band where it bounces a ball, one that falls
+	/// past it goes at the bottom of the screen.
+	/// </summary>
+	void MoveBoosts () {
+		float length = shorten ? shortPlatformLength : extended ? extendedPlatformLength : normalPlatformLength;
+		foreach (GameObject boost in currentBoosts.ToArray ()) {
+			boost.transform.position += Vector3.down * boostSpeed * Time.deltaTime;
+			Vector3 distance = boost.transform.position - currentPlatform.transform.position;
+			if (distance.y < 70 && distance.y > -10 && Mathf.Abs (distance.x) < length / 2) {
+				boost.SetActive (false);
+				currentBoosts.Remove (boost);
+				StartBoost ((ARK_Timer.BoostType) System.Enum.Parse (typeof (ARK_Timer.BoostType), boost.name));
+			} else if (boost.transform.position.y < Camera.main.ScreenToWorldPoint (Vector3.zero).y) {
+				boost.SetActive (false);
+				currentBoosts.Remove (boost);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Does what ARK_Timer.DeactivateBoost undoes, and shows the power-up's timer. One that runs
+	/// already only starts its time again; a faster and a slower ball, or a longer and a shorter
+	/// paddle, do not run together, so the other one ends first.
+	/// </summary>
+	void StartBoost (ARK_Timer.BoostType type) {
+		ARK_Timer.BoostType other = type == ARK_Timer.BoostType.speedUp ? ARK_Timer.BoostType.slowDown : type == ARK_Timer.BoostType.slowDown ? ARK_Timer.BoostType.speedUp
+			: type == ARK_Timer.BoostType.extended ? ARK_Timer.BoostType.shorten : type == ARK_Timer.BoostType.shorten ? ARK_Timer.BoostType.extended : type;
+		foreach (ARK_Timer running in timers.ToArray ()) {
+			if (running.boost == type) {
+				running.boostTimer = running.time;
+				return;
+			} else if (running.boost == other) {
+				running.DeactivateBoost (other);
+				timers.Remove (running);
+			}
+		}
+
+		if (type == ARK_Timer.BoostType.superball) {
+			foreach (ARK_Ball ball in balls) {
+				ball.super = true;
+				ball.GetComponent<SpriteRenderer> ().sprite = superBall;
+				ball.transform.FindChild ("trail").GetComponent<TrailRenderer> ().material = superTrail;
+			}
+			superBalls = true;
+		} else if (type == ARK_Timer.BoostType.fireball) {
+			foreach (ARK_Ball ball in balls) {
+				ball.fire = true;
+				ball.GetComponent<SpriteRenderer> ().sprite = fireBall;
+				ball.transform.FindChild ("trail").GetComponent<TrailRenderer> ().material = fireTrail;
+			}
+			fireBalls = true;
+		} else if (type == ARK_Timer.BoostType.cannons) {
+			currentPlatform.transform.FindChild ("cannon_left").gameObject.SetActive (true);
+			currentPlatform.transform.FindChild ("cannon_right").gameObject.SetActive (true);
+			cannons = true;
+		} else if (type == ARK_Timer.BoostType.extended || type == ARK_Timer.BoostType.shorten) {
+			// The resting balls, the glue and the cannons go over to the new paddle.
+			GameObject platform = type == ARK_Timer.BoostType.extended ? platformExtended : platformShort;
+			currentPlatform.transform.FindChild ("glue").gameObject.SetActive (false);
+			currentPlatform.transform.FindChild ("cannon_left").gameObject.SetActive (false);
+			currentPlatform.transform.FindChild ("cannon_right").gameObject.SetActive (false);
+			currentPlatform.SetActive (false);
+			platform.SetActive (true);
+			platform.transform.FindChild ("glue").gameObject.SetActive (glued);
+			platform.transform.FindChild ("cannon_left").gameObject.SetActive (cannons);
+			platform.transform.FindChild ("cannon_right").gameObject.SetActive (cannons);
+			foreach (ARK_Ball ball in balls) {
+				if (!ball.moving) {
+					ball.transform.parent = platform.transform;
+				}
+			}
+			currentPlatform = platform;
+			if (type == ARK_Timer.BoostType.shorten) {
+				caveman1.transform.position = new Vector2 (currentPlatform.transform.position.x + input.shortXCaveman1, caveman1.transform.position.y);
+				caveman2.transform.position = new Vector2 (currentPlatform.transform.position.x + input.shortXCaveman2, caveman2.transform.position.y);
+			}
+			extended = type == ARK_Timer.BoostType.extended;
+			shorten = type == ARK_Timer.BoostType.shorten;
+		} else if (type == ARK_Timer.BoostType.speedUp) {
+			speed *= 1.5f;
+			foreach (ARK_Ball ball in balls) {
+				ball.transform.FindChild ("trail").GetComponent<TrailRenderer> ().time = 0.2f;
+				ball.GetComponent<Rigidbody2D> ().velocity *= 1.5f;
+			}
+			speedUp = true;
+		} else if (type == ARK_Timer.BoostType.slowDown) {
+			speed /= 2;
+			foreach (ARK_Ball ball in balls) {
+				ball.transform.FindChild ("trail").GetComponent<TrailRenderer> ().time = 0.6f;
+				ball.GetComponent<Rigidbody2D> ().velocity /= 2;
+			}
+			slowDown = true;
+		} else if (type == ARK_Timer.BoostType.glue) {
+			currentPlatform.transform.FindChild ("glue").gameObject.SetActive (true);
+			glued = true;
+		}
+
+		GameObject holder = timersPool.Spawn ();
+		ARK_Timer timer = holder.transform.FindChild ("timer").GetComponent<ARK_Timer> ();
+		timer.id = timers.Count;
+		timer.boost = type;
+		timer.boostTimer = timer.time;
+		timer.deactivated = false;
+		timer.transform.FindChild ("boost").GetComponent<Image> ().sprite = boostSprites [(int) type];
+		// Three in the first column, the next ones in the second, as ARK_Timer.MoveTimers places them.
+		if (timer.id > 2) {
+			holder.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (firstTimerPos.x + timerOffset, firstTimerPos.y + timerOffset * (timer.id - 2));
+		} else {
+			holder.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (firstTimerPos.x, firstTimerPos.y + timerOffset * timer.id);
+		}
+		timers.Add (timer);
 	}
 
 	/// <summary>

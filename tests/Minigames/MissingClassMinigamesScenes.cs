@@ -453,7 +453,8 @@ namespace Game.Tests
 
         /// <summary>ARK: the paddle in its three sizes carried by two cavemen (with their legs), the
         /// ball waiting on it with its trail, a wall of three blocks (red, orange, magneta), the
-        /// walls with the trigger below, the lives and the drag area.</summary>
+        /// walls with the trigger below, the lives, the drag area, the looks of the super and fire
+        /// balls and the pools of power-ups and of their timers.</summary>
         public static void Ark(GameObject elements)
         {
             MainCamera(960);
@@ -503,6 +504,15 @@ namespace Game.Tests
             }
             game.currentBoosts = new List<GameObject>();
             game.timers = new List<ARK_Timer>();
+            game.normalBall = ball.GetComponent<SpriteRenderer>().sprite; game.superBall = Blank(); game.fireBall = Blank();
+            game.normalTrail = new Material(); game.superTrail = new Material(); game.fireTrail = new Material();
+            game.boostSprites = new Sprite[8];
+            for (int i = 0; i < 8; i++) game.boostSprites[i] = Blank();
+            game.boostsPool = Pool(root, "boostsPool", Prefab("boost", typeof(SpriteRenderer)), 5);
+            var timer = Prefab("timerHolder", typeof(RectTransform));
+            Child(Child(timer, "timer", typeof(RectTransform), typeof(Image), typeof(ARK_Timer)), "boost", typeof(RectTransform), typeof(Image));
+            game.timersPool = Pool(Child(root, "canvas", typeof(RectTransform), typeof(Canvas)), "timersPool", timer, 8);
+            game.firstTimerPos = new Vector2(-400, 800);
             var input = Child(root, "dragArea").AddComponent<ARK_InputController>();
             input.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2000, 2000);
             input.game = game;

@@ -374,6 +374,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ArkABrokenBlockDropsASuperballThatThePaddleCatchesTillItsTimerEndsIt()
+        {
+            var game = MinigameScene.Play("ARK", MissingClassScenes.Ark);
+            var ark = UnityEngine.Object.FindObjectOfType<ARK_GameController>();
+            var ball = ark.balls[0];
+            var blocks = ark.currentBlocks.ToArray();
+            ark.input.SendMessage("OnMouseDown");
+            ark.input.SendMessage("OnMouseUp");
+            Host.Frame();
+
+            UnityEngine.Random.InitState(92); // after two draws of the stars' glow, the orange block drops a superball
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
+            Host.Frame();
+            var drop = Assert.Single(ark.currentBoosts);
+            Assert.Equal("superball", drop.name);
+            Host.Frames(140); // it falls onto the paddle below
+            Assert.Empty(ark.currentBoosts);
+            Assert.True(ball.super && ark.superBalls);
+            Assert.Same(ark.superBall, ball.GetComponent<SpriteRenderer>().sprite);
+            var timer = Assert.Single(ark.timers);
+            Assert.True(timer.transform.parent.gameObject.activeSelf);
+            Assert.Same(ark.boostSprites[1], timer.transform.Find("boost").GetComponent<UnityEngine.UI.Image>().sprite);
+            Assert.Equal(ark.firstTimerPos, timer.transform.parent.GetComponent<RectTransform>().anchoredPosition);
+
+            // The superball breaks the red block with one hit.
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[0].GetComponent<Collider2D>()));
+            Assert.Equal(0, blocks[0].lifes);
+            Assert.Equal(2 * 10 + 5 * 10, game.GetScore());
+
+            Host.Frames(500); // its ten seconds
+            Assert.False(ball.super || ark.superBalls);
+            Assert.Same(ark.normalBall, ball.GetComponent<SpriteRenderer>().sprite);
+            Assert.Empty(ark.timers);
+            Assert.False(timer.transform.parent.gameObject.activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
         public void BcTheOctopusClimbsOnTapsTakesGoldAndDiesOnAColumn()
         {
             var game = MinigameScene.Play("BC", MissingClassScenes.Bc);

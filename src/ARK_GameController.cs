@@ -217,23 +217,9 @@ public class ARK_GameController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Does what ARK_Timer.DeactivateBoost undoes, and shows the power-up's timer. One that runs
-	/// already only starts its time again; a faster and a slower ball, or a longer and a shorter
-	/// paddle, do not run together, so the other one ends first.
+	/// Does what ARK_Timer.DeactivateBoost undoes, and shows the power-up's timer.
 	/// </summary>
 	void StartBoost (ARK_Timer.BoostType type) {
-		ARK_Timer.BoostType other = type == ARK_Timer.BoostType.speedUp ? ARK_Timer.BoostType.slowDown : type == ARK_Timer.BoostType.slowDown ? ARK_Timer.BoostType.speedUp
-			: type == ARK_Timer.BoostType.extended ? ARK_Timer.BoostType.shorten : type == ARK_Timer.BoostType.shorten ? ARK_Timer.BoostType.extended : type;
-		foreach (ARK_Timer running in timers.ToArray ()) {
-			if (running.boost == type) {
-				running.boostTimer = running.time;
-				return;
-			} else if (running.boost == other) {
-				running.DeactivateBoost (other);
-				timers.Remove (running);
-			}
-		}
-
 		if (type == ARK_Timer.BoostType.superball) {
 			foreach (ARK_Ball ball in balls) {
 				ball.super = true;

@@ -55,6 +55,8 @@ public class ARK_Timer : MonoBehaviour {
                 // frames.
                 if (!deactivated)
                 {
+                    // This runs before Remove, so MoveTimers still finds this timer in game.timers
+                    // and lowers its id too.
                     DeactivateBoost(boost);
                     game.timers.Remove(this);
                 }
@@ -67,13 +69,11 @@ public class ARK_Timer : MonoBehaviour {
 
 	/// <summary>
 	/// Ids 0 to 2 stack in the first column at firstTimerPos.y + timerOffset * id. Higher ids move
-	/// one timerOffset right and start again, so id 4 sits at y + 2 * timerOffset. The timers after
-	/// this one move down a place.
+	/// one timerOffset right and start again, so id 4 sits at y + 2 * timerOffset.
 	/// </summary>
 	void MoveTimers(){
 		foreach(ARK_Timer timer in game.timers){
-			if(timer.id > id)
-				timer.id--;
+			timer.id--;
 			if(timer.id > 2)
 				timer.transform.parent.GetComponent<RectTransform>().anchoredPosition = new Vector3(game.firstTimerPos.x + game.timerOffset,game.firstTimerPos.y + game.timerOffset * (timer.id - 2),0);
             else

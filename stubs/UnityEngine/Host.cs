@@ -1,8 +1,8 @@
 // Not Unity's: the stand-in's frame loop, which plays the engine's part. It keeps the objects of
 // the open scene, sends the MonoBehaviour messages in Unity's order (Awake and OnEnable when added,
-// Start before the first Update, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy), runs
-// coroutines and Invoke, destroys at the end of the frame and loads scenes. The start example and
-// the tests drive it with Frame().
+// Start before the first Update, FixedUpdate, Update, LateUpdate, OnBecameVisible/OnBecameInvisible,
+// OnDisable, OnDestroy), runs coroutines and Invoke, destroys at the end of the frame and loads
+// scenes. The start example and the tests drive it with Frame().
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -71,6 +71,7 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines(c => Ready(c));
             Send("LateUpdate");
+            SendVisibility();
             RunCoroutines(c => c.waitingOn is WaitForEndOfFrame);
             RunDestroys();
             if (pendingScenes.Count > 0) FinishSceneLoads();
@@ -125,6 +126,16 @@ namespace UnityEngine
         static void Send(string message)
         {
             foreach (var mb in Behaviours()) if (mb.started && Alive(mb)) Call(mb, message, null);
+        }
+
+        /// <summary>Unity's rendering: a renderer that some enabled camera starts to see, or that none sees any
+        /// more, tells its object's scripts.</summary>
+        static void SendVisibility()
+        {
+            var cameras = Camera.Enabled().ToList();
+            foreach (var go in AllGameObjects())
+                foreach (var r in go.components.OfType<Renderer>().ToArray())
+                    if (r.SeenBy(cameras) != r.wasVisible) { r.wasVisible = !r.wasVisible; Send(go, r.wasVisible ? "OnBecameVisible" : "OnBecameInvisible", null); }
         }
 
         internal static void AddRoot(GameObject go) { if (!roots.Contains(go)) roots.Add(go); }

@@ -175,16 +175,25 @@ namespace Game.Tests
             player.SendMessage("OnTriggerEnter2D", orbit);
         }
 
+        /// <summary>SpaceJourney: the game opened, its station open, and the astronaut sent off into the
+        /// first planet's orbit (which scores nothing).</summary>
+        static Minigame SpaceToTheFirstOrbit(out SpaceJourney.SpaceJourneyPlayer player, out SpaceJourney.SpaceJourneyPlayerInput input, out Collider2D[] orbits)
+        {
+            SpaceJourney.SpaceJourneyPlayer astronaut = null;
+            SpaceJourney.SpaceJourneyPlayerInput tap = null;
+            Collider2D[] rings = null;
+            var game = MinigameScene.Play("SpaceJourney", elements => astronaut = Space(elements, out tap, out rings));
+            Host.Frames(150); // the station opens
+            MinigameScene.Click(tap);
+            FlyInto(astronaut, rings[0]);
+            player = astronaut; input = tap; orbits = rings;
+            return game;
+        }
+
         [Fact]
         public void SpaceJourney_JumpsFromOrbitToOrbitScoreUntilABlackHoleSucksTheAstronautIn()
         {
-            SpaceJourney.SpaceJourneyPlayer player = null;
-            SpaceJourney.SpaceJourneyPlayerInput input = null;
-            Collider2D[] orbits = null;
-            var game = MinigameScene.Play("SpaceJourney", elements => player = Space(elements, out input, out orbits));
-            Host.Frames(150); // the station opens
-            MinigameScene.Click(input);
-            FlyInto(player, orbits[0]); // the first planet scores nothing
+            var game = SpaceToTheFirstOrbit(out var player, out var input, out var orbits);
             Host.Frames(10);
             MinigameScene.Click(input); // a quick eject: combo
             FlyInto(player, orbits[1]);
@@ -202,6 +211,21 @@ namespace Game.Tests
             orbits[4].SendMessage("OnTriggerEnter2D", player.GetComponent<Collider2D>());
             Assert.Equal(32, MinigameScene.RunToSummary().score);
             Assert.True(game.RemainingTime > 40); // lost, not timed out
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>SpaceJourney: an astronaut ejected from its orbit away from the planets flies out
+        /// of view and is lost.</summary>
+        [Fact]
+        public void SpaceJourney_AnAstronautThatFliesOutOfViewEndsTheGame()
+        {
+            var game = SpaceToTheFirstOrbit(out var player, out var input, out _);
+            MinigameScene.Click(input); // off along the orbit: straight down, away from the planets
+            player.transform.position += (Vector3)player.GetComponent<Rigidbody2D>().velocity * 2; // where physics takes it in two seconds
+            Host.Frame();
+            Assert.False(game.isRunning);
+            Assert.Equal(0, MinigameScene.RunToSummary().score);
+            Assert.True(game.RemainingTime > 50); // lost, not timed out
             Assert.Empty(Host.Errors);
         }
 

@@ -566,9 +566,9 @@ namespace Game.Tests
     }
 
     /// <summary>The host's physics and rendering for PM, each fixed step: bullets fly by their
-    /// velocity and bounce off a solid collider (the cannon's mouth once it has sent one back); an
-    /// enemy that comes into view hears OnBecameVisible; the triggers that touch hear of it (an enemy
-    /// at the hole or hit by a bullet, a bullet in the cannon's reach, at its mouth or at the ship).</summary>
+    /// velocity and bounce off a solid collider (the cannon's mouth once it has sent one back); the
+    /// triggers that touch hear of it (an enemy at the hole or hit by a bullet, a bullet in the
+    /// cannon's reach, at its mouth or at the ship).</summary>
     class PMHost : MonoBehaviour
     {
         readonly HashSet<Component> inCannon = new HashSet<Component>();
@@ -581,11 +581,7 @@ namespace Game.Tests
             var cannon = GameObject.Find("dzialko");
             var gradient = cannon.transform.Find("gradient").GetComponent<Collider2D>();
             var enemies = Array.FindAll(FindObjectsOfType<PM_Enemy>(), e => e.name != "enemy");
-            foreach (var enemy in enemies)
-            {
-                if (enemy.notSeen && enemy.GetComponent<SpriteRenderer>().isVisible) enemy.SendMessage("OnBecameVisible");
-                Enter(enemy, scope);
-            }
+            foreach (var enemy in enemies) Enter(enemy, scope);
             foreach (var bullet in FindObjectsOfType<PM_Bullet>())
             {
                 var body = bullet.GetComponent<Rigidbody2D>();

@@ -89,8 +89,8 @@ namespace Game.Tests
         }
 
         /// <summary>BR: vege ordered from its shelf rides the next boat; a dino01 (which wants vege)
-        /// tapped as the boat passes under its head eats it (75); the other dino's time runs out and the
-        /// empty mood bar ends the game.</summary>
+        /// tapped as the boat passes under its head eats it (75); boats sail out of view and new ones
+        /// take the next orders; the other dino's time runs out and the empty mood bar ends the game.</summary>
         [Fact]
         public void BrFeedsTheOrderedFoodFromABoatToTheDinoThatWantsIt()
         {
@@ -114,6 +114,12 @@ namespace Game.Tests
             dino.animator.Play("happy"); // where the eat state's blend of 0.5 leads
             Host.Frame();
             Assert.Equal(75, Game.GetScore());
+
+            var fish = br.shelfs.transform.Find("polka1").GetChild(0);
+            for (int i = 0; i < 5; i++) TapAt(fish.position); // five orders, one for each boat that comes next
+            var count = fish.GetChild(0).GetComponent<TextMesh>();
+            Assert.Equal("5", count.text);
+            Assert.True(Host.RunUntil(() => count.text == "0", 500)); // the last rides a sixth boat or later, sent as the first sail out of view
 
             var summary = MinigameScene.RunToSummary();
             Assert.Equal(75, summary.score);

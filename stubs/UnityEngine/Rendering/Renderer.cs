@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Renderer: holds its state (enabled, sorting, material) and
 // reports world bounds and visibility to the cameras; it draws nothing.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -9,6 +10,8 @@ namespace UnityEngine
         Material sharedMaterial;
         // The copy that Instantiate makes shares the material until it asks for its own, as in Unity.
         [NonSerialized] bool ownsMaterial;
+        // Whether the cameras saw it at the last frame's end: the frame loop tells its scripts when that changes.
+        [NonSerialized] internal bool wasVisible;
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
@@ -42,16 +45,16 @@ namespace UnityEngine
         public Bounds bounds { get { return WorldBounds(); } }
 
         /// <summary>True while the renderer is on, its object active, and some enabled camera sees its bounds.</summary>
-        public bool isVisible
+        public bool isVisible { get { return SeenBy(Camera.Enabled()); } }
+
+        /// <summary>isVisible for the given cameras (the frame loop finds them once a frame).</summary>
+        internal bool SeenBy(IEnumerable<Camera> cameras)
         {
-            get
-            {
-                if (!enabled || destroyed || owner == null || !owner.activeInHierarchy) return false;
-                var b = bounds;
-                foreach (var camera in Camera.Enabled())
-                    if (GeometryUtility.TestPlanesAABB(GeometryUtility.CalculateFrustumPlanes(camera), b)) return true;
-                return false;
-            }
+            if (!enabled || destroyed || owner == null || !owner.activeInHierarchy) return false;
+            var b = bounds;
+            foreach (var camera in cameras)
+                if (GeometryUtility.TestPlanesAABB(GeometryUtility.CalculateFrustumPlanes(camera), b)) return true;
+            return false;
         }
 
         /// <summary>The box that the renderer covers in its object's own space: a point at the origin

@@ -153,13 +153,13 @@ namespace Game.Tests
             return box;
         }
 
-        /// <summary>BR (in pixels: the camera shows 1920x1080): the manager on "game"; boats carry fish,
+        /// <summary>BR, a portrait game (in pixels: the camera shows 1080x1920): the manager on "game"; boats carry fish,
         /// meat or vege (ids 0..2) from startBoat to endBoat; dino01s (which want vege) rise from endYPos
         /// to startYdino01 at four start points; the shelves in the corner, which the game fills with food
         /// icons from their pools.</summary>
         public static void Br(GameObject elements)
         {
-            Camera(540).transform.position = new Vector3(0, 0, -10);
+            Camera(960).transform.position = new Vector3(0, 0, -10);
             var prefabs = Prefabs(elements);
             var go = Child(elements, "game");
             var game = go.AddComponent<BR_GameManager>();
@@ -167,11 +167,11 @@ namespace Game.Tests
             Marker(elements, "startBoat", -1200, -400);
             Marker(elements, "endBoat", 1200, -400);
             Marker(elements, "checkPointBoat", 0, -400);
-            Marker(elements, "endYPos", 0, -900);
+            Marker(elements, "endYPos", 0, -1200);
             Marker(elements, "startYdino01", 0, -300);
             Marker(elements, "tipsPos", 0, 0);
             game.startPositions = new System.Collections.Generic.List<GameObject>();
-            foreach (var x in new[] { -600, -200, 200, 600 }) game.startPositions.Add(Marker(elements, "start" + x, x, -300));
+            foreach (var x in new[] { -390, -130, 130, 390 }) game.startPositions.Add(Marker(elements, "start" + x, x, -300));
             game.eatLine = Marker(elements, "eatLine", 0, 0);
 
             var boat = Prefab(prefabs, "boat", typeof(SpriteRenderer), typeof(Animator), typeof(BR_Boat));

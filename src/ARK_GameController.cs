@@ -112,6 +112,15 @@ public class ARK_GameController : MonoBehaviour {
 		lifes = 2;
 		extraLife1.SetActive (true);
 		extraLife2.SetActive (true);
+		// The last game's power-ups end while its balls are still listed, so they get their look back.
+		foreach (ARK_Timer timer in timers.ToArray ()) {
+			timer.DeactivateBoost (timer.boost);
+		}
+		timers.Clear ();
+		foreach (GameObject boost in currentBoosts) {
+			boost.SetActive (false);
+		}
+		currentBoosts.Clear ();
 		foreach (ARK_Ball ball in balls) {
 			ball.gameObject.SetActive (false);
 		}

@@ -413,6 +413,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ArkARetryEndsTheLastGamesPowerUpsAndTakesBackItsDrops()
+        {
+            var game = MinigameScene.Play("ARK", MissingClassScenes.Ark);
+            var ark = UnityEngine.Object.FindObjectOfType<ARK_GameController>();
+            var ball = ark.balls[0];
+            var blocks = ark.currentBlocks.ToArray();
+            ark.input.SendMessage("OnMouseDown");
+            ark.input.SendMessage("OnMouseUp");
+            Host.Frame();
+            UnityEngine.Random.InitState(92); // the orange block drops a superball, as above
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
+            Host.Frames(141);
+            var timer = Assert.Single(ark.timers);
+            UnityEngine.Random.InitState(2); // the red block drops a shorter paddle
+            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[0].GetComponent<Collider2D>()));
+            Host.Frame();
+            var drop = Assert.Single(ark.currentBoosts);
+
+            MinigameScene.Click(MinigameScene.ButtonOf(game, "pauseButton"));
+            MinigameScene.Click(MinigameScene.ButtonOf(game.pausePopup.transform, "retry"));
+            Host.Frames(30);
+            MinigameScene.Click(MinigameScene.ButtonOf(game.pausePopup.transform, "yes"));
+            MinigameScene.Click(MinigameScene.RunToSummary().playButton);
+            Host.Frames(2);
+            Assert.True(game.isRunning);
+            Assert.Empty(ark.timers);
+            Assert.False(timer.transform.parent.gameObject.activeSelf);
+            Assert.False(ark.superBalls);
+            Assert.Same(ark.normalBall, ball.GetComponent<SpriteRenderer>().sprite);
+            Assert.Empty(ark.currentBoosts);
+            Assert.False(drop.activeSelf);
+            Host.Frames(140); // nothing falls onto the paddle
+            Assert.Same(ark.platformNormal, ark.currentPlatform);
+            Assert.Empty(ark.timers);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
         public void BcTheOctopusClimbsOnTapsTakesGoldAndDiesOnAColumn()
         {
             var game = MinigameScene.Play("BC", MissingClassScenes.Bc);

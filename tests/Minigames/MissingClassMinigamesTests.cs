@@ -373,21 +373,30 @@ namespace Game.Tests
             Assert.Empty(Host.Errors);
         }
 
-        [Fact]
-        public void ArkABrokenBlockDropsASuperballThatThePaddleCatchesTillItsTimerEndsIt()
+        /// <summary>Shoots ARK's ball and breaks the orange block, with the draws that make it drop a
+        /// superball.</summary>
+        static ARK_GameController ArkDropASuperball(out ARK_Ball ball, out ARK_Block[] blocks)
         {
-            var game = MinigameScene.Play("ARK", MissingClassScenes.Ark);
             var ark = UnityEngine.Object.FindObjectOfType<ARK_GameController>();
-            var ball = ark.balls[0];
-            var blocks = ark.currentBlocks.ToArray();
+            ball = ark.balls[0];
+            blocks = ark.currentBlocks.ToArray();
             ark.input.SendMessage("OnMouseDown");
             ark.input.SendMessage("OnMouseUp");
             Host.Frame();
-
             UnityEngine.Random.InitState(92); // after two draws of the stars' glow, the orange block drops a superball
             ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
             ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
             Host.Frame();
+            return ark;
+        }
+
+        [Fact]
+        public void ArkABrokenBlockDropsASuperballThatThePaddleCatchesTillItsTimerEndsIt()
+        {
+            var game = MinigameScene.Play("ARK", MissingClassScenes.Ark);
+            ARK_Ball ball;
+            ARK_Block[] blocks;
+            var ark = ArkDropASuperball(out ball, out blocks);
             var drop = Assert.Single(ark.currentBoosts);
             Assert.Equal("superball", drop.name);
             Host.Frames(140); // it falls onto the paddle below
@@ -416,16 +425,10 @@ namespace Game.Tests
         public void ArkARetryEndsTheLastGamesPowerUpsAndTakesBackItsDrops()
         {
             var game = MinigameScene.Play("ARK", MissingClassScenes.Ark);
-            var ark = UnityEngine.Object.FindObjectOfType<ARK_GameController>();
-            var ball = ark.balls[0];
-            var blocks = ark.currentBlocks.ToArray();
-            ark.input.SendMessage("OnMouseDown");
-            ark.input.SendMessage("OnMouseUp");
-            Host.Frame();
-            UnityEngine.Random.InitState(92); // the orange block drops a superball, as above
-            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
-            ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[1].GetComponent<Collider2D>()));
-            Host.Frames(141);
+            ARK_Ball ball;
+            ARK_Block[] blocks;
+            var ark = ArkDropASuperball(out ball, out blocks);
+            Host.Frames(140);
             var timer = Assert.Single(ark.timers);
             UnityEngine.Random.InitState(2); // the red block drops a shorter paddle
             ball.SendMessage("OnCollisionEnter2D", new Collision2D(blocks[0].GetComponent<Collider2D>()));

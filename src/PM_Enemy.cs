@@ -139,7 +139,8 @@ public class PM_Enemy : MonoBehaviour
 						{
 
 							// Phase two: the sparks shrink and spin. Once their scale is at or
-							// below 0.05, they are destroyed and the ship returns to the pool.
+							// below 0.05, they go back under the ship, hidden, for its next pull-in,
+							// and the ship returns to the pool.
 							// scaleBig is set back to true first, so the next use starts at phase
 							// one.
 							if (sparksEnd.transform.localScale.x > 0.05f)
@@ -152,7 +153,9 @@ public class PM_Enemy : MonoBehaviour
 						    if (!scaleBig && sparksEnd.transform.localScale.x <= 0.05f)
 						    {
 							    scaleBig = true;
-							    Destroy(sparksEnd);
+							    sparksEnd.GetComponent<SpriteRenderer> ().enabled = false;
+							    sparksEnd.transform.SetParent (transform, false);
+							    sparksEnd.transform.localPosition = Vector3.zero;
 							    sparksEnd = null;
 							    gameManager.enemies.Remove (gameObject);
 							    stop = false;

@@ -186,6 +186,33 @@ namespace Game.Tests
             Assert.Equal("raven(Clone)", controller.viking.transform.parent.name);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void PM_AShipThatTheHoleSwallowedIsSwallowedAgainWhenThePoolHandsItOutAgain()
+        {
+            PM_GameManager manager;
+            Play("PM", elements =>
+            {
+                var built = PooledScenesIII.PM(elements);
+                built.enemyToSpawn.singlePoolSize = 1; // its first ship comes back each time the hole swallows it
+                return built;
+            }, out manager);
+            var hole = GameObject.Find("scope").transform;
+            PM_Enemy ship = null;
+            for (int pullIn = 0; pullIn < 2; pullIn++)
+            {
+                var pooled = ship;
+                Assert.True(Host.RunUntil(() => (ship = Array.Find(GameObject.FindObjectsOfType<PM_Enemy>(), e => e.name != "enemy" && !e.stopScope && (pooled == null || e == pooled))) != null, 300));
+                Host.Frames(2); // placed at the screen's edge
+                ship.transform.position = hole.position; // it has flown into the hole
+                Assert.True(Host.RunUntil(() => ship.transform.Find("sparks") == null, 5)); // they play beside the shrinking ship
+                // They come back under it in the step that returns it to the pool (which may hand it out at once).
+                Assert.True(Host.RunUntil(() => ship.transform.Find("sparks") != null, 300));
+                Assert.False(ship.transform.Find("sparks").GetComponent<SpriteRenderer>().enabled);
+            }
+            Assert.Empty(Host.Errors);
+        }
+
             static Vector2 OnScreen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
 
         [Fact]

@@ -97,6 +97,7 @@ namespace Start
             loading.WarningMessage = Text<ParametrizedTranslateText>(warning, "message", "common", "warning");
             loading.AcceptButtonText = Text<TranslateText>(Button(warning, "button", loading.AcceptButtonPressed).gameObject, "label", "common", "ok");
             warning.SetActive(false);
+            Button(loading.gameObject, "cancel", loading.CancelLoading);
         }
 
         /// <summary>The splash screen: its camera, event system, the play button, which the
@@ -260,6 +261,8 @@ namespace Start
             }
             var sign = Child(island.lockObject, "unlock", typeof(SpriteRenderer));
             var unlock = sign.AddComponent<IslandUnlock>();
+            // Not a Button: Island makes its buttons uninteractable while it is locked.
+            Trigger(sign, EventTriggerType.PointerClick, unlock.UnlockIsland);
             unlock.punchObject = Child(sign, "icon", typeof(SpriteRenderer)).transform;
             Child(sign, "price", typeof(TextMesh), typeof(SortingLayerExposed));
         }
@@ -325,6 +328,7 @@ namespace Start
             board.screenIndicator = new[] { Child(go, "indicator1").AddComponent<SpriteRenderer>(), Child(go, "indicator2").AddComponent<SpriteRenderer>() };
             board.activeScreenshot = Sprite();
             board.inactiveScreenshot = Sprite();
+            AddPersistentListener(go.AddComponent<Button>().onClick, board.ButtonClicked);
         }
 
         /// <summary>The MainUI object (MainUI and MainMap): gold, lives, the life timer and the
@@ -727,6 +731,8 @@ namespace Start
 
             king.defaultAvatars = Sprites(3);
             king.infoText = Child(content, "info");
+            Button(content, "infoButton", king.ToggleInfo);
+            Button(content, "inviteFriends", king.InviteFriends);
             king.friendsScores = Scores(go, "scores");
             Close(content, king.ClosePopup);
             return king;
@@ -796,6 +802,8 @@ namespace Start
             scores.dividePrefab = Child(prefabs, "divide");
             scores.entriesContainer = Child(go, "entries");
             scores.buttonsObject = Child(go, "buttons");
+            Button(scores.buttonsObject, "goToFirst", scores.GoToFirstEntry);
+            Button(scores.buttonsObject, "goToPlayer", scores.GoToPlayerEntry);
             scores.scoreButtonsObject = Child(go, "scoreButtons");
             Button(scores.scoreButtonsObject, "global", scores.ShowGlobalScores);
             Button(scores.scoreButtonsObject, "local", scores.ShowLocalScores);
@@ -909,6 +917,16 @@ namespace Start
             var button = Child(parent, name, typeof(Image)).AddComponent<Button>();
             if (onClick != null) AddPersistentListener(button.onClick, onClick);
             return button;
+        }
+
+        /// <summary>An entry of the object's EventTrigger (added with the first one), its persistent call
+        /// wired as the editor does.</summary>
+        public static void Trigger(GameObject go, EventTriggerType type, UnityAction call)
+        {
+            var trigger = go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>();
+            var entry = new EventTrigger.Entry { eventID = type };
+            AddVoidPersistentListener(entry.callback, call);
+            trigger.triggers.Add(entry);
         }
 
         public static GameObject[] Children(GameObject parent, string name, int n)

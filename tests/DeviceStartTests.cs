@@ -144,7 +144,7 @@ namespace Game.Tests
             var indicator = UnityEngine.Object.FindObjectOfType<DownloadIndicator>();
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             PlayerManager.Instance.AddGold(1000);
-            UnityEngine.Object.FindObjectsOfType<Island>().First(i => i.name == "island3").lockObject.GetComponentInChildren<IslandUnlock>().UnlockIsland();
+            MinigameScene.Click(UnityEngine.Object.FindObjectsOfType<Island>().First(i => i.name == "island3").lockObject.GetComponentInChildren<UnityEngine.EventSystems.EventTrigger>());
             Host.Frame();
             MinigameScene.Click(MinigameScene.ButtonOf(ui.messageBox, "yes"));
             Assert.True(Await(() => AndroidDevice.mounted.Count == 3 && indicator.workIndicator.activeSelf));

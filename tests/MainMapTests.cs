@@ -137,7 +137,7 @@ namespace Game.Tests
             player.AddGold(100);
             int gold = player.GetGold();
             var island2 = IslandOnMap("island2");
-            island2.lockObject.GetComponentInChildren<IslandUnlock>().UnlockIsland(); // a tap on the sign
+            MinigameScene.Click(island2.lockObject.GetComponentInChildren<UnityEngine.EventSystems.EventTrigger>()); // a tap on the sign
             Host.Frame();
             var box = UI.messageBox;
             Assert.True(box.gameObject.activeSelf);

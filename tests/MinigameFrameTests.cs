@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -223,16 +224,16 @@ namespace Game.Tests
             return condition();
         }
 
-        /// <summary>The player pulls the daily award chain half the screen down and lets it go.</summary>
+        /// <summary>The player presses the daily award chain's handle, pulls it half the screen down and lets it go.</summary>
         static void PullChain()
         {
-            var chain = LoadDailyAward.instance;
+            var handle = LoadDailyAward.instance.transform.Find("Button").GetComponent<EventTrigger>();
             Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height * 0.75f, 0);
-            chain.PointerDown();
+            handle.OnPointerDown(new PointerEventData(EventSystem.current));
             Host.Frame();
             Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height * 0.25f, 0);
             Host.Frames(2);
-            chain.PointerUp();
+            handle.OnPointerUp(new PointerEventData(EventSystem.current));
         }
 
         [Fact]

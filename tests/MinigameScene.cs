@@ -269,6 +269,7 @@ namespace Game.Tests
         {
             var go = Inactive(parent, "continue");
             var popup = go.AddComponent<PopupContinue>();
+            Button(go, "background", popup.Dissmiss);
             popup.countdownDisplay = Label(go, "countdown");
             popup.priceDisplay = Label(go, "price");
             popup.continueButton = Button(go, "continue", popup.Continue);
@@ -362,8 +363,8 @@ namespace Game.Tests
             return options.transform.Find("content").Find("options").Find(name).Find("switch").GetComponent<SwitchButton>();
         }
 
-        /// <summary>The map's daily award: the chain (LoadDailyAward with its button and the screen's
-        /// shade) and the machine's master object (its canvas, camera, reels, lights and buttons).
+        /// <summary>The map's daily award: the chain (LoadDailyAward with the screen's shade and its
+        /// handle, whose EventTrigger the player presses, lets go of and taps) and the machine's master object (its canvas, camera, reels, lights and buttons).
         /// The go button spins, accept and close dismiss the machine.</summary>
         public static Machine DailyAwards()
         {
@@ -419,8 +420,12 @@ namespace Game.Tests
             var chain = Child(chainParent, "chain");
             chain.SetActive(false);
             chain.AddComponent<AudioSource>().clip = new AudioClip { name = "chain", length = 1 };
-            Child(chain, "Button", typeof(SpriteRenderer), typeof(Rigidbody2D));
-            chain.AddComponent<LoadDailyAward>().uiBlocker = blocker;
+            var handle = Child(chain, "Button", typeof(SpriteRenderer), typeof(Rigidbody2D));
+            var award = chain.AddComponent<LoadDailyAward>();
+            award.uiBlocker = blocker;
+            Trigger(handle, EventTriggerType.PointerDown, award.PointerDown);
+            Trigger(handle, EventTriggerType.PointerUp, award.PointerUp);
+            Trigger(handle, EventTriggerType.PointerClick, award.OnClick);
 
             master.SetActive(true);
             chain.SetActive(true);

@@ -284,6 +284,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheKingPopupsInviteButtonSendsAnInvite()
+        {
+            var map = SignIn(player, friend);
+            MinigameScene.Click(UnityEngine.Object.FindObjectsOfType<ShowKingButton>().Single(b => b.GetComponentInParent<Island>().name == "island1"));
+            Host.Frames(2);
+            MinigameScene.Click(MinigameScene.ButtonOf(map.kingOfTheIsland, "inviteFriends"));
+            Assert.Single(FB.Invites);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
         public void TheShareButtonAfterAHighScoreSharesTheShareCamerasPictureOfTheGamesIconAndScore()
         {
             Application.installedPackages.Add("com.facebook.katana");

@@ -3,6 +3,7 @@
 // inspector fields, children and prefabs that its classes read. Art is left blank.
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Game.Tests.PooledScenesII;
 using TB2 = Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts;
@@ -231,6 +232,8 @@ namespace Game.Tests
             move.ball = ball;
             move.controller = input;
             move.game = game;
+            Trigger(move.gameObject, EventTriggerType.PointerDown, move.EnableMove);
+            Trigger(move.gameObject, EventTriggerType.PointerUp, move.DisableMove);
 
             game.levels = new System.Collections.Generic.List<GameObject>();
             game.cams = move.cams = new System.Collections.Generic.List<GOLF_CameraFollow>();

@@ -167,6 +167,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithNoNetworkAGameWhosePartIsMissingWarnsOnTheLoadingScreenAndItsCancelGoesBackToTheMap()
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+            StartDevice();
+            MinigameScene.Reach(IslandsManager.Instance.GetIslandData("island2"));
+            Assert.True(Host.RunUntil(() => AndroidDevice.mounted.Count > 0, 20));
+            MinigameScene.OpenMap();
+
+            Application.internetReachability = NetworkReachability.NotReachable;
+            MinigameScene.Click(MinigameScene.ButtonOfGame("CF"));
+            Host.Frames(20);
+            MinigameScene.Click(MinigameScene.PreGame.playButton);
+            Loading loading = null;
+            Assert.True(Host.RunUntil(() => (loading = UnityEngine.Object.FindObjectOfType<Loading>()) != null && loading.WarningMessageObject.activeSelf, 300));
+            Assert.Equal("NotReachable", loading.WarningMessage.entry);
+            MinigameScene.Click(MinigameScene.ButtonOf(loading, "cancel"));
+            Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "main", 300));
+            Assert.Equal(Status.NotDownloaded, StatusOf(2));
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
         public void TheUnpackerWritesTheWholeUnpackedFileOrLeavesTheOldOne()
         {
             string folder = Path.Combine(GameHost.DataFolder, "unpack");

@@ -794,13 +794,17 @@ namespace Start
         public static FriendsScores Scores(GameObject parent, string name)
         {
             var go = Inactive(parent, name);
-            go.AddComponent<RectTransform>();
-            go.AddComponent<ScrollRect>();
+            go.AddComponent<RectTransform>().sizeDelta = new Vector2(600, 400);
+            var scroll = go.AddComponent<ScrollRect>();
             var scores = go.AddComponent<FriendsScores>();
             var prefabs = Inactive(go, "prefabs");
             scores.entryPrefab = FriendEntry(prefabs);
             scores.dividePrefab = Child(prefabs, "divide");
-            scores.entriesContainer = Child(go, "entries");
+            scores.entriesContainer = Child(go, "entries", typeof(RectTransform));
+            // The rows' container, which the scroll moves: no layout pass here, so it is given its height, its top at the view's.
+            scroll.content = (RectTransform)scores.entriesContainer.transform;
+            scroll.content.anchorMin = scroll.content.anchorMax = scroll.content.pivot = new Vector2(0.5f, 1);
+            scroll.content.sizeDelta = new Vector2(600, 1200);
             scores.buttonsObject = Child(go, "buttons");
             Button(scores.buttonsObject, "goToFirst", scores.GoToFirstEntry);
             Button(scores.buttonsObject, "goToPlayer", scores.GoToPlayerEntry);

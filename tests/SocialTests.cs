@@ -44,12 +44,12 @@ namespace Game.Tests
             FB.LogOut();
         }
 
-        /// <summary>A first start on a device of who, whose friend plays too: signed in from the map.</summary>
-        static MainMap SignIn(FB.User who, FB.User friend)
+        /// <summary>A first start on a device of who, whose friends play too: signed in from the map.</summary>
+        static MainMap SignIn(FB.User who, params FB.User[] friends)
         {
             NewDevice();
             FB.Player = who;
-            FB.Friends = new System.Collections.Generic.List<FB.User> { friend };
+            FB.Friends = friends.ToList();
             var map = OpenMap();
             ClickFacebook(map);
             Assert.True(Online);
@@ -241,6 +241,34 @@ namespace Game.Tests
             Social.LoadFriendsScores("island1", "BLO", (loaded, error) => scores = loaded);
             Assert.True(Await(() => scores != null));
             Assert.Equal(new[] { "Player 500", "Friend 300" }, scores.scores.Select(score => score.user.name + " " + score.score));
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void TheScoresBoardsGoToButtonsScrollItsRowsToThePlayersPlaceAndBackToTheTop()
+        {
+            var friends = new[] { friend, new FB.User { id = "3000", name = "Second" }, new FB.User { id = "4000", name = "Third" } };
+            int[] highScores = { 500, 400, 200 };
+            for (int i = 0; i < friends.Length; i++)
+            {
+                SignIn(friends[i], player);
+                SendHighScore("BLO", highScores[i]);
+            }
+            SignIn(player, friends);
+            SendHighScore("BLO", 300);
+            MinigameScene.Click(MinigameScene.ButtonOfGame("BLO"));
+            var board = MinigameScene.PreGame.scores;
+            Assert.True(Await(() => board.buttonsObject.activeSelf));
+            Assert.Equal(new[] { "1. Friend 500", "2. Second 400", "3. Player 300", "4. Third 200" }, Rows(board));
+            var scroll = board.GetComponent<ScrollRect>();
+            Assert.Equal(1, scroll.verticalNormalizedPosition, 3); // the top, as the rows load
+
+            MinigameScene.Click(MinigameScene.ButtonOf(board, "goToPlayer"));
+            Assert.Equal(0.5f, scroll.verticalNormalizedPosition, 3); // the player's row, the third of four
+            Assert.Equal(400, scroll.content.anchoredPosition.y, 3); // half of what the view hides
+            MinigameScene.Click(MinigameScene.ButtonOf(board, "goToFirst"));
+            Assert.Equal(1, scroll.verticalNormalizedPosition, 3);
+            Assert.Equal(0, scroll.content.anchoredPosition.y, 3);
             Assert.Empty(Host.Errors);
         }
 

@@ -72,7 +72,10 @@ public class ARK_Timer : MonoBehaviour {
 	/// one timerOffset right and start again, so id 4 sits at y + 2 * timerOffset.
 	/// </summary>
 	void MoveTimers(){
+		int removedId = id;
 		foreach(ARK_Timer timer in game.timers){
+			if(timer.id < removedId)
+				continue;
 			timer.id--;
 			if(timer.id > 2)
 				timer.transform.parent.GetComponent<RectTransform>().anchoredPosition = new Vector3(game.firstTimerPos.x + game.timerOffset,game.firstTimerPos.y + game.timerOffset * (timer.id - 2),0);

@@ -40,6 +40,8 @@ public class AdditionalGamePopup : MonoBehaviour
 
     private AdditionalGameButton activeGame;
 
+    private readonly List<GameObject> playedUserObjects = new List<GameObject>();
+
     #region State methods
     /// <summary>
     /// Returns true only when a different, active game becomes selected. Reselecting the same game
@@ -190,10 +192,10 @@ public class AdditionalGamePopup : MonoBehaviour
 
         //SET TITLE
         System.Globalization.DateTimeFormatInfo dateInfo = Thread.CurrentThread.CurrentCulture.DateTimeFormat;
-        // The month-day pattern is squeezed into numeric form. For example, "MMMM d" becomes
+        // Only the culture's month-day order is kept, in numeric form. For example, "MMMM d" becomes
         // "MM.dd", so 3 July shows as "07.03".
         gameTitle.text = string.Format("{0} - {1}",
-            gameData.specialDate.ToString(dateInfo.MonthDayPattern.Replace("MMMM", "MM").Replace("d", "dd").Replace(' ', '.')),
+            gameData.specialDate.ToString(dateInfo.MonthDayPattern.IndexOf('d') < dateInfo.MonthDayPattern.IndexOf('M') ? "dd.MM" : "MM.dd"),
             TranslationManager.Instance.GetTranslation(TranslationManager.DefinedTranslationGropus.GameNames, activeGame.name));
         gameDescription.entry = activeGame.name;
         gameDescription.TranslationChanged();
@@ -239,6 +241,12 @@ public class AdditionalGamePopup : MonoBehaviour
         bool showPlayersList = false;
         bool showInviteButton = false;
         bool showGameFirstThought = true;
+
+        foreach (GameObject playedUserObject in playedUserObjects)
+        {
+            Destroy(playedUserObject);
+        }
+        playedUserObjects.Clear();
 
         if (isLoggedIn)
         {
@@ -294,6 +302,7 @@ public class AdditionalGamePopup : MonoBehaviour
     {
         GameObject playerObject = Instantiate(playerPrefab);
         playerObject.SetParent(playersListObject, false);
+        playedUserObjects.Add(playerObject);
         FriendEntry friendEntry = playerObject.GetComponent<FriendEntry>();
         friendEntry.Setup(user, defaultAvatars);
     }

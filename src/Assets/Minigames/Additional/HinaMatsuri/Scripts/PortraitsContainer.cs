@@ -25,6 +25,8 @@ namespace Assets.Minigames.Additional.HinaMatsuri.Scripts {
        private SpriteRenderer _renderer;
 
        private Coroutine _animationCoroutine;
+       private Color _badClickStartColor;
+       private Vector3 _badClickStartScale;
        private Animator _goodClickAnimator;
 
        private Coroutine _showHideCoroutine;
@@ -72,7 +74,12 @@ namespace Assets.Minigames.Additional.HinaMatsuri.Scripts {
             _goodClickAnimator.Play("NewAnimation");
             StartCoroutine (DisableObjectOnAnimationFinish ());
          } else {
-            StartCoroutine(AnimateBadClick(ClickAnimationColor, Vector3.one * 1.2f, ClickAnimationTime));
+            if (_animationCoroutine != null) {
+               StopCoroutine(_animationCoroutine);
+               _renderer.color = _badClickStartColor;
+               transform.localScale = _badClickStartScale;
+            }
+            _animationCoroutine = StartCoroutine(AnimateBadClick(ClickAnimationColor, Vector3.one * 1.2f, ClickAnimationTime));
          }
        }
 
@@ -80,6 +87,7 @@ namespace Assets.Minigames.Additional.HinaMatsuri.Scripts {
           // Measured only on the first call. The clip length is divided by the state speed to get
           // real time: a 1 s clip at speed 2 gives 0.5 s.
           if (GoodClickAnimationLength <= 0) {
+            _goodClickAnimator.Update(0);
             var baselayer = _goodClickAnimator.GetLayerIndex ("Base Layer");
             var info = _goodClickAnimator.GetCurrentAnimatorClipInfo (baselayer);
             AnimationClip clip = info.FirstOrDefault().clip;
@@ -96,8 +104,10 @@ namespace Assets.Minigames.Additional.HinaMatsuri.Scripts {
        /// </summary>
        private IEnumerator AnimateBadClick(Color targetColor, Vector3 targetScale, float animationTime) {
          float time = 0;
-         Color startColor = _renderer.material.color;
+         Color startColor = _renderer.color;
          Vector3 startScale = transform.localScale;
+         _badClickStartColor = startColor;
+         _badClickStartScale = startScale;
 
          while (time < animationTime) {
             time += Time.deltaTime;
@@ -122,6 +132,7 @@ namespace Assets.Minigames.Additional.HinaMatsuri.Scripts {
 
             yield return null;
          }
+         _animationCoroutine = null;
        }
 
        /// <summary>

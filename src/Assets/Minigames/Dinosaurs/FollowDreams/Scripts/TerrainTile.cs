@@ -65,7 +65,7 @@ namespace Assets.Minigames.Dinosaurs.FollowDreams.Scripts
                 // Clamp01 maps side -1 to viewport x 0 (left edge) and side 1 to viewport x 1
                 // (right edge).
                 var spawnX = Camera.main.ViewportToWorldPoint(new Vector3(Mathf.Clamp01(side), 0)).x;
-                var spawnY = Random.Range(0.2f * thisSprite.sprite.rect.height, 0.8f * thisSprite.sprite.rect.height);
+                var spawnY = Random.Range(0.2f * thisSprite.sprite.bounds.size.y, 0.8f * thisSprite.sprite.bounds.size.y);
                 var ornamentObject = (GameObject) Instantiate(ornamentPrefab.gameObject,
                     transform.position.SetX(spawnX), Quaternion.identity);
                 ornamentObject.transform.parent = transform;

@@ -95,6 +95,9 @@ namespace Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts
                 var t = LeftBound;
                 LeftBound = RightBound;
                 RightBound = t;
+                var p = _leftBoundInitPosition;
+                _leftBoundInitPosition = _rightBoundInitPosition;
+                _rightBoundInitPosition = p;
             }
         }
 

@@ -139,7 +139,7 @@ public class BC_GameManager : MonoBehaviour
             if(IslandsManager.Instance.currentGameObject.isRunning)
             {
                 //Check Input
-                if(octopus.transform.position.y > Camera.main.transform.position.x - cameraSizeY)
+                if(octopus.transform.position.y > Camera.main.transform.position.y - cameraSizeY)
                 {
                     TouchManager();
                 }

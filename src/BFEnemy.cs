@@ -140,6 +140,7 @@ public class BFEnemy : MonoBehaviour
             }
             else if (livesLeft == 0)
             {
+                StopCoroutine("PumpBalloon");
                 balloonsAnim.Play("chute_break");
                 characterAnim.Play("fall");
                 rigidbody.drag = defaultDrag;

@@ -410,5 +410,35 @@ namespace Game.Tests
             Assert.Equal(120, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }
+
+        [Fact]
+        public void BfAnEnemyStompedWhilePumpingStaysDead()
+        {
+            BFGameLogic bf = null;
+            MinigameScene.Play("BF", elements => bf = Bf(elements));
+            Host.Frames(5);
+            var player = BFPlayer.Player;
+            MouseAt(player.transform.position + new Vector3(300, 0));
+            Input.SetMouseButton(0, true);
+            Host.Frames(5);
+            Input.SetMouseButton(0, false);
+            Assert.True(Host.RunUntil(() => bf.CurrentEnemeis.Count > 0, 250));
+            var enemy = bf.CurrentEnemeis[0].GetComponent<BFEnemy>();
+            Host.Frame();
+            Assert.True(Host.RunUntil(() => enemy.GetComponent<Collider2D>().enabled, 150));
+            var body = player.GetComponent<Collider2D>();
+            enemy.balloonsDisplay.SendMessage("OnCollisionEnter2D", new Collision2D(body));
+            enemy.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            Host.Frames(60);
+            Assert.True(enemy.landed);
+
+            // It starts pumping a new balloon; a stomp then kills it, and the pump does not bring it back.
+            Assert.True(Host.RunUntil(() => enemy.balloonsDisplay.gameObject.activeSelf, 300));
+            enemy.SendMessage("OnCollisionEnter2D", new Collision2D(body));
+            Assert.False(enemy.GetComponent<Collider2D>().enabled);
+            Host.Frames(150); // past the pump's two seconds
+            Assert.False(enemy.GetComponent<Collider2D>().enabled);
+            Assert.Empty(Host.Errors);
+        }
     }
 }

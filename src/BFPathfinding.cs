@@ -76,21 +76,28 @@ public class BFPathfinding : MonoBehaviour
 			                           dist,
 			                           1 << LayerMask.NameToLayer("Level"));
 
-			while (sourceToFirstNode != null && sourceToFirstNode.next != null)
+			while (!hit && sourceToFirstNode != null && sourceToFirstNode.next != null)
 			{
-				dist = (sourceToFirstNode.node - sourcePos).magnitude;
-				sourceToFirstNode = sourceToFirstNode.next;
+				dist = (sourceToFirstNode.next.node - sourcePos).magnitude;
 
 
 				hit = Physics2D.CircleCast(sourcePos,
 			                           radius,
-			                           sourceToFirstNode.node - sourcePos,
+			                           sourceToFirstNode.next.node - sourcePos,
 			                           dist,
 			                           1 << LayerMask.NameToLayer("Level"));
+				if (!hit)
+				{
+					sourceToFirstNode = sourceToFirstNode.next;
+				}
 			}
 		}
 
-		// Astar returns null when the goal cannot be reached, and then this loop throws.
+		// Astar returns null when the goal cannot be reached; the route is then just the target itself.
+		if (sourceToFirstNode == null)
+		{
+			return new FinishedPath (targetPos, null);
+		}
 		FinishedPath last = sourceToFirstNode;
 		while (last.next != null)
 		{
@@ -165,9 +172,8 @@ public class BFPathfinding : MonoBehaviour
 		foreach (var neigh in start.node.neighbours)
 		{
 			BFPathNode.Path candidate = new BFPathNode.Path(neigh, start, start.distToThis + (neigh.transform.position - start.node.transform.position).magnitude);
-			// The key uses the score of the node being expanded, not of the neighbour, so all
-			// neighbours of one node get almost the same key.
-			float key = currentDist + Heuristic (start.node, finish.transform.position);
+			// The key is the neighbour's path cost plus its heuristic estimate to the goal.
+			float key = candidate.distToThis + Heuristic (neigh, finish.transform.position);
 			if (!visited.Contains(candidate) && !priorityQueue.ContainsValue(candidate))
 			{
 				// Raises the key by 0.001 until it is free; for example a taken key of 120 becomes

@@ -182,7 +182,7 @@ public class BRN_Stuff : MonoBehaviour
 							}
 							// A helper collider cannot move itself, so it asks the BRN_Stuff on
 							// its parent to move.
-							if (colliderHelper && hit.collider.gameObject != gameManager.boatScript.boatCollider.gameObject) {
+							if (colliderHelper && hit.collider.gameObject != gameManager.boatScript.boatCollider.gameObject && hit.collider.transform != transform.parent) {
 								if (hit.collider.gameObject.transform.localScale.x <= 1.01f &&
 									hit.collider.gameObject.layer != 3) {
 									transform.parent.GetComponent<BRN_Stuff> ().FindBetterPos ();
@@ -215,7 +215,7 @@ public class BRN_Stuff : MonoBehaviour
 									}
 								}
 							}
-							if (colliderHelper && hit.collider.gameObject != gameManager.boatScript.boatCollider.gameObject) {
+							if (colliderHelper && hit.collider.gameObject != gameManager.boatScript.boatCollider.gameObject && hit.collider.transform != transform.parent) {
 								if (hit.collider.gameObject.transform.localScale.x <= 1.01f &&
 									hit.collider.gameObject.layer != 3) {
 									transform.parent.GetComponent<BRN_Stuff> ().FindBetterPos ();
@@ -246,7 +246,7 @@ public class BRN_Stuff : MonoBehaviour
 									}
 								}
 							}
-							if (colliderHelper && hit.collider.gameObject != gameManager.boatScript.boatCollider.gameObject) {
+							if (colliderHelper && hit.collider.gameObject != gameManager.boatScript.boatCollider.gameObject && hit.collider.transform != transform.parent) {
 								if (hit.collider.gameObject.transform.localScale.x <= 1.01f &&
 									hit.collider.gameObject.layer != 3) {
 									transform.parent.GetComponent<BRN_Stuff> ().FindBetterPos ();
@@ -277,7 +277,7 @@ public class BRN_Stuff : MonoBehaviour
 									}
 								}
 							}
-							if (colliderHelper && hit.collider.gameObject != gameManager.boatScript.boatCollider.gameObject) {
+							if (colliderHelper && hit.collider.gameObject != gameManager.boatScript.boatCollider.gameObject && hit.collider.transform != transform.parent) {
 								if (hit.collider.gameObject.transform.localScale.x <= 1.01f &&
 									hit.collider.gameObject.layer != 3) {
 									transform.parent.GetComponent<BRN_Stuff> ().FindBetterPos ();
@@ -319,6 +319,11 @@ public class BRN_Stuff : MonoBehaviour
 
 		if (rockWithTrigger) {
 			myCollider.isTrigger = true;
+		}
+
+		if (colliderHelper) {
+			height = myCollider.bounds.size.y;
+			widthHalf = myCollider.bounds.size.x / 2f;
 		}
 
 		if (!colliderHelper) {
@@ -393,7 +398,7 @@ public class BRN_Stuff : MonoBehaviour
 			// it is over 1.1 of this height, and only once stars are above 0.01.
 			if (gameObject.layer == 11 && gameManager.walls.Count > 1 && !center
 				&& IslandsManager.Instance.currentGameObject.GetStars() > 0.01f) {
-				if (transform.position.y - height / 2f - gameManager.walls [gameManager.walls.Count - 2].transform.position.y + gameManager.walls [gameManager.walls.Count - 2].GetComponent<BRN_Stuff> ().GetHeight () / 2f
+				if (transform.position.y - height / 2f - gameManager.walls [gameManager.walls.Count - 2].transform.position.y - gameManager.walls [gameManager.walls.Count - 2].GetComponent<BRN_Stuff> ().GetHeight () / 2f
 					> height * 1.1f) {
 					barrierTypeToSpawn = gameManager.ChooseBarrierType ();
 					SpawnBarrier ();

@@ -215,16 +215,16 @@ public class BR_GameManager : MonoBehaviour
 				{
 					// The sprite is flipped to face the way it is about to walk.
 					stegosaur.SetActive(true);
-					if (stegosaur.transform.position.x < Camera.main.transform.position.x - cameraStart)
+					if (stegosaur.transform.position.x < cameraStart)
 					{
 						stegosaur.transform.localScale = new Vector3(-1, 1, 1);
-						IslandsManager.Instance.currentGameObject.RegisterManagedItem(stegosaur.transform.DOMoveX(Camera.main.transform.position.x +
-						           cameraStart + stegoSpriter.bounds.size.x * 2, 60f), Minigame.ManagedItemBehaviour.Stop);
+						IslandsManager.Instance.currentGameObject.RegisterManagedItem(stegosaur.transform.DOMoveX(
+						           cameraEnd + stegoSpriter.bounds.size.x * 2, 60f), Minigame.ManagedItemBehaviour.Stop);
 					}
 					else
 					{
 						stegosaur.transform.localScale = new Vector3(1, 1, 1);
-						IslandsManager.Instance.currentGameObject.RegisterManagedItem(stegosaur.transform.DOMoveX(Camera.main.transform.position.x -
+						IslandsManager.Instance.currentGameObject.RegisterManagedItem(stegosaur.transform.DOMoveX(
 						           cameraStart - stegoSpriter.bounds.size.x * 2, 60f), Minigame.ManagedItemBehaviour.Stop);
 					}
 
@@ -399,7 +399,7 @@ public class BR_GameManager : MonoBehaviour
 			IslandsManager.Instance.currentGameObject.RegisterManagedItem(shell.transform.DOMoveX(endBoatX, 180).SetLoops(-1), Minigame.ManagedItemBehaviour.Stop);
 			stegosaur.SetActive(false);
 			stegosaur.transform.localScale = new Vector3(1, 1, 1);
-			stegosaur.transform.position = new Vector2(Camera.main.transform.position.x + cameraEnd + stegoSpriter.bounds.size.x * 2, stegoStartY);
+			stegosaur.transform.position = new Vector2(cameraEnd + stegoSpriter.bounds.size.x * 2, stegoStartY);
 			IslandsManager.Instance.currentGameObject.StartGame();
 			// Two dinosaurs are placed immediately, and their timeToBack is raised by 4 s.
 			// spawnFirstDino is set only afterwards, so Update does not refill slots before this

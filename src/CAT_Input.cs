@@ -42,6 +42,7 @@ public class CAT_Input : MonoBehaviour {
         visiblePath = false;
       
         fingerID = -1;
+        touching = false;
       }
     }
 	  

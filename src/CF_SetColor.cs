@@ -80,7 +80,10 @@ public class CF_SetColor : MonoBehaviour
 				SetColor(4);
 			}
 
-			GameObject.Find("buttons").GetComponent<AudioSource>().Play();
+			if(colorFish == true && variables.GetComponent<AudioSource>().isPlaying == false)
+			{
+				variables.GetComponent<AudioSource>().Play();
+			}
 		}
 
 		if(resizeButtons == true)
@@ -241,7 +244,7 @@ public class CF_SetColor : MonoBehaviour
 					}
 				}
 			}
-			else
+			else if(colorFish == true)
 			{
 				gameObject.GetComponent<SpriteRenderer>().color = newColor;
 				

@@ -65,7 +65,7 @@ public class CF_Variables : MonoBehaviour {
 			// timeToDie starts at -20, so this branch stays idle until something sets it positive;
 			// -20 then marks the game as ended so EndGame runs once.
 			if (timeToDie > 0.0f) {
-				timeToDie = -Time.deltaTime;
+				timeToDie -= Time.deltaTime;
 			}
 			else if(timeToDie > -5.0f) {
 				timeToDie = -20.0f;
@@ -227,6 +227,10 @@ public class CF_Variables : MonoBehaviour {
 		shark.transform.position = new Vector3(shark.transform.position.x,
 			yShark, shark.transform.position.z);
 
+		CF_MoveShark copiedMover = shark.GetComponent<CF_MoveShark>();
+		if (copiedMover != null) {
+			DestroyImmediate(copiedMover);
+		}
 		shark.AddComponent<CF_MoveShark>();
 		shark.GetComponent<CF_MoveShark>().dead = false;
 		shark.GetComponent<CF_MoveShark>().sectorPosY = chooseY;

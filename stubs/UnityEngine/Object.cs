@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Object: names, the destroyed-object null check, Instantiate,
-// Destroy at the end of the frame, DontDestroyOnLoad and the FindObject(s)OfType look-ups.
+// Destroy at the end of the frame (DestroyImmediate at once), DontDestroyOnLoad and the FindObject(s)OfType look-ups.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,6 +50,8 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Host.ScheduleDestroy(obj, t);
         }
+
+        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Host.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {

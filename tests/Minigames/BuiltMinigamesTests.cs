@@ -77,6 +77,10 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => (eater = cf.sharks.Find(s => s != null && s.transform.position.x < fish.transform.position.x + 150)) != null, 1000));
             eater.SendMessage("OnTriggerEnter2D", fish.GetComponent<Collider2D>());
             Assert.True(Host.RunUntil(() => !fish.GetComponent<SpriteRenderer>().enabled, 300));
+            // The game ends half a second after the fish is eaten, not on the next frames.
+            Host.Frames(15);
+            Assert.True(Game.isRunning);
+            Assert.True(Host.RunUntil(() => !Game.isRunning, 30));
             Assert.Equal(20, MinigameScene.RunToSummary().score);
             Assert.Empty(Host.Errors);
         }

@@ -611,8 +611,8 @@ public class CON_Input : MonoBehaviour {
             // Straight gap wider than 185 units on the x axis: the tile one step back toward the
             // previous entry is inserted, and a horizontal straight is drawn.
             if (newDirection.x < -185) {
-                if (!visitedTiles.Contains(game.board[visitedTiles[visitedTiles.Count - 1].x - 1, visitedTiles[visitedTiles.Count - 1].y])) {
-                    visitedTiles.Insert(visitedTiles.Count - 2, (game.board[visitedTiles[visitedTiles.Count - 1].x - 1, visitedTiles[visitedTiles.Count - 1].y]));
+                if (!visitedTiles.Contains(game.board[visitedTiles[visitedTiles.Count - 1].x + 1, visitedTiles[visitedTiles.Count - 1].y])) {
+                    visitedTiles.Insert(visitedTiles.Count - 2, (game.board[visitedTiles[visitedTiles.Count - 1].x + 1, visitedTiles[visitedTiles.Count - 1].y]));
                 }
                 // This resets the rotation of the head tile (currentTile), not of the inserted
                 // tile.
@@ -626,8 +626,8 @@ public class CON_Input : MonoBehaviour {
                 visitedTiles[visitedTiles.Count - 2].line.SetActive(true);
             }
             else if (newDirection.x > 185) {
-                if (!visitedTiles.Contains(game.board[visitedTiles[visitedTiles.Count - 1].x + 1, visitedTiles[visitedTiles.Count - 1].y])) {
-                    visitedTiles.Insert(visitedTiles.Count - 2, (game.board[visitedTiles[visitedTiles.Count - 1].x + 1, visitedTiles[visitedTiles.Count - 1].y]));
+                if (!visitedTiles.Contains(game.board[visitedTiles[visitedTiles.Count - 1].x - 1, visitedTiles[visitedTiles.Count - 1].y])) {
+                    visitedTiles.Insert(visitedTiles.Count - 2, (game.board[visitedTiles[visitedTiles.Count - 1].x - 1, visitedTiles[visitedTiles.Count - 1].y]));
                 }
                 currentTile.line.transform.localEulerAngles = Vector3.zero;
                 if (visitedTiles[visitedTiles.Count - 2].currentAnimal == null) {
@@ -642,8 +642,8 @@ public class CON_Input : MonoBehaviour {
         else if (newDirection.y != 0) {
             // The same handling on the y axis, with a vertical straight.
             if (newDirection.y < -185) {
-                if (!visitedTiles.Contains(game.board[visitedTiles[visitedTiles.Count - 1].x, visitedTiles[visitedTiles.Count - 1].y - 1])) {
-                    visitedTiles.Insert(visitedTiles.Count - 2, (game.board[visitedTiles[visitedTiles.Count - 1].x, visitedTiles[visitedTiles.Count - 1].y - 1]));
+                if (!visitedTiles.Contains(game.board[visitedTiles[visitedTiles.Count - 1].x, visitedTiles[visitedTiles.Count - 1].y + 1])) {
+                    visitedTiles.Insert(visitedTiles.Count - 2, (game.board[visitedTiles[visitedTiles.Count - 1].x, visitedTiles[visitedTiles.Count - 1].y + 1]));
                 }
                 currentTile.line.transform.localEulerAngles = Vector3.zero;
                 if (visitedTiles[visitedTiles.Count - 2].currentAnimal == null) {
@@ -655,8 +655,8 @@ public class CON_Input : MonoBehaviour {
                 visitedTiles[visitedTiles.Count - 2].line.SetActive(true);
             }
             else if (newDirection.y > 185) {
-                if (!visitedTiles.Contains(game.board[visitedTiles[visitedTiles.Count - 1].x, visitedTiles[visitedTiles.Count - 1].y + 1])) {
-                    visitedTiles.Insert(visitedTiles.Count - 2, (game.board[visitedTiles[visitedTiles.Count - 1].x, visitedTiles[visitedTiles.Count - 1].y + 1]));
+                if (!visitedTiles.Contains(game.board[visitedTiles[visitedTiles.Count - 1].x, visitedTiles[visitedTiles.Count - 1].y - 1])) {
+                    visitedTiles.Insert(visitedTiles.Count - 2, (game.board[visitedTiles[visitedTiles.Count - 1].x, visitedTiles[visitedTiles.Count - 1].y - 1]));
                 }
                 currentTile.line.transform.localEulerAngles = Vector3.zero;
                 if (visitedTiles[visitedTiles.Count - 2].currentAnimal == null) {

@@ -220,6 +220,7 @@ public class CS_GameManager : MonoBehaviour
 				if (stop)
 				{
 					stop = false;
+					forks.GetComponent<Collider2D>().enabled = true;
 					stopSymbol.SetActive(false);
 				}
 			}
@@ -322,6 +323,7 @@ public class CS_GameManager : MonoBehaviour
 		GameObject.Find("start").GetComponent<Collider2D>().enabled = true;
         
         stop = false;
+		forks.GetComponent<Collider2D>().enabled = true;
 
 		firstPlatforms = true;
 		specialPlatformForForks = false;

@@ -145,6 +145,7 @@ public class CellDirector : MonoBehaviour {
 		foreach (var cell in cells)
 		{
 			RespawnCell(grid[gridIndex], cell, true);
+			++totalCells;
 			if (--cellsToAssign <= 0)
 			{
 				++gridIndex;
@@ -222,8 +223,12 @@ public class CellDirector : MonoBehaviour {
 		for (int i = 0; i < arrows.Length; ++i)
 		{
 			var arrow = arrows[i];
-			// Reads the first arrows.Length slots no matter how many prey were found, so slots
-			// past count hold earlier contents.
+			// Arrows beyond the number of prey found are hidden.
+			if (i >= count)
+			{
+				arrow.gameObject.SetActive(false);
+				continue;
+			}
 			arrow.target = allPrey[i].Value;
 			arrow.gameObject.SetActive(true);
 			arrow.Update();
@@ -564,9 +569,8 @@ public class CellDirector : MonoBehaviour {
 	{
 		if (totalCells > currentMaxCellCount)
 		{
-			// Works out to zero or less whenever the outer condition holds, so the loop body never
-			// runs.
-			int count = currentMaxCellCount - totalCells;
+			// Number of surplus cells to remove.
+			int count = totalCells - currentMaxCellCount;
 			while (count > 0)
 			{
 				var cell = cells[UnityEngine.Random.Range(0, cells.Length)];
@@ -729,7 +733,7 @@ public class CellDirector : MonoBehaviour {
 		AudioSource slot = null;
 		// Reuses the slot already holding this clip, else any idle slot; with neither free the
 		// count is still kept.
-		var currentSlot = SoundSlots.FirstOrDefault(asrc => asrc.clip.name == obj.cellsound.name);
+		var currentSlot = SoundSlots.FirstOrDefault(asrc => asrc.clip != null && asrc.clip.name == obj.cellsound.name);
 		if (null == currentSlot)
 		{
 			currentSlot = SoundSlots.FirstOrDefault(asrc => !asrc.isPlaying);

@@ -130,9 +130,9 @@ namespace CellGame
       float num1 = this.collider.radius * this.assignedGameObject.transform.localScale.x;
       this.timeToSeekPointChange -= dt;
       this.specialTimer -= dt;
-      // Distance uses position.sqrMagnitude, that is distance from the origin, minus this cell's
+      // Distance uses the squared distance to the player, minus this cell's
       // scaled radius.
-      float num2 = this.position.sqrMagnitude - num1 * num1;
+      float num2 = (this.position - parent.player.position).sqrMagnitude - num1 * num1;
       if ((double) num2 <= (double) this.seeDistanceSqr || attack)
       {
         if (this.behaviour == AICell.AIBehaviour.Attack)
@@ -147,8 +147,8 @@ namespace CellGame
         }
         else if (this.behaviour == AICell.AIBehaviour.Wander)
         {
-          Vector3 to = -this.position.normalized;
-          // Angle between heading and the direction toward the origin, folded into 0..180 so it
+          Vector3 to = (parent.player.position - this.position).normalized;
+          // Angle between heading and the direction toward the player, folded into 0..180 so it
           // can be compared with fov.
           float num3 = Quaternion.FromToRotation(this.direction, to).eulerAngles.z;
           if ((double) num3 > 180.0)

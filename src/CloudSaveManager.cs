@@ -640,8 +640,10 @@ public class CloudSaveManager : SerializableManager
 
 			cloud.UploadFile();
 		}
-		catch (Exception)
+		catch (Exception e)
 		{
+			Debug.LogException(e);
+			return;
 		}
 
 		lastSyncTime = DateTime.UtcNow;

@@ -135,6 +135,7 @@ public class DP_Dino : MonoBehaviour {
         {
             colors.Shuffle();
             chooseColor = colors[0];
+            SetColorsCounters();
         }
 
         // 0 and 1 step the colour forward. Without addBlue, yellow becomes green and anything else
@@ -169,12 +170,19 @@ public class DP_Dino : MonoBehaviour {
                             item.GetComponent<SpriteRenderer>().color = yellow;
                         }
                     }
-                    chooseColor = yellow;
-                    gameManager.dinosYello += 1;
-                    if (gameManager.dinosGreen > 0)
+                    if (chooseColor == blue)
+                    {
+                        if (gameManager.dinosBlue > 0)
+                        {
+                            gameManager.dinosBlue -= 1;
+                        }
+                    }
+                    else if (gameManager.dinosGreen > 0)
                     {
                         gameManager.dinosGreen -= 1;
                     }
+                    chooseColor = yellow;
+                    gameManager.dinosYello += 1;
                 }
             }
             else

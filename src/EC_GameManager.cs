@@ -322,12 +322,13 @@ public class EC_GameManager : MonoBehaviour
                 if (IslandsManager.Instance.currentGameObject.GetStars() > 2f && !net03.enabled) {
                     net03.enabled = true;
                     net02.enabled = false;
+                    net01.enabled = false;
                     net03.gameObject.transform.DOScale(Vector3.one, 1f);
-                } else if (IslandsManager.Instance.currentGameObject.GetStars() > 1f && !net02.enabled) {
+                } else if (IslandsManager.Instance.currentGameObject.GetStars() > 1f && IslandsManager.Instance.currentGameObject.GetStars() <= 2f && !net02.enabled) {
                     net02.enabled = true;
                     net01.enabled = false;
                     net02.gameObject.transform.DOScale(Vector3.one, 1f);
-                } else if (IslandsManager.Instance.currentGameObject.GetStars() > 0f && !net01.enabled) {
+                } else if (IslandsManager.Instance.currentGameObject.GetStars() > 0f && IslandsManager.Instance.currentGameObject.GetStars() <= 1f && !net01.enabled) {
                     net01.enabled = true;
                     net01.gameObject.transform.DOScale(Vector3.one, 1f);
                 }

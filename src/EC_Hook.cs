@@ -318,8 +318,7 @@ public class EC_Hook : MonoBehaviour {
 	}
 
 	void SetNet() {
-		// Each landed fish grows the top active net by 0.037 per axis; net03 stops at 1.2, after
-		// which growth falls through to net02 and then net01.
+		// Each landed fish grows the shown net by 0.037 per axis; net03 stops growing at 1.2.
 		float kn = 0.037f;
 		GameObject.Find("boat").GetComponent<AudioSource>().Play();
 

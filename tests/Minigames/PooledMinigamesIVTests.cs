@@ -39,6 +39,9 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => rope.transform.localScale.y == 0.01f, 200));
             hook.SendMessage("OnTriggerEnter2D", GameObject.Find("boat").GetComponent<Collider2D>());
             Assert.Equal(300, Game.GetScore());
+            // One net shows at a time: the one of the stars reached.
+            Host.Frames(5);
+            Assert.Equal(1, new[] { "fishnet01", "fishnet02", "fishnet03" }.Count(n => GameObject.Find(n).GetComponent<SpriteRenderer>().enabled));
 
             var summary = MinigameScene.RunToSummary();
             Assert.Equal(300, summary.score);

@@ -202,7 +202,7 @@ public class EC_Object : MonoBehaviour
             mainGame.countZeroLayer--;//minus object from "count" variable
         else if (idY == 1)
             mainGame.countFirstLayer--;
-        else
+        else if (idY == 2)
             mainGame.countSecondLayer--;
         // After time is up, no replacement spawns.
         if (IslandsManager.Instance.currentGameObject.RemainingTime > 0)
@@ -399,6 +399,7 @@ public class EC_Object : MonoBehaviour
     {
         if (!mainGame.start)//if it isn`t start set objects on lines, otherwise in characteristic points
         {
+            idY = -1;//no lane counted yet
             // Sides alternate across all items: 0, then 1, then 0. Any other value, such as an
             // unset one, picks at random.
             if (mainGame.lastPosIdX == 0)//to set objects on both sides and depends on different amount of objects on different lines use mainGame.last...
@@ -473,7 +474,7 @@ public class EC_Object : MonoBehaviour
                 }
                 else if (mainGame.lastPosIdY == 2)
                 {
-                    if (mainGame.countZeroLayer > 4)
+                    if (mainGame.countZeroLayer >= 4)
                     {
                         if (mainGame.countFirstLayer < 4)
                         {

@@ -15,7 +15,7 @@ public class FLA_BgLoop : MonoBehaviour {
     public ObjectsPool shipsPool;
     public FLA_Ufo ufo;
 
-    void Start () {
+    void Awake () {
         currentTowers = new List<GameObject> ();
         currentClouds = new List<GameObject> ();
         currrentShips = new List<GameObject> ();

@@ -291,13 +291,13 @@ public class FLA_Ufo : MonoBehaviour
             // window can be skipped.
             if (bonusPointsTimer <= 0.8F && bonusPointsTimer > 0.77F)
             {
-                bonusPointsTimer -= Time.deltaTime;
+                bonusPointsTimer = Mathf.Min(bonusPointsTimer - Time.deltaTime, 0.77F);
 
                 bonusPoints -= 5;
             }
             else if (bonusPointsTimer <= 0.4F && bonusPointsTimer > 0.37F)
             {
-                bonusPointsTimer -= Time.deltaTime;
+                bonusPointsTimer = Mathf.Min(bonusPointsTimer - Time.deltaTime, 0.37F);
 
                 bonusPoints -= 5;
             }

@@ -147,6 +147,9 @@ public class FPD_Map : MonoBehaviour
 	
 	private void ReInit()
 	{
+		StopAllCoroutines();
+		createBrick = false;
+		createPerson = false;
 
 		foreach(GameObject brick in bricks)
 		{
@@ -181,9 +184,10 @@ public class FPD_Map : MonoBehaviour
 		
 		// Each fade call clears the fader's previous targets first, so only the most recent call
 		// is animated.
-		mFader.FadeIn(mObstacles.Values, 0.5f, null, 0.2f);
+		List<GameObject> fadeTargets = new List<GameObject>(mObstacles.Values);
+		fadeTargets.Add(Car.gameObject);
 		
-		mFader.FadeIn(Car.gameObject, 0.5f, () => {
+		mFader.FadeIn(fadeTargets, 0.5f, () => {
 			
 			// The fireman walks to the middle cell of the bottom row once the car has faded in.
 			MoveFireman(new FPD_Map.Point(1, 2), false);
@@ -220,9 +224,10 @@ public class FPD_Map : MonoBehaviour
 		
 		createWindows();
 		
+		windowsHealthMax = 0;
 		foreach(KeyValuePair<FPD_Map.Point, GameObject> windows in windows)
 		{
-			// This total is the 100% mark for the health bar. It is added to and never reset here.
+			// This total is the 100% mark for the health bar. It is reset before being summed here.
 			windowsHealthMax += windows.Value.GetComponent<FPD_Window>().health;
 		}
 		

@@ -323,6 +323,7 @@ namespace Game.Tests
             // The player swipes him to the nearest fire, along the row, then the column.
             var fires = Array.FindAll(UnityEngine.Object.FindObjectsOfType<FPD_Fire>(), f => f.enabled);
             Assert.Equal(3, fires.Length);
+            Assert.All(fires, f => Assert.Equal(1f, f.GetComponent<SpriteRenderer>().color.a)); // faded in with the car
             Func<FPD_Fire, int> steps = f => { var c = CellOf(f.transform.position); return Math.Abs(c.x - 1) + Math.Abs(c.y - 2); };
             Array.Sort(fires, (a, b) => steps(a).CompareTo(steps(b)));
             var fire = fires[0];

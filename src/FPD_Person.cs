@@ -20,6 +20,8 @@ public class FPD_Person : MonoBehaviour
     private Animator animator;
     private bool flag;
     private bool pause;
+    private bool wasKinematic;
+    private Vector2 velocityLast;
 
     private Vector2 velocity = Vector2.zero;
     private int whichWay;
@@ -60,6 +62,12 @@ public class FPD_Person : MonoBehaviour
         // restores physics only once, on resume.
         if (IslandsManager.Instance.currentGameObject.isGamePaused)
         {
+            if (!pause)
+            {
+                wasKinematic = gameObject.GetComponent<Rigidbody2D>().isKinematic;
+                velocityLast = gameObject.GetComponent<Rigidbody2D>().velocity;
+                gameObject.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            }
             gameObject.GetComponent<Rigidbody2D>().isKinematic = true;
             pause = true;
         }
@@ -67,7 +75,8 @@ public class FPD_Person : MonoBehaviour
         if (!IslandsManager.Instance.currentGameObject.isGamePaused && pause)
         {
             pause = false;
-            gameObject.GetComponent<Rigidbody2D>().isKinematic = false;
+            gameObject.GetComponent<Rigidbody2D>().isKinematic = wasKinematic;
+            gameObject.GetComponent<Rigidbody2D>().velocity = velocityLast;
         }
     }
 
@@ -77,6 +86,7 @@ public class FPD_Person : MonoBehaviour
         {
             animator.Play("Landing");
             gameObject.GetComponent<Rigidbody2D>().isKinematic = true;
+            wasKinematic = true;
             // The int overload excludes the upper bound, so this gives only 1 or 2.
             whichWay = UnityEngine.Random.Range(1, 3);
             StartCoroutine(waitBeforeMove());
@@ -119,6 +129,7 @@ public class FPD_Person : MonoBehaviour
         // Short pause so the jump animation starts before gravity takes over.
         yield return new WaitForSeconds(0.25f);
         gameObject.GetComponent<Rigidbody2D>().isKinematic = false;
+        wasKinematic = false;
         StopCoroutine(waitBeforeJump());
     }
 }

@@ -55,6 +55,8 @@ public class FriendsScores : MonoBehaviour {
 			}
 			scoreButtonsObject.transform.FindChild("global").GetComponent<Button>().interactable =
 				false;
+		} else {
+			scoreButtonsObject.transform.FindChild("global").GetComponent<Button>().interactable = true;
 		}
 		ShowLocalScores();
 	}
@@ -364,7 +366,7 @@ public class FriendsScores : MonoBehaviour {
 						IScore score = leaderbaord.scores[i];
 						
 						bool isPlayer = score.userID == playerID;
-						// rankShift counts the tied rows so far, keeping ranks after a tie in
+						// rankShift counts the tied rows of the current run, keeping ranks after a tie in
 						// step, for example 1, 2, 2, 4.
 						int rank = lastRank + rankShift + 1;
 						// Unlike the friend list, the player is placed ahead of equal scores as
@@ -373,6 +375,8 @@ public class FriendsScores : MonoBehaviour {
 							if (lastScore == playerScore) {
 								rank = lastRank;
 								rankShift++;
+							} else {
+								rankShift = 0;
 							}
 							scores++;
 							AddScore(rank, playerScore, playerProfile);
@@ -399,6 +403,8 @@ public class FriendsScores : MonoBehaviour {
 						if (lastScore == scoreValue) {
 							rank = lastRank;
 							rankShift++;
+						} else {
+							rankShift = 0;
 						}
 
 						scores++;

@@ -104,9 +104,10 @@ public class GameOfTheDayData
 
             if (Utils.HasDayChanged(currentTime, generationStarted))
             {
-                // The day count is rounded up, so 1.2 days counts as 2. With a queue of 3 and 2
-                // days passed, entry 2 moves to 0 and slots 1 and 2 are refilled.
-                int daysPassed = Mathf.CeilToInt((float)(currentTime - generationStarted).TotalDays);
+                // The day count is the number of calendar days between the dates, so 1.2 days
+                // counts as 1 or 2. With a queue of 3 and 2 days passed, entry 2 moves to 0 and
+                // slots 1 and 2 are refilled.
+                int daysPassed = (int)Math.Round((currentTime.Date - generationStarted.Date).TotalDays);
                 // Zero or negative elapsed time, such as a clock moved backwards, regenerates the
                 // whole queue.
                 if (daysPassed >= gamesQueue.Length || daysPassed <= 0)

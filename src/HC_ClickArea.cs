@@ -19,8 +19,8 @@ public class HC_ClickArea : MonoBehaviour
     private void OnMouseDown()
     {
         var game = IslandsManager.Instance.currentGameObject;
-        // OverlapPoint is given screen pixels rather than world coordinates.
-        if (game.isRunning && !PausePlace.OverlapPoint(Input.mousePosition) && Chameleon != null)
+        // OverlapPoint is given world coordinates converted from screen pixels.
+        if (game.isRunning && !PausePlace.OverlapPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition)) && Chameleon != null)
         {
             Chameleon.Shot();
         }

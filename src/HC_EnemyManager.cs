@@ -205,11 +205,10 @@ public class HC_EnemyManager : MonoBehaviour
 
     private void InternalDestory(EnemyController enemy, bool updateSounds = true)
     {
-        // The loop for a clip stops only when no enemy still in the list uses it, so callers must
-        // remove the enemy first.
-        if (updateSounds && mAudio.ContainsKey(enemy.ControlledObject.EnemySound))
+        // The loop for a clip stops only when no other enemy still in the list uses it.
+        if (updateSounds && enemy.ControlledObject.EnemySound != null && mAudio.ContainsKey(enemy.ControlledObject.EnemySound))
         {
-            int c = mCurrentEnemies.Count(g => g.ControlledObject.EnemySound == enemy.ControlledObject.EnemySound);
+            int c = mCurrentEnemies.Count(g => g != enemy && g.ControlledObject.EnemySound == enemy.ControlledObject.EnemySound);
             if (c < 1)
             {
                 mAudio[enemy.ControlledObject.EnemySound].Stop();

@@ -198,6 +198,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void HcAFlyThatFliesByUntappedStopsItsBuzzWhenItGoes()
+        {
+            MinigameScene.Play("HC", MissingClassScenes.Hc);
+            var manager = UnityEngine.Object.FindObjectOfType<HC_EnemyManager>();
+            HC_Enemy fly = null;
+            Assert.True(Host.RunUntil(() => (fly = UnityEngine.Object.FindObjectsOfType<HC_Enemy>().FirstOrDefault(e => e.gameObject.activeInHierarchy)) != null, 150));
+            var buzz = manager.GetComponents<AudioSource>().Single(a => a.clip == fly.EnemySound);
+            Assert.True(buzz.isPlaying);
+            Assert.True(Host.RunUntil(() => fly == null, 1000)); // it crosses to x -200 and is deleted
+            Assert.False(buzz.isPlaying); // the only fly is gone, so its loop stops
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
         public void IcyTheFoxClimbsSteersCollectsMeatAndFallsOutOfView()
         {
             var game = MinigameScene.Play("ICY", MissingClassScenes.Icy);

@@ -69,6 +69,7 @@ public class HH_Food : MonoBehaviour
             pause = true;
             velocityLast = GetComponent<Rigidbody2D>().velocity;
             GetComponent<Rigidbody2D>().isKinematic = true;
+            GetComponent<Rigidbody2D>().velocity = Vector2.zero;
         }
     }
 

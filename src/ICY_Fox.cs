@@ -313,6 +313,10 @@ public class ICY_Fox : MonoBehaviour
 					game.jetpack.GetComponent<BoxCollider2D> ().enabled = false;
 					game.jetpack.transform.FindChild ("flames").gameObject.SetActive (true);
 					game.jetpackFlying = true;
+					game.flyTimer = 4f;
+
+					game.jumpSound.clip = game.jetpackClip;
+					game.jumpSound.Play ();
 				}
 				if (other.name == "spring_platform" && !game.onSpring) 
 				{

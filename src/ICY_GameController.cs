@@ -521,7 +521,7 @@ public class ICY_GameController : MonoBehaviour {
             // Keeps moving the newest meat sideways until it no longer overlaps any platform. The
             // overlap is judged from the physics contacts, so the new x is not checked against the
             // platform until a later step.
-            while (currentMeats[currentMeats.Count - 1].GetComponent<BoxCollider2D>().IsTouching(p.GetComponent<Collider2D>())) {
+            if (currentMeats[currentMeats.Count - 1].GetComponent<BoxCollider2D>().IsTouching(p.GetComponent<Collider2D>())) {
                 int x = Random.Range(-360, 380);
                 currentMeats[currentMeats.Count - 1].transform.position = new Vector3(x, currentMeats[currentMeats.Count - 1].transform.position.y);
             }

@@ -21,8 +21,8 @@ public class InputManager : MonoBehaviour
 
 		public int Compare(Touch x, Touch y)
 		{
-			// Negated, so higher previous indices sort first.
-			return -FindIndex(x.fingerId).CompareTo(FindIndex(y.fingerId));
+			// Lower previous indices sort first, keeping each finger's position stable.
+			return FindIndex(x.fingerId).CompareTo(FindIndex(y.fingerId));
 		}
 
 		private int FindIndex(int fingerId)
@@ -35,7 +35,7 @@ public class InputManager : MonoBehaviour
 				}
 			}
 			
-			// Fingers absent last frame get an index beyond the array, so they sort before known
+			// Fingers absent last frame get an index beyond the array, so they sort after known
 			// fingers.
 			return ReferenceArray.Length + 1;
 		}
@@ -167,7 +167,11 @@ public class InputManager : MonoBehaviour
 	
 	public Touch GetLastTouch()
 	{
-		// Reads outside the current slice when touchCount is 0.
+		// Yields a default Touch when touchCount is 0.
+		if (mCurrentTouchCount == 0)
+		{
+			return new Touch();
+		}
 		return mTouches[mCurrentBufforIndex+ mCurrentTouchCount - 1];
 	}
 }

@@ -81,6 +81,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SPLATapOfASecondFingerWhileTheFirstIsHeldReversesTheMummy()
+        {
+            SPL_GameController game = null;
+            MinigameScene.Play("SPL", elements => game = SPL(elements));
+            var mummy = game.mummy;
+            Host.Frames(20);
+            var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            Touch(centre);
+            Assert.True(Game.isRunning && mummy.movingUp);
+
+            // The first finger comes down (a reversal) and stays; then a second finger taps.
+            var held = new UnityEngine.Touch { fingerId = 0, phase = TouchPhase.Stationary, position = centre };
+            Input.SetTouches(new UnityEngine.Touch { fingerId = 0, phase = TouchPhase.Began, position = centre });
+            Host.Frame();
+            Assert.False(mummy.movingUp);
+            Input.SetTouches(held);
+            Host.Frame();
+            Input.SetTouches(held, new UnityEngine.Touch { fingerId = 1, phase = TouchPhase.Began, position = centre });
+            Host.Frame();
+            Assert.True(mummy.movingUp);
+            Input.SetTouches();
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
         public void SRUSpiderRunsForPointsCatchesAFlyAndDiesOnAnObstacle()
         {
             SRU_GameController game = null;

@@ -282,6 +282,14 @@ public class Island : MonoBehaviour
                 // clouds.
                 yield return t.WaitForCompletion();
             }
+            else
+            {
+                // No clouds to move away, so the island unlocks and popups are released at once.
+                UpdateLock();
+
+                GameObject mainUIObj = GameObject.FindGameObjectWithTag("MainUI");
+                mainUIObj.GetComponent<MainUI>().UnlockPopups(true);
+            }
         }
         else
         {

@@ -793,10 +793,10 @@ public class IslandsManager : CloudManager
         }
 
         // This local shadows the field and holds the second island in the chain. The check below
-        // needs both the second and third islands to exist.
+        // compares the first island's stars with the second island's requirement.
         var firstIsland = this.firstIsland.GetNextIsland();
 
-        if (firstIsland.GetTotalStars() > firstIsland.GetNextIsland().starsToUnlock)
+        if (firstIsland != null && this.firstIsland.GetTotalStars() >= firstIsland.starsToUnlock)
         {
             OnlineAchievements.Instance.UnlockAchievement(OnlineAchievements.Achievements.ISLAND_OPEN_SECOND);
         }

@@ -78,7 +78,7 @@ public class JP_GameManager: MonoBehaviour
 	int maxSymbolsRepeats = 6;
 
 	/// <summary>
-	/// Starts at -10 so the first symbol is never counted as a repeat; InitData later sets it to 0,
+	/// Starts at -10 so the first symbol is never counted as a repeat; InitData resets it to -10,
 	/// which also skips repeat counting.
 	/// </summary>
 	int idLastSymbol = -10;
@@ -216,7 +216,7 @@ public class JP_GameManager: MonoBehaviour
         
 		idLastSideHelper = 0;
 		idLastSideHelperOlder = 0;
-		idLastSymbol = 0;
+		idLastSymbol = -10;
 		idPlatform = 0;
 		idPlatformSide = 0;
 		idPlatformSideLast = 0;
@@ -492,7 +492,7 @@ public class JP_GameManager: MonoBehaviour
 
 			// Choose returns a whole index (0, 1 or 2), so the ceiling leaves it unchanged.
 			int idTemp = Mathf.CeilToInt (Choose (idSprites));
-			if (idLastSymbol > 0)
+			if (idLastSymbol >= 0)
 			{
 				if (idTemp == idLastSymbol)
 				{

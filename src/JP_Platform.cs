@@ -94,6 +94,7 @@ public class JP_Platform : MonoBehaviour {
 					IslandsManager.Instance.currentGameObject.RegisterManagedItem(spriteSymbolPlatform, Minigame.ManagedItemBehaviour.Stop);
 					IslandsManager.Instance.currentGameObject.RegisterManagedItem(spritePlatform, Minigame.ManagedItemBehaviour.Stop);
 					timeToDeactivate = 1;
+					timeToHide = -20;
 				}
 
 				if(timeToDeactivate > 0)

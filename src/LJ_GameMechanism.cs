@@ -137,10 +137,12 @@ public class LJ_GameMechanism: MonoBehaviour
 			if (totems [i + 1].GetComponent<SpriteRenderer> ().sprite == totem3 ||
 			    totems [i + 1].GetComponent<SpriteRenderer> ().sprite == totem4) {
 				GameObject totemsnow = (GameObject)Instantiate (GameObject.Find ("snowTotem"),
-					                       new Vector2 (totems [i + 1].transform.position.x - totems [i + 1].GetComponent<SpriteRenderer> ().bounds.size.x / 2, totems [i + 1].transform.position.y),
+					                       new Vector2 (totems [i + 1].transform.position.x + (totems [i + 1].GetComponent<SpriteRenderer> ().sprite == totem3 ? -1 : 1) * totems [i + 1].GetComponent<SpriteRenderer> ().bounds.size.x / 2, totems [i + 1].transform.position.y),
 					                       Quaternion.Euler (new Vector3 (0, 0, 180)));
 				totemsnow.name = "snowTotem";
 				totemsnow.transform.parent = totems [i + 1].transform;
+			} else if (totems [i + 1].transform.Find ("snowTotem") != null) {
+				DestroyImmediate (totems [i + 1].transform.Find ("snowTotem").gameObject);
 			}
 		}
 
@@ -241,7 +243,7 @@ public class LJ_GameMechanism: MonoBehaviour
 		if (IslandsManager.Instance.currentGameObject.GetStars () > 0) {
 			// Removes an amulet copied over from the previous top block.
 			if (totems [totems.Count - 1].transform.Find ("amulet") != null) {
-				Destroy (totems [totems.Count - 1].transform.Find ("amulet").gameObject);
+				DestroyImmediate (totems [totems.Count - 1].transform.Find ("amulet").gameObject);
 			}
 
 			if (createAmuletMoves <= 0) {

@@ -273,6 +273,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LjOnlyTheDangerousTotemsShowSnowAndOnTheirDeadlySide()
+        {
+            LJ_GameMechanism lj = null;
+            // A fixed draw: the fifth totem is a totem4 and the harmless sixth is copied from it.
+            MinigameScene.Play("LJ", elements => { lj = Lj(elements); UnityEngine.Random.InitState(1); });
+            Host.Frames(5);
+            var totems = UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.name == "totem").ToList();
+            Assert.Equal(6, totems.Count);
+            Assert.Contains(totems, t => t.sprite == lj.totem4);
+            foreach (var totem in totems)
+            {
+                var snow = totem.transform.Find("snowTotem");
+                if (totem.sprite == lj.totem3) Assert.True(snow != null && snow.position.x < totem.transform.position.x);
+                else if (totem.sprite == lj.totem4) Assert.True(snow != null && snow.position.x > totem.transform.position.x);
+                else Assert.Null(snow);
+            }
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
         public void SpiTheFishScoresEachWallAndCandyTillItHitsASpike()
         {
             SPI_GameController spi = null;

@@ -59,7 +59,7 @@ public class Loading : MonoBehaviour
         {
             Utils.SetupCameraForHorizontallCliping(9f / 16f);
         }
-        allowGSMDOwnload = true;
+        allowGSMDOwnload = false;
         // A transition texture is rendered only when the next scene is "main".
         renderTexture = sceneManager.NextScene == "main";
 
@@ -225,7 +225,8 @@ public class Loading : MonoBehaviour
         }
         else if (tries++ <= AssetBundlesManager.Instance.DownloadRetries)
         {
-            yield return State.Accepted;
+            yield return true;
+            yield break;
         }
         tries = 0;
         ShowWarningMessage(message, remainingDownload);

@@ -442,6 +442,7 @@ public class M3_BoardControll : MonoBehaviour {
 		canMove = false;
 		foreach(GameObject b in board)
 		{
+			if(b != null)
 			b.transform.localPosition = new Vector3(firstPos.x + offset * b.GetComponent<M3_BlockControll>().x, 
 			                                        firstPos.y + offset * b.GetComponent<M3_BlockControll>().y, 0);
 		}
@@ -463,6 +464,7 @@ public class M3_BoardControll : MonoBehaviour {
 			endingBlock = new GameObject();
 		endGameDelay = 0.5f;
 		ending = false;
+		timedCount = 0;
 		
 		endingBlocks.Clear();
 		tempEndingList.Clear();
@@ -1838,6 +1840,9 @@ public class M3_BoardControll : MonoBehaviour {
 		ending = false;
 		endGameDelay = 0.5f;
 		timedCount = 0;
+		endingOffset = 0;
+		firstDestroyed = false;
+		endDelay = 0.2f;
 		blocksPool.KillAll();
 		bombsPool.KillAll();
 		hourglassesPool.KillAll();
@@ -2352,6 +2357,8 @@ public class M3_BoardControll : MonoBehaviour {
 		}
 		else
 		{
+			bool hintBomb = spawnBomb;
+			bool hintHourglass = spawnHourglass;
 			foreach(GameObject b in board)
 			{
 				if(b.GetComponent<M3_BlockControll>().y < 7)
@@ -2409,6 +2416,8 @@ public class M3_BoardControll : MonoBehaviour {
 					
 				}
 			}
+			spawnBomb = hintBomb;
+			spawnHourglass = hintHourglass;
 			showPossibleMovesTimer = 5;
 
 			}

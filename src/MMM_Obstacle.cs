@@ -498,7 +498,7 @@ public class MMM_Obstacle : MonoBehaviour {
 				angle *= Mathf.Deg2Rad;
 
 				var smoothMove = new Vector3(target.transform.position.x + 275 * Mathf.Sin(angle),
-					-(target.transform.position.y + 275 * Mathf.Cos(angle)), 0);
+					target.transform.position.y - 275 * Mathf.Cos(angle), 0);
 				Debug.Log(angle * Mathf.Rad2Deg);
 				transform.position = Vector3.SmoothDamp(transform.position, smoothMove, ref _currentVelocity, 0.25f);
 			}

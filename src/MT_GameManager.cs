@@ -385,13 +385,12 @@ public class MT_GameManager : MonoBehaviour
 		{
 			if(change)
 			{
-				// actSymbol is an index but is compared with the current weights, so which branch
-				// runs depends on weight values matching 0..4, not on the symbol itself.
-				if(actSymbol == s4)
+				// actSymbol is the index (0..4) of the repeated symbol.
+				if(actSymbol == 3)
 				{
 					SetProp(0.4f,0,0,0,0.6f);
 				}
-				else if(actSymbol == s5)
+				else if(actSymbol == 4)
 				{
 					SetProp(0.4f,0,0,0.6f,0);
 				}
@@ -409,11 +408,11 @@ public class MT_GameManager : MonoBehaviour
 		{
 			if(change)
 			{
-				if(actSymbol == s4)
+				if(actSymbol == 3)
 				{
 					SetProp(0.45f,0,0,0,0.55f);
 				}
-				else if(actSymbol == s5)
+				else if(actSymbol == 4)
 				{
 					SetProp(0.45f,0,0,0.55f,0);
 				}
@@ -431,11 +430,11 @@ public class MT_GameManager : MonoBehaviour
 		{
 			if(change)
 			{
-				if(actSymbol == s1)
+				if(actSymbol == 0)
 				{
 					SetProp(0,0,0,0.4f,0.6f);
 				}
-				else if(actSymbol == s4)
+				else if(actSymbol == 3)
 				{
 					SetProp(0.5f,0,0,0,0.5f);
 				}
@@ -453,15 +452,15 @@ public class MT_GameManager : MonoBehaviour
 		{
 			if(change)
 			{
-				if(actSymbol == s1)
+				if(actSymbol == 0)
 				{
 					SetProp(0,0.2f,0,0.4f,0.4f);
 				}				
-				else if(actSymbol == s2)
+				else if(actSymbol == 1)
 				{
 					SetProp(0.3f,0,0,0.35f,0.35f);
 				}	
-				else if(actSymbol == s4)
+				else if(actSymbol == 3)
 				{
 					SetProp(0.3f,0.2f,0,0,0.5f);
 				}
@@ -479,19 +478,19 @@ public class MT_GameManager : MonoBehaviour
 		{
 			if(change)
 			{
-				if(actSymbol == s1)
+				if(actSymbol == 0)
 				{
 					SetProp(0,0.3f,0,0.35f,0.35f);
 				}				
-				else if(actSymbol == s2)
+				else if(actSymbol == 1)
 				{
 					SetProp(0.3f,0,0,0.35f,0.35f);
 				}	
-				else if(actSymbol == s3)
+				else if(actSymbol == 2)
 				{
 					SetProp(0.2f,0.2f,0,0.3f,0.3f);
 				}	
-				else if(actSymbol == s4)
+				else if(actSymbol == 3)
 				{
 					SetProp(0.25f,0.25f,0.15f,0,0.35f);
 				}	
@@ -509,19 +508,19 @@ public class MT_GameManager : MonoBehaviour
 		{
 			if(change)
 			{
-				if(actSymbol == s1)
+				if(actSymbol == 0)
 				{
 					SetProp(0,0.25f,0.25f,0.25f,0.25f);
 				}				
-				else if(actSymbol == s2)
+				else if(actSymbol == 1)
 				{
 					SetProp(0.25f,0,0.25f,0.25f,0.25f);
 				}	
-				else if(actSymbol == s3)
+				else if(actSymbol == 2)
 				{
 					SetProp(0.25f,0.25f,0,0.25f,0.25f);
 				}	
-				else if(actSymbol == s4)
+				else if(actSymbol == 3)
 				{
 					SetProp(0.25f,0.25f,0.25f,0,0.25f);
 				}	

@@ -572,6 +572,7 @@ public class Machine : MonoBehaviour
                 slots++;
             }
             CollectReward(rewardId, multiplier, slots);
+            rewardAccepted = true;
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -272,6 +273,11 @@ namespace Game.Tests
             // A first draw is always the first award: infinite lives, 5 minutes for each multiple.
             var left = PlayerManager.Instance.InfiniteLivesTimeLeft;
             Assert.InRange(left.TotalMinutes, 5 * multiplier - 0.1, 5 * multiplier);
+            // Leaving the app and coming back dismisses the machine again, and pays nothing more.
+            int payouts = GoogleAnalyticsV4.SentHits.OfType<EventHitBuilder>().Count(e => e.GetEventCategory() == "Daily Reward");
+            Host.ApplicationPause(true);
+            Host.ApplicationPause(false);
+            Assert.Equal(payouts, GoogleAnalyticsV4.SentHits.OfType<EventHitBuilder>().Count(e => e.GetEventCategory() == "Daily Reward"));
 
             Host.Frames(60);
             PullChain();

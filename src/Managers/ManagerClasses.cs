@@ -268,6 +268,7 @@ namespace Managers
             public void Stop()
             {
                 UberManager.Instance.StopCoroutine(this);
+                Working = false;
             }
         }
 

@@ -333,7 +333,7 @@ public class MapAnimationManager : MonoBehaviour
         {
             // Types with no entry in AnimationConfig get default settings: one at a time, 2 to 4
             // second delays.
-            animation = FindConfigOfType(mapAnimation.AnimationType) ?? new MapAnimationData();
+            animation = FindConfigOfType(mapAnimation.AnimationType) ?? new MapAnimationData { Type = mapAnimation.AnimationType };
 
 			mAnimations[mapAnimation.AnimationType] = animation;
         }

@@ -40,6 +40,7 @@ public class MinigameLoader : MonoBehaviour
 	    
 		// Children are moved onto the new minigame object; the loader itself is destroyed at the
 		// end, so anything left under it would go with it.
+		int moved = 0;
 		for (int i = 0; i < transform.childCount; i++)
 		{
 			var child = transform.GetChild(i);
@@ -60,7 +61,7 @@ public class MinigameLoader : MonoBehaviour
 		    else
 		    {
 		        child.SetParent(go.transform, false);
-                child.SetAsFirstSibling();
+                child.SetSiblingIndex(moved++);
 		        // The moved child no longer belongs to this transform, so the index steps back to
 		        // avoid skipping the next sibling.
 		        i--;

@@ -60,7 +60,7 @@ public class ModifiedShadow : Shadow
             vt.position = v;
             var newColor = color;
             if (useGraphicAlpha)
-                newColor.a = (byte) ((newColor.a * verts[i].color.a * MText.color.a) / 255);
+                newColor.a = (byte) ((newColor.a * verts[i].color.a * (MText != null ? MText.color.a : 1f)) / 255);
             vt.color = newColor;
             verts[i] = vt;
         }

@@ -72,8 +72,8 @@ namespace Obvodor {
             StringBuilder sb = new StringBuilder();
             sb.Append("{");
             sb.AppendFormat("\"id\":{0},", id);
-            sb.AppendFormat("\"title\":\"{0}\",", alertTitle);
-            sb.AppendFormat("\"text\":\"{0}\",", alertBody);
+            sb.AppendFormat("\"title\":{0},", Json.Encode(alertTitle ?? ""));
+            sb.AppendFormat("\"text\":{0},", Json.Encode(alertBody ?? ""));
             // fireDate is converted to UTC first, and an Unspecified kind is treated as local.
             // Dividing the milliseconds by 1000 gives whole Unix seconds, so fractional seconds
             // are dropped.

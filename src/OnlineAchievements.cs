@@ -140,8 +140,8 @@ public class OnlineAchievements : MonoBehaviour
 
 	public void ReInit(System.Action<bool> successCallback = null)
 	{
-		// State is reset only when signed out; if signed in, Init just reconnects the cloud
-		// through TryAuth.
+		// State is reset only when signed out; if signed in, Init reconnects the cloud and
+		// reports success through TryAuth.
 		if (!PlayGamesPlatform.Instance.IsAuthenticated())
 		{
 			activated = false;
@@ -157,7 +157,7 @@ public class OnlineAchievements : MonoBehaviour
 	private void TryAuth(object param, System.Action<bool> successCallback = null)
 	{
 		// Prevents overlapping sign-in calls; once signed in, later calls only make sure the cloud
-		// is connected.
+		// is connected and report success.
 		if (!authenticationInProgress && authenticationCompleted == 0)
 		{
 			authenticationInProgress = true;
@@ -210,6 +210,10 @@ public class OnlineAchievements : MonoBehaviour
 		else if (authenticationCompleted > 0)
 		{
 			ReconnectCloud();
+			if (successCallback != null)
+			{
+				successCallback(true);
+			}
 		}
 	}
 

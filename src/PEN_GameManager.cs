@@ -146,7 +146,7 @@ public class PEN_GameManager : MonoBehaviour {
 				}
 				// Once the bat leaves this band around the camera, its tween is killed and it is
 				// parked at endGame, which keeps it out of view.
-				if (bat.transform.position.x < Camera.main.transform.position.x - Camera.main.orthographicSize * 2f ||
+				if (bat.transform.position.x < Camera.main.transform.position.x - Camera.main.orthographicSize * 4f ||
 				    bat.transform.position.x > Camera.main.transform.position.x + Camera.main.orthographicSize * 3f) {
 					bat.transform.DOKill ();
 					bat.transform.position = GameObject.Find ("endGame").transform.position;

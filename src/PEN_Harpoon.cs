@@ -83,13 +83,14 @@ public class PEN_Harpoon : MonoBehaviour {
 
 				// Turnaround at the far end of the swing. The tween is restarted back toward
 				// orgAngleZ, mirror is set, and onlyY stops horizontal flight.
-				if (roundPoint.transform.localEulerAngles.z >= angleRound - 1f) {
+				if (roundPoint.transform.localEulerAngles.z >= angleRound - 1f && !mirror) {
 					roundPoint.transform.DOKill ();
 					hero.transform.DORotate (new Vector3 (0, 0, -50f), timeToRotate).SetEase (Ease.InOutExpo);
 					roundPoint.transform.DOLocalRotate (new Vector3 (0, 0, orgAngleZ), timeToRotate).SetLoops (-1, LoopType.Yoyo).SetEase (Ease.InOutExpo);
 					mirror = true;
 					heroScript.onlyY = true;
 				} else if (roundPoint.transform.localEulerAngles.z <= orgAngleZ + 1f && mirror) {
+					mirror = false;
 					roundPoint.transform.DOKill ();
 					hero.transform.DORotate (new Vector3 (0, 0, 50f), timeToRotate).SetEase (Ease.InOutExpo);
 					roundPoint.transform.DOLocalRotate (new Vector3 (0, 0, angleRound), timeToRotate).SetLoops (-1, LoopType.Yoyo).SetEase (Ease.InOutExpo);
@@ -254,7 +255,8 @@ public class PEN_Harpoon : MonoBehaviour {
 				// swings.
 				if (IslandsManager.Instance.currentGameObject.GetScore () < 5000) {
 					coeVelocityX = coeVelocityX + 0.01f;
-				} else if (IslandsManager.Instance.currentGameObject.GetScore () < 3750) {
+				}
+				if (IslandsManager.Instance.currentGameObject.GetScore () < 3750) {
 					gameManagerData.timeToFall = gameManagerData.timeToFall - 0.087f;
 				}
 

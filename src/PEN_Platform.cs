@@ -239,6 +239,7 @@ public class PEN_Platform : MonoBehaviour
         mainGame = GameObject.Find("game").GetComponent<PEN_GameManager>();
         cliff = GameObject.Find("start_cliff");
         shake = false;
+        last = false;
         GetComponent<Collider2D>().enabled = true;
         arrow = null;
         hero = GameObject.Find("hero");

@@ -128,13 +128,13 @@ public class PM_Bullet : MonoBehaviour
                         // while it is pulled toward the gradient.
                         transform.localScale = orgScale;
                         transform.SetParent(dzialko.transform);
-                        Vector2 v = gradient.transform.position - transform.position * 150.0f * Time.deltaTime;
+                        Vector2 v = (gradient.transform.position - transform.position) * 150.0f * Time.deltaTime;
                         GetComponent<Rigidbody2D>().velocity = v;
                     }
                 }
                 else
                 {
-                    Vector2 v = dzialko.transform.position - startPos * gameComponent.bulletSpeed * Time.deltaTime;
+                    Vector2 v = (dzialko.transform.position - startPos) * gameComponent.bulletSpeed * Time.deltaTime;
                     GetComponent<Rigidbody2D>().velocity = v;
                 }
                 // jak wraca i jest niewidoczna to destroy

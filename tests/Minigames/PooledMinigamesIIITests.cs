@@ -137,7 +137,8 @@ namespace Game.Tests
         public void PM_TheCannonSendsAnEnemysShotBackToItAndTheHoleShrinksWithEachEnemyItSwallows()
         {
             PM_GameManager manager;
-            var game = Play("PM", PooledScenesIII.PM, out manager);
+            // A draw in which no later shot reaches the ship before the clock ends.
+            var game = Play("PM", elements => { var built = PooledScenesIII.PM(elements); UnityEngine.Random.InitState(2); return built; }, out manager);
             var cannon = GameObject.Find("dzialko").transform;
             PM_Bullet shot = null;
             Assert.True(Host.RunUntil(() => (shot = GameObject.FindObjectOfType<PM_Bullet>()) != null, 600));

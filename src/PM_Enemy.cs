@@ -493,6 +493,13 @@ public class PM_Enemy : MonoBehaviour
 	internal void InitData ()
 	{
 		speed = 200f;
+		// Sparks that a restart left detached mid pull-in go back under the ship, hidden.
+		if (sparksEnd != null)
+		{
+			sparksEnd.GetComponent<SpriteRenderer> ().enabled = false;
+			sparksEnd.transform.SetParent (transform, false);
+			sparksEnd.transform.localPosition = Vector3.zero;
+		}
 		sparksEnd = null;
 		scaleBig = true;
 		fill = false;

@@ -214,6 +214,32 @@ namespace Game.Tests
             Assert.Empty(Host.Errors);
         }
 
+        [Fact]
+        public void PM_AShipInTheHoleWhenTheGameRestartsIsSwallowedAgainWhenThePoolHandsItOutAgain()
+        {
+            PM_GameManager manager;
+            var game = Play("PM", elements =>
+            {
+                var built = PooledScenesIII.PM(elements);
+                built.enemyToSpawn.singlePoolSize = 1; // its first ship comes back after the restart
+                return built;
+            }, out manager);
+            var hole = GameObject.Find("scope").transform;
+            PM_Enemy ship = null;
+            Assert.True(Host.RunUntil(() => (ship = Array.Find(GameObject.FindObjectsOfType<PM_Enemy>(), e => e.name != "enemy" && !e.stopScope)) != null, 300));
+            Host.Frames(2); // placed at the screen's edge
+            ship.transform.position = hole.position; // it has flown into the hole
+            Assert.True(Host.RunUntil(() => ship.transform.Find("sparks") == null, 5)); // they play beside the shrinking ship
+            game.RestartGame(); // the pause menu's retry, while the hole still pulls it in
+            Assert.True(Host.RunUntil(() => ship.gameObject.activeSelf && !ship.stopScope, 600)); // handed out again
+            Host.Frames(2);
+            ship.transform.position = hole.position;
+            Assert.True(Host.RunUntil(() => ship.transform.Find("sparks") == null, 5));
+            Assert.True(Host.RunUntil(() => ship.transform.Find("sparks") != null, 300)); // back under it, hidden
+            Assert.False(ship.transform.Find("sparks").GetComponent<SpriteRenderer>().enabled);
+            Assert.Empty(Host.Errors);
+        }
+
             static Vector2 OnScreen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
 
         [Fact]

@@ -154,13 +154,15 @@ public class PM_GameManager : MonoBehaviour {
 					}
 				} else {
 					if (tail.transform.localScale.x < 1) {
-						tail.transform.DOScaleX (1.1f, 2f);
-                        if (GetComponent<AudioSource>())
-                        {
-                            GetComponent<AudioSource>().clip = startGas;
-                            GetComponent<AudioSource>().loop = false;
-                            GetComponent<AudioSource>().Play();
-                        }
+						if (!DOTween.IsTweening (tail.transform)) {
+							tail.transform.DOScaleX (1.1f, 2f);
+	                        if (GetComponent<AudioSource>())
+	                        {
+	                            GetComponent<AudioSource>().clip = startGas;
+	                            GetComponent<AudioSource>().loop = false;
+	                            GetComponent<AudioSource>().Play();
+	                        }
+						}
                     } else {
 						begin = false;
 					}

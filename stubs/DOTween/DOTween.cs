@@ -25,6 +25,8 @@ namespace DG.Tweening
         {
             return TweenManager.ForTarget(targetOrId, t => { if (complete) t.DoComplete(false); t.DoKill(); });
         }
+
+        public static bool IsTweening(object targetOrId) { return TweenManager.ForTarget(targetOrId, t => { }) > 0; }
     }
 
     /// <summary>The live tweens that no sequence holds, advanced each frame by the hidden "[DOTween]" object.</summary>

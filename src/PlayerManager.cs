@@ -1281,10 +1281,10 @@ public class PlayerManager : CloudManager {
 		{
 			get { 
 				var now = DateTime.UtcNow + PlayerManager.Instance.InternetTimeDiff;
-				// Set when drawReward is present and Utils.HasDayChanged returns true for now
+				// Set when drawReward is present and Utils.HasDayChanged returns false for now
 				// against drawTime, using the same internet offset that was used when the reward
 				// was set.
-				return drawReward != null && Utils.HasDayChanged(now, drawTime); 
+				return drawReward != null && !Utils.HasDayChanged(now, drawTime); 
 			}
 		}
 		public int[] Reward

@@ -24,6 +24,7 @@ public class QueryPerformance : MonoBehaviour
 
         updateTime = 0;
         totalFrames = 0;
+        enabled = true;
     }
 	
 	public void Update () 

@@ -39,8 +39,9 @@ public class SAV_Canyon : MonoBehaviour {
 				if (id != 0) {
 					
 					isWater = false;
-					dots1Pool.KillAll();
-					dots2Pool.KillAll();
+					foreach(GameObject obj in currentDots){
+						obj.SetActive(false);
+					}
 					currentDots.Clear();
 
 				}
@@ -120,8 +121,9 @@ public class SAV_Canyon : MonoBehaviour {
 	public void Reset(){
 		if (isWater) {
 			isWater = false;
-			dots1Pool.KillAll();
-			dots2Pool.KillAll();
+			foreach(GameObject obj in currentDots){
+				obj.SetActive(false);
+			}
 			currentDots.Clear();
 		}
 	}

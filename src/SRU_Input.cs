@@ -14,7 +14,7 @@ public class SRU_Input : MonoBehaviour{
     public Image downArrow;
 
     /// <summary>
-    /// Both rects take the screen size once, at creation. Touch y starts at the bottom, so the
+    /// Both rects take the current screen size before each touch check. Touch y starts at the bottom, so the
     /// bottom quarter is "down" and the rest is "up". At 1920x1080, the bottom rect spans y 0 to
     /// 270.
     /// </summary>
@@ -71,6 +71,8 @@ public class SRU_Input : MonoBehaviour{
     void TouchManager()
     {
         Touch[] touches = (TouchCreator.GetMultiplatformTouches()).ToArray();
+        bottomRect = new Rect(0, 0, Screen.width, Screen.height/4);
+        upRect = new Rect(0, Screen.height/4, Screen.width, Screen.height*0.75f);
 
         if (touches.Length > 0)
         {

@@ -323,7 +323,7 @@ public class SRU_PlatformSpawner : MonoBehaviour {
                         }
                         else if (lastObstacleX + 1000 <= lastPlatformPos.x && lastObstacleX + 1000 > startPos.x)
                         {
-                            obstacleUpUpDown.transform.position = new Vector3(Random.Range(lastObstacleX + 1000, lastPlatformPos.x - 300), startPos.y - 80, 0);
+                            obstacleUpUpDown.transform.position = new Vector3(Random.Range(lastObstacleX + 1000, lastPlatformPos.x - 300), startPos.y + 80, 0);
                         }
                         else
                         {

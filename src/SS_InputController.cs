@@ -98,7 +98,7 @@ public class SS_InputController : MonoBehaviour {
     void OnMouseUp()
     {
         // previousRunning keeps a release in the very frame the game starts from firing.
-        if (IslandsManager.Instance.currentGame.isRunning && previousRunning && !EventSystem.current.IsPointerOverGameObject())
+        if (IslandsManager.Instance.currentGame.isRunning && previousRunning && forceBar.transform.FindChild("bar").GetComponent<Image>().enabled && !EventSystem.current.IsPointerOverGameObject())
         {
             forceBar.transform.FindChild("bar").GetComponent<Image>().enabled = false;
             forceBar.transform.FindChild("bar").FindChild("pointer").gameObject.SetActive(false);

@@ -166,6 +166,9 @@ namespace Game.Tests
             Assert.True(launcher.input.shoot);
             Assert.True(Host.RunUntil(() => disk.moving, 30));
             Assert.True(body.velocity.x > 500);
+            input.SendMessage("OnMouseDown"); // a press while the disk flies: the barrel is still, so it is not taken
+            input.SendMessage("OnMouseUp");
+            Assert.False(launcher.input.shoot); // nor is its release: no second launch
 
             Fly(body, 50);
             Assert.True(disk.transform.position.x > 0);

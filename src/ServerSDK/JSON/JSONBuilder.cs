@@ -65,9 +65,8 @@ namespace ServerSDK.JSON
 		public JSONBuilder WriteValue( string value )
 		{
 			InsertComa();
-			// Strings are written without escaping, so quotes or backslashes in the value produce
-			// invalid JSON.
-			buffer.AppendFormat( "\"{0}\"", value );
+			// Quotes, backslashes and control characters in the value are escaped.
+			buffer.AppendFormat( "\"{0}\"", Escape( value ) );
 			return this;
 		}
 
@@ -91,7 +90,7 @@ namespace ServerSDK.JSON
 			InsertComa();
 			// The "s" format gives a sortable timestamp with no zone suffix, such as
 			// 2000-01-02T03:04:05.
-			buffer.Append( value.ToString( "s", CultureInfo.InvariantCulture ) );
+			buffer.AppendFormat( "\"{0}\"", value.ToString( "s", CultureInfo.InvariantCulture ) );
 			return this;
 		}
 
@@ -112,7 +111,7 @@ namespace ServerSDK.JSON
 		public JSONBuilder WriteKeyValue( string key, string value )
 		{
 			InsertComa();
-			buffer.AppendFormat( "\"{0}\":\"{1}\"", key, value );
+			buffer.AppendFormat( "\"{0}\":\"{1}\"", key, Escape( value ) );
 			return this;
 		}
 
@@ -169,6 +168,24 @@ namespace ServerSDK.JSON
 				if ( c != '{' && c != '[' && c != ':' )
 					buffer.Append( ',' );
 			}
+		}
+
+		private static string Escape( string value )
+		{
+			if ( value == null )
+				return value;
+
+			StringBuilder sb = new StringBuilder( value.Length );
+			foreach ( char c in value )
+			{
+				if ( c == '"' || c == '\\' )
+					sb.Append( '\\' ).Append( c );
+				else if ( c < ' ' )
+					sb.AppendFormat( "\\u{0:x4}", (int)c );
+				else
+					sb.Append( c );
+			}
+			return sb.ToString();
 		}
 
 		public override string ToString()

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 
 using UnityEngine;
@@ -49,7 +50,7 @@ public class ShareGameIcon : MonoBehaviour
                     var values = line.Split(' ');
                     if (values[0] == gameName)
                     {
-                        transform.localPosition = new Vector3(float.Parse(values[1]), float.Parse(values[2]), 0.0f) + positionOffset;
+                        transform.localPosition = new Vector3(float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture), 0.0f) + positionOffset;
                         break;
                     }
                 }

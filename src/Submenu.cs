@@ -82,7 +82,10 @@ public class Submenu : MonoBehaviour
 	{
 		mState = SubmenuState.Shown;
 		if(!withanim)
+		{
+			mBackgroundAnimation.Goto(mBackgroundAnimation.Duration());
 			SetActive(true);
+		}
 		else
 		{
 			mBackgroundAnimation.Restart(true);

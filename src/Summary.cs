@@ -65,19 +65,21 @@ public class Summary : MonoBehaviour
 
         // display title
         gameNameText.GetComponent<CustomBestFit>().SetText(gameName);
-        // game is used unchecked from here on, so a null currentGame throws despite the check
-        // above.
-        rateButtonObject.SetActive(!game.rated);
+        // game may still be null here, so each use of it below is guarded.
+        rateButtonObject.SetActive(game != null && !game.rated);
 
         // aktualizacja pozycji w rankingu - obsluga blendowania pozycji
-        rankProgress.Setup(game, oldRankProgress);
+        if (game != null)
+        {
+            rankProgress.Setup(game, oldRankProgress);
 
-        scores.gameData = game;
-        scores.gameObject.SetActive(true);
+            scores.gameData = game;
+            scores.gameObject.SetActive(true);
+        }
         GetComponent<UberManagerWrapper>().PlaySound("starFirst");
 
         // show goal info
-        bool gotThreeStars = game.stars < 3; //only display target when user got less then 3 stars
+        bool gotThreeStars = game != null && game.stars < 3; //only display target when user got less then 3 stars
         if (gotThreeStars) 
         {
             nextGoalText.parameters = new string[]{game.starsRequirements[game.stars].ToString()};
@@ -147,7 +149,7 @@ public class Summary : MonoBehaviour
         scoreText.DOKill();
         scoreText.color = Color.black;
         // The color change runs over the last fifth of the count.
-        scoreText.DOColor(scores.gameData.stars == 0 ? Color.red : new Color(0, 0.2f, 0), animTime * 0.2f).SetDelay(animTime * 0.8f);
+        scoreText.DOColor(_starsCount == 0 ? Color.red : new Color(0, 0.2f, 0), animTime * 0.2f).SetDelay(animTime * 0.8f);
         while (t <= animTime)
         {
             t += Time.deltaTime;

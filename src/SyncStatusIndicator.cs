@@ -112,6 +112,7 @@ public class SyncStatusIndicator : MonoBehaviour {
     private void UpdateIcon() {
         // Cleared first so that only the Working state shows it.
         workIndicator.SetActive(false);
+        targetImage.color = targetImage.color.SetA(1.0f);
 
         switch (currentState) {
             case CloudState.OK:

@@ -120,6 +120,21 @@ namespace Game.Tests
             Assert.Empty(Host.Errors);
         }
 
+        [Fact]
+        public void TheSyncIconFadedOutOnOkShowsAgainWhenTheCloudCannotBeReached()
+        {
+            OpenMap();
+            Assert.True(Host.RunUntil(() => Shows(UI, i => i.okStatus), 300));
+            Host.Frames(310); // OK fades out after 5 s, over 1 s
+            var image = UI.GetComponentInChildren<SyncStatusIndicator>().GetComponent<Image>();
+            Assert.Equal(0f, image.color.a);
+            Application.internetReachability = NetworkReachability.NotReachable;
+            Synchronize();
+            Assert.True(Host.RunUntil(() => Shows(UI, i => i.warningStatus), 30));
+            Assert.Equal(1f, image.color.a);
+            Assert.Empty(Host.Errors);
+        }
+
         /// <summary>The ids of the achievements that the player's account holds.</summary>
         static string[] Achievements()
         {

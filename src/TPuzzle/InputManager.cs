@@ -159,7 +159,7 @@ namespace TPuzzle
 		                    prevMousePosition = inputPosition;
 		                }
 		            }
-		            else if (touch.phase == TouchPhase.Ended)
+		            else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 		            {
 		                if (currentSelected != null)
 		                {

@@ -164,6 +164,30 @@ namespace Game.Tests
             Assert.Empty(Host.Errors);
         }
 
+        [Fact]
+        public void TPuzzle_APieceCanBeTakenAgainAfterTheSystemCancelsATouch()
+        {
+            TPuzzle.MinigameConfig config = null;
+            MinigameScene.Play("TPuzzle", elements => config = Puzzle(elements));
+            Assert.True(Host.RunUntil(() => config.CanRandomNextShape, 100));
+            Host.Frames(2);
+            var shape = Array.Find(UnityEngine.Object.FindObjectsOfType<TPuzzle.Shape>(), s => s.gameObject.activeInHierarchy);
+            // The system takes the first touch away (a call, a gesture): it ends as Canceled.
+            Touch(TouchPhase.Began, config.Elements[0].transform.position);
+            Touch(TouchPhase.Canceled, config.Elements[0].transform.position);
+            Input.SetTouches();
+            Host.Frame();
+            // The next piece is picked and dragged as usual.
+            var piece = config.Elements[1];
+            var cell = shape.Grid[1];
+            Touch(TouchPhase.Began, piece.transform.position);
+            Touch(TouchPhase.Moved, cell.transform.position);
+            Touch(TouchPhase.Ended, cell.transform.position);
+            Input.SetTouches();
+            Assert.Equal((Vector2)cell.transform.position, (Vector2)piece.transform.position);
+            Assert.Empty(Host.Errors);
+        }
+
         /// <summary>SpaceJourney: the astronaut, sent off, comes (as physics would move it) to the
         /// edge of an orbit and enters its trigger.</summary>
         static void FlyInto(SpaceJourney.SpaceJourneyPlayer player, Collider2D orbit)

@@ -134,8 +134,9 @@ public abstract class TabbedPopup : MonoBehaviour
 
 		for ( int t = 0; t < tabs.Length; t++ )
 		{
-			// Every tab needs a button here, even though Start skips tabs without one.
-			tabs [t].button.interactable = !( activeTab == t );
+			// Tabs without a button are skipped here, as in Start.
+			if ( tabs [t].button != null )
+				tabs [t].button.interactable = !( activeTab == t );
 		}
 
 		SetupTabContent();

@@ -128,6 +128,10 @@ namespace TowerBuilder
 						PointerUp ();
 					}
 				} else {
+					mFingerId = -1;
+					mCollider.isTrigger = false;
+					GetComponent<SpriteRenderer> ().color = Color.white;
+					mCollider.size += Vector2.one * 20;
 					mDraggingState = 0;
 					Grasper.SpawnBlock (this);
 				}

@@ -85,6 +85,7 @@ namespace TowerBuilder {
 			if(mCurrentBlock != null && mCurrentBlock.transform.parent == mMetalBar.transform) {
 				Destroy(mCurrentBlock);
 			}
+			InputCollider.enabled = false;
 			SpawnBlock();
 		}
 	

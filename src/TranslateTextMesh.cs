@@ -118,6 +118,10 @@ public class TranslateTextMesh : MonoBehaviour
 
     private bool FitCollider()
     {
+        if (textBounds == null)
+        {
+            return true;
+        }
         Bounds tb = rankText.GetComponent<MeshRenderer>().bounds;
         Bounds cb = textBounds.bounds;
 

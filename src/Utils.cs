@@ -166,9 +166,8 @@ public static partial class Utils
         if (colliderType == typeof(BoxCollider2D))
         {
             var col = (collider as BoxCollider2D);
-            // The box range starts at 0 rather than -size/2, so points fall in the quadrant from
-            // the offset toward +size, not centred on it.
-            return new Vector2(UnityEngine.Random.Range(0f, col.size.x), UnityEngine.Random.Range(0f, col.size.y)) + col.offset;
+            // The box range runs from -size/2 to +size/2, so points are centred on the offset.
+            return new Vector2(UnityEngine.Random.Range(-col.size.x / 2f, col.size.x / 2f), UnityEngine.Random.Range(-col.size.y / 2f, col.size.y / 2f)) + col.offset;
         }
         else if (colliderType == typeof(CircleCollider2D))
         {
@@ -197,7 +196,7 @@ public static partial class Utils
             {
                 ++x;
             }
-            return -(RandomPointBeetween2Points(col.points[x], col.points[x + 1]) + (Vector3)col.offset);
+            return RandomPointBeetween2Points(col.points[x], col.points[x + 1]) + (Vector3)col.offset;
         }
         else
         {

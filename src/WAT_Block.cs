@@ -116,9 +116,9 @@ public class WAT_Block : MonoBehaviour
 
         if (!drop)
         {
-            // Each step moves a thirtieth of the span per frame, not scaled by deltaTime; for a
-            // 300-unit span that is 10 units per frame, so the speed depends on frame rate.
-            var distanceVector = (startPos - targetPos)/30;
+            // Each step moves a thirtieth of the span per sixtieth of a second, scaled by deltaTime;
+            // for a 300-unit span that is 600 units per second at any frame rate.
+            var distanceVector = (startPos - targetPos)/30 * Time.deltaTime * speedfactor;
             if (movingHorizontal)
             {
                 // Blocks with ID 1 or 2 are expected to have targetPos to the left of startPos;

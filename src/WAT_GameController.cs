@@ -251,7 +251,7 @@ public class WAT_GameController : MonoBehaviour {
 
     public void ChangeSeaFish()
     {
-        if(!changing)
+        if(!changing && !endGame)
         {
             changing = true;
             seaFishPurple.transform.FindChild("seafish_fiolet").localScale = Vector3.one;

@@ -12,7 +12,7 @@ public class kf_backgroung : MonoBehaviour {
         Animate();
         // Jumps to a random point in the first loop so backgrounds that start together don't turn
         // in step.
-        moveTween.Goto(Random.Range(0, moveTween.Duration()));
+        moveTween.Goto(Random.Range(0, moveTween.Duration(false)));
     }
 
     private void Animate()

@@ -397,6 +397,7 @@ public class SPI_Fish : MonoBehaviour
         previousVelocity = _rigidbody.velocity;
 
         _rigidbody.isKinematic = true;
+        _rigidbody.velocity = Vector2.zero;
 
         _animator.speed = 0f;
     }

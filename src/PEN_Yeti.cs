@@ -361,11 +361,10 @@ public class PEN_Yeti : MonoBehaviour {
 			GameObject.Find ("collect").GetComponent<Animation> ().Play ();
 			col.gameObject.SetActive (false);
 			GameObject.Find ("game").GetComponent<PEN_GameManager> ().bonusPoints.Spawn ();
-			// The second branch is reached only when the score is both at least 5000 and below
-			// 3750, which never happens.
 			if (IslandsManager.Instance.currentGameObject.GetScore () < 5000) {
 				harpoon.GetComponent<PEN_Harpoon> ().coeVelocityX += 0.02f;
-			} else if (IslandsManager.Instance.currentGameObject.GetScore () < 3750) {
+			}
+			if (IslandsManager.Instance.currentGameObject.GetScore () < 3750) {
 				gameManagerData.timeToFall -= 0.087f;
 			}
 			GetComponent<AudioSource> ().clip = eat;

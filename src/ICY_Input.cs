@@ -21,8 +21,7 @@ public class ICY_Input : MonoBehaviour
     private Rigidbody2D foxRigidbody;
 
     /// <summary>
-    /// Both rects are built from the screen size when the component is created, so a later
-    /// resolution or orientation change is not picked up.
+    /// Both rects are rebuilt from the current screen size before each touch check.
     /// </summary>
     private Rect leftRect = new Rect(0, 0, Screen.width / 2, Screen.height);
     private Rect rightRect = new Rect(Screen.width / 2, 0, Screen.width / 2, Screen.height);
@@ -144,6 +143,8 @@ public class ICY_Input : MonoBehaviour
     void TouchManager()
     {
         Touch[] currentTouches = TouchCreator.GetMultiplatformTouches().ToArray();
+        leftRect = new Rect(0, 0, Screen.width / 2, Screen.height);
+        rightRect = new Rect(Screen.width / 2, 0, Screen.width / 2, Screen.height);
         if (currentTouches.Length > 0 && !IslandsManager.Instance.currentGameObject.IsOverPauseButton())
         {
             if (IslandsManager.Instance.currentGameObject.isGameStarted && !IslandsManager.Instance.currentGameObject.isPlayingTutorial && !IslandsManager.Instance.currentGameObject.isGamePaused)

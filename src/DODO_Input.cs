@@ -8,8 +8,7 @@ public class DODO_Input : MonoBehaviour {
 	private float startSpeed=10;
 
 	/// <summary>
-	/// Screen size is read when the component is created, so the halves do not follow later
-	/// resolution changes.
+	/// Both halves are rebuilt from the current screen size before each touch check.
 	/// </summary>
 	private Rect leftRect = new Rect(0,0,Screen.width/2,Screen.height);
 	private Rect rightRect = new Rect(Screen.width/2,0,Screen.width/2,Screen.height);
@@ -26,6 +25,8 @@ public class DODO_Input : MonoBehaviour {
 
 	void TouchManager(){
 		Touch[] touches = TouchCreator.GetMultiplatformTouches().ToArray();
+		leftRect = new Rect(0,0,Screen.width/2,Screen.height);
+		rightRect = new Rect(Screen.width/2,0,Screen.width/2,Screen.height);
 
 		if(touches.Length>0 && !IslandsManager.Instance.currentGameObject.IsOverPauseButton() && !IslandsManager.Instance.currentGameObject.isPlayingTutorial){
 			

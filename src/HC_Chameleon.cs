@@ -30,7 +30,7 @@ public class HC_Chameleon : MonoBehaviour {
         mCurrentLifes = MaxLifes;
         mStartRotation = transform.rotation;
 
-        //DISCO-464 fix position to center in camera
+        // Puts the chameleon in view: 45% up the camera's viewport, shifted sideways with the aspect ratio.
         Vector3 cameraViewPort = Camera.main.ViewportToWorldPoint(Vector3.up * 0.45f);
         // The horizontal offset grows with the square of the aspect ratio.
         transform.parent.position = transform.parent.position.SetX(cameraViewPort.x + 30 * Camera.main.aspect * Camera.main.aspect);

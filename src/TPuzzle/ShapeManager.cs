@@ -135,7 +135,7 @@ namespace TPuzzle {
 
                 // Only a clear in round 4 finishes the game, and that happens after the score
                 // count-up ends.
-                shouldFinish = (MinigameConfig.Instance.Round == 4);
+                shouldFinish = (MinigameConfig.Instance.Round == MinigameConfig.Rounds);
 
                 MinigameConfig.Instance.ShapeCleared = true;
                 StartCoroutine (RandomNextShape ());

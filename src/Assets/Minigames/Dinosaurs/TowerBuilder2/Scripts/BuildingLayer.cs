@@ -204,8 +204,8 @@ namespace Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts
             if (go != null)
             {
                 var text =
-                    $"{TranslationManager.Instance.GetTranslation("tower_builder_2", "bonus")} x{multiplier}\n+{bonusValue} " +
-                    $"{TranslationManager.Instance.GetTranslation("tower_builder_2", "points")}";
+                    $"{TranslationManager.Instance.GetTranslation(TowerBuilderController.TranslationGroup, "bonus")} x{multiplier}\n+{bonusValue} " +
+                    $"{TranslationManager.Instance.GetTranslation(TowerBuilderController.TranslationGroup, "points")}";
                 var textMesh = go.GetComponentInChildren<TextMesh>();
                 textMesh.text = text;
             }

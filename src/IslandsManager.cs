@@ -829,7 +829,7 @@ public class IslandsManager : CloudManager
                 OnlineAchievements.Instance.UnlockAchievement(OnlineAchievements.Achievements.PLAY_TIME_30_MIN);
                 if (totalMinutes >= 90)
                 {
-                    OnlineAchievements.Instance.UnlockAchievement(OnlineAchievements.Achievements.PLAY_TIME_1_HOUR);
+                    OnlineAchievements.Instance.UnlockAchievement(OnlineAchievements.Achievements.PLAY_TIME_90_MIN);
                 }
             }
         }

@@ -58,7 +58,7 @@ public class OnlineAchievements : MonoBehaviour
 		public const int GAME_3_STARS_20 = (int)Achievement.TwentyGames3Stars;
 		public const int PLAY_TIME_15_MIN = (int)Achievement.Play15minutes;
 		public const int PLAY_TIME_30_MIN = (int)Achievement.Play30minutes;
-		public const int PLAY_TIME_1_HOUR = (int)Achievement.Play90minutes;
+		public const int PLAY_TIME_90_MIN = (int)Achievement.Play90minutes;
 	}
 
 	public static OnlineAchievements Instance

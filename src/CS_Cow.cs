@@ -114,8 +114,7 @@ public class CS_Cow : MonoBehaviour
 		// within 25 units and while not rising, so platforms are passed through on the way up.
 		RaycastHit2D[] array = Physics2D.RaycastAll(transform.position, -Vector2.up);
 		bool flag = false;
-		RaycastHit2D[] array2 = array;
-		foreach (RaycastHit2D raycastHit2D in array2)
+		foreach (RaycastHit2D raycastHit2D in array)
 		{
 			if (raycastHit2D.collider.gameObject.layer != 11)
 			{
@@ -133,8 +132,7 @@ public class CS_Cow : MonoBehaviour
 		if (!flag)
 		{
 			array = Physics2D.RaycastAll(cowBelly.transform.position, -Vector2.up);
-			RaycastHit2D[] array3 = array;
-			foreach (RaycastHit2D raycastHit2D2 in array3)
+			foreach (RaycastHit2D raycastHit2D2 in array)
 			{
 				if (raycastHit2D2.collider.gameObject.layer == 11 && Mathf.Abs(cowBelly.transform.position.y - raycastHit2D2.point.y) < 25f && cowBody.velocity.y <= 0f)
 				{

@@ -39,10 +39,8 @@ public class HierarchyBounds : MonoBehaviour {
 		foreach (Transform loopChild in child)
 		{
 			if (loopChild.GetComponent<Renderer>()) {
-				var rendererB = loopChild.GetComponent<Renderer>().bounds;
-				totalBounds.Encapsulate(rendererB.min);
-				var rendererB2 = loopChild.GetComponent<Renderer>().bounds;
-				totalBounds.Encapsulate(rendererB2.max);
+				totalBounds.Encapsulate(loopChild.GetComponent<Renderer>().bounds.min);
+				totalBounds.Encapsulate(loopChild.GetComponent<Renderer>().bounds.max);
 			}
 			AddChildrenToBounds(loopChild);
 		}

@@ -1042,13 +1042,11 @@ public class Minigame : MonoBehaviour
 		{
 			if (t.Value.onResumeBehaviour == ManagedItemBehaviour.Resume)
 			{
-				var anim = t.Key;
-				anim.Play();
+				t.Key.Play();
 			}
 			else if (t.Value.onResumeBehaviour == ManagedItemBehaviour.Restart)
 			{
-				var anim = t.Key;
-				anim.Restart(true);
+				t.Key.Restart(true);
 			}
 		}
 

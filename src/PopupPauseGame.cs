@@ -69,8 +69,7 @@ public class PopupPauseGame : MonoBehaviour {
         if ( null == questionBoxAnim )
         {
             CreateQuestionAnim();
-            Sequence asd = questionBoxAnim;
-            asd.Pause();
+            questionBoxAnim.Pause();
         }
     }
 

@@ -239,7 +239,7 @@ public class BFGameLogic : MonoBehaviour
             p = enemyPool[0];
         }
 
-        p = Instantiate(p, t.position, t.localRotation) as GameObject;
+        p = Instantiate(p, t.position, t.localRotation);
 
         // The enemy glides 300 units upward from the spawn point into play.
         p.SendMessage("Enter", t.position + new Vector3(0, 300, 0), SendMessageOptions.RequireReceiver);

@@ -155,7 +155,7 @@ public class BUB2_Ball : MonoBehaviour
 			onCenter = true;
 			game.currentBalls.Add(gameObject);
 			game.movingBall = null;
-			transform.localPosition = (Vector3)game.FindNearestEmptyPosition(this);
+			transform.localPosition = game.FindNearestEmptyPosition(this);
 			if (additional == false)
 			{
 				if (game.newBalls.Count == 0)

@@ -604,7 +604,7 @@ public class CF_MoveShark : MonoBehaviour
 
 				// The skeleton is cloned from the scene object named sharkDead. It takes the jaw's
 				// sorting order so it draws on the same layer as the shark.
-				GameObject skeleton = (GameObject)Instantiate(GameObject.Find("sharkDead"), gameObject.transform.position, Quaternion.identity);
+				GameObject skeleton = Instantiate(GameObject.Find("sharkDead"), gameObject.transform.position, Quaternion.identity);
 				skeleton.name = gameObject.name + "_skeleton";
 				skeleton.transform.localScale = new Vector3(1,1,1);
 

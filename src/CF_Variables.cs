@@ -153,7 +153,7 @@ public class CF_Variables : MonoBehaviour {
 
 		// The scene object named "shark" is the template; each clone is renamed to "shark" so it
 		// can serve the next lookup too.
-		GameObject shark = (GameObject)Instantiate(GameObject.Find("shark"), new Vector3(orgPos.x, UnityEngine.Random.Range(-191, -3), orgPos.z), Quaternion.identity);
+		GameObject shark = Instantiate(GameObject.Find("shark"), new Vector3(orgPos.x, UnityEngine.Random.Range(-191, -3), orgPos.z), Quaternion.identity);
 		countSharks = sharks.Count;
 		shark.name = "shark";
 		float size = UnityEngine.Random.Range(0.7f, 0.81f);

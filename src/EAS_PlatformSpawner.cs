@@ -75,9 +75,9 @@ public class EAS_PlatformSpawner : MonoBehaviour
             // Random.Range with ints excludes the upper bound: a normal platform gets 6 or 7 as
             // lengthCenter and a long one 8 to 10. The loop below uses <=, so it places
             // lengthCenter + 1 center pieces.
-            int lengthCenter = (int)Random.Range(6, 8);
+            int lengthCenter = Random.Range(6, 8);
             if (isLong)
-                lengthCenter = (int)Random.Range(8, 11);
+                lengthCenter = Random.Range(8, 11);
 
             // A mushroom platform is one center piece long, leaving only a short stand for the
             // mushroom at its end.
@@ -87,7 +87,7 @@ public class EAS_PlatformSpawner : MonoBehaviour
             for (int i = 0; i <= lengthCenter; i++)
             {
                 GameObject centerObj = centerPool.Spawn();
-                int rand = (int)Random.Range(0, 3);
+                int rand = Random.Range(0, 3);
                 centerObj.GetComponent<Animator>().Play("center", 0, (rand / 3.0f));
                 centerObj.transform.parent = platformParent.transform;
                 // Center pieces are 180 units apart. The first one sits 135 past the left cap;
@@ -109,26 +109,26 @@ public class EAS_PlatformSpawner : MonoBehaviour
             for (int i = 0; i < eggCounter; i++)
             {
                 GameObject eggObj = eggsPool.Spawn();
-                int rand = (int)Random.Range(0, 3);
+                int rand = Random.Range(0, 3);
 
                 int finalRand = 0;
 
                 // Egg height above the platform rises with stars, from 350 to 649 below half a
                 // star up to 650 to 799 at three stars or more.
                 if (stars < 0.5f)
-                    finalRand = (int)Random.Range(350, 650);
+                    finalRand = Random.Range(350, 650);
                 else if (stars < 1.0f)
-                    finalRand = (int)Random.Range(400, 650);
+                    finalRand = Random.Range(400, 650);
                 else if (stars < 1.5f)
-                    finalRand = (int)Random.Range(450, 700);
+                    finalRand = Random.Range(450, 700);
                 else if (stars < 2.0f)
-                    finalRand = (int)Random.Range(500, 700);
+                    finalRand = Random.Range(500, 700);
                 else if (stars < 2.5f)
-                    finalRand = (int)Random.Range(550, 750);
+                    finalRand = Random.Range(550, 750);
                 else if (stars < 3.0f)
-                    finalRand = (int)Random.Range(600, 750);
+                    finalRand = Random.Range(600, 750);
                 else
-                    finalRand = (int)Random.Range(650, 800);
+                    finalRand = Random.Range(650, 800);
 
                 eggObj.GetComponent<Animator>().Play("egg", 0, (rand / 3.0f));
                 eggObj.transform.parent = eggsParent;
@@ -165,9 +165,9 @@ public class EAS_PlatformSpawner : MonoBehaviour
             rightObj.transform.position = startPos;
             rightObj.transform.parent = platformParent.transform;
 
-            int lengthCenter = (int)Random.Range(6, 8);
+            int lengthCenter = Random.Range(6, 8);
             if (isLong)
-                lengthCenter = (int)Random.Range(8, 11);
+                lengthCenter = Random.Range(8, 11);
 
             if (spawnMushroom)
                 lengthCenter = 0;
@@ -175,7 +175,7 @@ public class EAS_PlatformSpawner : MonoBehaviour
             for (int i = 0; i <= lengthCenter; i++)
             {
                 GameObject centerObj = centerPool.Spawn();
-                int rand = (int)Random.Range(0, 3);
+                int rand = Random.Range(0, 3);
                 centerObj.GetComponent<Animator>().Play("center", 0, (rand / 3.0f));
                 centerObj.transform.parent = platformParent.transform;
                 // When facing left the platform is mirrored. It is built from the right cap toward
@@ -192,25 +192,25 @@ public class EAS_PlatformSpawner : MonoBehaviour
             for (int i = 0; i < eggCounter; i++)
             {
                 GameObject eggObj = eggsPool.Spawn();
-                int rand = (int)Random.Range(0, 3);
+                int rand = Random.Range(0, 3);
 
                 int finalRand = 0;
                 // The left-facing height bands are lower than the right-facing ones, capped at 749
                 // instead of 799.
                 if (stars < 0.5f)
-                    finalRand = (int)Random.Range(350, 600);
+                    finalRand = Random.Range(350, 600);
                 else if (stars < 1f)
-                    finalRand = (int)Random.Range(400, 600);
+                    finalRand = Random.Range(400, 600);
                 else if (stars < 1.5f)
-                    finalRand = (int)Random.Range(450, 650);
+                    finalRand = Random.Range(450, 650);
                 else if (stars < 2f)
-                    finalRand = (int)Random.Range(450, 650);
+                    finalRand = Random.Range(450, 650);
                 else if (stars < 2.5f)
-                    finalRand = (int)Random.Range(500, 700);
+                    finalRand = Random.Range(500, 700);
                 else if (stars < 3f)
-                    finalRand = (int)Random.Range(550, 700);
+                    finalRand = Random.Range(550, 700);
                 else
-                    finalRand = (int)Random.Range(600, 750);
+                    finalRand = Random.Range(600, 750);
 
                 eggObj.GetComponent<Animator>().Play("egg", 0, (rand / 3.0f));
                 eggObj.transform.parent = eggsParent;

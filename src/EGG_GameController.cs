@@ -197,7 +197,7 @@ public class EGG_GameController : MonoBehaviour
 	/// </summary>
 	void SpawnShape ()
 	{
-		currentShape = (GameObject)Instantiate (shapes [Random.Range (0, shapes.Count)], spawnPoint.position, Quaternion.identity);
+		currentShape = Instantiate (shapes [Random.Range (0, shapes.Count)], spawnPoint.position, Quaternion.identity);
 		currentShape.transform.SetParent (transform);
 		currentShape.SetActive (true);
 		foreach (EGG_Block block in currentShape.GetComponentsInChildren<EGG_Block> ()) {

@@ -513,7 +513,7 @@ public class FPD_Map : MonoBehaviour
 	{
 		foreach(FPD_Map.Point mObstacle in mPathSystem.GetMapPoints().ToList()) 
 		{
-			GameObject obj = (GameObject) Instantiate(Window);
+			GameObject obj = Instantiate(Window);
 				
 			obj.transform.position = MapToWorld(mObstacle, true);
 			windows[mObstacle] = obj;
@@ -597,7 +597,7 @@ public class FPD_Map : MonoBehaviour
 			
 			// Instantiates from the prefab given as obj. A person is placed only on a cell that
 			// has no fire.
-			obj = (GameObject) Instantiate(obj);
+			obj = Instantiate(obj);
 			obj.transform.position = MapToWorld(freeTables.RandomElement(), true);
 			obj.SetActive(true);
 			
@@ -614,10 +614,10 @@ public class FPD_Map : MonoBehaviour
 		int whichOne = Random.Range(1, 9);
 		if(whichOne >= 1 && whichOne <= 3)
 		{
-			obj = (GameObject) Instantiate(obj);
+			obj = Instantiate(obj);
 			obj.transform.position = MapToWorld(FPD_Map.Point.Spawn1, true);
 			
-			GameObject poi1 = (GameObject) Instantiate(Pointer);
+			GameObject poi1 = Instantiate(Pointer);
 			poi1.GetComponent<FPD_Pointer>().brick = obj;
 			poi1.transform.position = MapToWorld(FPD_Map.Point.PointerSpawn1, true);
 			
@@ -631,10 +631,10 @@ public class FPD_Map : MonoBehaviour
 		
 		if(whichOne >= 4 && whichOne <= 6)
 		{
-			obj = (GameObject) Instantiate(obj);
+			obj = Instantiate(obj);
 			obj.transform.position = MapToWorld(FPD_Map.Point.Spawn2, true);
 			
-			GameObject poi2 = (GameObject) Instantiate(Pointer);
+			GameObject poi2 = Instantiate(Pointer);
 			poi2.GetComponent<FPD_Pointer>().brick = obj;
 			poi2.transform.position = MapToWorld(FPD_Map.Point.PointerSpawn2, true);
 			
@@ -645,10 +645,10 @@ public class FPD_Map : MonoBehaviour
 
 		if(whichOne >= 7 && whichOne <= 9)
 		{
-			obj = (GameObject) Instantiate(obj);
+			obj = Instantiate(obj);
 			obj.transform.position = MapToWorld(FPD_Map.Point.Spawn3, true);
 			
-			GameObject poi3 = (GameObject) Instantiate(Pointer);
+			GameObject poi3 = Instantiate(Pointer);
 			poi3.GetComponent<FPD_Pointer>().brick = obj;
 			poi3.transform.position = MapToWorld(FPD_Map.Point.PointerSpawn3, true);
 			

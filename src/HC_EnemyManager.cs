@@ -264,7 +264,7 @@ public class HC_EnemyManager : MonoBehaviour
         var tc = mInfosObjects.Find(t => !t.gameObject.activeSelf);
         if (tc == null)
         {
-            tc = ((GameObject)Instantiate(TimeAnimPrefab.gameObject, position, Quaternion.identity)).GetComponent<HC_TimerAnimation>();
+            tc = Instantiate(TimeAnimPrefab.gameObject, position, Quaternion.identity).GetComponent<HC_TimerAnimation>();
             tc.Manager = this;
             mInfosObjects.Add(tc);
         }

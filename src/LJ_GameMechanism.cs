@@ -105,7 +105,7 @@ public class LJ_GameMechanism: MonoBehaviour
 		}
 
 		//pierwszy totem
-		totems.Add ((GameObject)Instantiate (totemStart, totemStart.transform.position, Quaternion.identity));
+		totems.Add (Instantiate (totemStart, totemStart.transform.position, Quaternion.identity));
 		// The exclusive upper bound gives only totem1 or totem2, so the bottom block is never
 		// dangerous.
 		totems [0].GetComponent<SpriteRenderer> ().sprite = ChooseTotem (1, 3);
@@ -116,7 +116,7 @@ public class LJ_GameMechanism: MonoBehaviour
 		for (int i = 0; i < 5; i++) {
 			// Each block is stacked one height up, minus 1/50 of that height, so neighbours
 			// overlap slightly and leave no gap.
-			totems.Add ((GameObject)Instantiate (totems [i], new Vector3 (totems [i].transform.position.x,
+			totems.Add (Instantiate (totems [i], new Vector3 (totems [i].transform.position.x,
 				totems [i].transform.position.y + totems [i].GetComponent<SpriteRenderer> ().bounds.size.y - totems [i].GetComponent<SpriteRenderer> ().bounds.size.y / 50f,
 				totems [i].transform.position.z), Quaternion.identity));
 			totems [i + 1].name = "totem";
@@ -136,7 +136,7 @@ public class LJ_GameMechanism: MonoBehaviour
 			// dodanie śniegu
 			if (totems [i + 1].GetComponent<SpriteRenderer> ().sprite == totem3 ||
 			    totems [i + 1].GetComponent<SpriteRenderer> ().sprite == totem4) {
-				GameObject totemsnow = (GameObject)Instantiate (GameObject.Find ("snowTotem"),
+				GameObject totemsnow = Instantiate (GameObject.Find ("snowTotem"),
 					                       new Vector2 (totems [i + 1].transform.position.x + (totems [i + 1].GetComponent<SpriteRenderer> ().sprite == totem3 ? -1 : 1) * totems [i + 1].GetComponent<SpriteRenderer> ().bounds.size.x / 2, totems [i + 1].transform.position.y),
 					                       Quaternion.Euler (new Vector3 (0, 0, 180)));
 				totemsnow.name = "snowTotem";
@@ -220,7 +220,7 @@ public class LJ_GameMechanism: MonoBehaviour
 		GameObject lastTotem = totems [totems.Count - 1];
 		// Instantiate copies the top block with its children, so an inherited amulet or snow is
 		// removed further down. The overlap here is 1/100 of the height.
-		totems.Add ((GameObject)Instantiate (lastTotem,
+		totems.Add (Instantiate (lastTotem,
 			new Vector3 (lastTotem.transform.position.x, lastTotem.transform.position.y + lastTotem.GetComponent<SpriteRenderer> ().bounds.size.y - lastTotem.GetComponent<SpriteRenderer> ().bounds.size.y / 100f, lastTotem.transform.position.z),
 			Quaternion.identity));
 		totems [totems.Count - 1].name = "totem";
@@ -264,11 +264,11 @@ public class LJ_GameMechanism: MonoBehaviour
 		// totem3 gets snow on its left edge and totem4 on its right, the same sides CheckHit
 		// treats as deadly.
 		if ((totems [totems.Count - 1].GetComponent<SpriteRenderer> ().sprite == totem3) && totems [totems.Count - 1].transform.childCount == 0) { 
-			snowTotem = (GameObject)Instantiate (GameObject.Find ("snowTotem"), new Vector2 (totems [totems.Count - 1].transform.position.x - totems [totems.Count - 1].GetComponent<SpriteRenderer> ().bounds.size.x / 2, totems [totems.Count - 1].transform.position.y), Quaternion.Euler (new Vector3 (0, 0, 180)));
+			snowTotem = Instantiate (GameObject.Find ("snowTotem"), new Vector2 (totems [totems.Count - 1].transform.position.x - totems [totems.Count - 1].GetComponent<SpriteRenderer> ().bounds.size.x / 2, totems [totems.Count - 1].transform.position.y), Quaternion.Euler (new Vector3 (0, 0, 180)));
 			snowTotem.name = "snowTotem";
 			snowTotem.transform.parent = totems [totems.Count - 1].transform; 
 		} else if ((totems [totems.Count - 1].GetComponent<SpriteRenderer> ().sprite == totem4) && totems [totems.Count - 1].transform.childCount == 0) {
-			snowTotem = (GameObject)Instantiate (GameObject.Find ("snowTotem"), new Vector2 (totems [totems.Count - 1].transform.position.x + totems [totems.Count - 1].GetComponent<SpriteRenderer> ().bounds.size.x / 2, totems [totems.Count - 1].transform.position.y), Quaternion.Euler (new Vector3 (0, 0, 180)));
+			snowTotem = Instantiate (GameObject.Find ("snowTotem"), new Vector2 (totems [totems.Count - 1].transform.position.x + totems [totems.Count - 1].GetComponent<SpriteRenderer> ().bounds.size.x / 2, totems [totems.Count - 1].transform.position.y), Quaternion.Euler (new Vector3 (0, 0, 180)));
 			snowTotem.name = "snowTotem";
 			snowTotem.transform.parent = totems [totems.Count - 1].transform; 
 		}
@@ -378,7 +378,7 @@ public class LJ_GameMechanism: MonoBehaviour
 			break;
 		}
 
-		GameObject icicle = (GameObject)Instantiate (GameObject.Find ("icicleStart"), pos, Quaternion.identity);
+		GameObject icicle = Instantiate (GameObject.Find ("icicleStart"), pos, Quaternion.identity);
 		// The new icicle falls under gravity, and the LJ_Icicle component takes over from there.
 		icicle.GetComponent<Rigidbody2D> ().gravityScale = 1f;
 		icicle.AddComponent<LJ_Icicle> ();
@@ -393,10 +393,10 @@ public class LJ_GameMechanism: MonoBehaviour
 
 		if (side > 0) {
 			pos = new Vector2 (totem.transform.position.x + (totem.GetComponent<SpriteRenderer> ().bounds.size.x) / 2, totem.transform.position.y);
-			amulet = (GameObject)Instantiate (GameObject.Find ("bonusR"), pos, Quaternion.Euler (new Vector3 (0, 0, 15)));
+			amulet = Instantiate (GameObject.Find ("bonusR"), pos, Quaternion.Euler (new Vector3 (0, 0, 15)));
 		} else {
 			pos = new Vector2 (totem.transform.position.x - (totem.GetComponent<SpriteRenderer> ().bounds.size.x) / 2, totem.transform.position.y);
-			amulet = (GameObject)Instantiate (GameObject.Find ("bonusL"), pos, Quaternion.Euler (new Vector3 (0, 0, -15)));
+			amulet = Instantiate (GameObject.Find ("bonusL"), pos, Quaternion.Euler (new Vector3 (0, 0, -15)));
 		}
 
 		amulet.name = "amulet";

@@ -300,7 +300,7 @@ public class MEM_GameController : MonoBehaviour {
 			for(int i = 0; i < numberOfCards/3; i++) {
 				int currentIndex = UnityEngine.Random.Range(0, availableCards.Count);
 				
-				var newTile = cardsPool.Spawn() as GameObject;
+				var newTile = cardsPool.Spawn();
 				newTile.transform.SetParent(transform);
 				newTile.transform.localPosition = new Vector2(firstPos.x + (i) * offsetX, firstPos.y + a * offsetY);
 				// The symbol animation is started at a normalized time taken from the id, so each

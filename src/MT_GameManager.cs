@@ -119,7 +119,7 @@ public class MT_GameManager : MonoBehaviour
 				SpawnJotun();
 				// The next spawn comes after 70% to 120% of timerForJotun, for example between
 				// about 1.02 s and 1.74 s at 1.45 s.
-				timeToSpawnJotun = UnityEngine.Random.Range((float)(timerForJotun - timerForJotun * 0.3f), (float)(timerForJotun + timerForJotun * 0.2f));
+				timeToSpawnJotun = UnityEngine.Random.Range(timerForJotun - timerForJotun * 0.3f, timerForJotun + timerForJotun * 0.2f);
 				start = true;
 			}
 			// Once the field empties after the first spawn, the next jotun is made due right away.

@@ -776,7 +776,7 @@ public class Machine : MonoBehaviour
         int i = 0;
         while (i < count)
         {
-            var flyingIcon = Instantiate(bonusLifeObject, award1.transform.position, award1.transform.rotation) as GameObject;
+            var flyingIcon = Instantiate(bonusLifeObject, award1.transform.position, award1.transform.rotation);
             path.Clear();
             // Middle point in the path
             p1 = award1.transform.position;

@@ -131,7 +131,7 @@ public class MessageBox : MonoBehaviour
             // Child names under buttonsParent must match a ButtonType name, in any case; any other
             // name makes Enum.Parse throw.
             ButtonType btn = (ButtonType)System.Enum.Parse(typeof(ButtonType), child.name, true);
-            Buttons btnButtons = (Buttons)((int)1 << (int)btn);
+            Buttons btnButtons = (Buttons)(1 << (int)btn);
             if ((buttons & btnButtons) != 0)
             {
                 child.SetActive(true);

@@ -743,7 +743,7 @@ public class Minigame : MonoBehaviour
 		int i = 0;
 		for (; i < (int)stars; i++) 
 		{
-			Toggle star = (Toggle)starsObjects[i];
+			Toggle star = starsObjects[i];
 			star.isOn = true;
 			((Image)star.graphic).fillAmount = 1;
 			star.graphic.GetComponent<Animator>().SetBool("isFilled", true);
@@ -752,14 +752,14 @@ public class Minigame : MonoBehaviour
 		// looks complete. For example, 1.5 stars gives a second star at 0.45.
 		if (i < 3)
 		{
-			Toggle star = (Toggle)starsObjects[i];
+			Toggle star = starsObjects[i];
 			star.isOn = true;
 			((Image)star.graphic).fillAmount = 0.9f*(stars - (int)stars);
 			i++;
 		}
 		for (; i < 3; i++) 
 		{
-			((Toggle)starsObjects[i]).isOn = false;
+			starsObjects[i].isOn = false;
 		}	
 	}
 
@@ -872,7 +872,7 @@ public class Minigame : MonoBehaviour
 	{
 		if (bigText == null)
 		{
-			bigText = (GameObject)Instantiate(templateText);
+			bigText = Instantiate(templateText);
 			bigText.transform.SetParent(gameelementparent.transform, false);
 			bigText.GetComponent<Image>().enabled = false; //hide the background
 			bigText.name = "bigText";

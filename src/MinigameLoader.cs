@@ -30,7 +30,7 @@ public class MinigameLoader : MonoBehaviour
         prefabMinigameComp.game = game;
 	    prefabMinigameComp.longTimeFormat = longTimeFormat;
 
-        var go = Instantiate(minigamePrefab) as GameObject;
+        var go = Instantiate(minigamePrefab);
 	    go.name = "minigame";
 		
 		Minigame minigameComp = go.GetComponent<Minigame>();
@@ -103,7 +103,7 @@ public class MinigameLoader : MonoBehaviour
             scores.transform.SetAsFirstSibling();
         }
 
-        summary.scores = scores.GetComponent<FriendsScores>() as FriendsScores;
+        summary.scores = scores.GetComponent<FriendsScores>();
         // Scores stay hidden until Summary.OnEnable turns them on.
         scores.SetActive(false);
     }
@@ -117,10 +117,10 @@ public class MinigameLoader : MonoBehaviour
         {
             var summary = minigameObject.summaryObject;
 
-            var scores = Instantiate(scoresPrefab) as GameObject;
+            var scores = Instantiate(scoresPrefab);
             InjectLeaderboards(summary, scores, gameData.orientation);
             
-            var cloudIndicator = Instantiate(cloudSyncPrefab) as GameObject;
+            var cloudIndicator = Instantiate(cloudSyncPrefab);
             InjectCloudIndicator(summary, cloudIndicator);
         }
     }
@@ -130,7 +130,7 @@ public class MinigameLoader : MonoBehaviour
     /// </summary>
     private static T InjectPrefab<T>(GameObject prefab, Transform parent, bool active = false) where T: MonoBehaviour
     {
-        var go = Instantiate(prefab) as GameObject;
+        var go = Instantiate(prefab);
         go.transform.SetParent(parent, false);
         go.SetActive(active);
         return go.GetComponent<T>();

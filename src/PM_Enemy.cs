@@ -208,7 +208,7 @@ public class PM_Enemy : MonoBehaviour
 							// Handoff: a hidden, inert copy becomes the next loaded round. The
 							// current child is made visible, its collider is enabled, and
 							// PM_Bullet is attached so it flies on its own.
-							GameObject clone = Instantiate(bullet) as GameObject;
+							GameObject clone = Instantiate(bullet);
 							clone.GetComponent<Rigidbody2D> ().isKinematic = true;
 							clone.GetComponent<Collider2D> ().enabled = false;
 							clone.transform.SetParent (gameObject.transform);
@@ -571,23 +571,23 @@ public class PM_Enemy : MonoBehaviour
 	{
 		if (IslandsManager.Instance.currentGameObject.GetStars() < 0.5f)
 		{
-			timeToShoot = (float)Random.Range (1.5f, 2.5f);
+			timeToShoot = Random.Range (1.5f, 2.5f);
 		}
 		else if (IslandsManager.Instance.currentGameObject.GetStars() < 1.0f)
 		{
-			timeToShoot = (float)Random.Range (2.0f, 3.5f);
+			timeToShoot = Random.Range (2.0f, 3.5f);
 		}
 		else if (IslandsManager.Instance.currentGameObject.GetStars() < 1.5f)
 		{
-			timeToShoot = (float)Random.Range (3.5f, 5.0f);
+			timeToShoot = Random.Range (3.5f, 5.0f);
 		}
 		else if (IslandsManager.Instance.currentGameObject.GetStars() < 2.0f)
 		{
-			timeToShoot = (float)Random.Range (4.0f, 5.5f);
+			timeToShoot = Random.Range (4.0f, 5.5f);
 		}
 		else
 		{
-			timeToShoot = (float)Random.Range (4.5f, 6.0f);
+			timeToShoot = Random.Range (4.5f, 6.0f);
 		}
 	}
 

@@ -319,7 +319,7 @@ public class RoadGenerator : MonoBehaviour
                     {
                         if (mAllGeneratedRoadElements >= curPowerUp.mNextPowerUpDistance && curPowerUp.PowerUpPrefab != null)
                         {
-                            var powerUp = (GameObject)Instantiate(curPowerUp.PowerUpPrefab.gameObject, Vector3.zero, Quaternion.identity);
+                            var powerUp = Instantiate(curPowerUp.PowerUpPrefab.gameObject, Vector3.zero, Quaternion.identity);
                             powerUp.GetComponent<TTH_PowerUp>().data = curPowerUp;
                             powerUp.transform.parent = obj.transform;
                             powerUp.transform.localPosition = Vector3.up * powerUp.GetComponent<SpriteRenderer>().bounds.size.y;

@@ -128,7 +128,7 @@ public static partial class Utils
         desiredAspect = (float)Math.Round(desiredAspect, 2);
 
         // Min of both ratios makes the aspect orientation-independent, always at most 1.
-        float defaultAspect = (float)Math.Min((float)Screen.width / Screen.height, (float)Screen.height / Screen.width);
+        float defaultAspect = Math.Min((float)Screen.width / Screen.height, (float)Screen.height / Screen.width);
         if (desiredAspect != defaultAspect)
         {
             // Enlarges the orthographic size by the aspect difference over the current aspect so a

@@ -54,7 +54,7 @@ public class Waver : MonoBehaviour
 			float t = mTime % InTime;
 			// Maps the time within one InTime period to a full sine cycle, so InTime is the swing
 			// period in seconds.
-			float nt = (float)t / InTime * Mathf.PI * 2;
+			float nt = t / InTime * Mathf.PI * 2;
 			nt = Mathf.Sin(nt);
             transform.localRotation = Quaternion.AngleAxis(mStartValue + mHalf + (mHalf * mSpeed * nt), Vector3.forward);
 			if (mSpeed == 0)

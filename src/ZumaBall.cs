@@ -171,7 +171,7 @@ public class ZumaBall : MonoBehaviour {
         }
 
         if (ZumaLogic.Instance.effectOfBallArrival) {
-            GameObject effect = Instantiate(ZumaLogic.Instance.effectOfBallArrival, transform.position, transform.rotation) as GameObject;
+            GameObject effect = Instantiate(ZumaLogic.Instance.effectOfBallArrival, transform.position, transform.rotation);
             effect.transform.parent = transform;
         }
         ZumaLogic.Instance.PlayArrivalSound();

@@ -25,9 +25,9 @@ public class ZumaLauncher : MonoBehaviour {
     /// The current and next balls are parented under their display anchors.
     /// </summary>
     void Start() {
-        currentBall = Instantiate(ZumaLogic.Instance.spawner.GetRandomBall(), currentBallParent.position, Quaternion.identity) as ZumaBall;
+        currentBall = Instantiate(ZumaLogic.Instance.spawner.GetRandomBall(), currentBallParent.position, Quaternion.identity);
         currentBall.transform.parent = currentBallParent;
-        nextBall = Instantiate(ZumaLogic.Instance.spawner.GetRandomBall(), nextBallParent.position, Quaternion.identity) as ZumaBall;
+        nextBall = Instantiate(ZumaLogic.Instance.spawner.GetRandomBall(), nextBallParent.position, Quaternion.identity);
         nextBall.transform.parent = nextBallParent;
     }
 
@@ -44,7 +44,7 @@ public class ZumaLauncher : MonoBehaviour {
         currentBall.transform.parent = currentBallParent;
         currentBall.transform.position = currentBallParent.position;
         currentBall.rigidbody.velocity = new Vector2(0, 0);
-        nextBall = Instantiate(ZumaLogic.Instance.spawner.GetRandomBall(), nextBallParent.position, Quaternion.identity) as ZumaBall;
+        nextBall = Instantiate(ZumaLogic.Instance.spawner.GetRandomBall(), nextBallParent.position, Quaternion.identity);
         nextBall.transform.parent = nextBallParent;
 
         if (launchSounds.Length > 0) {
@@ -70,7 +70,7 @@ public class ZumaLauncher : MonoBehaviour {
     /// consumed.
     /// </summary>
     public void AddPurgeDisplay() {
-        var purge = Instantiate(purgeDisplay, currentBall.transform.position, Quaternion.identity) as GameObject;
+        var purge = Instantiate(purgeDisplay, currentBall.transform.position, Quaternion.identity);
         purge.transform.parent = currentBall.transform;
         currentBall.colorwipe = true;
         ZumaLogic.Instance.colorwipe = false;

@@ -158,7 +158,7 @@ public class ZumaLogic : MonoBehaviour {
         int pos = UnityEngine.Random.Range(0, Mathf.Min(currentBalls.Count, powerupSpawnPositionLimit));
 
         ZumaBall ballAtPos = currentBalls[pos];
-        poweup = Instantiate(poweup, ballAtPos.transform.position, ballAtPos.transform.rotation) as GameObject;
+        poweup = Instantiate(poweup, ballAtPos.transform.position, ballAtPos.transform.rotation);
         // Parenting makes the powerup move and die with its ball, and lets the ball's OnBallPopped
         // broadcast reach it.
         poweup.transform.parent = ballAtPos.transform;

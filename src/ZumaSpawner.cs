@@ -52,7 +52,7 @@ public class ZumaSpawner : MonoBehaviour {
     /// appends it to the tail.
     /// </summary>
     void ExecuteSpawn(ZumaBall ball) {
-        var b = Instantiate(ball, path.GetPoint(0), Quaternion.identity) as ZumaBall;
+        var b = Instantiate(ball, path.GetPoint(0), Quaternion.identity);
         var logic = b.GetComponent<MoveAlongPath>();
         logic.path = path;
         logic.currentT = ballSpawnT;

@@ -212,7 +212,7 @@ namespace CellGame
         this.assignedGameObject.transform.up = this.direction;
         // If clamping to the area edge stopped all movement, a new target is picked to avoid
         // sticking at the wall.
-        if ((Vector2) other1 == (Vector2) this.position)
+        if (other1 == (Vector2) this.position)
           this.RandomizeTarget(parent);
       }
     }

@@ -235,7 +235,7 @@ namespace Assets.Minigames.Additional.HinaMatsuri.Scripts
             var obj = new GameObject[PortraitSwapParticles.Length];
             for (int i = 0; i < obj.Length; i++)
             {
-                obj[i] = (GameObject)Instantiate(PortraitSwapParticles[i].gameObject, PortraitSwapParticles[i].transform.position, Quaternion.identity);
+                obj[i] = Instantiate(PortraitSwapParticles[i].gameObject, PortraitSwapParticles[i].transform.position, Quaternion.identity);
                 obj[i].SetActive(true);
             }
 

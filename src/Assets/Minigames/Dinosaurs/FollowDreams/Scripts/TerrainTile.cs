@@ -49,7 +49,7 @@ namespace Assets.Minigames.Dinosaurs.FollowDreams.Scripts
                 OrnamentsPrefabs.Remove(ornamentPrefab);
                 var spawnPosition = OrnamentsSpawnPositions[Random.Range(0, OrnamentsSpawnPositions.Count)];
                 OrnamentsSpawnPositions.Remove(spawnPosition);
-                var ornamentObject = (GameObject) Instantiate(ornamentPrefab.gameObject, spawnPosition.position,
+                var ornamentObject = Instantiate(ornamentPrefab.gameObject, spawnPosition.position,
                     Quaternion.identity);
                 ornamentObject.transform.parent = transform;
             }
@@ -66,7 +66,7 @@ namespace Assets.Minigames.Dinosaurs.FollowDreams.Scripts
                 // (right edge).
                 var spawnX = Camera.main.ViewportToWorldPoint(new Vector3(Mathf.Clamp01(side), 0)).x;
                 var spawnY = Random.Range(0.2f * thisSprite.sprite.bounds.size.y, 0.8f * thisSprite.sprite.bounds.size.y);
-                var ornamentObject = (GameObject) Instantiate(ornamentPrefab.gameObject,
+                var ornamentObject = Instantiate(ornamentPrefab.gameObject,
                     transform.position.SetX(spawnX), Quaternion.identity);
                 ornamentObject.transform.parent = transform;
                 var scale = ornamentObject.transform.localScale;

@@ -194,7 +194,7 @@ namespace Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts
         {
             // The floor is spawned in world space and then reparented, so it scrolls with the
             // root. Its negated local x is passed in as the starting offset.
-            var gameObj = (GameObject)Instantiate(FloorPrefab.gameObject, SpawnPoints[Random.Range(0, SpawnPoints.Length)].position, FloorPrefab.transform.rotation);
+            var gameObj = Instantiate(FloorPrefab.gameObject, SpawnPoints[Random.Range(0, SpawnPoints.Length)].position, FloorPrefab.transform.rotation);
             gameObj.transform.parent = ScrollableRoot;
             var buildingLayer = gameObj.GetComponent<BuildingLayer>();
             buildingLayer.Initialize(-gameObj.transform.localPosition.x, _currentFloorSpeed, LeftBound, RightBound, this);
@@ -253,7 +253,7 @@ namespace Assets.Minigames.Dinosaurs.TowerBuilder2.Scripts
                     // the root has scrolled at least minHeight since the last cloud.
                     if (ScrollableRoot.position.y + minHeight < lastHeight)
                     {
-                        var c = (GameObject)Instantiate(SkyObjectsPrefabs[Random.Range(0, SkyObjectsPrefabs.Length)].gameObject, SkyObjectsSpawnPoints[Random.Range(0, SkyObjectsSpawnPoints.Length)].position, Quaternion.identity);
+                        var c = Instantiate(SkyObjectsPrefabs[Random.Range(0, SkyObjectsPrefabs.Length)].gameObject, SkyObjectsSpawnPoints[Random.Range(0, SkyObjectsSpawnPoints.Length)].position, Quaternion.identity);
                         c.transform.parent = ScrollableRoot;
                         c.transform.DOMoveX(Random.Range(-2000f, 2000f), Random.Range(SkyObjectsMovementTime.x, SkyObjectsMovementTime.y));
                         lastHeight = ScrollableRoot.position.y;

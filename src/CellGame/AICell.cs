@@ -35,11 +35,11 @@ namespace CellGame
       {
         // Counts the whole levels the player gained since the previous level; only those gains can
         // push this cell up.
-        int num = Mathf.FloorToInt(player.level) - Mathf.FloorToInt(player.previousLevel);
+        int levelsGained = Mathf.FloorToInt(player.level) - Mathf.FloorToInt(player.previousLevel);
         // Only cells outside the camera level up, so a visible enemy never grows in front of the
         // player.
-        if (num > 0 && !GeometryUtility.TestPlanesAABB(parent.cameraPlanes, obj.GetComponent<SpriteRenderer>().bounds) && (double) Random.Range(0.0f, 1f) <= (double) parent.enemyLevelUpProability)
-          this.level += (float) num;
+        if (levelsGained > 0 && !GeometryUtility.TestPlanesAABB(parent.cameraPlanes, obj.GetComponent<SpriteRenderer>().bounds) && (double) Random.Range(0.0f, 1f) <= (double) parent.enemyLevelUpProability)
+          this.level += (float) levelsGained;
       }
       float scale = this.GetScale(parent);
       if ((double) scale < (double) parent.minimumScale)
@@ -72,9 +72,9 @@ namespace CellGame
           obj.GetComponent<CellBehaviour>().cell = this;
           // Only cells at least one whole level above the player are predators; equal level counts
           // as prey.
-          int num = Mathf.FloorToInt(this.level) - Mathf.FloorToInt(player.level);
+          int levelsAbovePlayer = Mathf.FloorToInt(this.level) - Mathf.FloorToInt(player.level);
           AICell.AIType type;
-          if (num > 0)
+          if (levelsAbovePlayer > 0)
           {
             obj.tag = "Deadly";
             type = AICell.AIType.Predator;
@@ -94,8 +94,8 @@ namespace CellGame
             this.timeToSeekPointChange = 0.0f;
           }
           float cellDifficulty = parent.GetCellDifficulty(this.difficulty);
-          float num2 = Mathf.Lerp(parent.minSeeDistance, parent.maxSeeDistance, cellDifficulty);
-          this.seeDistanceSqr = num2 * num2;
+          float seeDistance = Mathf.Lerp(parent.minSeeDistance, parent.maxSeeDistance, cellDifficulty);
+          this.seeDistanceSqr = seeDistance * seeDistance;
           this.fov = Mathf.Lerp(parent.minFOV, parent.maxFOV, cellDifficulty);
           this.collider = this.assignedGameObject.GetComponent<CircleCollider2D>();
           this.Setup(parent);
@@ -111,15 +111,15 @@ namespace CellGame
     {
       // Picks points until one lies farther than seekDistance; otherwise Update would take it as
       // already reached and pick again at once.
-      float num1 = parent.seekDistance * parent.seekDistance;
+      float seekDistanceSqr = parent.seekDistance * parent.seekDistance;
       this.targetCell = parent.GetRandomGridCell(this.currentCell);
-      Vector2 vector2;
+      Vector2 toSeekPoint;
       do
       {
         this.seekPoint = this.targetCell.RandomPosition();
-        vector2 = this.seekPoint - (Vector2) this.position;
+        toSeekPoint = this.seekPoint - (Vector2) this.position;
       }
-      while ((double) vector2.sqrMagnitude <= (double) num1);
+      while ((double) toSeekPoint.sqrMagnitude <= (double) seekDistanceSqr);
       // Reserves the move in both grid cells; ChangeCells or Kill must undo these counts.
       ++this.currentCell.movingOutObjects;
       ++this.targetCell.movingInObjects;
@@ -127,13 +127,13 @@ namespace CellGame
 
     public void Update(float dt, CellDirector parent, bool attack)
     {
-      float num1 = this.collider.radius * this.assignedGameObject.transform.localScale.x;
+      float scaledRadius = this.collider.radius * this.assignedGameObject.transform.localScale.x;
       this.timeToSeekPointChange -= dt;
       this.specialTimer -= dt;
       // Distance uses the squared distance to the player, minus this cell's
       // scaled radius.
-      float num2 = (this.position - parent.player.position).sqrMagnitude - num1 * num1;
-      if ((double) num2 <= (double) this.seeDistanceSqr || attack)
+      float distanceSqrToPlayer = (this.position - parent.player.position).sqrMagnitude - scaledRadius * scaledRadius;
+      if ((double) distanceSqrToPlayer <= (double) this.seeDistanceSqr || attack)
       {
         if (this.behaviour == AICell.AIBehaviour.Attack)
         {
@@ -150,10 +150,10 @@ namespace CellGame
           Vector3 to = (parent.player.position - this.position).normalized;
           // Angle between heading and the direction toward the player, folded into 0..180 so it
           // can be compared with fov.
-          float num3 = Quaternion.FromToRotation(this.direction, to).eulerAngles.z;
-          if ((double) num3 > 180.0)
-            num3 = 360f - num3;
-          if ((double) num3 <= (double) this.fov || attack)
+          float angleToPlayer = Quaternion.FromToRotation(this.direction, to).eulerAngles.z;
+          if ((double) angleToPlayer > 180.0)
+            angleToPlayer = 360f - angleToPlayer;
+          if ((double) angleToPlayer <= (double) this.fov || attack)
           {
             switch (this.type)
             {
@@ -172,7 +172,7 @@ namespace CellGame
           }
         }
       }
-      else if ((double) num2 > (double) this.seeDistanceSqr * 10.0)
+      else if ((double) distanceSqrToPlayer > (double) this.seeDistanceSqr * 10.0)
         this.behaviour = AICell.AIBehaviour.Wander;
       switch (this.behaviour)
       {
@@ -184,27 +184,27 @@ namespace CellGame
           this.seekPoint = (Vector2) (this.position + (this.position - parent.player.position).normalized * this.speed);
           break;
       }
-      float num4 = this.speed * dt;
+      float stepLength = this.speed * dt;
       float seekDistance = parent.seekDistance;
-      Vector2 vector2_1 = this.seekPoint - (Vector2) this.position;
+      Vector2 toSeekPoint = this.seekPoint - (Vector2) this.position;
       // Reaching the seek point moves the cell into the target grid cell and picks a new target.
-      if ((double) vector2_1.sqrMagnitude <= (double) seekDistance * (double) seekDistance)
+      if ((double) toSeekPoint.sqrMagnitude <= (double) seekDistance * (double) seekDistance)
       {
         this.ChangeCells();
         this.RandomizeTarget(parent);
-        vector2_1 = this.seekPoint - (Vector2) this.position;
+        toSeekPoint = this.seekPoint - (Vector2) this.position;
       }
-      Vector2 other1 = (Vector2) this.position;
-      Vector2 vector2_2 = (Vector2) this.direction * num4;
-      Vector2 other2 = vector2_1.normalized * num4;
+      Vector2 previousPosition = (Vector2) this.position;
+      Vector2 currentStep = (Vector2) this.direction * stepLength;
+      Vector2 desiredStep = toSeekPoint.normalized * stepLength;
       // Steering is desired motion minus current motion, capped at maxSteeringForce and divided by
       // mass, so heavier cells turn more slowly.
-      Vector2 vector2_3 = other2 - vector2_2;
-      if ((double) vector2_3.sqrMagnitude > (double) parent.maxSteeringForce * (double) parent.maxSteeringForce)
-        vector2_3 = vector2_3.normalized * parent.maxSteeringForce;
-      Vector2 vector2_4 = vector2_3 / this.mass;
-      this.direction = (Vector3) (vector2_2 + vector2_4 * dt).normalized;
-      this.position += this.direction * num4;
+      Vector2 steering = desiredStep - currentStep;
+      if ((double) steering.sqrMagnitude > (double) parent.maxSteeringForce * (double) parent.maxSteeringForce)
+        steering = steering.normalized * parent.maxSteeringForce;
+      Vector2 steeringAcceleration = steering / this.mass;
+      this.direction = (Vector3) (currentStep + steeringAcceleration * dt).normalized;
+      this.position += this.direction * stepLength;
       if ((Object) this.assignedGameObject != (Object) null && this.assignedGameObject.activeSelf)
       {
         this.LimitPosition(parent.gameAreaSize);
@@ -212,7 +212,7 @@ namespace CellGame
         this.assignedGameObject.transform.up = this.direction;
         // If clamping to the area edge stopped all movement, a new target is picked to avoid
         // sticking at the wall.
-        if (other1 == (Vector2) this.position)
+        if (previousPosition == (Vector2) this.position)
           this.RandomizeTarget(parent);
       }
     }

@@ -29,41 +29,41 @@ namespace CellGame
 
     public float GetScale(CellDirector parent)
     {
-      int num1 = Mathf.FloorToInt(this.level);
-      int num2 = Mathf.FloorToInt(parent.player.level);
+      int cellLevel = Mathf.FloorToInt(this.level);
+      int playerLevel = Mathf.FloorToInt(parent.player.level);
       // Scale offset grows by levelScaleDiff per level above the player, or above baseLevelScale
       // when that is higher.
-      float num3 = (float) (num1 - Mathf.Max(num2, parent.baseLevelScale)) * parent.levelScaleDiff;
+      float scaleOffset = (float) (cellLevel - Mathf.Max(playerLevel, parent.baseLevelScale)) * parent.levelScaleDiff;
       // Cells above the player get four times the positive offset; otherwise they get one extra
       // step.
-      if (num1 > num2)
+      if (cellLevel > playerLevel)
       {
-        if ((double) num3 > 0.0)
-          num3 *= 4f;
+        if ((double) scaleOffset > 0.0)
+          scaleOffset *= 4f;
         else
-          num3 += parent.levelScaleDiff;
+          scaleOffset += parent.levelScaleDiff;
       }
-      return 1f + num3;
+      return 1f + scaleOffset;
     }
 
     public void Setup(CellDirector parent)
     {
-      // Positive num means this cell is below the player's level: it gets lighter and faster. Mass
-      // is kept within 0.2 to 2.
-      int num = Mathf.Max(Mathf.RoundToInt(parent.player.level), parent.baseLevelScale) - Mathf.RoundToInt(this.level);
-      this.mass = Mathf.Clamp(1f - (float) num * parent.levelMassDiff, 0.2f, 2f);
-      this.speed = parent.moveSpeed + (float) num * parent.levelSpeedDifference;
+      // Positive levelsBelowPlayer means this cell is below the player's level: it gets lighter and
+      // faster. Mass is kept within 0.2 to 2.
+      int levelsBelowPlayer = Mathf.Max(Mathf.RoundToInt(parent.player.level), parent.baseLevelScale) - Mathf.RoundToInt(this.level);
+      this.mass = Mathf.Clamp(1f - (float) levelsBelowPlayer * parent.levelMassDiff, 0.2f, 2f);
+      this.speed = parent.moveSpeed + (float) levelsBelowPlayer * parent.levelSpeedDifference;
     }
 
     public void SetupGameObjectLayers()
     {
       // Higher levels draw above lower ones; negative orders stay behind, so parts at 0 are not
       // moved.
-      int num = Mathf.FloorToInt(this.level) + 10;
-      foreach (SpriteRenderer componentsInChild in this.assignedGameObject.GetComponentsInChildren<SpriteRenderer>())
+      int sortingOrder = Mathf.FloorToInt(this.level) + 10;
+      foreach (SpriteRenderer spriteRenderer in this.assignedGameObject.GetComponentsInChildren<SpriteRenderer>())
       {
-        if (componentsInChild.sortingOrder != 0)
-          componentsInChild.sortingOrder = componentsInChild.sortingOrder <= 0 ? -num : num;
+        if (spriteRenderer.sortingOrder != 0)
+          spriteRenderer.sortingOrder = spriteRenderer.sortingOrder <= 0 ? -sortingOrder : sortingOrder;
       }
     }
 

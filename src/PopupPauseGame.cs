@@ -123,7 +123,7 @@ public class PopupPauseGame : MonoBehaviour {
 
     private void SetQuestionBox(KeyValuePair<int,Action> actionTuple)
     {
-        Sequence asd = questionBoxAnim;
+        Sequence anim = questionBoxAnim;
         int oldSibblingIndex = questionBox.transform.GetSiblingIndex();
         questionBox.transform.SetSiblingIndex( actionTuple.Key );
         questionBoxYes                  = actionTuple.Value;
@@ -136,19 +136,19 @@ public class PopupPauseGame : MonoBehaviour {
             {
                 if(oldSibblingIndex != actionTuple.Key)
                 {
-                    asd.Restart(true);
-                    asd.Play();
+                    anim.Restart(true);
+                    anim.Play();
                 }
                 else
                 {
-                    asd.PlayBackwards();
+                    anim.PlayBackwards();
                 }
                 
                 return;
             }
         }
-        asd.Restart(true);
-        asd.Play();
+        anim.Restart(true);
+        anim.Play();
     }
     
     private static Action ahg;

@@ -237,8 +237,8 @@ public class UMAN_GameController : MonoBehaviour {
 
 	void HandleSpawning () {
 
-		int tempInt = 0;
-		int tempInt2 = 0;
+		int obstaclesAhead = 0;
+		int collectsAhead = 0;
 
 		foreach (UMAN_Obstacle obs in currentObstacles) {
 			if (!obs.GetComponent<SpriteRenderer> ().isVisible) {
@@ -249,7 +249,7 @@ public class UMAN_GameController : MonoBehaviour {
 				// and beyond 1000 units. Only off-screen objects ahead count toward the supply
 				// already waiting.
 				if (Vector3.Dot (normalizedDirectionAB, jellyfish.transform.up) > 0.5f && dist > 1000f) {
-					tempInt++;
+					obstaclesAhead++;
 				}
 			}
 		}
@@ -259,20 +259,20 @@ public class UMAN_GameController : MonoBehaviour {
 				Vector3 normalizedDirectionAB = (col.transform.position - jellyfish.transform.position).normalized;
 				float dist = Vector3.Distance (col.transform.position, jellyfish.transform.position);
 				if (Vector3.Dot (normalizedDirectionAB, jellyfish.transform.up) > 0.5f && dist > 1000f) {
-					tempInt2++;
+					collectsAhead++;
 				}
 			}
 		}
 		// Fewer than 10 obstacles ahead triggers a wave of obstaclesToSpawn, capped loosely by the
 		// 130 total. Because the whole wave is added, the count can exceed 130 by up to one wave.
-		if (tempInt < 10 && currentObstacles.Count < 130) {
+		if (obstaclesAhead < 10 && currentObstacles.Count < 130) {
 			for (int i = 0; i < obstaclesToSpawn; i++) {
 				// Spawns are centred 2000 units ahead and scattered in a box from -750 to 750 on
 				// each axis, so they land 1250 to 2750 units forward along up.
 				SpawnObstacles (jellyfish.transform.position, jellyfish.transform.up * 2000f);
 			}
 		}
-		if (tempInt2 < 5 && currentCollects.Count < 40) {
+		if (collectsAhead < 5 && currentCollects.Count < 40) {
 			for (int i = 0; i < collectsToSpawn; i++) {
 				SpawnCollect (jellyfish.transform.position, jellyfish.transform.up * 2000f);
 			}
@@ -282,7 +282,7 @@ public class UMAN_GameController : MonoBehaviour {
 		// spawn test: off-screen, outside the 60-degree forward cone, and more than 1200 units
 		// away.
 		if (currentObstacles.Count > 50 || currentCollects.Count > 30) {
-			List<UMAN_Obstacle> tempList = new List<UMAN_Obstacle> ();
+			List<UMAN_Obstacle> obstaclesToCull = new List<UMAN_Obstacle> ();
 			foreach (UMAN_Obstacle obs in currentObstacles) {
 				if (!obs.GetComponent<SpriteRenderer> ().isVisible) {
 					// Normalized vector representing the directino between object A and B
@@ -291,39 +291,39 @@ public class UMAN_GameController : MonoBehaviour {
 					// justSpawned keeps new spawns from being culled here. It is never cleared in
 					// this class.
 					if (Vector3.Dot (normalizedDirectionAB, jellyfish.transform.up) < 0.5f && dist > 1200f && !obs.justSpawned) {
-						tempList.Add (obs);
+						obstaclesToCull.Add (obs);
 					}
 				}
 			}
 
 			// Removal happens after the scan, because removing from currentObstacles inside its
 			// own foreach would throw.
-			if (tempList.Count > 0) {
-				foreach (UMAN_Obstacle obs2 in tempList) {
-					currentObstacles.Remove (obs2);
-					obs2.gameObject.SetActive (false);
+			if (obstaclesToCull.Count > 0) {
+				foreach (UMAN_Obstacle culled in obstaclesToCull) {
+					currentObstacles.Remove (culled);
+					culled.gameObject.SetActive (false);
 				}
-				tempList.Clear ();
+				obstaclesToCull.Clear ();
 			}
 
-			List<UMAN_Collect> tempList2 = new List<UMAN_Collect> ();
+			List<UMAN_Collect> collectsToCull = new List<UMAN_Collect> ();
 			foreach (UMAN_Collect col in currentCollects) {
 				if (!col.GetComponent<SpriteRenderer> ().isVisible) {
 					// Normalized vector representing the directino between object A and B
 					Vector3 normalizedDirectionAB = (col.transform.position - jellyfish.transform.position).normalized;
 					float dist = Vector3.Distance (col.transform.position, jellyfish.transform.position);
 					if (Vector3.Dot (normalizedDirectionAB, jellyfish.transform.up) < 0.5f && dist > 1200f && !col.justSpawned) {
-						tempList2.Add (col);
+						collectsToCull.Add (col);
 					}
 				}
 			}
 
-			if (tempList2.Count > 0) {
-				foreach (UMAN_Collect col2 in tempList2) {
-					currentCollects.Remove (col2);
-					col2.gameObject.SetActive (false);
+			if (collectsToCull.Count > 0) {
+				foreach (UMAN_Collect culled in collectsToCull) {
+					currentCollects.Remove (culled);
+					culled.gameObject.SetActive (false);
 				}
-				tempList2.Clear ();
+				collectsToCull.Clear ();
 			}
 			
 		}
@@ -334,42 +334,42 @@ public class UMAN_GameController : MonoBehaviour {
 		// objects shift by the jellyfish offset. Off-screen ones are dropped, and HandleSpawning
 		// refills ahead.
 		if ((jellyfish.transform.position.x > 90000f) || (jellyfish.transform.position.x < -90000f) || (jellyfish.transform.position.y > 90000f) || (jellyfish.transform.position.y < -90000f)) {
-			Vector3 tempSub = jellyfish.transform.position;
-			List<UMAN_Collect> tempUnVisible = new List<UMAN_Collect>();
+			Vector3 recentreOffset = jellyfish.transform.position;
+			List<UMAN_Collect> hiddenCollects = new List<UMAN_Collect>();
 			foreach (UMAN_Collect col in currentCollects) {
 				if (col.GetComponent<SpriteRenderer> ().isVisible) {
-					col.transform.position -= tempSub;
+					col.transform.position -= recentreOffset;
 				} else {
-					tempUnVisible.Add (col);
+					hiddenCollects.Add (col);
 				}
 			}
-			if (tempUnVisible.Count > 0) {
-				foreach (UMAN_Collect col in tempUnVisible) {
+			if (hiddenCollects.Count > 0) {
+				foreach (UMAN_Collect col in hiddenCollects) {
 					currentCollects.Remove (col);
 					col.gameObject.SetActive (false);
 				}
-				tempUnVisible.Clear ();
+				hiddenCollects.Clear ();
 			}
 
-			List<UMAN_Obstacle> tempUnVisible2 = new List<UMAN_Obstacle>();
+			List<UMAN_Obstacle> hiddenObstacles = new List<UMAN_Obstacle>();
 			foreach (UMAN_Obstacle obs in currentObstacles) {
 				// Obstacles are tested through their "body" child here, not through their own
 				// SpriteRenderer as in HandleSpawning.
 				if (obs.transform.FindChild("body").GetComponent<SpriteRenderer> ().isVisible) {
-					obs.transform.position -= tempSub;
+					obs.transform.position -= recentreOffset;
 				} else {
-					tempUnVisible2.Add (obs);
+					hiddenObstacles.Add (obs);
 				}
 			}
-			if (tempUnVisible2.Count > 0) {
-				foreach (UMAN_Obstacle obs in tempUnVisible2) {
+			if (hiddenObstacles.Count > 0) {
+				foreach (UMAN_Obstacle obs in hiddenObstacles) {
 					currentObstacles.Remove (obs);
 					obs.gameObject.SetActive (false);
 				}
-				tempUnVisible2.Clear ();
+				hiddenObstacles.Clear ();
 			}
 
-			// This is reset last, because tempSub already holds the old position used for the
+			// This is reset last, because recentreOffset already holds the old position used for the
 			// shifts above.
 			jellyfish.transform.position = Vector3.zero;
 

@@ -45,8 +45,8 @@ public class WTC_GameMechanic : MonoBehaviour
     float endTime;
     Vector3 startPos;
     Vector3 targetPos;
-    int a;
-    int b;
+    int swapCupA;
+    int swapCupB;
     int shuffleMoves;
     int upCupsNumber;
     int counter;
@@ -285,7 +285,7 @@ public class WTC_GameMechanic : MonoBehaviour
         }
         else
         {
-            SwapPositions(cups[a], cups[b]);
+            SwapPositions(cups[swapCupA], cups[swapCupB]);
         }
         currLerpTime += Time.deltaTime;
         if (currLerpTime > lerpTime)
@@ -304,9 +304,9 @@ public class WTC_GameMechanic : MonoBehaviour
             // SwapWait schedule the next pair.
             if (amount == 1)
             {
-                int temp = cups[a].order;
-                cups[a].order = cups[b].order;
-                cups[b].order = temp;
+                int temp = cups[swapCupA].order;
+                cups[swapCupA].order = cups[swapCupB].order;
+                cups[swapCupB].order = temp;
                 swapping = false;
             }
             changeOrderTime = lerpTime;
@@ -314,65 +314,65 @@ public class WTC_GameMechanic : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks the two cup indices a and b for the next swap. The random range goes past cups.Count
-    /// (by 2 with two coins, by 1 with one coin), and any out-of-range pick is redirected to a coin
-    /// cup. This biases swaps toward the cups holding coins, so the coin actually moves.
+    /// Picks the cup indices swapCupA and swapCupB for the next swap. The random range goes past
+    /// cups.Count (by 2 with two coins, by 1 with one coin), and any out-of-range pick is redirected
+    /// to a coin cup. This biases swaps toward the cups holding coins, so the coin actually moves.
     /// </summary>
     void ResetSwapParams()
     {
         if (!swapping)
         {
-            int tmp = -1;
-            int tmp_ = -1;
+            int firstCoinCup = -1;
+            int secondCoinCup = -1;
             if (stars >= 2)
             {
                 for (int i = 0; i < cups.Count; i++)
                 {
                     if (cups[i].isCube)
                     {
-                        // tmp and tmp_ both start at -1. The first coin cup goes into tmp and the
-                        // second into tmp_.
-                        if (tmp == tmp_)
+                        // firstCoinCup and secondCoinCup both start at -1. The first coin cup goes
+                        // into firstCoinCup and the second into secondCoinCup.
+                        if (firstCoinCup == secondCoinCup)
                         {
-                            tmp = i;
+                            firstCoinCup = i;
                         }
                         else
                         {
-                            tmp_ = i;
+                            secondCoinCup = i;
                         }
                     }
                 }
-                a = Random.Range(0, cups.Count + 2);
-                b = Random.Range(0, cups.Count + 2);
-                while (a == b)
+                swapCupA = Random.Range(0, cups.Count + 2);
+                swapCupB = Random.Range(0, cups.Count + 2);
+                while (swapCupA == swapCupB)
                 {
-                    b = Random.Range(0, cups.Count + 2);
+                    swapCupB = Random.Range(0, cups.Count + 2);
                 }
-                if (a > cups.Count - 1 && b != tmp)
+                if (swapCupA > cups.Count - 1 && swapCupB != firstCoinCup)
                 {
-                    a = tmp;
+                    swapCupA = firstCoinCup;
                 }
-                else if (a > cups.Count - 1 && b == tmp)
+                else if (swapCupA > cups.Count - 1 && swapCupB == firstCoinCup)
                 {
-                    // When the other pick is already the coin cup, b is redrawn in range so a and
-                    // b still differ.
-                    while (b == tmp || a == b)
+                    // When the other pick is already the coin cup, swapCupB is redrawn in range so
+                    // swapCupA and swapCupB still differ.
+                    while (swapCupB == firstCoinCup || swapCupA == swapCupB)
                     {
-                        b = Random.Range(0, cups.Count);
+                        swapCupB = Random.Range(0, cups.Count);
                     }
-                    a = tmp;
+                    swapCupA = firstCoinCup;
                 }
-                if (b > cups.Count - 1 && a != tmp_)
+                if (swapCupB > cups.Count - 1 && swapCupA != secondCoinCup)
                 {
-                    b = tmp_;
+                    swapCupB = secondCoinCup;
                 }
-                else if (b > cups.Count - 1 && a == tmp_)
+                else if (swapCupB > cups.Count - 1 && swapCupA == secondCoinCup)
                 {
-                    while (a == tmp_ || a == b)
+                    while (swapCupA == secondCoinCup || swapCupA == swapCupB)
                     {
-                        a = Random.Range(0, cups.Count);
+                        swapCupA = Random.Range(0, cups.Count);
                     }
-                    b = tmp_;
+                    swapCupB = secondCoinCup;
                 }
             }
             else
@@ -381,44 +381,44 @@ public class WTC_GameMechanic : MonoBehaviour
                 {
                     if (cups[i].isCube)
                     {
-                        tmp = i;
+                        firstCoinCup = i;
                     }
                 }
                 // With one coin only one extra slot exists, so at most one pick is redirected to
                 // the coin cup.
-                a = Random.Range(0, cups.Count + 1);
-                b = Random.Range(0, cups.Count + 1);
-                while (a == b)
+                swapCupA = Random.Range(0, cups.Count + 1);
+                swapCupB = Random.Range(0, cups.Count + 1);
+                while (swapCupA == swapCupB)
                 {
-                    b = Random.Range(0, cups.Count + 1);
+                    swapCupB = Random.Range(0, cups.Count + 1);
                 }
-                if (a > cups.Count - 1 && b != tmp)
+                if (swapCupA > cups.Count - 1 && swapCupB != firstCoinCup)
                 {
-                    a = tmp;
+                    swapCupA = firstCoinCup;
                 }
-                else if (a > cups.Count - 1 && b == tmp)
+                else if (swapCupA > cups.Count - 1 && swapCupB == firstCoinCup)
                 {
-                    while (b == tmp || a == b)
+                    while (swapCupB == firstCoinCup || swapCupA == swapCupB)
                     {
-                        b = Random.Range(0, cups.Count);
+                        swapCupB = Random.Range(0, cups.Count);
                     }
-                    a = tmp;
+                    swapCupA = firstCoinCup;
                 }
-                if (b > cups.Count - 1 && a != tmp)
+                if (swapCupB > cups.Count - 1 && swapCupA != firstCoinCup)
                 {
-                    b = tmp;
+                    swapCupB = firstCoinCup;
                 }
-                else if (b > cups.Count - 1 && a == tmp)
+                else if (swapCupB > cups.Count - 1 && swapCupA == firstCoinCup)
                 {
-                    while (a == tmp || a == b)
+                    while (swapCupA == firstCoinCup || swapCupA == swapCupB)
                     {
-                        a = Random.Range(0, cups.Count);
+                        swapCupA = Random.Range(0, cups.Count);
                     }
-                    b = tmp;
+                    swapCupB = firstCoinCup;
                 }
             }
-            startPos = cups[a].transform.localPosition;
-            targetPos = cups[b].transform.localPosition;
+            startPos = cups[swapCupA].transform.localPosition;
+            targetPos = cups[swapCupB].transform.localPosition;
             currLerpTime = 0;
             amount = 0;
             // counter counts swaps started. SwapWait ends the shuffle once it reaches
@@ -480,18 +480,18 @@ public class WTC_GameMechanic : MonoBehaviour
     void UpdateCube()
     {
         upCupsNumber = 0;
-        int tmp = 0;
-        int tmp_ = -1;
+        int liftedCoinCups = 0;
+        int lastCoinCup = -1;
         for (int i = 0; i < cubes.Count; i++)
         {
             for (int j = 0; j < cups.Count; j++)
             {
-                // tmp_ stops the second coin from snapping to the same cup as the first, so with
-                // two coin cups each coin tracks a different cup.
-                if (cups[j].isCube && tmp_ != j)
+                // lastCoinCup stops the second coin from snapping to the same cup as the first, so
+                // with two coin cups each coin tracks a different cup.
+                if (cups[j].isCube && lastCoinCup != j)
                 {
                     cubes[i].transform.localPosition = new Vector2(cups[j].transform.localPosition.x, -170);
-                    tmp_ = j;
+                    lastCoinCup = j;
                     break;
                 }
             }
@@ -500,7 +500,7 @@ public class WTC_GameMechanic : MonoBehaviour
         {
             if (cups[i].isUp && cups[i].isCube)
             {
-                tmp++;
+                liftedCoinCups++;
                 upCupsNumber++;
             }
             else if (cups[i].isUp)
@@ -508,9 +508,9 @@ public class WTC_GameMechanic : MonoBehaviour
                 upCupsNumber++;
             }
         }
-        // All coins count as found only when every coin cup is lifted. With no coins, tmp is 0 and
-        // this is true.
-        if (tmp != cubes.Count)
+        // All coins count as found only when every coin cup is lifted. With no coins,
+        // liftedCoinCups is 0 and this is true.
+        if (liftedCoinCups != cubes.Count)
         {
             allCubesFound = false;
         }
@@ -769,15 +769,15 @@ public class WTC_GameMechanic : MonoBehaviour
     /// </summary>
     void CheckShuffleStart()
     {
-        int tmp = 0;
+        int cupsDown = 0;
         for (int i = 0; i < cups.Count; i++)
         {
             if (cups[i].isDown)
             {
-                tmp++;
+                cupsDown++;
             }
         }
-        if (tmp == cups.Count)
+        if (cupsDown == cups.Count)
         {
             newLevel = false;
         }

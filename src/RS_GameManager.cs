@@ -348,18 +348,18 @@ public class RS_GameManager : MonoBehaviour
 								p.GetComponent<LineRenderer>().SetColors(Color.white, Color.white);
 
 								// Tints the chain from white toward orange along its length. With
-								// 4 lines, g = 0.125 and b = 0.25, so the colours step from
+								// 4 lines, greenStep = 0.125 and blueStep = 0.25, so the colours step from
 								// (1,1,1) to (1,0.5,0).
-								int ili = pointers.Count;
-								float g = 0.5f / ili;
-								float g1 = 1f;
-								float b = 1f / ili;
-								float b1 = 1f;
+								int lineCount = pointers.Count;
+								float greenStep = 0.5f / lineCount;
+								float green = 1f;
+								float blueStep = 1f / lineCount;
+								float blue = 1f;
 								foreach (GameObject point in pointers)
 								{
-									point.GetComponent<LineRenderer>().SetColors(new Color(1f, g1, b1, 1f), new Color(1f, g1 - g, b1 - b, 1f));
-									g1 -= g;
-									b1 -= b;
+									point.GetComponent<LineRenderer>().SetColors(new Color(1f, green, blue, 1f), new Color(1f, green - greenStep, blue - blueStep, 1f));
+									green -= greenStep;
+									blue -= blueStep;
 								}
 
 								stars[findStars - 2].GetComponent<SpriteRenderer>().color = Color.white;

@@ -112,31 +112,31 @@ public class CS_Cow : MonoBehaviour
 		}
 		// Platforms are found by a downward ray from the pivot; only hits on layer 11 count,
 		// within 25 units and while not rising, so platforms are passed through on the way up.
-		RaycastHit2D[] array = Physics2D.RaycastAll(transform.position, -Vector2.up);
-		bool flag = false;
-		foreach (RaycastHit2D raycastHit2D in array)
+		RaycastHit2D[] hits = Physics2D.RaycastAll(transform.position, -Vector2.up);
+		bool landed = false;
+		foreach (RaycastHit2D hit in hits)
 		{
-			if (raycastHit2D.collider.gameObject.layer != 11)
+			if (hit.collider.gameObject.layer != 11)
 			{
 				continue;
 			}
-			if (Mathf.Abs(transform.position.y - raycastHit2D.point.y) < 25f && cowBody.velocity.y <= 0f)
+			if (Mathf.Abs(transform.position.y - hit.point.y) < 25f && cowBody.velocity.y <= 0f)
 			{
-				JumpFromPlatform(raycastHit2D.collider.gameObject);
-				flag = true;
+				JumpFromPlatform(hit.collider.gameObject);
+				landed = true;
 				return;
 			}
 		}
 		// A second ray from the head child catches platforms the pivot ray misses when the body
 		// overhangs an edge.
-		if (!flag)
+		if (!landed)
 		{
-			array = Physics2D.RaycastAll(cowBelly.transform.position, -Vector2.up);
-			foreach (RaycastHit2D raycastHit2D2 in array)
+			hits = Physics2D.RaycastAll(cowBelly.transform.position, -Vector2.up);
+			foreach (RaycastHit2D hit in hits)
 			{
-				if (raycastHit2D2.collider.gameObject.layer == 11 && Mathf.Abs(cowBelly.transform.position.y - raycastHit2D2.point.y) < 25f && cowBody.velocity.y <= 0f)
+				if (hit.collider.gameObject.layer == 11 && Mathf.Abs(cowBelly.transform.position.y - hit.point.y) < 25f && cowBody.velocity.y <= 0f)
 				{
-					JumpFromPlatform(raycastHit2D2.collider.gameObject);
+					JumpFromPlatform(hit.collider.gameObject);
 					return;
 				}
 			}

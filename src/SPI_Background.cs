@@ -95,13 +95,13 @@ public class SPI_Background : MonoBehaviour
 
             // Only one of the two fish is placed per spawn; if the chosen fish is still crossing,
             // it is moved back to an edge mid-trip.
-            int num1 = Random.Range(0, 2);
+            int fishIndex = Random.Range(0, 2);
 
-            if (num1 == 0)
+            if (fishIndex == 0)
             {
-                int num3 = Random.Range(0, 2);
+                int side = Random.Range(0, 2);
 
-                if (num3 == 0)
+                if (side == 0)
                 {
                     bgFish1.transform.position = new Vector3(1000, Random.Range(-600, 400), 0f);
 
@@ -131,9 +131,9 @@ public class SPI_Background : MonoBehaviour
             }
             else
             {
-                int num2 = Random.Range(0, 2);
+                int side = Random.Range(0, 2);
                 
-                if (num2 == 0)
+                if (side == 0)
                 {
                     bgFish2.transform.position = new Vector3(1000, Random.Range(-600, 400), 0f);
 

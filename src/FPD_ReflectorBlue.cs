@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class FPD_ReflectorBlue : MonoBehaviour
 {
-    private bool flag;
+    private bool headingToBlue;
     public float progress = 0.5f;
     private float alpha;
 
@@ -24,7 +24,7 @@ public class FPD_ReflectorBlue : MonoBehaviour
     // Update is called once per frame
     private void Update()
     {
-        if (!flag)
+        if (!headingToBlue)
         {
             // Lerp with a fixed fraction each frame closes the gap geometrically; Color equality
             // is approximate, so the target is reached after a few frames.
@@ -33,17 +33,17 @@ public class FPD_ReflectorBlue : MonoBehaviour
 
         if (gameObject.GetComponent<SpriteRenderer>().color == new Color(1, 0, 0, alpha))
         {
-            flag = true;
+            headingToBlue = true;
         }
 
-        if (flag)
+        if (headingToBlue)
         {
             gameObject.GetComponent<SpriteRenderer>().color = Color.Lerp(gameObject.GetComponent<SpriteRenderer>().color, new Color(0, 0, 1, alpha), progress);
         }
 
         if (gameObject.GetComponent<SpriteRenderer>().color == new Color(0, 0, 1, alpha))
         {
-            flag = false;
+            headingToBlue = false;
         }
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class FPD_ReflectorRed : MonoBehaviour
 {
-    private bool flag = true;
+    private bool headingToBlue = true;
     public float progress = 0.5f;
     private float alpha;
 
@@ -24,26 +24,26 @@ public class FPD_ReflectorRed : MonoBehaviour
     // Update is called once per frame
     private void Update()
     {
-        if (!flag)
+        if (!headingToBlue)
         {
             gameObject.GetComponent<SpriteRenderer>().color = Color.Lerp(gameObject.GetComponent<SpriteRenderer>().color, new Color(1, 0, 0, alpha), progress);
         }
 
         if (gameObject.GetComponent<SpriteRenderer>().color == new Color(1, 0, 0, alpha))
         {
-            flag = true;
+            headingToBlue = true;
         }
 
-        if (flag)
+        if (headingToBlue)
         {
-            // Same fixed-fraction Lerp as the blue pulser; only the starting colour and flag
+            // Same fixed-fraction Lerp as the blue pulser; only the starting colour and headingToBlue
             // differ.
             gameObject.GetComponent<SpriteRenderer>().color = Color.Lerp(gameObject.GetComponent<SpriteRenderer>().color, new Color(0, 0, 1, alpha), progress);
         }
 
         if (gameObject.GetComponent<SpriteRenderer>().color == new Color(0, 0, 1, alpha))
         {
-            flag = false;
+            headingToBlue = false;
         }
     }
 }

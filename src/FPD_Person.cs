@@ -18,7 +18,7 @@ public class FPD_Person : MonoBehaviour
     public GameObject warning;
     public List<GameObject> humans; // тут будуть людьки
     private Animator animator;
-    private bool flag;
+    private bool walkingAway;
     private bool pause;
     private bool wasKinematic;
     private Vector2 velocityLast;
@@ -43,7 +43,7 @@ public class FPD_Person : MonoBehaviour
     // Update is called once per frame
     private void Update()
     {
-        if (flag)
+        if (walkingAway)
         {
             if (whichWay == 1)
             {
@@ -111,7 +111,7 @@ public class FPD_Person : MonoBehaviour
     private IEnumerator waitBeforeMove()
     {
         yield return new WaitForSeconds(delayBeforeMoving);
-        flag = true;
+        walkingAway = true;
         StopCoroutine(waitBeforeMove());
     }
 

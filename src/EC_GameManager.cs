@@ -37,7 +37,7 @@ public class EC_GameManager : MonoBehaviour
     private SpriteRenderer ice1, ice2, ice3, ice4, iceToHide;
     internal int countTimer = 0, idLayerTimer;
     private Vector2 orgWavPos;
-    private bool tutek;
+    private bool isTutorial;
 
     void Start()
     {
@@ -48,12 +48,12 @@ public class EC_GameManager : MonoBehaviour
         if (!SceneManager.Instance.MinigameTutorial) {
             InitData();
         } else {
-            tutek = true;
+            isTutorial = true;
         }
     }
 
     private void InitData() {
-        tutek = false;
+        isTutorial = false;
 
         startAnimation = true;
         start = true;
@@ -430,7 +430,7 @@ public class EC_GameManager : MonoBehaviour
             }
         } else if (!SceneManager.Instance.MinigameTutorial) {
             // Coming out of the tutorial, the first non-running frame sets up the game.
-            if (tutek) {
+            if (isTutorial) {
                 InitData();
             }
             pause = true;

@@ -379,12 +379,12 @@ public class CD_Egg : MonoBehaviour
 			{
 				float velX = eggRigidBody.velocity.x;
 				float velY = eggRigidBody.velocity.y;
-				var polozh = col.contacts [0].point;
+				var contactPoint = col.contacts [0].point;
 
 
 				if (cock.transform.localScale.x > 0) 
 				{
-					if (polozh.x > col.transform.position.x)
+					if (contactPoint.x > col.transform.position.x)
 						addForceX = 50;
 					else
 						addForceX = 90;
@@ -392,14 +392,14 @@ public class CD_Egg : MonoBehaviour
 					// The parabola starts at velMaxX at the tray's left point and falls towards
 					// velMinX at the right point; e.g. with a tray 2 units wide, aParabolPlus is
 					// (600-1000)/4 = -100, so a contact 1 unit in gives 100 plus addForceX.
-					velX = velMaxX - (aParabolPlus * (polozh.x - trayLeft.transform.position.x) * (polozh.x - trayLeft.transform.position.x) + velMaxX) + addForceX;
+					velX = velMaxX - (aParabolPlus * (contactPoint.x - trayLeft.transform.position.x) * (contactPoint.x - trayLeft.transform.position.x) + velMaxX) + addForceX;
 
 					if (velX < 0)
 						velX = -velX;
 
 					// Contacts left of the tray's centre get a higher bounce (+500) than contacts
 					// on the right (+300).
-					if (polozh.x > col.transform.position.x)
+					if (contactPoint.x > col.transform.position.x)
 						velY = velMaxX - Mathf.Abs (velX) + 300;
 					else
 						velY = velMaxX - Mathf.Abs (velX) + 500;
@@ -412,7 +412,7 @@ public class CD_Egg : MonoBehaviour
 				} 
 				else 
 				{
-					if (polozh.x < col.transform.position.x)
+					if (contactPoint.x < col.transform.position.x)
 						addForceX = 150;
 					else
 						addForceX = 200;
@@ -420,9 +420,9 @@ public class CD_Egg : MonoBehaviour
 					// This branch also uses aParabolPlus and the left point; the sign is forced
 					// negative below so the egg flies the other way when the character is
 					// mirrored.
-					velX = velMaxX - (aParabolPlus * (polozh.x - trayLeft.transform.position.x) * (polozh.x - trayLeft.transform.position.x) + velMaxX) + addForceX;
+					velX = velMaxX - (aParabolPlus * (contactPoint.x - trayLeft.transform.position.x) * (contactPoint.x - trayLeft.transform.position.x) + velMaxX) + addForceX;
 
-					if (polozh.x < col.transform.position.x)
+					if (contactPoint.x < col.transform.position.x)
 						velY = velMaxX - Mathf.Abs (velX) + 300;
 					else
 						velY = velMaxX - Mathf.Abs (velX) + 500;

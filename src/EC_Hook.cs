@@ -319,18 +319,18 @@ public class EC_Hook : MonoBehaviour {
 
 	void SetNet() {
 		// Each landed fish grows the shown net by 0.037 per axis; net03 stops growing at 1.2.
-		float kn = 0.037f;
+		float netGrowth = 0.037f;
 		GameObject.Find("boat").GetComponent<AudioSource>().Play();
 
 		if (gameMain.net03.enabled && gameMain.net03.gameObject.transform.localScale.x < 1.2f) {
 			float tmpScale = gameMain.net03.gameObject.transform.localScale.x;
-			gameMain.net03.gameObject.transform.DOScale (new Vector3 (tmpScale + kn, tmpScale + kn, tmpScale + kn), 0.5f).SetEase (Ease.InExpo);
+			gameMain.net03.gameObject.transform.DOScale (new Vector3 (tmpScale + netGrowth, tmpScale + netGrowth, tmpScale + netGrowth), 0.5f).SetEase (Ease.InExpo);
 		} else if(gameMain.net02.enabled) {
 			float tmpScale = gameMain.net02.gameObject.transform.localScale.x;
-			gameMain.net02.gameObject.transform.DOScale (new Vector3(tmpScale+kn,tmpScale+kn,tmpScale+kn), 0.5f).SetEase (Ease.InExpo);
+			gameMain.net02.gameObject.transform.DOScale (new Vector3(tmpScale+netGrowth,tmpScale+netGrowth,tmpScale+netGrowth), 0.5f).SetEase (Ease.InExpo);
 		} else if(gameMain.net01.enabled) {
 			float tmpScale = gameMain.net01.gameObject.transform.localScale.x;
-			gameMain.net01.gameObject.transform.DOScale (new Vector3(tmpScale+kn,tmpScale+kn,tmpScale+kn), 0.5f).SetEase (Ease.InExpo);
+			gameMain.net01.gameObject.transform.DOScale (new Vector3(tmpScale+netGrowth,tmpScale+netGrowth,tmpScale+netGrowth), 0.5f).SetEase (Ease.InExpo);
 		}
 	}
 

@@ -54,9 +54,9 @@ public class Waver : MonoBehaviour
 			float t = mTime % InTime;
 			// Maps the time within one InTime period to a full sine cycle, so InTime is the swing
 			// period in seconds.
-			float nt = t / InTime * Mathf.PI * 2;
-			nt = Mathf.Sin(nt);
-            transform.localRotation = Quaternion.AngleAxis(mStartValue + mHalf + (mHalf * mSpeed * nt), Vector3.forward);
+			float swing = t / InTime * Mathf.PI * 2;
+			swing = Mathf.Sin(swing);
+            transform.localRotation = Quaternion.AngleAxis(mStartValue + mHalf + (mHalf * mSpeed * swing), Vector3.forward);
 			if (mSpeed == 0)
 			{
 				ReInit(false);

@@ -518,8 +518,8 @@ public class PlayerManager : CloudManager {
 		}
 
 		if(deserializer.EnterField("TotalStars")) {
-			int zz;
-			deserializer.Read(out zz);
+			int ignoredTotalStars;
+			deserializer.Read(out ignoredTotalStars);
 			deserializer.ExitField();
 		}
 		

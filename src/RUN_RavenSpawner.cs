@@ -43,19 +43,19 @@ public class RUN_RavenSpawner : MonoBehaviour
 	{
 		game.ravensSound.Play();
 		GameObject raven = ravensPool.Spawn();
-		int num = Random.Range(0,12);
+		int spawnIndex = Random.Range(0,12);
 
-		if(num < 3)
+		if(spawnIndex < 3)
 		{
 			raven.transform.localEulerAngles = Vector3.zero;
 			raven.GetComponent<RUN_Raven>().speed = 10.0f;
 		}
-		else if(num >= 3 && num < 6)
+		else if(spawnIndex >= 3 && spawnIndex < 6)
 		{
 			raven.transform.localEulerAngles = new Vector3(0.0f, 0.0f, 90.0f);
 			raven.GetComponent<RUN_Raven>().speed = 7.5f;
 		}
-		else if(num >= 6 && num < 9)
+		else if(spawnIndex >= 6 && spawnIndex < 9)
 		{
 			raven.transform.localEulerAngles = new Vector3(0.0f, 0.0f, 180.0f);
 			raven.GetComponent<RUN_Raven>().speed = 10.0f;
@@ -65,7 +65,7 @@ public class RUN_RavenSpawner : MonoBehaviour
 			raven.transform.localEulerAngles = new Vector3(0.0f, 0.0f, 270.0f);
 			raven.GetComponent<RUN_Raven>().speed = 7.5f;
 		}
-		raven.transform.position = spawnPoints[num];
+		raven.transform.position = spawnPoints[spawnIndex];
 		raven.GetComponent<Animator>().speed = 1;
 
 		currentRavens.Add(raven);

@@ -37,14 +37,14 @@ public class RUN_Rune : MonoBehaviour
 
 	public void ChangeLocation()
 	{
-		int num = Random.Range(0,9);
-		float dis = Vector2.Distance(game.tiles[num], transform.position);
-		while(game.tiles[num] == transform.position || dis < 130.0f || game.tiles[num] == viking.targetPos)
+		int tileIndex = Random.Range(0,9);
+		float distance = Vector2.Distance(game.tiles[tileIndex], transform.position);
+		while(game.tiles[tileIndex] == transform.position || distance < 130.0f || game.tiles[tileIndex] == viking.targetPos)
 		{
-			num = Random.Range(0,9);
-			dis = Vector2.Distance(game.tiles[num], transform.position);
+			tileIndex = Random.Range(0,9);
+			distance = Vector2.Distance(game.tiles[tileIndex], transform.position);
 		}
-		transform.position = game.tiles[num];
+		transform.position = game.tiles[tileIndex];
 	}
 
 	void GivePoints()

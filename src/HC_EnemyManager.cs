@@ -179,15 +179,15 @@ public class HC_EnemyManager : MonoBehaviour
     /// </summary>
     internal void DestroyEnemy(HC_Enemy enemy, bool changeScore = true)
     {
-        var fordelete = mCurrentEnemies.Find(ec => ec.ControlledObject == enemy);
+        var controller = mCurrentEnemies.Find(ec => ec.ControlledObject == enemy);
 
-        if (fordelete != null)
+        if (controller != null)
         {
-            mCurrentEnemies.Remove(fordelete);
+            mCurrentEnemies.Remove(controller);
             if (changeScore)
             {
                 IslandsManager.Instance.currentGameObject.ChangeScore(enemy.PointValueOnCatch);
-                InternalDestory(fordelete, true);
+                InternalDestory(controller, true);
             }
             else
             {
@@ -198,7 +198,7 @@ public class HC_EnemyManager : MonoBehaviour
 
                 // The enemy leaves the list before this tween finishes, so the sound check in
                 // InternalDestory does not count it any more.
-                fordelete.ControlledObject.gameObject.transform.DOScale(0, .25f).OnComplete(() => InternalDestory(fordelete)).SetDelay(.1f);
+                controller.ControlledObject.gameObject.transform.DOScale(0, .25f).OnComplete(() => InternalDestory(controller)).SetDelay(.1f);
             }
         }
     }
@@ -224,16 +224,16 @@ public class HC_EnemyManager : MonoBehaviour
     /// </summary>
     internal void CatchEnemy(HC_Enemy enemy)
     {
-        var fordelete = mCurrentEnemies.Find(ec => ec.ControlledObject == enemy);
+        var controller = mCurrentEnemies.Find(ec => ec.ControlledObject == enemy);
 
-        if (fordelete != null)
+        if (controller != null)
         {
-            fordelete.ChangeState(EnemyController.EnemyState.Dying);
+            controller.ChangeState(EnemyController.EnemyState.Dying);
             // Particles are detached first so they can keep playing after the enemy object is
             // destroyed.
-            if (fordelete.ControlledObject.GetComponentInChildren<ParticlesAutoDestructor>() != null)
+            if (controller.ControlledObject.GetComponentInChildren<ParticlesAutoDestructor>() != null)
             {
-                var particles = fordelete.ControlledObject.GetComponentInChildren<ParticlesAutoDestructor>();
+                var particles = controller.ControlledObject.GetComponentInChildren<ParticlesAutoDestructor>();
                 particles.DeatachParticleSystem();
             }
             if (IslandsManager.Instance.currentGame.timed)
@@ -261,38 +261,38 @@ public class HC_EnemyManager : MonoBehaviour
     /// </summary>
     private void ShowInfo(float time, int points, Vector3 position)
     {
-        var tc = mInfosObjects.Find(t => !t.gameObject.activeSelf);
-        if (tc == null)
+        var label = mInfosObjects.Find(t => !t.gameObject.activeSelf);
+        if (label == null)
         {
-            tc = Instantiate(TimeAnimPrefab.gameObject, position, Quaternion.identity).GetComponent<HC_TimerAnimation>();
-            tc.Manager = this;
-            mInfosObjects.Add(tc);
+            label = Instantiate(TimeAnimPrefab.gameObject, position, Quaternion.identity).GetComponent<HC_TimerAnimation>();
+            label.Manager = this;
+            mInfosObjects.Add(label);
         }
 
-        tc.gameObject.SetActive(true);
+        label.gameObject.SetActive(true);
 
         if (time != 0)
         {
-            tc.SetTime(time, points);
+            label.SetTime(time, points);
         }
         else
         {
-            tc.SetPoints(points);
+            label.SetPoints(points);
         }
 
-        tc.transform.position = position;
+        label.transform.position = position;
     }
 
     private void Update()
     {
-        bool igIsRunning = IslandsManager.Instance.currentGame.isRunning;
+        bool isGameRunning = IslandsManager.Instance.currentGame.isRunning;
 
-        if (mInternalIsRunning != igIsRunning)
+        if (mInternalIsRunning != isGameRunning)
         {
-            OnIsRunningChanged(igIsRunning);
+            OnIsRunningChanged(isGameRunning);
         }
 
-        if (igIsRunning)
+        if (isGameRunning)
         {
             mCurrentTime += Time.deltaTime;
 
@@ -325,7 +325,7 @@ public class HC_EnemyManager : MonoBehaviour
             }
         }
 
-        mInternalIsRunning = igIsRunning;
+        mInternalIsRunning = isGameRunning;
     }
 
     /// <summary>

@@ -216,8 +216,8 @@ public class RoadGenerator : MonoBehaviour
         }
 
         //spawn little animation
-        var plusk = mPool.Spawn();
-        plusk.transform.position = mPlayerNode.Value.transform.position;
+        var splash = mPool.Spawn();
+        splash.transform.position = mPlayerNode.Value.transform.position;
 
         mPlayerNode.Value.transform.DOPunchPosition(Vector3.up * (-10f), 0.25f, 10);
 

@@ -898,10 +898,10 @@ public class FPD_Map : MonoBehaviour
 	// ------------------------
 	public class FPD_Fader
 	{
-		private float salpha;
-		private float ealpha;
-		private float ctime;
-		private float etime;
+		private float startAlpha;
+		private float endAlpha;
+		private float elapsed;
+		private float duration;
 		private bool onAnim;
 		private System.Action onEnd;
 		
@@ -919,7 +919,7 @@ public class FPD_Map : MonoBehaviour
 		
 			this.onAnim = true;
 			this.mTargets.Clear();
-			this.ctime = 0;
+			this.elapsed = 0;
 			this.onEnd = onEnd;
 		}
 		
@@ -927,9 +927,9 @@ public class FPD_Map : MonoBehaviour
 		{
 			InitStart(onEnd);
 			
-			this.etime = time;
-			salpha = 1;
-			ealpha = 0;
+			this.duration = time;
+			startAlpha = 1;
+			endAlpha = 0;
 			
 			mTargets.Add(target);
 			
@@ -940,9 +940,9 @@ public class FPD_Map : MonoBehaviour
 		{
 			InitStart(onEnd);
 			
-			etime = time;
-			salpha = 1;
-			ealpha = 0;
+			duration = time;
+			startAlpha = 1;
+			endAlpha = 0;
 			
 			foreach(var go in targets) {
 				mTargets.Add(go);
@@ -957,10 +957,10 @@ public class FPD_Map : MonoBehaviour
 			
 			// A negative start time holds alpha at the start value until the delay has passed. For
 			// example, with delay 0.2 and time 0.5 the fade ends 0.7 seconds after the call.
-			this.ctime = -delay;
-			this.etime = time;
-			salpha = 0;
-			ealpha = 1;
+			this.elapsed = -delay;
+			this.duration = time;
+			startAlpha = 0;
+			endAlpha = 1;
 			
 			mTargets.Add(target);
 			
@@ -973,10 +973,10 @@ public class FPD_Map : MonoBehaviour
 		{
 			InitStart(onEnd);
 			
-			ctime = -delay;
-			etime = time;
-			salpha = 0;
-			ealpha = 1;
+			elapsed = -delay;
+			duration = time;
+			startAlpha = 0;
+			endAlpha = 1;
 			
 			foreach(var go in targets) {
 				mTargets.Add(go);
@@ -989,10 +989,10 @@ public class FPD_Map : MonoBehaviour
 		{
 			if(onAnim)
 			{
-				ctime += dt;
-				// etime must be above zero. With a time of 0, f becomes infinity or NaN.
-				float f = Mathf.Min(1, ctime/etime);
-				float v = Utils.Interpolate(salpha, ealpha, f, Utils.InterpolationFunction.Linear);
+				elapsed += dt;
+				// duration must be above zero. With a time of 0, f becomes infinity or NaN.
+				float f = Mathf.Min(1, elapsed/duration);
+				float v = Utils.Interpolate(startAlpha, endAlpha, f, Utils.InterpolationFunction.Linear);
 				
 				foreach(var go in mTargets) 
 				{

@@ -223,14 +223,14 @@ public class ARK_Ball : MonoBehaviour {
 		if (coll.gameObject.tag == "Deadly" && !super && !fire) {
 			game.DamageBlock (coll.transform.GetComponent<ARK_Block> ());
 		} else if (coll.gameObject.tag == "Deadly" && super) {
-			int temp = coll.transform.GetComponent<ARK_Block>().lifes;
+			int blockLives = coll.transform.GetComponent<ARK_Block>().lifes;
 
 			coll.transform.FindChild("nextBlockSprite").gameObject.SetActive(false);
-			if (temp > 2) {
+			if (blockLives > 2) {
 				coll.transform.GetComponent<Animator>().Play("destroy_red",0,0);
-			} else if (temp == 2) {
+			} else if (blockLives == 2) {
 				coll.transform.GetComponent<Animator>().Play("destroy_orange",0,0);
-			} else if (temp == 1) {
+			} else if (blockLives == 1) {
 				coll.transform.GetComponent<Animator>().Play("destroy_magneta",0,0);
 			}
 

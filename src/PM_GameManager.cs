@@ -215,18 +215,18 @@ public class PM_GameManager : MonoBehaviour {
 		dzialko = ship.transform.Find("dzialko").gameObject;
 		tail = ship.transform.Find("tail").gameObject;
 		comet = GameObject.Find ("comet");
-		GameObject go2 = GameObject.Find ("cometButton");
-		cometButtonMain = go2;
+		GameObject cometButtonObject = GameObject.Find ("cometButton");
+		cometButtonMain = cometButtonObject;
 		cometButton = GameObject.Find ("cometButton").GetComponent<Image>();
 		cometButton.fillAmount = 0;
 		comet.GetComponent<Animation> ().Stop ();
 		cometButton.sprite = comButtonStartBg;
 		cometButton.transform.Find ("comButtonFrame").GetComponent<Image> ().sprite = comButtonStart;
-		go2.transform.GetChild (0).transform.GetChild (0).GetComponent<Animation> ().Stop ();
-		foreach (Image child2 in go2.transform.GetChild (0).transform.GetChild (0).GetComponentsInChildren<Image> ()) {
+		cometButtonObject.transform.GetChild (0).transform.GetChild (0).GetComponent<Animation> ().Stop ();
+		foreach (Image child2 in cometButtonObject.transform.GetChild (0).transform.GetChild (0).GetComponentsInChildren<Image> ()) {
 			child2.enabled=false;
 		}
-		go2.transform.GetChild (0).transform.GetChild (0).transform.Find ("1").GetComponent<Image> ().enabled = true;
+		cometButtonObject.transform.GetChild (0).transform.GetChild (0).transform.Find ("1").GetComponent<Image> ().enabled = true;
 		// Integer Random.Range excludes the upper bound, so this is always 2 seconds.
 		timeToCreate = Random.Range (2, 3);
         GameObject.Find("dzialko").GetComponent<PM_InputManager>().InitData();

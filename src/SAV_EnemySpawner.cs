@@ -64,6 +64,15 @@ public class SAV_EnemySpawner : MonoBehaviour {
 		}
 	}
 
+	// A spawner leaving the screen or the pool takes its creatures with it, so they do not come
+	// back mid-path when the pool hands the spawner out again.
+	void OnDisable () {
+		foreach (GameObject obj in currentEnemies) {
+			obj.SetActive(false);
+		}
+		currentEnemies.Clear ();
+	}
+
 	private void HandleEnemies(){
 		// Remove changes the list during the foreach, so the loop breaks right after it and clears
 		// at most one creature per frame.

@@ -477,8 +477,8 @@ namespace Game.Tests
 
             var spawners = game.spawners = Child(elements, "spawners").AddComponent<SAV_EnemySpawnersController>();
             spawners.canyons = canyons;
-            var spawner = Animated("spawner", typeof(SAV_Element), typeof(SAV_EnemySpawner));
-            spawner.GetComponent<SAV_EnemySpawner>().currentEnemies = new List<GameObject>();
+            var spawner = Animated("spawner", typeof(SAV_Element));
+            spawner.AddComponent<SAV_EnemySpawner>().currentEnemies = new List<GameObject>();
             spawners.enemySpawnersPool = Pool(spawners.gameObject, "spawners", spawner, 3);
             var creature = Prefab("creature", typeof(Animator), typeof(SAV_Enemy));
             Box(creature, 100, 60, "Enemy");

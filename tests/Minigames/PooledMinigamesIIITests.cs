@@ -267,7 +267,25 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => canyon.position.y < -800, 100));
             Assert.False(elephant.dead); // over the gap on the bridge
 
-            Assert.True(Host.RunUntil(() => elephant.dead, 3000));
+            // A spawner that scrolls off with a creature still crossing and is handed out again keeps
+            // none of them: each creature it holds walks on from the edge.
+            var spawners = game.spawners.GetComponentsInChildren<SAV_EnemySpawner>(true);
+            var wasActive = Array.ConvertAll(spawners, s => s.gameObject.activeSelf);
+            int handedOutAgain = 0;
+            Assert.True(Host.RunUntil(() =>
+            {
+                for (int i = 0; i < spawners.Length; i++)
+                {
+                    if (spawners[i].gameObject.activeSelf && !wasActive[i])
+                    {
+                        handedOutAgain++;
+                        Assert.All(spawners[i].currentEnemies, c => Assert.True(c.activeSelf && Math.Abs(c.transform.position.x) >= 600));
+                    }
+                    wasActive[i] = spawners[i].gameObject.activeSelf;
+                }
+                return elephant.dead;
+            }, 3000));
+            Assert.True(handedOutAgain > 0);
             int steps = Time.frameCount - start;
             var summary = MinigameScene.RunToSummary();
             Assert.Equal(steps + 1, summary.score); // a point each 0.02 s step of the run, up to the one after the fall

@@ -33,6 +33,9 @@ namespace CellGame
       obj.transform.up = this.direction;
       if (!reset)
       {
+        // A live cell gives up its reservation here; RandomizeTarget below makes a new one.
+        --this.currentCell.movingOutObjects;
+        --this.targetCell.movingInObjects;
         // Counts the whole levels the player gained since the previous level; only those gains can
         // push this cell up.
         int levelsGained = Mathf.FloorToInt(player.level) - Mathf.FloorToInt(player.previousLevel);
@@ -213,7 +216,11 @@ namespace CellGame
         // If clamping to the area edge stopped all movement, a new target is picked to avoid
         // sticking at the wall.
         if (previousPosition == (Vector2) this.position)
+        {
+          --this.currentCell.movingOutObjects;
+          --this.targetCell.movingInObjects;
           this.RandomizeTarget(parent);
+        }
       }
     }
 

@@ -39,6 +39,8 @@ public class FPD_Fireman : MonoBehaviour
 		}
 		set {
 			onMove = value;
+			// Each elliptic move runs its clock from the start.
+			animTime = 0;
 		}
 	}
 
